@@ -1,0 +1,11 @@
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Quatatia.Modules.CardParts.Messages
+{
+	public class CardPartsRetrievedMessage : MessageBase
+	{
+		public CardPartsRetrievedMessage(object sender) : base(sender)
+		{
+		}
+	}
+}

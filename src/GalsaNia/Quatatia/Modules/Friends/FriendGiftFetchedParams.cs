@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.Modules.Friends
+{
+    /// <summary>
+    /// Id of the card that was fetched as a gift.
+    /// </summary>
+    public class FriendGiftFetchedParams
+    {
+        public int card { get; set; }
+    }
+}

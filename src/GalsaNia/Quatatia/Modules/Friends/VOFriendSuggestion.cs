@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+
+namespace GalsaNia.Quatatia.Modules.Friends
+{
+    /// <summary>
+    /// A suggested user to add as a friend.
+    /// </summary>
+    public class VOFriendSuggestion
+    {
+        public int Id { get; set; }
+
+        [JsonProperty("username")]
+        public string Name { get; set; }
+
+        public int Level { get; set; }
+
+        [JsonProperty("avatar_id")]
+        public int AvatarId { get; set; }
+    }
+}

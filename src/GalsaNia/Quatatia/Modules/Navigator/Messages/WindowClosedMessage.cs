@@ -1,0 +1,19 @@
+using System;
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Quatatia.Modules.Navigator.Messages
+{
+	/// <summary>
+	/// Announces that a window of the given type closed.
+	/// </summary>
+	public class WindowClosedMessage : MessageBase
+	{
+		public WindowClosedMessage(object sender, Type windowType)
+			: base(sender)
+		{
+			WindowType = windowType;
+		}
+
+		public Type WindowType { get; private set; }
+	}
+}

@@ -1,0 +1,18 @@
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Quatatia.Modules.Rewards.Messages
+{
+    /// <summary>
+    /// Carries an amount of stored money granted as a reward.
+    /// </summary>
+    public class ParkMoneyAddedMessage : MessageBase
+    {
+        public ParkMoneyAddedMessage(object sender, int amount)
+            : base(sender)
+        {
+            Amount = amount;
+        }
+
+        public int Amount { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalsaNia.Quatatia.Modules.Tutorial
+{
+	/// <summary>
+	/// Ignore marks a button the tutorial does not react to.
+	/// </summary>
+	public enum TutorialButtonType
+	{
+		Default,
+		Ignore
+	}
+}

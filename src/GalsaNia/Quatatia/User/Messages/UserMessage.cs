@@ -1,0 +1,17 @@
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.Messages.Events;
+
+namespace GalsaNia.Quatatia.User.Messages
+{
+	/// <summary>
+	/// Message for user changes that carries only its sender.
+	/// </summary>
+	public class UserMessage:MessageBase
+	{
+
+		public UserMessage (object sender) :
+			base(sender)
+		{
+		}
+	}
+}

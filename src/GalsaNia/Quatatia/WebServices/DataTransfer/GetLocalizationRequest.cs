@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.WebServices.DataTransfer
+{
+    public class GetLocalizationRequest
+    {
+        /// <summary>
+        /// Hash of the localization entry that is requested.
+        /// </summary>
+        public string hash{get;set;}
+    }
+}
