@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalsaNia.Scripts.ViewModel;
 using System.Collections.Generic;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
@@ -23,6 +22,7 @@ public abstract class AbstractNotification <T> : ViewModelBehavior,INotification
 
 	private List<NotificationButton> _buttons;
 	protected INotificationData _data;
+	protected T Data { get { return (T)_data; } }
 	protected bool _closing;
 
 	protected AbstractNotification() {}

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class AnimationSetInstance
 {
-	private static readonly Random _random = new Random();
+	private static readonly System.Random _random = new System.Random();
 	private readonly AnimationSet _template;
 	private SetAnimation _running;
 	private float _frameTime;

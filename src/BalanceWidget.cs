@@ -2,9 +2,7 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Scripts.Layout;
-using GalsaNia.Quatatia.Modules.Effects.MonoBehaviours;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Payment.Modules.Effect;
 using GalsaNia.Quatatia.Payment.Scripts;
 using UnityEngine;
 

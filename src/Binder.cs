@@ -1,9 +1,11 @@
+global using Binder = GalsaNia.Core.DataBinding.Binder;
 using UnityEngine;
 using System;
 using System.Reflection;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Service;
+namespace GalsaNia.Core.DataBinding;
 
 
 /// <summary>
@@ -49,7 +51,7 @@ public class Binder : MonoBehaviour, IInvoke
         InvokeCore(transform, ViewModel, functionName);
     }
 
-    public virtual void Invoke(string functionName, object[] parameters)
+    public virtual void Invoke(string functionName, params object[] parameters)
 	{
         InvokeCore(transform, ViewModel, functionName, parameters);
     }

@@ -7,12 +7,6 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Signature of the click callback stored in BonusActionNotificationData.ClickDelegate and invoked
-/// by OnClick.
-/// </summary>
-public delegate void NotificationDelegate(BonusActionNotification notification);
-
-/// <summary>
 /// Notification for the daily bonus featuring bonus cards
 /// </summary>
 public class BonusActionNotification : AbstractNotification<BonusActionNotificationData>

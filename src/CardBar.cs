@@ -724,7 +724,7 @@ public class CardBar : ViewModelBehavior
 
 	private void OnNavigate(Navigate obj)
 	{
-		if (obj.Action == NavigationAction.Hide)
+		if (obj.Action == NavigateAction.Show)
 		{
 			_inputManager.StopInputMode(InputModeStop.Canceled);
 			CancelCardPlacement();

@@ -4,9 +4,7 @@ using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using UnityEngine;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Core.Patterns;
 using GalsaNia.Core.Utils;
-using GalsaNia.Core.Extensions;
 
 internal class CategoryProvider : MonoBehaviour
 {

@@ -1,3 +1,4 @@
+using GalsaNia.Core.Messages;
 using System;
 using System.Linq;
 using GalsaNia.Core;

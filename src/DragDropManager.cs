@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Camera;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
@@ -11,7 +10,6 @@ using GalsaNia.Quatatia.Input.DragDrop;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.UI;
 using UnityEngine;
 
 /// <summary>

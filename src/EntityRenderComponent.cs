@@ -15,7 +15,6 @@ using GalsaNia.Quatatia.Modules.Visitors;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
-using GalsaNia.Quatatia.Park.Simulation.SpawnFSM;
 
 using UnityEngine;
 using Application = UnityEngine.Application;

@@ -6,7 +6,6 @@ using GalsaNia.Core.Application;
 using System;
 using GalsaNia.Core.Resources;
 using System.Collections.Generic;
-using GalsaNia.Core.Scripting;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities.Modules;
 using GalsaNia.Core.Game.Entities;

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Happy.Utils;
 using GalsaNia.Core;
 using GalsaNia;
-using GalsaNia.Quatatia.Core;
 using GalsaNia.Quatatia;
 
 /// <summary>

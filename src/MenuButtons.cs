@@ -1,25 +1,18 @@
-using GalsaNia.Core.Game.Actions;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Modules.Achievements.Scripts;
 using GalsaNia.Quatatia.Modules.Booster.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Dashboard.Scripts;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
-using GalsaNia.Quatatia.Modules.StateFactories;
 using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
-using GalsaNia.Quatatia.Modules.Tile;
 using GalsaNia.Quatatia.Modules.Trade.Scripts;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Modules.Statistics.Scripts;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Actions;
-using GalsaNia.Quatatia.Services.Net;
-using GalsaNia.Quatatia.Services.StateMachine;
 using UnityEngine;
 
 /// <summary>

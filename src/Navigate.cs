@@ -7,7 +7,7 @@ public class Navigate : MessageBase
      /// Message asking to open or otherwise act on the screen of the given window type; by default
      /// it uses the DEFAULT mode, no window action and a fade-in.
      /// </summary>
-     public Navigate( object sender, System.Type windowType, NavigateAction action, WindowMode mode = WindowMode.DEFAULT, BaseWindowAction windowAction = null , bool showFadeIn = true ) : base( sender ) 
+     public Navigate( object sender, System.Type windowType, NavigateAction action = NavigateAction.Show, WindowMode mode = WindowMode.DEFAULT, BaseWindowAction windowAction = null , bool showFadeIn = true ) : base( sender ) 
     {
         ScreenType = windowType;
         Action = action;

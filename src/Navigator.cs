@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Context;
-using GalsaNia.Quatatia.Modules.Logging;
 using GalsaNia.Quatatia.Modules.Navigator.Messages;
 using GalsaNia.Quatatia.Modules.Windows;
 using UnityEngine;

@@ -81,8 +81,8 @@ public class NpcDataProvider : ParkObjectDataProvider<VONpcTemplate, VONpc>, ICo
 		var contextMenuBaseButtonConfigs = new List<ContextMenuBaseButtonConfig>
 		        {
 		            new ContextMenuBaseButtonConfig(ContextMenuBaseButtonConfig.BaseButtonType.Remove, "tt_context_menu_encobject_inventory"),
-		            new ContextMenuBaseButtonConfig(ContextMenuBaseButtonConfig.BaseButtonType.Move),
-		            new ContextMenuBaseButtonConfig(ContextMenuBaseButtonConfig.BaseButtonType.Flip)
+		            new ContextMenuBaseButtonConfig(ContextMenuBaseButtonConfig.BaseButtonType.Move, ""),
+		            new ContextMenuBaseButtonConfig(ContextMenuBaseButtonConfig.BaseButtonType.Flip, "")
 		        };
 		return contextMenuBaseButtonConfigs;
 	}

@@ -1,9 +1,7 @@
 using System;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Config;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Services.Ads;
 using GalsaNia.Quatatia.User.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;

@@ -1,3 +1,4 @@
+using GalsaNia.Core.Game;
 using System;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Services;

@@ -1,4 +1,3 @@
-using GalsaNia.Core.Exceptions;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
 using GalsaNia.Quatatia.Park;

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using GalsaNia.Core.Game;
-using GalsaNia.Core.Patterns;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
 using System.Globalization;
-using GalsaNia.Core.Extensions;
 
 public class VisualElementEditorComponent : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using GalsaNia.Quatatia.Park;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Extensions;
 using UnityEngine;
 using System.Xml;
 using GalsaNia.Core.Game;

@@ -22,6 +22,6 @@ namespace UnityEngine
     {
         public static uint GetMonoHeapSize() { return (uint)Math.Min(uint.MaxValue, GC.GetGCMemoryInfo().HeapSizeBytes); }
         public static uint GetMonoUsedSize() { return (uint)Math.Min(uint.MaxValue, GC.GetTotalMemory(false)); }
-        public static uint GetRuntimeMemorySize(Object o) { return 0; }
+        public static int GetRuntimeMemorySize(Object o) { return 0; }
     }
 }

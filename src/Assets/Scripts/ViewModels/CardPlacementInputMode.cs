@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using GalsaNia.Core.Attributes;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
@@ -10,27 +9,14 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Input;
-using GalsaNia.Quatatia.Library.GameAreas;
-using GalsaNia.Quatatia.Library.Input;
-using GalsaNia.Quatatia.Modules.Analytics.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
-using GalsaNia.Quatatia.Modules.GlobalSystems.ResourcePointProvider;
-using GalsaNia.Quatatia.Modules.Levels;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
-using GalsaNia.Quatatia.Modules.CaretakerQuests;
-using GalsaNia.Quatatia.Network;
-using GalsaNia.Quatatia.Notifications;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Services.Sound;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.UI.Windows;
-using GalsaNia.Quatatia.UI.Windows.Shop;
 using UnityEngine;
-using GalsaNia.Quatatia.UI;
-using GalsaNia.Quatatia.Others;
 
 
 namespace Assets.Scripts.ViewModels
@@ -45,6 +31,14 @@ namespace Assets.Scripts.ViewModels
 		#endregion private Fields
 
 		#region public Constructor
+
+		public CardPlacementInputmode(ICard card, IFactoryManager factoryManager, bool drag, bool flipped, bool discardFirstInvalidMsg, Cell cell = null, Cell prevCell = null)
+			: base(factoryManager.CreateNewEntityFromCard(card), drag, card, discardFirstInvalidMsg)
+		{
+			_factoryManager = factoryManager;
+			_prevCells = new[] { cell, prevCell };
+			if (flipped) Entity.Spatial.Flip();
+		}
 
 		#endregion public Constructor
 

@@ -1,16 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Messages;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Core.Game.MapMailer;
-using GalsaNia.Core.Infrastructure;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
-using GalsaNia.UI;
 using GalsaNia.Quatatia.GridOverlay;
 using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Input.Messages;
@@ -19,7 +15,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
-using GalsaNia.Quatatia.ViewModels;
 using UnityEngine;
 
 namespace Assets.Scripts.ViewModels

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Messages;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Input.Messages;

@@ -398,7 +398,7 @@ namespace GalsaNia.Quatatia.Helper
         private bool IsTouchAboveCard()
         {
             Vector2 touch1Pos;
-            var touches = Input.touches;
+            var touches = UnityEngine.Input.touches;
 
             if (touches.Count() != 0)
             {
@@ -406,7 +406,7 @@ namespace GalsaNia.Quatatia.Helper
             }
             else
             {
-                touch1Pos = Input.mousePosition;
+                touch1Pos = UnityEngine.Input.mousePosition;
             }
 
             if (_camera == null)

@@ -8,7 +8,7 @@ namespace GalsaNia.Quatatia.Helper
 	/// </summary>
 	public static class DateUtils
 	{
-		public static string DateString(DateTime date)
+		public static string DateString(this DateTime date)
 		{
 			return formatDate(date, Loca.Get("date_format_string_full_date_unity"));
 		}

@@ -7,7 +7,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
-using GalsaNia.Quatatia.Map;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Core.Messages;

@@ -7,12 +7,8 @@ using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Cache.Lightweight;
-using GalsaNia.Quatatia.Cache.Lightweight.Objects;
-using GalsaNia.Quatatia.Events;
-using GalsaNia.Quatatia.Events.DataTransfer;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Breeding;
 using GalsaNia.Quatatia.Modules.Breeding.Scripts;
 using GalsaNia.Quatatia.Modules.Effects;
@@ -24,15 +20,12 @@ using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.Messages;
-using GalsaNia.Quatatia.Ops.SharedBundle;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Simulation;
-using GalsaNia.Quatatia.Park.UI.FriendJob;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.ValueObjects;
 using Galsania.Quatatia.WebServices.DataTransfer;
-using GalsaNia.Quatatia.Services.GridCalculations.NonQuadGrid;
 namespace GalsaNia.Quatatia.Park
 {
   /// <summary>

@@ -8,7 +8,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.ContentRetrieval;
 using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Modules.Cache;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
@@ -21,7 +20,6 @@ using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.User;
 using Assets.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.Products;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Input.Scripts;
 using Galsania.Quatatia.WebServices.Batches;
@@ -134,7 +132,7 @@ namespace GalsaNia.Quatatia.Park
 
 		private void OnTutorialFinished( TutorialFinishedMessage msg )
 		{
-			if ( msg.Tutorial.Type != TutorialType.MAIN )
+			if ( msg.Tutorial.Type != Modules.Tutorial.TutorialType.Main )
 				return;
 
 			// The flag is set only if prototypes came from the internal cache, so the later cards

@@ -7,15 +7,13 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
-using GalsaNia.Quatatia.Messages;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Shop.Scripts;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Trade.Scripts;
 using GalsaNia.Quatatia.Park.EntityModules;
@@ -130,7 +128,7 @@ namespace GalsaNia.Quatatia.Park
 				float hourCapIncrease = _gameConstants.GetNumber("finish_building_hour_cap_increase");
 				// Remaining time rounds up to whole hours; 90 minutes left gives 2. With no
 				// CompletionTime the surcharge is zero.
-				float hourDiff = data.CompletionTime != null ? (float) System.Math.Ceiling(data.CompletionTime.GetRemainingSeconds()/60/60) : 0;
+				float hourDiff = data.CompletionTime != null ? (float) System.Math.Ceiling(data.CompletionTime.GetRemainingSeconds()/60f/60) : 0;
 
 				IPrice basePrice = _paymentManager.GetBuyOption("finish_building_fee");
 				var price = new VOPrice
@@ -446,7 +444,7 @@ namespace GalsaNia.Quatatia.Park
 			float hourCapIncrease = _gameConstants.GetNumber("finish_building_hour_cap_increase");
 			// Must match the price shown on the finish button in GetButtonConfig, or the tooltip
 			// and the charged amount differ.
-			float hourDiff = data.CompletionTime != null ? (float) System.Math.Ceiling(data.CompletionTime.GetRemainingSeconds()/60/60) : 0;
+			float hourDiff = data.CompletionTime != null ? (float) System.Math.Ceiling(data.CompletionTime.GetRemainingSeconds()/60f/60) : 0;
 
 			IPrice basePrice = _paymentManager.GetBuyOption("finish_building_fee");
 			var price = new VOPrice

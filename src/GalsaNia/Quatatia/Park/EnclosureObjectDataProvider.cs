@@ -2,29 +2,19 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Galsania.Quatatia.WebServices.Batches;
-using GalsaNia.Core.Extensions;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;
-using GalsaNia.Core.Game.Scenes;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
-using GalsaNia.Quatatia.Input.Scripts.PinMenu;
-using GalsaNia.Quatatia.Modules.Achievement;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Breeding;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Quest;
-using GalsaNia.Quatatia.Modules.Quest.Messages;
-using GalsaNia.Quatatia.Modules.Tip;
-using GalsaNia.Quatatia.Navigation;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.Scenes;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Tracking;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Payment;
 using Newtonsoft.Json.Linq;
@@ -411,7 +401,7 @@ namespace GalsaNia.Quatatia.Park
             ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowPopupMessage(
                 this,
                 new NotificationConfig(typeof(StandardNotification),
-                    new NotificationButton(Loca.Get("alert_button_ok")),
+                    new[] { new NotificationButton(Loca.Get("alert_button_ok")) },
                     new StandardNotificationData(){
                         Title = desc[0],
                         Content = desc.Length > 1 ? desc[1] : desc[0],

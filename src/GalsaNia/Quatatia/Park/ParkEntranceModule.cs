@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Spatial;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
-using GalsaNia.Quatatia.Modules.Log;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
@@ -130,7 +128,7 @@ namespace GalsaNia.Quatatia.Park
         {
 	        if (result.action == "collectPark") 
 			{	
-				_statistcs.IncrementStat("collected_money_park");				
+				_statistcs.IncrementStat("collected_money_park", 1);				
 			}
         }
 

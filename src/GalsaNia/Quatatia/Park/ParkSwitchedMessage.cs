@@ -1,6 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Modules.Entrance.Helpers;
-using Network.Response.VO;
 
 namespace GalsaNia.Quatatia.Park
 {

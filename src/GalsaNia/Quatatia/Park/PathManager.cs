@@ -2,7 +2,6 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;
-using GalsaNia.Core.Netlog;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Input.Scripts;

@@ -6,6 +6,7 @@ namespace GalsaNia.Quatatia.Payment
     public enum Currency
     {
         Default,
-        Premium
+        Premium,
+        Money
     }
 }

@@ -14,9 +14,9 @@ namespace GalsaNia.Quatatia.Payment
         IPrice GetBuyOption(string identifier);
 
         /// <summary>
-        /// The response type is fixed by the request's generic parameter.
+        /// Runs the request with this manager's balance, bus and user level.
         /// </summary>
-        void ExecuteRequest<TResponse>(IPaymentRequest<TResponse> request) where TResponse : PaymentResponse;
+        void ExecuteRequest(IPaymentRequest request);
 
         void RefreshBalance ();
     }

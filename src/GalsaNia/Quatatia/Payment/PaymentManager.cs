@@ -233,7 +233,7 @@ namespace GalsaNia.Quatatia.Payment
             {
                 // Each card id is parsed with int.Parse, so an id that is not numeric throws and
                 // the popup is not built.
-                var cardIds = notification.Params["cards"].Values().ToArray();
+                var cardIds = notification.Params["cards"].Values<object>().ToArray();
                 foreach (var cardId in cardIds)
                 {
                     cards.Add(cardManager.GetCard(int.Parse(cardId.ToString())));
@@ -246,7 +246,7 @@ namespace GalsaNia.Quatatia.Payment
                 }
             }
 
-            return new NotificationConfig(typeof(PaymentSuccessfulNotification), new NotificationButton(_loca.GetString("alert_button_ok")),
+            return new NotificationConfig(typeof(PaymentSuccessfulNotification), new[] { new NotificationButton(_loca.GetString("alert_button_ok")) },
                                           new Assets.Quatatia.Payment.Notifications.PaymentSuccessfulNotificationData {
                                                 Cards = cards,
                                                 Title = _loca.GetString("payment_successful_popup_title"),

@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Application.Events;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Events.Uri;
-using GalsaNia.Quatatia.Messages.Uri;
 using GalsaNia.Quatatia.Modules.Cache;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
 using UnityEngine;
-using Ionic.Zlib;
-using GalsaNia.Core.WebServices.Events;
 using GalsaNia.Core.WebServices;
 
 namespace GalsaNia.Quatatia.Services

@@ -1,5 +1,4 @@
 using System;
-using GalsaNia.Core.Application.Events;
 using GalsaNia.Core.Messages;
 
 namespace GalsaNia.Quatatia.Services

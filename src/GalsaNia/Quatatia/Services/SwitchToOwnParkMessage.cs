@@ -19,7 +19,7 @@ namespace GalsaNia.Quatatia.Services
 			get { return _friendsWindowDelay; }
 		}
 
-		public SwitchToOwnParkMessage (object sender, Action callback, float friendsWindowDelay)
+		public SwitchToOwnParkMessage (object sender, Action callback, float friendsWindowDelay = 0)
 		{
 			_sender = sender;
 			_callback = callback;

@@ -1,3 +1,4 @@
+using GalsaNia.Core.WebServices;
 using System;
 using System.Security.Cryptography;
 using System.Text;

@@ -1,6 +1,5 @@
 #region using
 
-using GalsaNia.Quatatia.Modules.Routing;
 using Newtonsoft.Json;
 using UnityEngine;
 using System;

@@ -1,4 +1,3 @@
-using GalsaNia.Core.Exceptions;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;

@@ -8,7 +8,6 @@ using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
-using GalsaNia.UnityExtensions;
 using GalsaNia.Quatatia.Input.ContextMenu;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
@@ -19,13 +18,11 @@ using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.PopUp;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Input;
 using Galsania.Quatatia.WebServices.Batches;
 using UnityEngine;
 using Logger = GalsaNia.Core.Utils.Logger;
-using WindowMode = GalsaNia.Quatatia.Services.WindowMode;
 
 // ReSharper disable once CheckNamespace
 namespace Galsania.Quatatia.Input.Scripts {

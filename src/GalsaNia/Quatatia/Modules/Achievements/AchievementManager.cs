@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using App.Common.Utils;
 using JetBrains.Annotations;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;

@@ -2,7 +2,6 @@ using System;
 using JetBrains.Annotations;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Payment.DataTransfer;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Achievements

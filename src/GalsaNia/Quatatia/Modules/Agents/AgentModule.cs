@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Agents;
-using MATWrappers;
 using GalsaNia.Core.Game;
 using UnityEngine;
 using GalsaNia.Core.Game.Entities;
@@ -32,7 +31,7 @@ namespace GalsaNia.Quatatia.Modules.Agents
         private SetAnimator _setAnimator;
 
 
-        public AgentModule(IEnumerable<IAgentBehaviour> behaviours)
+        public AgentModule(params IAgentBehaviour[] behaviours)
         {
             _behaviours = new List<IAgentBehaviour>(behaviours);
             InstanceCount++;

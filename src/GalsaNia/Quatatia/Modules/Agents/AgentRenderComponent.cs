@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using GalsaNia.Util.Collection;
-using GalsaNia.Util.Geom;
 
 
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Events;
 
 using GalsaNia.Scripts.Rendering;
 using GalsaNia.Quatatia.Park;
 using System.Linq;
-using GalsaNia.Quatatia.Interaction;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Visitors;
 

@@ -1,7 +1,5 @@
-using GalsaNia.Quatatia.Game.Loader;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards.Scripts;
-using GalsaNia.Quatatia.Shared.LayerSystem;
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Cards;
 
@@ -16,7 +14,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
         /// <summary>
         /// Number of parts to show on the card (might not be set when unrevealed)
         /// </summary>
-        public CardParts Parts;
+        public Cards.Scripts.CardParts Parts;
         
         /// <summary>
         /// RevealedState box collider

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Payment.Scripts;
-using GalsaNia.Quatatia.Shared.LayerSystem;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Booster

@@ -3,16 +3,13 @@ using System.Linq;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Analytics;
 using GalsaNia.Quatatia.Modules.Booster.DataTransfer;
-using GalsaNia.Quatatia.Modules.Booster.JSON;
 using GalsaNia.Quatatia.Modules.Booster.Messages;
 using GalsaNia.Quatatia.Modules.Booster.Payment;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Shared.LayerSystem;
 using Cards = GalsaNia.Quatatia.Modules.Cards;
 using UnityEngine;
 

@@ -10,7 +10,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.CardParts;
-using GalsaNia.Quatatia.CardParts.Scripts;
 
 namespace GalsaNia.Quatatia.Modules.Booster
 {

@@ -1,4 +1,3 @@
-using GalsaNia.Scripts.Locales;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;

@@ -6,10 +6,7 @@ using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Tasks.Trigger;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Utils;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Configuration;
-using GalsaNia.Core.DependencyInjection.Attributes;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 

@@ -16,9 +16,7 @@ using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Pins;
-using GalsaNia.Quatatia.Modules.Scenes;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
-using GalsaNia.Quatatia.Settings;
 using GalsaNia.Quatatia.Park.Messages;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Log;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Effects;
@@ -12,7 +11,6 @@ using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Notifications;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Payment;

@@ -1,16 +1,12 @@
-using GalsaNia.Core.Application.Events;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Maintenance;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Scripts.Layout;
 using UnityEngine;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.App;
-using GalsaNia.Core.UI.Events;
 
 namespace GalsaNia.Quatatia.Modules.Error
 {

@@ -808,7 +808,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
 		{
 			// Tags each message with its box before publishing, because the server result does not
 			// carry it.
-			for (int i = 0; i < response.Data.Length; ++i) {
+			for (int i = 0; i < response.Data.Count; ++i) {
 				response.Data [i].MessageBox = MessageBoxType.Inbox;
 			}
 			_bus.Publish (new FriendMessagesChangedMessage (this, response.Data.Cast<IFriendMessage> (), MessageBoxType.Inbox, response.Offset, response.Total));
@@ -824,7 +824,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
 
 		void getOutboxMessages_OnComplete (GetOutboxMessagesResult response)
 		{
-			for (int i = 0; i < response.Data.Length; ++i) {
+			for (int i = 0; i < response.Data.Count; ++i) {
 				response.Data [i].MessageBox = MessageBoxType.Outbox;
 			}
 			_bus.Publish (new FriendMessagesChangedMessage (this, response.Data.Cast<IFriendMessage> (), MessageBoxType.Outbox, response.Offset, response.Total));

@@ -5,8 +5,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine;
-using GalsaNia.Scripts.UI;
-using GalsaNia.Core.Localization;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Scripts.Layout;
 using GalsaNia.Core.Utils;
@@ -106,7 +104,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications
                 var isAnimal = data.Card.type == CardType.Animal;
                 // The background is hidden for animal cards and for card parts whose redeemed card
                 // is an animal.
-                var isCardPartAnimal = (data.Card.HasCardInfo<CardParts.CardPartInfo>()) && data.Card.GetCardInfo<CardParts.CardPartInfo>().RedeemCard.type == CardType.Animal;
+                var isCardPartAnimal = (data.Card.HasCardInfo<Quatatia.CardParts.CardPartInfo>()) && data.Card.GetCardInfo<Quatatia.CardParts.CardPartInfo>().RedeemCard.type == CardType.Animal;
 
                 if (IconBackground != null)
                 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using GalsaNia.Core.Localization;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Extensions;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;

@@ -4,7 +4,6 @@ using GalsaNia.Core.Messages;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core;
-using GalsaNia.Core.Extensions;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
 using GalsaNia.Core.Game;

@@ -1,4 +1,5 @@
 using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;

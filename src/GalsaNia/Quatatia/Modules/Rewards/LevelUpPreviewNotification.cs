@@ -1,4 +1,3 @@
-using GalsaNia.Core.Storage;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;

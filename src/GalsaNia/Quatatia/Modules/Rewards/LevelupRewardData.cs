@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Reflection;
 using Newtonsoft.Json;
 using GalsaNia.Core.Utils;
 

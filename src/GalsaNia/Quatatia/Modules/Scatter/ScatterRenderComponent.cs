@@ -4,8 +4,8 @@ namespace GalsaNia.Quatatia.Modules.Scatter
     using System.Collections.Generic;
     using System.Linq;
 
-    using Assets.Scripts.Rendering;
     using GalsaNia.Core.Game;
+    using GalsaNia.Core.Game.Entities;
     using GalsaNia.Core.Messages;
     using GalsaNia.Core.Service;
     using GalsaNia.Core.Utils;

@@ -2,7 +2,6 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Settings.DataTransfer;
@@ -145,7 +144,7 @@ namespace GalsaNia.Quatatia.Modules.Settings
 			{
 				// After a successful delete, pressing OK quits the app. It does not return to a
 				// login screen.
-				_bus.Publish<ShowPopupMessage>(new ShowTextMessage(this, _loca.GetString("popup_delete_account_success_text"), _loca.GetString("popup_delete_account_success_title"), "success", new NotificationButton(_loca.GetString("alert_button_ok"), OnDeleteConfirmed)));
+				_bus.Publish<ShowPopupMessage>(new ShowTextMessage(this, _loca.GetString("popup_delete_account_success_text"), _loca.GetString("popup_delete_account_success_title"), "success", new[] { new NotificationButton(_loca.GetString("alert_button_ok"), OnDeleteConfirmed) }));
 			}
 			else
 			{

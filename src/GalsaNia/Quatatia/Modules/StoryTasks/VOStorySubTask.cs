@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Services.JSon;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Tasks.TaskIconProvider;

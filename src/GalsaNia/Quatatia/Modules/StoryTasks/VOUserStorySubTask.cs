@@ -5,7 +5,6 @@ using Newtonsoft.Json.Linq;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.Modules.Achievements;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.Achievements.TaskIconProvider;
 
 namespace GalsaNia.Quatatia.Modules.StoryTasks
 {

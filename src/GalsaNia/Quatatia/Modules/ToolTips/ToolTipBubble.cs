@@ -205,7 +205,7 @@ namespace GalsaNia.Quatatia.Modules.ToolTips
 
 		private void RepositionOnMouse()
 		{
-			mPos = Input.mousePosition;
+			mPos = UnityEngine.Input.mousePosition;
 			// The mouse position is converted into viewport coordinates in 0..1 for
 			// ViewportToWorldPoint. The local result is then rounded to whole units.
 			mPos.x = mPos.x / Screen.width;
@@ -376,7 +376,7 @@ namespace GalsaNia.Quatatia.Modules.ToolTips
 				}
 				else if(_tipEndTime != 0)
 				{
-					if(_tipEndTime < Time.time || Input.anyKeyDown)
+					if(_tipEndTime < Time.time || UnityEngine.Input.anyKeyDown)
 					{
 						_currentToolTip.EndTip();
 						_tipStartTime = 0;

@@ -1,6 +1,5 @@
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Models;
 using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Notifications;

@@ -1,17 +1,13 @@
-using GalsaNia.Core;using GalsaNia.Quatatia.Messages;using GalsaNia.Quatatia.Modules.Trade;using GalsaNia.Quatatia.Modules.Cards;using GalsaNia.Quatatia.Modules.Cards.Messages;using GalsaNia.Quatatia.Modules.Cards.Payment;using GalsaNia.Quatatia.Modules.Trade.Builder;using GalsaNia.Quatatia.Modules.Trade.Dialogs;using GalsaNia.Quatatia.Modules.Trade.Messages;using GalsaNia.Quatatia.Modules.Trade.Payment;using GalsaNia.Quatatia.Payment;using GalsaNia.Quatatia.Payment.Messages;using GalsaNia.Quatatia.Popup.DataTransfer;using GalsaNia.Quatatia.Popup.Messages;using GalsaNia.Quatatia.Services;
+using GalsaNia.Core;using GalsaNia.Quatatia.Modules.Trade;using GalsaNia.Quatatia.Modules.Cards;using GalsaNia.Quatatia.Modules.Cards.Messages;using GalsaNia.Quatatia.Modules.Cards.Payment;using GalsaNia.Quatatia.Modules.Trade.Messages;using GalsaNia.Quatatia.Modules.Trade.Payment;using GalsaNia.Quatatia.Payment;using GalsaNia.Quatatia.Payment.Messages;using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Modules.Backend;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Trade.Scripts;
-using GalsaNia.Quatatia.Popup;
-using GalsaNia.Quatatia.Stage.Messages;
 using Newtonsoft.Json.Linq;
-using GalsaNia.Quatatia.Settings;
 using System;
 namespace GalsaNia.Quatatia.Modules.Trade
 {
@@ -173,7 +169,7 @@ namespace GalsaNia.Quatatia.Modules.Trade
 		/// </summary>
 		private void OnGotoTradeClicked(INotification notification)
 		{
-			_bus.Publish(new Navigate(this,typeof(TradeWindow),NavigateAction.Show,WindowMode.RessourcesUsable,null,modal:true));
+			_bus.Publish(new Navigate(this,typeof(TradeWindow),NavigateAction.Show,WindowMode.RessourcesUsable,null));
 		}
 
 		/// <summary>

@@ -148,7 +148,7 @@ namespace GalsaNia.Quatatia.Modules.Trade
 			set { throw new NotImplementedException(); }
 		}
 
-		public Payment.IPrice Price
+		public Quatatia.Payment.IPrice Price
 		{
 			get { throw new NotImplementedException(); }
 		}

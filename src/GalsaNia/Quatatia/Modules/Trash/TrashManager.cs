@@ -21,19 +21,12 @@ using GalsaNia.Quatatia.Modules.Tasks.Trigger;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Tasks;
-using GalsaNia.Quatatia.Modules.Tasks.Gui;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Tasks.Progress;
 using GalsaNia.Quatatia.Modules.Tasks.Actions;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using Galsania.Quatatia.WebServices.Batches;
 using GalsaNia.Quatatia.Modules.Effects;
-using GalsaNia.Quatatia.Modules.GameSignals.Trigger;
-using GalsaNia.Quatatia.Modules.GameSignals;
-using GalsaNia.Quatatia.Modules.Tasks.Lifecycle;
-using GalsaNia.Quatatia.Services.Log;
-using GalsaNia.Quatatia.Modules.ChallengeHarvesting;
-using GalsaNia.Quatatia.Modules.Tasks.Save;
 
 namespace GalsaNia.Quatatia.Modules.Trash
 {

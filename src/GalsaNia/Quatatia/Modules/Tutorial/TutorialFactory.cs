@@ -6,14 +6,10 @@ using GalsaNia.Core.Resources;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.Util;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Modules.Tutorial.Actions;
 using GalsaNia.Quatatia.Modules.Tutorial.Conditions;
-using GalsaNia.Quatatia.Modules.Animations.Actions;
-using GalsaNia.Quatatia.Park.Entities;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Core.Application;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Modules.Tutorial.Conditions.Parameters;
 using GalsaNia.Quatatia.Modules.Statistics;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Modules.Dialog.Messages;
-using GalsaNia.Quatatia.Modules.Tutorial.Actions;
 using GalsaNia.Quatatia.Modules.Tutorial.Conditions;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Park.Messages;

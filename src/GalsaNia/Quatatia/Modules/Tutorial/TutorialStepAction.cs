@@ -49,7 +49,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial {
                     }
                     // Always shows ShopWindow whatever the window name; other names only change
                     // the action to an unfiltered shop action.
-                    _bus.Publish(new Navigate(this, typeof(ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable, action, ignoreMessages:true));
+                    _bus.Publish(new Navigate(this, typeof(ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable, action));
                     break;
                 case ACTION_TYPE_OPEN_MINITASK:
                     _bus.Publish(new MiniTaskTutorialMessage(this, Value));

@@ -54,7 +54,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors {
 				var windowAction = new ShopWindowAction {
 					Filter = GetCardFilter()
 				};
-				var navigate = new Navigate(this, typeof (ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable, windowAction, ignoreMessages:true);
+				var navigate = new Navigate(this, typeof (ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable, windowAction);
 				ServiceLocator.Instance.GetService<IMessageBus>().Publish(navigate);
 				return true;
 			}
@@ -74,7 +74,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors {
 			// Expects the bubble to be a child of an object with a GameEntityComponent and an
 			// agent module; otherwise this throws.
 			_entity = transform.parent.GetComponent<GameEntityComponent>().GameEntity;
-			_visitorBehaviour = _entity.GetModules<AgentModule>().First().Behaviours.OfType<ParkVisitorBehaviour>().FirstOrDefault();
+			_visitorBehaviour = _entity.GetModules<Agents.AgentModule>().First().Behaviours.OfType<ParkVisitorBehaviour>().FirstOrDefault();
 			_spriteNames[JobType.Decorations.ToString()] = "need_deco";
 			_spriteNames[JobType.Enclosures.ToString()] = "need_animals";
 			_spriteNames[JobType.Food.ToString()] = "need_food";

@@ -229,7 +229,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors
             }
         }
 
-        public AgentModule GetMostNeedyVisitor(JobType need, bool ignoreBubbled)
+        public AgentModule GetMostNeedyVisitor(JobType need, bool ignoreBubbled = false)
         {
             INeedProvider provider = GetMostNeedyProvider(need, ignoreBubbled);
             return provider != null ? provider.Owner.GetModule<AgentModule>() : null;

@@ -2,15 +2,15 @@ using System.Collections.Generic;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Special;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Park.EntityModules
 {
@@ -90,7 +90,7 @@ namespace GalsaNia.Quatatia.Park.EntityModules
             ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowPopupMessage(
                 this,
                 new NotificationConfig(typeof(StandardNotification),
-                    new NotificationButton(Loca.Get("alert_button_ok")),
+                    new[] { new NotificationButton(Loca.Get("alert_button_ok")) },
                     new StandardNotificationData(){
                         Title = Loca.Get("popup_charge_enclosure_disabled_title"),
                         Content = desc.Length > 1 ? desc[1] : desc[0],

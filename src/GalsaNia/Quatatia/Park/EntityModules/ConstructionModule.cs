@@ -5,7 +5,7 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
+using GalsaNia.Quatatia.Input.Scripts;
 using Galsania.Quatatia.WebServices.Batches;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using UnityEngine;
@@ -18,7 +18,6 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 	using GalsaNia.Quatatia.Modules.Notifications;
 	using GalsaNia.Quatatia.Modules.Notifications.Messages;
 	using GalsaNia.Quatatia.Services;
-	using GalsaNia.Quatatia.Simulation;
 	using GalsaNia.Quatatia.Park.Simulation;
 
 	/// <summary>

@@ -8,7 +8,6 @@ namespace GalsaNia.Quatatia.Park.EntityModules {
     using GalsaNia.Quatatia.Modules.Pins;
     using GalsaNia.Quatatia.WebServices;
     using GalsaNia.Core.Game.Entities;
-    using GalsaNia.Quatatia.Park.Modules;
 
     /// <summary>
     /// Tracks which pins are visible for one entity so that each show or hide message is published

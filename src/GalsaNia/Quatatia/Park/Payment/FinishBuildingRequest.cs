@@ -1,5 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Netlog;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Cards;

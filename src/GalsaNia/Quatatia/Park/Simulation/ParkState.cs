@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Jobs;
-using GalsaNia.Quatatia.Utilities;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
 using UnityEngine;
 

@@ -6,7 +6,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
     /// <summary>
     /// A payment request; set Balance, Bus and UserLevel before calling Execute.
     /// </summary>
-    public interface IPaymentRequest<TResponse> where TResponse : PaymentResponse
+    public interface IPaymentRequest<TResponse> : IPaymentRequest where TResponse : PaymentResponse
     {
         IBalanceProvider Balance { get; set; }
 

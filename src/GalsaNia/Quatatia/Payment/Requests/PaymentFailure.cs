@@ -11,6 +11,8 @@ namespace GalsaNia.Quatatia.Payment.Requests
         BalancePremium,
         Invalid,
         NoPriceSelected,
-        Connection
+        Connection,
+        InsufficientCurrency = Balance,
+        InsufficientCurrencyPremium = BalancePremium
     }
 }

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Messages.Events;
 using GalsaNia.Quatatia.User.DataTransfer;
 
 namespace GalsaNia.Quatatia.User.Messages

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Messages.Events;
 
 namespace GalsaNia.Quatatia.User.Messages
 {

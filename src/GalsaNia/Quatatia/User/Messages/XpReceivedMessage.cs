@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.User.DataTransfer;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Messages.Events;
 
 namespace GalsaNia.Quatatia.User.Messages
 {

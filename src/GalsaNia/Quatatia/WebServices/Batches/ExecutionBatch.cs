@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Quatatia.User.Data;
 
 namespace Galsania.Quatatia.WebServices.Batches
 {
@@ -43,7 +42,7 @@ namespace Galsania.Quatatia.WebServices.Batches
             AddBatchAction(entry);
         }
 
-        public void AddEntityToMultiBatchAction(IExecutionBatchTarget target,string action, int id, Dictionary<string, object> data)
+        public void AddEntityToMultiBatchAction(IExecutionBatchTarget target,string action, int id, Dictionary<string, object> data = null)
         {
             if (_queuedBatch == null)
             {

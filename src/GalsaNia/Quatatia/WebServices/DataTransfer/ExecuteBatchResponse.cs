@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using Galsania.Quatatia.WebServices.DataTransfer;
-using GalsaNia.Quatatia.ServerCall;
 
 #endregion
 

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using GalsaNia.Quatatia.Modules.Routing;
 using GalsaNia.Quatatia.ValueObjects;
 using Newtonsoft.Json;
 using System.Linq;

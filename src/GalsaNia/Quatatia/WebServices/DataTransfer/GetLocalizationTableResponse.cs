@@ -1,7 +1,6 @@
 #region using
 
 using System.Diagnostics.CodeAnalysis;
-using GalsaNia.Core.Logging;
 using GalsaNia.Quatatia.Modules.Cache;
 using GalsaNia.Quatatia.Services;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using App.UI.Swipe;
 using GalsaNia.Core.Service;
 using GalsaNia.Scripts.ViewModels;
 using GalsaNia.Quatatia.Helper;

@@ -4,7 +4,6 @@ using System.Linq;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.UI;
-using GalsaNia.Quatatia.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.Booster.Messages;
 using GalsaNia.Quatatia.Modules.Booster.Payment;
 using GalsaNia.Quatatia.Modules.Booster.Scripts;

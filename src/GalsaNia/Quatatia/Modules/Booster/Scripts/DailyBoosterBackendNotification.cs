@@ -1,6 +1,5 @@
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.Translation;
 using GalsaNia.Core.UI;
 using GalsaNia.Scripts.Layout;
 using GalsaNia.Quatatia.Modules.Notifications;

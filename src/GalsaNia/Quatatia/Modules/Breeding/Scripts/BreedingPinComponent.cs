@@ -1,11 +1,7 @@
+using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Special;
-using GalsaNia.Core.Game.Utils;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Modules.EnclosurePins.Scripts;
-using GalsaNia.Quatatia.Park.Components;
-using GalsaNia.Quatatia.Park.Components.Special;
 using GalsaNia.Quatatia.Services;
 using System;
 using System.Collections.Generic;

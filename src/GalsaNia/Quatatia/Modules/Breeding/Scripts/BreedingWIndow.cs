@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.DataBinding;
-using GalsaNia.Quatatia.Entities;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Effects;
@@ -13,7 +12,6 @@ using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.ValueObjects;
-using GalsaNia.Quatatia.Mission;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Breeding.Payment;
 

@@ -1,10 +1,5 @@
 using UnityEngine;
-using GalsaNia.Core.Attributes;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Assets;
-using GalsaNia.Quatatia.Interfaces;
-using GalsaNia.Quatatia.Modules.Assets;
-using GalsaNia.Quatatia.Modules.Assets.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;

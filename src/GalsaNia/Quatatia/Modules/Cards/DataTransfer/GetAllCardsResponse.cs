@@ -2,7 +2,6 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
 {
 	using System;
 	using System.Collections.Generic;
-	using Core.Attributes;
 	using GalsaNia.Quatatia.Helper;
 	using GalsaNia.Quatatia.Modules.Cache;
 	using Newtonsoft.Json;

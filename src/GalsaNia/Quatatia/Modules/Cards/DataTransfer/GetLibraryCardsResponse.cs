@@ -9,7 +9,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
 		{
 		}
 
-		public List<UserHasCardData> Library { get; set; }
+		public List<Cards.UserHasCardData> Library { get; set; }
 
 		/// <summary>
 		/// Holds the ids of unlocked cards.

@@ -1,7 +1,6 @@
 namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
 {
 	using System;
-	using Core.Attributes;
 	using GalsaNia.Quatatia.Helper;
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;

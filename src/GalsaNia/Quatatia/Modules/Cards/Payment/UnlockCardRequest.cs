@@ -3,7 +3,6 @@ namespace GalsaNia.Quatatia.Modules.Cards.Payment
 	using GalsaNia.Quatatia.Payment;
 	using GalsaNia.Quatatia.Payment.Requests;
 	using GalsaNia.Quatatia.Services;
-	using GalsaNia.Quatatia.Utils;
 
 	public class UnlockCardRequest : BasePaymentRequest<CardPaymentService, UnlockCardResponse>
 	{
@@ -25,7 +24,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.Payment
 		{
 			this.ShowConfirmationPopup(Loca.Get("purchase_unlock_item_title"),
 			                           Loca.Get("purchase_unlock_item_content", "level", this._selectedPrice.MinLevel + string.Empty, "item", this._card.Translation),
-			                           this._card, null);    
+			                           this._card);    
 		}
 
 		protected override void PerformPurchase()

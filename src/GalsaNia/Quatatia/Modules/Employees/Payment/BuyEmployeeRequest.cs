@@ -16,6 +16,10 @@ namespace GalsaNia.Quatatia.Modules.Employees.Payment {
         private IEmployee _employee;
         private ICardManager _cards;
 
+        public BuyEmployeeRequest(IEmployeeSlot slot, IEmployee employee, EmployeePaymentService paymentService, ICardManager cards) : base(employee.Price, 1, paymentService) {
+            _slot = slot; _employee = employee; _cards = cards;
+        }
+
         protected override void OnValidatePriceSuccess() {
 			ShowConfirmationPopup(Loca.Get("purchase_employee_title"), Loca.Get("purchase_employee_content", "employee", Loca.Get("employee_" + _employee.Name), "days", _employee.Duration + string.Empty), "worker_" + _employee.Type);
         }

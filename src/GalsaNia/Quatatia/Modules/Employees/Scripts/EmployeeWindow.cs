@@ -9,9 +9,7 @@ using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Park.Shared;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Bus;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Scripts
 {

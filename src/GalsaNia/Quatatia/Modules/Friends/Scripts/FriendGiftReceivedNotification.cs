@@ -3,7 +3,6 @@ using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Friends;
-using GalsaNia.Quatatia.Modules.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Trade;
 

@@ -10,11 +10,9 @@ using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Visit;
-using GalsaNia.Quatatia.Modules.Friends.Visit.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Story;
 using UnityEngine;
 using GalsaNia.Quatatia.User;
 namespace GalsaNia.Quatatia.Modules.Friends.Scripts {

@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Backend.Objects;
 
 namespace GalsaNia.Quatatia.Modules.Notifications.Scripts
 {

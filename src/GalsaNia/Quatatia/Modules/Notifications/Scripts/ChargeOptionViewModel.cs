@@ -1,10 +1,8 @@
 using UnityEngine;
-using GalsaNia.Scripts.ViewModel;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Loca;
 using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Notifications.Scripts {

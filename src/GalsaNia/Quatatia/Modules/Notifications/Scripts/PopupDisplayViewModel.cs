@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using GalsaNia.Scripts.ViewModel;
 
 namespace GalsaNia.Quatatia.Modules.Notifications.Scripts {
 	public class PopupDisplayViewModel : ViewModelBehavior {

@@ -3,13 +3,10 @@ using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using System.Collections.Generic;
 using UnityEngine;
 
-using GalsaNia.Quatatia.Modules.Backend.Objects;
 using GalsaNia.Core.Utils;
-using GalsaNia.Util;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Loca;
 
 namespace GalsaNia.Quatatia.Modules.Notifications.Scripts
 {

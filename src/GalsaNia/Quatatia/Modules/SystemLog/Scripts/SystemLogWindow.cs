@@ -1,10 +1,6 @@
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Core.Messages;
 
-using GalsaNia.UI.Controllers;
-using GalsaNia.UI.Models;
-using GalsaNia.UI.Views;
-using GalsaNia.Quatatia.Base.UI;
 using GalsaNia.Quatatia.Modules.SystemLog.Messages;
 using System.Linq;
 

@@ -18,7 +18,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 			_stat =stat;
 		}
 
-		public StatisticTaskProgress(IStatistics statistic, string[] stats)
+		public StatisticTaskProgress(IStatistics statistic, params string[] stats)
 		{
 			_statistic = statistic;
 			_stats = stats;

@@ -107,7 +107,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Scripts
 				Card.Card = data.Card;
 				
 				bool isAnimal = data.Card.type == Modules.Cards.CardType.Animal;
-				bool iconInfoIsAnimal = data.Card.HasCardInfo<CardParts.CardPartInfo>() && data.Card.GetCardInfo<CardParts.CardPartInfo>().RedeemCard.type == Modules.Cards.CardType.Animal;
+				bool iconInfoIsAnimal = data.Card.HasCardInfo<Quatatia.CardParts.CardPartInfo>() && data.Card.GetCardInfo<Quatatia.CardParts.CardPartInfo>().RedeemCard.type == Modules.Cards.CardType.Animal;
 				
 				if(IconBackground != null)
 				{

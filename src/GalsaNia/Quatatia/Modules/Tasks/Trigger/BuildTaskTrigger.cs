@@ -1,7 +1,6 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Skins;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;

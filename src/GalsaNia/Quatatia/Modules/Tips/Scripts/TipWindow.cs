@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Quatatia.Landscape.MessageBus;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
 using GalsaNia.Quatatia.Modules.SystemLog.Scripts;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Panel.Costs.Messages;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Scripts.Layout;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Messaging;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.ToolTips;

@@ -12,9 +12,7 @@ using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Scripts;
 using UnityEngine;
-using GalsaNia.Quatatia.CardParts.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Backend;
 using System.Collections.Generic;
 
 namespace GalsaNia.Quatatia.Modules.Trade.Scripts

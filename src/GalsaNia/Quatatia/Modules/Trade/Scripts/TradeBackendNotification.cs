@@ -1,6 +1,5 @@
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Achievements;
-using GalsaNia.Quatatia.Modules.Backend.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
 

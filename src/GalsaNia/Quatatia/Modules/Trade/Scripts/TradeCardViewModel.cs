@@ -2,7 +2,6 @@ using GalsaNia.Scripts.Layout;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Collecting.Scripts;
 using GalsaNia.Quatatia.Payment.Scripts;
 using System.Linq;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Scripts.Layout;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Messaging;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Payment.Scripts;

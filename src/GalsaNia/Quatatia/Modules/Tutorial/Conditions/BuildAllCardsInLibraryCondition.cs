@@ -3,7 +3,6 @@ using System.Linq;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Modules.Inventory.InventoryCards;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.ServiceLocator;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;

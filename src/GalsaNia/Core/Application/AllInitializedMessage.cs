@@ -1,0 +1,14 @@
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Core.Application
+{
+    /// <summary>
+    /// Published by the initializer once every registered service is initialized.
+    /// </summary>
+    public class AllInitializedMessage : MessageBase
+    {
+        public AllInitializedMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

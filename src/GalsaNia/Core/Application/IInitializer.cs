@@ -1,0 +1,11 @@
+namespace GalsaNia.Core.Application
+{
+    public interface IInitializer
+    {
+        bool AllInitialized { get; }
+
+        void RegisterInitializable(IInitializable initializable, int order);
+
+        void InitializeAll();
+    }
+}

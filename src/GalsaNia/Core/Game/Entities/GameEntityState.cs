@@ -1,0 +1,12 @@
+namespace GalsaNia.Core.Game.Entities
+{
+    public enum GameEntityState
+    {
+        ALIVE,
+        IDLE,
+        UPDATEABLE,
+        Moving,
+        Placed,
+        Selected
+    }
+}

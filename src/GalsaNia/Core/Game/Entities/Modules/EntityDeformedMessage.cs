@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Core.Game.Entities.Modules
+{
+    /// <summary>
+    /// An entity was deformed; OldOccupiedCells are the cells it covered before.
+    /// </summary>
+    public class EntityDeformedMessage : MessageBase
+    {
+        public EntityDeformedMessage(object sender, GameEntity entity, IEnumerable<Cell> oldOccupiedCells) : base(sender)
+        {
+            Entity = entity;
+            OldOccupiedCells = oldOccupiedCells;
+        }
+
+        public GameEntity Entity { get; private set; }
+        public IEnumerable<Cell> OldOccupiedCells { get; private set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Game.Entities.Modules
+{
+    public interface ISpatialModule
+    {
+        bool Flipped { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GalsaNia.Core.Game.Input
+{
+    public enum DragDropMode
+    {
+        Charge,
+        Fill
+    }
+}

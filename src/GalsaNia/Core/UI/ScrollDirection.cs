@@ -1,0 +1,8 @@
+namespace GalsaNia.Core.UI
+{
+    public enum ScrollDirection
+    {
+        NEXT,
+        PREV
+    }
+}

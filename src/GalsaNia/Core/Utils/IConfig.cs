@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Utils
+{
+    public interface IConfig
+    {
+        string GetValue(string path);
+    }
+}

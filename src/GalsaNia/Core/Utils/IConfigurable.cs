@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Utils
+{
+    public interface IConfigurable
+    {
+        void Configure(IConfig config);
+    }
+}

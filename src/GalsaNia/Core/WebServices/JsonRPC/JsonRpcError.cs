@@ -1,0 +1,9 @@
+namespace GalsaNia.Core.WebServices.JsonRPC
+{
+    public class JsonRpcError
+    {
+        public int code;
+        public string message;
+        public object[] data;
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.Modules.Achievements
+{
+    using System.Collections.Generic;
+
+    public interface IAchievementManager
+    {
+        IEnumerable<IUserAchievement> GetUserAchievements();
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.Modules.Breeding
+{
+    using System.Collections.Generic;
+
+    public interface IBreedingManager
+    {
+        IEnumerable<VOBreedingSlot> GetBreedingSlots();
+    }
+}

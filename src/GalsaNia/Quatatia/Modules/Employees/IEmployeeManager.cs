@@ -1,0 +1,11 @@
+namespace GalsaNia.Quatatia.Modules.Employees
+{
+    using System.Collections.Generic;
+
+    public interface IEmployeeManager
+    {
+        IEnumerable<IEmployeeSlot> GetEmployeeSlots();
+
+        IEnumerable<IEmployee> GetEmployees();
+    }
+}

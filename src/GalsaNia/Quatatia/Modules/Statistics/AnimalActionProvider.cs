@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Factories;
+
+namespace GalsaNia.Quatatia.Modules.Statistics
+{
+    /// <summary>
+    /// Counts the "breed" and "released" stat actions per animal template id. The action data is
+    /// the animal's card (UpdateStatActionMessage from BreedingManager and CardManager); the counts
+    /// feed the breed, breedrace and release tasks.
+    /// </summary>
+    public class AnimalActionProvider : IStatActionProvider
+    {
+        private readonly Dictionary<string, Dictionary<int, int>> _amounts = new Dictionary<string, Dictionary<int, int>>
+        {
+            { "breed", new Dictionary<int, int>() },
+            { "released", new Dictionary<int, int>() }
+        };
+
+        public AnimalActionProvider(IStatistics statistics)
+        {
+            statistics.AddActionProvider(this);
+        }
+
+        public bool ProvidesAction(String action)
+        {
+            return action != null && _amounts.ContainsKey(action);
+        }
+
+        public int GetActionAmount(String action, int animalId)
+        {
+            int amount;
+            return ProvidesAction(action) && _amounts[action].TryGetValue(animalId, out amount) ? amount : 0;
+        }
+
+        /// <summary>
+        /// Number of different animals the action was done for.
+        /// </summary>
+        public int GetActionSetAmount(String action)
+        {
+            return ProvidesAction(action) ? _amounts[action].Count(each => each.Value > 0) : 0;
+        }
+
+        public void ProgressAction(String action, object data, int progress)
+        {
+            var card = data as ICard;
+            if (!ProvidesAction(action) || card == null)
+            {
+                return;
+            }
+
+            var template = ServiceLocator.Instance.GetService<IFactoryManager>().GetFactory<AnimalFactory>().GetTemplateByCardID(card.Id);
+            if (template == null)
+            {
+                return;
+            }
+
+            int amount;
+            _amounts[action].TryGetValue(template.id, out amount);
+            _amounts[action][template.id] = amount + progress;
+        }
+    }
+}

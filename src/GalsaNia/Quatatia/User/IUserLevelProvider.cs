@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.User
+{
+    public interface IUserLevelProvider
+    {
+        ILevel Level { get; }
+
+        void GrantedXp(ReceivedXp xp);
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalsaNia.Quatatia.User
+{
+    /// <summary>
+    /// Role of the account; Admin gets debug access.
+    /// </summary>
+    public enum UserRole
+    {
+        User,
+        Admin
+    }
+}
