@@ -1,0 +1,261 @@
+// Stand-in for the game's server: the Shop, Booster, Breeding, employees and trade (incl. card parts) calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class ModuleHandlers
+    {
+        private static readonly Random Rng = new Random(7);
+
+        public static void Register(Router r, GameState s)
+        {
+            // Shop
+            r.Add("Shop", "getAllCards", p => new JObject
+            {
+                ["checksum_matches"] = false, ["checksum"] = "cards-" + s.Cards.Count, ["cards"] = new JArray(s.Cards.Select(c => Formats.Card(c))),
+            });
+            r.Add("Shop", "getLibraryCards", p => new JObject
+            {
+                ["library"] = new JArray(s.Library.Where(kv => s.GetCard(kv.Key) != null).Select(kv => new JObject
+                {
+                    ["id"] = kv.Key, ["count"] = kv.Value, ["last_action"] = 0, ["xp_count"] = 0, ["built"] = false, ["man_unlocked"] = s.Unlocked.Contains(kv.Key),
+                })),
+                ["unlocked_cards"] = new JArray(s.Unlocked),
+            });
+            r.Add("Shop", "sellCard", p =>
+            {
+                int id = P.Int(p, 0), amount = Math.Max(1, P.Int(p, 1, 1));
+                var card = s.GetCard(id);
+                bool ok = card != null && s.CountOf(id) >= amount;
+                if (ok)
+                {
+                    s.AddCards(id, -amount);
+                    s.Balance += (int)(card.Price * s.Const("sell_price_factor")) * amount;
+                }
+                return new JObject { ["card"] = Formats.CardCount(s, id), ["success"] = ok };
+            });
+            r.Add("Shop", "releaseCard", p =>
+            {
+                int id = P.Int(p, 0), amount = Math.Max(1, P.Int(p, 1, 1));
+                var card = s.GetCard(id);
+                bool ok = card != null && s.CountOf(id) >= amount;
+                var o = new JObject { ["success"] = ok };
+                if (ok)
+                {
+                    s.AddCards(id, -amount);
+                    o["granted_xp"] = Formats.GrantXp(s, (int)Math.Floor(card.Price / 2 * 0.02) * amount);
+                }
+                o["card"] = Formats.CardCount(s, id);
+                return o;
+            });
+            r.Add("Shop", "getUnlockCardPrice", p => UnlockPrice());
+
+            // Booster
+            r.Add("Booster", "getBoosterCount", p => new JObject { ["booster_count"] = s.Boosters.Values.Sum() });
+            r.Add("Booster", "openBooster", p =>
+            {
+                int quality = P.Int(p, 0, 1), n;
+                if (s.OpenBooster != null || !s.Boosters.TryGetValue(quality, out n) || n <= 0) return new JObject { ["success"] = false };
+                s.Boosters[quality] = n - 1;
+                var pool = s.Cards.Where(c => c.Type == "animal" || c.Type == "decoration" || c.Type == "enclosure_object").ToList();
+                var cards = new JArray();
+                for (int i = 0; i < 5; i++) cards.Add(new JObject { ["card_id"] = pool[Rng.Next(pool.Count)].Id, ["revealed"] = false });
+                s.OpenBooster = new JObject { ["id"] = s.NextId(), ["quality"] = quality, ["reveals_left"] = 2 + quality, ["slots"] = cards };
+                return new JObject { ["success"] = true };
+            });
+            r.Add("Booster", "getOpenBooster", p => OpenBooster(s));
+            r.Add("Booster", "revealCard", p => Reveal(s, P.Int(p, 1)));
+            r.Add("Booster", "revealRandomBoosterCards", p =>
+            {
+                var list = new JArray();
+                if (s.OpenBooster == null) return list;
+                var slots = (JArray)s.OpenBooster["slots"];
+                for (int i = 0; i < slots.Count && (int)s.OpenBooster["reveals_left"] > 0; i++)
+                {
+                    if (!(bool)slots[i]["revealed"]) list.Add(Reveal(s, i));
+                }
+                return list;
+            });
+            r.Add("Booster", "endBoosterGame", p =>
+            {
+                var list = new JArray();
+                if (s.OpenBooster == null) return list;
+                foreach (var slot in (JArray)s.OpenBooster["slots"])
+                {
+                    if ((bool)slot["revealed"]) list.Add(Formats.CardCount(s, (int)slot["card_id"]));
+                }
+                s.OpenBooster = null;
+                return list;
+            });
+
+            // Breeding
+            r.Add("Breeding", "getBreedingSlots", p => new JArray(s.BreedingSlots.Select(Slot)));
+            r.Add("Breeding", "assumeBreedingFinished", p =>
+            {
+                int breedingId = P.Int(p, 0);
+                var slot = s.BreedingSlots.FirstOrDefault(x => (int?)x["breeding_id"] == breedingId);
+                if (slot == null) return new JObject { ["error"] = "unknown_breeding", ["success"] = false, ["slot_id"] = 0, ["breeding_id"] = breedingId };
+                if (Remaining(slot) > 0)
+                    return new JObject { ["error"] = "not_finished", ["success"] = false, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId, ["slot"] = Slot(slot) };
+                // success chance from breeding_prob (+50 with fodder)
+                float prob = (float)slot["breeding_prob"] + ((bool)slot["fodder"] ? 50f : 0f);
+                bool born = Rng.Next(100) < prob;
+                var o = new JObject { ["error"] = "", ["success"] = born, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId };
+                if (born)
+                {
+                    var baby = s.Cards.First(c => c.Type == "baby");
+                    s.AddCards(baby.Id, 1);
+                    o["granted_card"] = Formats.CardCount(s, baby.Id);
+                    o["granted_xp"] = Formats.GrantXp(s, 30);
+                }
+                foreach (var key in new[] { "breeding_id", "enclosure_instance_id", "fodder", "finished", "breeding_prob", "completion_delta_time", "card_id", "_completes" }) slot.Remove(key);
+                slot["breeding_id"] = null;
+                o["slot"] = Slot(slot);
+                return o;
+            });
+
+            // employees
+            r.Add("employees", "getEmployees", p => new JArray(s.Employees));
+            r.Add("employees", "getEmployeeSlots", p => new JArray(s.EmployeeSlots.Select(EmployeeSlot)));
+
+            // trade (trade offers are not simulated: the market is empty) and card parts
+            r.Add("trade", "getTradeSlots", p => new JArray(
+                new JObject { ["buy_option_id"] = 10, ["identifier"] = "trade_slot", ["type"] = "public", ["offer"] = null, ["price_id"] = 110, ["price"] = 0, ["currency"] = "default", ["min_level"] = 1 }));
+            r.Add("trade", "getOffers", p => new JArray());
+            r.Add("trade", "getInsertPrice", p => new JObject { ["price"] = Formats.Price(120, 50, "default", 1, "trade_insert"), ["identifier"] = "trade_insert" });
+            r.Add("trade", "cancelOffer", p => new JObject { ["success"] = false, ["offer_id"] = P.Int(p, 0) });
+            r.Add("trade", "declineOffer", p => new JObject { ["success"] = false, ["offer_id"] = P.Int(p, 0) });
+            r.Add("trade", "getCardParts", p => new JArray(s.CardParts.Select(kv => new JObject
+            {
+                ["id"] = kv.Key, ["count"] = kv.Value, ["last_action"] = 0, ["xp_count"] = 0, ["built"] = false, ["man_unlocked"] = false,
+            })));
+            r.Add("trade", "redeemParts", p =>
+            {
+                int id = P.Int(p, 0), n;
+                if (!s.CardParts.TryGetValue(id, out n) || n < 1 || s.GetCard(id) == null)
+                    return new JObject { ["success"] = false, ["part_card_id"] = id, ["new_part_count"] = n };
+                s.CardParts[id] = n - 1;
+                s.AddCards(id, 1);
+                return new JObject { ["success"] = true, ["new_card"] = Formats.CardCount(s, id), ["part_card_id"] = id, ["new_part_count"] = n - 1 };
+            });
+        }
+
+        public static JObject UnlockPrice()
+        {
+            return new JObject { ["price_id"] = 130, ["price"] = 5, ["normalized"] = 0, ["min_level"] = 1, ["currency"] = "premium", ["identifier"] = "unlock_card" };
+        }
+
+        public static readonly Dictionary<int, JObject> BoosterPrices = new Dictionary<int, JObject>
+        {
+            [1] = Formats.Price(141, 500, "default", 1, "booster_bronze"),
+            [2] = Formats.Price(142, 5, "premium", 1, "booster_silver"),
+            [3] = Formats.Price(143, 15, "premium", 1, "booster_gold"),
+        };
+
+        public static JObject BoosterEntry(GameState s, int quality)
+        {
+            return new JObject { ["quality_id"] = quality, ["quality"] = quality, ["count"] = s.Boosters[quality] };
+        }
+
+        // VOBoosterCard: a VOCard plus revealed, booster_id, parts; redeem_card_id must be present
+        // (the client's VOBoosterCardConverter reads it unconditionally).
+        private static JObject BoosterCard(GameState s, JObject slot, int boosterId)
+        {
+            var card = Formats.Card(s.GetCard((int)slot["card_id"]), s.CountOf((int)slot["card_id"]));
+            card["revealed"] = slot["revealed"];
+            card["booster_id"] = boosterId;
+            card["parts"] = 1;
+            card["redeem_card_id"] = null;
+            return card;
+        }
+
+        private static JObject OpenBooster(GameState s)
+        {
+            var prices = new JArray(BoosterPrices.Select(kv =>
+            {
+                var o = (JObject)kv.Value.DeepClone();
+                o["id"] = kv.Value["price_id"];
+                o["minLevel"] = kv.Value["min_level"];
+                o["quality"] = kv.Key;
+                return o;
+            }));
+            var o2 = new JObject
+            {
+                ["available"] = s.OpenBooster != null, ["reveals_left"] = 0, ["cards_left"] = 0,
+                ["price"] = Formats.Price(144, 1, "premium", 1, "booster_try"),
+                ["cards"] = new JArray(), ["names"] = new JArray(),
+                ["boosters"] = new JArray(s.Boosters.Keys.OrderBy(k => k).Select(q => BoosterEntry(s, q))),
+                ["booster_prices"] = prices, ["boosterId"] = 0,
+            };
+            if (s.OpenBooster != null)
+            {
+                int id = (int)s.OpenBooster["id"];
+                var slots = (JArray)s.OpenBooster["slots"];
+                o2["reveals_left"] = s.OpenBooster["reveals_left"];
+                o2["cards_left"] = slots.Count(x => !(bool)x["revealed"]);
+                o2["cards"] = new JArray(slots.Where(x => (bool)x["revealed"]).Select(x => BoosterCard(s, (JObject)x, id)));
+                o2["names"] = new JArray(slots.Select(x => new JObject { ["id"] = x["card_id"], ["revealed"] = x["revealed"] }));
+                o2["boosterId"] = id;
+            }
+            return o2;
+        }
+
+        private static JObject Reveal(GameState s, int slotNr)
+        {
+            var b = s.OpenBooster;
+            if (b == null) return new JObject { ["error"] = "no_booster", ["reveals_left"] = 0, ["cards_left"] = 0, ["nr"] = slotNr };
+            var slots = (JArray)b["slots"];
+            int left = (int)b["reveals_left"];
+            var o = new JObject { ["price"] = Formats.Price(144, 1, "premium", 1, "booster_try"), ["nr"] = slotNr };
+            if (slotNr < 0 || slotNr >= slots.Count || left <= 0 || (bool)slots[slotNr]["revealed"])
+            {
+                o["error"] = left <= 0 ? "no_reveals_left" : "invalid_slot";
+            }
+            else
+            {
+                slots[slotNr]["revealed"] = true;
+                b["reveals_left"] = left - 1;
+                s.AddCards((int)slots[slotNr]["card_id"], 1);
+                o["error"] = "";
+                o["card"] = BoosterCard(s, (JObject)slots[slotNr], (int)b["id"]);
+            }
+            o["reveals_left"] = b["reveals_left"];
+            o["cards_left"] = slots.Count(x => !(bool)x["revealed"]);
+            return o;
+        }
+
+        public static int Remaining(JObject slot)
+        {
+            var t = slot["_completes"];
+            return t == null ? 0 : (int)Math.Ceiling(((DateTime)t - DateTime.UtcNow).TotalSeconds);
+        }
+
+        /// <summary>
+        /// A breeding slot as BreedingManager.CreateSlotFromToken reads it: flat, with price fields
+        /// and breeding_id always present (null when empty).
+        /// </summary>
+        public static JObject Slot(JObject slot)
+        {
+            var o = new JObject();
+            foreach (var prop in slot.Properties().Where(x => !x.Name.StartsWith("_"))) o[prop.Name] = prop.Value;
+            if (slot["_completes"] != null) o["completion_delta_time"] = Math.Max(0, Remaining(slot));
+            return o;
+        }
+
+        public static JObject EmployeeSlot(JObject slot)
+        {
+            var o = new JObject();
+            foreach (var prop in slot.Properties().Where(x => !x.Name.StartsWith("_"))) o[prop.Name] = prop.Value;
+            if (slot["_expires"] != null)
+            {
+                int left = (int)Math.Ceiling(((DateTime)slot["_expires"] - DateTime.UtcNow).TotalSeconds);
+                if (left <= 0) { slot["employee_id"] = null; slot.Remove("_expires"); o["employee_id"] = null; }
+                else o["employee_delta_expires"] = left;
+            }
+            return o;
+        }
+    }
+}

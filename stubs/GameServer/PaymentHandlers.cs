@@ -1,0 +1,238 @@
+// Stand-in for the game's server: the Payment calls (every reply but getBuyOptions is a PaymentResponse).
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class PaymentHandlers
+    {
+        // PaymentFailure values
+        private const int None = 0, Level = 1, Balance = 2, BalancePremium = 3, Invalid = 4;
+
+        public static void Register(Router r, GameState s)
+        {
+            r.Add("Payment", "getBuyOptions", p =>
+            {
+                var option = P.Str(p, 0);
+                return new JArray(s.BuyOptions.Where(o => option == null || (string)o["identifier"] == option));
+            });
+            r.Add("Payment", "exchangeMoney", p =>
+            {
+                int amount = P.Int(p, 0);
+                var option = Option(s, "exchange");
+                int fail = amount <= 0 ? Invalid : Pay(s, (int)option["price"] * amount, "premium", 1);
+                if (fail == None) s.Balance += (int)(amount * s.Const("premium_to_dollar_factor"));
+                return Formats.Payment(s, fail);
+            });
+            r.Add("Payment", "expandPark", p =>
+            {
+                var option = Option(s, P.Str(p, 0, ""));
+                if (option == null) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, (int)option["price"], (string)option["currency"], (int)option["min_level"]);
+                if (fail != None) return Formats.Payment(s, fail);
+                var park = s.Park;
+                switch (P.Str(p, 1, "se"))
+                {
+                    case "nw": park.X -= 20; park.Width += 20; break;
+                    case "ne": park.Y -= 20; park.Height += 20; break;
+                    default: park.Width += 20; break;
+                }
+                park.Expansions++;
+                s.Statistics["zoo_extensions"] = park.Expansions;
+                return Formats.Payment(s, None, "data", Formats.ParkData(park));
+            });
+            r.Add("Payment", "rechargeEnclosureObject", p =>
+            {
+                var e = s.Park.Entities.FirstOrDefault(x => x.Kind == "enclosureObjects" && x.Id == P.Int(p, 0));
+                if (e == null) return Formats.Payment(s, Invalid);
+                var option = Option(s, "recharge_enclosure_object_fee");
+                int fail = Pay(s, (int)option["price"], (string)option["currency"], 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                e.Extra["charges"] = 10;
+                return Formats.Payment(s, None, "data", Formats.Entity(e));
+            });
+
+            // cards
+            r.Add("Payment", "buyCard", p =>
+            {
+                int id = P.Int(p, 0), amount = Math.Max(1, P.Int(p, 1, 1));
+                var card = s.GetCard(id);
+                if (card == null) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, card.Price * amount, card.Currency, s.Unlocked.Contains(id) ? 1 : card.Level);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.AddCards(id, amount);
+                return Formats.Payment(s, None, "data", Formats.Card(card, s.CountOf(id)));
+            });
+            r.Add("Payment", "unlockCard", p =>
+            {
+                var card = s.GetCard(P.Int(p, 0));
+                if (card == null) return Formats.Payment(s, Invalid);
+                var price = ModuleHandlers.UnlockPrice();
+                int fail = Pay(s, (int)price["price"], (string)price["currency"], 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.Unlocked.Add(card.Id);
+                return Formats.Payment(s, None, "data", new JObject { ["card"] = Formats.Card(card, s.CountOf(card.Id)) });
+            });
+
+            // boosters
+            r.Add("Payment", "buyBooster", p =>
+            {
+                int quality = P.Int(p, 0, 1);
+                JObject price;
+                if (!ModuleHandlers.BoosterPrices.TryGetValue(quality, out price)) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, (int)price["price"], (string)price["currency"], 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.Boosters[quality]++;
+                return Formats.Payment(s, None, "data", new JObject { ["booster"] = ModuleHandlers.BoosterEntry(s, quality) });
+            });
+            r.Add("Payment", "buyBoosterTry", p =>
+            {
+                if (s.OpenBooster == null) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, 1, "premium", 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.OpenBooster["reveals_left"] = (int)s.OpenBooster["reveals_left"] + 1;
+                return Formats.Payment(s, None, "data", new JObject { ["reveal_left"] = true });
+            });
+
+            // breeding
+            r.Add("Payment", "breed", p =>
+            {
+                var slot = s.BreedingSlots.FirstOrDefault(x => (int)x["id"] == P.Int(p, 0));
+                int encId = P.Int(p, 1);
+                var animal = s.Park.Entities.FirstOrDefault(e => e.Kind == "animals" && e.EnclosureId == encId
+                    && (int?)s.GetTemplate("animals", e.TemplateId).Extra["breeding_prob"] > 0);
+                if (slot == null || (bool)slot["locked"] || slot["breeding_id"].Type != JTokenType.Null || animal == null) return Formats.Payment(s, Invalid);
+                var template = s.GetTemplate("animals", animal.TemplateId);
+                int fail = Pay(s, (int)template.Extra["breeding_price"], "default", 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                slot["breeding_id"] = s.NextId();
+                slot["enclosure_instance_id"] = encId;
+                slot["fodder"] = false;
+                slot["finished"] = false;
+                slot["breeding_prob"] = (int)template.Extra["breeding_prob"];
+                slot["card_id"] = template.CardId;
+                slot["_completes"] = DateTime.UtcNow.AddSeconds((int)template.Extra["breeding_duration"]);
+                return Formats.Payment(s, None, "data", ModuleHandlers.Slot(slot));
+            });
+            r.Add("Payment", "buyBreedingFodder", p =>
+            {
+                var slot = s.BreedingSlots.FirstOrDefault(x => (int?)x["breeding_id"] == P.Int(p, 0));
+                if (slot == null || (bool)slot["fodder"]) return Formats.Payment(s, Invalid);
+                var template = s.TemplateOfCard((int)slot["card_id"]);
+                int fail = Pay(s, (int)template.Extra["breeding_fodder_premium"], "premium", 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                slot["fodder"] = true;
+                return Formats.Payment(s, None, "data", ModuleHandlers.Slot(slot));
+            });
+            r.Add("Payment", "buyBreedingSlot", p =>
+            {
+                var slot = s.BreedingSlots.FirstOrDefault(x => (int)x["id"] == P.Int(p, 0));
+                if (slot == null || !(bool)slot["locked"]) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, (int)slot["price"], (string)slot["currency"], (int)slot["min_level"]);
+                if (fail != None) return Formats.Payment(s, fail);
+                slot["locked"] = false;
+                return Formats.Payment(s, None, "data", ModuleHandlers.Slot(slot));
+            });
+
+            // employees
+            r.Add("Payment", "buyEmployee", p =>
+            {
+                var slot = s.EmployeeSlots.FirstOrDefault(x => (int)x["id"] == P.Int(p, 0));
+                var employee = s.Employees.FirstOrDefault(x => (int)x["id"] == P.Int(p, 1));
+                if (slot == null || employee == null || (bool)slot["locked"]) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, (int)employee["price"], (string)employee["currency"], (int)employee["level"]);
+                if (fail != None) return Formats.Payment(s, fail);
+                slot["employee_id"] = employee["id"];
+                slot["_expires"] = DateTime.UtcNow.AddDays((double)employee["duration"]);
+                return Formats.Payment(s, None, "data", ModuleHandlers.EmployeeSlot(slot));
+            });
+            r.Add("Payment", "buyEmployeeSlot", p =>
+            {
+                var slot = s.EmployeeSlots.FirstOrDefault(x => (int)x["id"] == P.Int(p, 0));
+                if (slot == null || !(bool)slot["locked"]) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, (int)slot["price"], (string)slot["currency"], (int)slot["level"]);
+                if (fail != None) return Formats.Payment(s, fail);
+                slot["locked"] = false;
+                return Formats.Payment(s, None, "data", ModuleHandlers.EmployeeSlot(slot));
+            });
+
+            // friends
+            r.Add("Payment", "completeFriendJobs", p =>
+            {
+                var f = s.Friends.FirstOrDefault(x => x.UserId == P.Int(p, 0) || x.Id == P.Int(p, 0));
+                if (f == null || f.JobsOpen == 0) return Formats.Payment(s, Invalid);
+                var option = Option(s, "complete_friend_jobs");
+                int fail = Pay(s, (int)option["price"], (string)option["currency"], 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                int n = f.JobsOpen;
+                f.JobsDone += n;
+                f.JobsOpen = 0;
+                s.Stars += 1;
+                return Formats.Payment(s, None, "data", new JObject { ["XpPerJob"] = 5, ["granted_xp"] = Formats.GrantXp(s, 5 * n) });
+            });
+            r.Add("Payment", "completeAllFriendJobs", p =>
+            {
+                int n = s.Friends.Sum(f => f.JobsOpen);
+                if (n == 0) return Formats.Payment(s, Invalid);
+                var option = Option(s, "complete_all_friend_jobs");
+                int fail = Pay(s, (int)option["price"], (string)option["currency"], 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                foreach (var f in s.Friends.Where(f => f.JobsOpen > 0)) { f.JobsDone += f.JobsOpen; f.JobsOpen = 0; s.Stars += 1; }
+                return Formats.Payment(s, None, "data", new JObject { ["Stars"] = (int)s.Stars, ["granted_xp"] = Formats.GrantXp(s, 5 * n) });
+            });
+
+            // trade and card parts: no market to trade with in this stand-in
+            r.Add("Payment", "insertTradeOffer", p => Formats.Payment(s, Invalid, detail: "trading is not available"));
+            r.Add("Payment", "acceptTradeOffer", p => Formats.Payment(s, Invalid, detail: "offer not found"));
+            r.Add("Payment", "completeCardParts", p =>
+            {
+                int id = P.Int(p, 0);
+                var card = s.GetCard(id);
+                if (card == null || !s.CardParts.ContainsKey(id)) return Formats.Payment(s, Invalid);
+                int fail = Pay(s, 5, "premium", 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.CardParts.Remove(id);
+                s.AddCards(id, 1);
+                return Formats.Payment(s, None, "data", Formats.Card(card, s.CountOf(id)));
+            });
+
+            // park
+            r.Add("Payment", "finishBuilding", p =>
+            {
+                var e = s.Park.Entities.FirstOrDefault(x => x.Kind == "buildings" && x.Id == P.Int(p, 0));
+                if (e == null) return Formats.Payment(s, Invalid);
+                var option = Option(s, "finish_building_fee");
+                int hours = Math.Max(1, (int)Math.Ceiling(Formats.Remaining(e) / 3600.0));
+                int fail = Pay(s, (int)option["price"] * hours, (string)option["currency"], 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                e.Extra.Remove("_done");
+                return Formats.Payment(s, None, "data", Formats.Entity(e));
+            });
+        }
+
+        private static JObject Option(GameState s, string identifier)
+        {
+            return s.BuyOptions.FirstOrDefault(o => (string)o["identifier"] == identifier);
+        }
+
+        /// <summary>
+        /// Takes the price from the balance; answers the PaymentFailure (None when paid).
+        /// </summary>
+        private static int Pay(GameState s, int price, string currency, int minLevel)
+        {
+            if (s.Level < minLevel) return Level;
+            if (currency == "premium")
+            {
+                if (s.Premium < price) return BalancePremium;
+                s.Premium -= price;
+            }
+            else
+            {
+                if (s.Balance < price) return Balance;
+                s.Balance -= price;
+            }
+            return None;
+        }
+    }
+}

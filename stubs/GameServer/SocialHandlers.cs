@@ -1,0 +1,241 @@
+// Stand-in for the game's server: the Tasks (mini tasks), tasks (story), Achievements, friends and ignore calls.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class SocialHandlers
+    {
+        public static void Register(Router r, GameState s)
+        {
+            // Tasks: the client evaluates progress itself and calls evaluateUserTask when a task is met
+            r.Add("Tasks", "getTasks", p => new JArray(s.MiniTasks));
+            r.Add("Tasks", "getUserTasksAndProgress", p => new JArray(s.UserTasks.Select(t => new JObject
+            {
+                ["user_task"] = t, ["task_done"] = false, ["progress"] = t["progress"], ["granted_xp"] = null,
+            })));
+            r.Add("Tasks", "evaluateUserTask", p =>
+            {
+                int id = P.Int(p, 1);
+                var task = s.UserTasks.FirstOrDefault(t => (int)t["id"] == id);
+                if (task == null) return new JObject { ["user_task_id"] = id, ["task_done"] = false, ["progress"] = 0, ["new_tasks"] = new JArray() };
+                var template = s.MiniTasks.First(m => (int)m["id"] == (int)task["task_id"]);
+                s.UserTasks.Remove(task);
+                s.LastTaskDone = (int)template["id"];
+                return new JObject
+                {
+                    ["user_task_id"] = id, ["task_done"] = true, ["granted_xp"] = Formats.GrantXp(s, (int)template["xp"]),
+                    ["progress"] = 100, ["new_tasks"] = Generate(s),
+                };
+            });
+            r.Add("Tasks", "generateTask", p => Generate(s));
+
+            // tasks (story)
+            r.Add("tasks", "getStoryTasksInfo", p => new JObject
+            {
+                ["story_tasks"] = new JArray(s.StoryTasks), ["story_sub_tasks"] = new JArray(s.StorySubTasks), ["user_sub_tasks"] = new JArray(s.UserSubTasks),
+            });
+            r.Add("tasks", "evaluateUserStorySubTask", p =>
+            {
+                int id = P.Int(p, 1);
+                var sub = s.UserSubTasks.FirstOrDefault(t => (int)t["id"] == id);
+                if (sub == null) throw new RpcException(404, "Unknown user story sub task " + id);
+                sub["sub_task_done"] = true;
+                sub["was_fullfilled"] = true;
+                sub["progress"] = sub["target"];
+                var subTask = s.StorySubTasks.First(t => (int)t["id"] == (int)sub["story_sub_task_id"]);
+                int storyId = (int)subTask["story_task_id"];
+                var story = s.StoryTasks.First(t => (int)t["id"] == storyId);
+                bool storyDone = s.StorySubTasks.Where(t => (int)t["story_task_id"] == storyId)
+                    .All(t => s.UserSubTasks.Any(u => (int)u["story_sub_task_id"] == (int)t["id"] && (bool)u["sub_task_done"]));
+                int money = storyDone ? 500 : 0;
+                s.Balance += money;
+                return new JObject
+                {
+                    ["sub_task_done"] = true, ["user_story_sub_task_id"] = id, ["completed"] = Formats.Date(DateTime.Now), ["story_task_id"] = storyId,
+                    ["story_task_done"] = storyDone, ["granted_xp"] = Formats.GrantXp(s, storyDone ? (int)story["xp"] : 0),
+                    ["rewards"] = new JObject { ["balance_gain"] = money, ["balance_premium_gain"] = 0, ["rewards"] = new JArray() },
+                    ["progress"] = sub["progress"],
+                };
+            });
+            r.Add("tasks", "storyTaskRead", p =>
+            {
+                int id = P.Int(p, 1);
+                foreach (var sub in s.UserSubTasks) sub["read"] = true;
+                return new JObject { ["story_task_id"] = id };
+            });
+
+            // Achievements
+            r.Add("Achievements", "getAchievements", p => new JArray(s.Achievements));
+            r.Add("Achievements", "getUserAchievementsAndProgress", p => new JArray(s.UserAchievements.Select(u => new JObject
+            {
+                ["user_achievement"] = u, ["was_finished"] = u["finished"].Type != JTokenType.Null, ["achievement_done"] = u["finished"].Type != JTokenType.Null,
+                ["error"] = false, ["progress"] = 0, ["achievement_rewards"] = Rewards(0, null),
+            })));
+            r.Add("Achievements", "evaluateUserAchievement", p =>
+            {
+                int id = P.Int(p, 0);
+                var u = s.UserAchievements.FirstOrDefault(x => (int)x["id"] == id);
+                if (u == null) return new JObject { ["user_achievement_id"] = id, ["achievement_done"] = false, ["error"] = true, ["progress"] = 0 };
+                bool first = u["finished"].Type == JTokenType.Null;
+                if (first) u["finished"] = Formats.Date(DateTime.Now);
+                int money = first ? 250 : 0;
+                s.Balance += money;
+                var xp = Formats.GrantXp(s, first ? 40 : 0);
+                return new JObject
+                {
+                    ["user_achievement_id"] = id, ["achievement_done"] = true, ["error"] = false, ["progress"] = 100,
+                    ["achievement_rewards"] = Rewards(money, xp), ["granted_xp"] = xp,
+                };
+            });
+
+            // friends
+            r.Add("friends", "getFriends", p =>
+            {
+                int count = P.Int(p, 0, 50), offset = P.Int(p, 1);
+                return new JObject
+                {
+                    ["offset"] = offset, ["total"] = s.Friends.Count, ["friend_jobs"] = s.Friends.Sum(f => f.JobsOpen),
+                    ["data"] = new JArray(s.Friends.Skip(offset).Take(count).Select(f => Friend(s, f))),
+                };
+            });
+            r.Add("friends", "getStars", p => s.Stars);
+            r.Add("friends", "validateInvite", p =>
+            {
+                var name = P.Str(p, 0, "");
+                bool isEmail = name.Contains("@");
+                var known = s.Friends.FirstOrDefault(f => f.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+                // ValidateInviteState: 0 New, 1 Email, 2 Unknown, 3 User, 4 Accepted
+                int state = isEmail ? 1 : known != null ? 4 : name == s.UserName ? 2 : 3;
+                return new JObject { ["isEmail"] = isEmail, ["username"] = name, ["state"] = state, ["email"] = isEmail ? name : "" };
+            });
+            r.Add("friends", "createInviteByUsername", p => !s.Friends.Any(f => f.Name.Equals(P.Str(p, 0, ""), StringComparison.OrdinalIgnoreCase)));
+            r.Add("friends", "acceptInvite", p => new JObject { ["success"] = true, ["reason"] = 4 });
+            r.Add("friends", "declineInvite", p => true);
+            r.Add("friends", "removeFriend", p => s.Friends.RemoveAll(f => f.Id == P.Int(p, 0) || f.UserId == P.Int(p, 0)) > 0);
+            r.Add("friends", "getMessages", p => Messages(s, p, 0));
+            r.Add("friends", "getOutboxMessages", p => Messages(s, p, 1));
+            r.Add("friends", "getUnreadMessageCount", p => s.Messages.Count(m => m.Box == 0 && !m.Read));
+            r.Add("friends", "getMessage", p =>
+            {
+                var m = s.Messages.FirstOrDefault(x => x.Id == P.Int(p, 0));
+                if (m == null) throw new RpcException(404, "Unknown message " + P.Int(p, 0));
+                m.Read = true;
+                return Message(m);
+            });
+            r.Add("friends", "deleteMessage", p => { int id = P.Int(p, 0); s.Messages.RemoveAll(m => m.Id == id); return id; });
+            r.Add("friends", "deleteMessages", p =>
+            {
+                var ids = (P.At(p, 0) as JArray ?? new JArray()).Select(t => (int)t).ToList();
+                s.Messages.RemoveAll(m => ids.Contains(m.Id));
+                return new JArray(ids);
+            });
+            r.Add("friends", "getFriendJobsLog", p => new JArray(
+                new JObject { ["jobs_done"] = 3, ["date"] = Formats.Date(DateTime.Today.AddDays(-1)), ["jobs_done_player"] = true }));
+            r.Add("friends", "updateNote", p =>
+            {
+                var f = s.Friends.FirstOrDefault(x => x.Id == P.Int(p, 0));
+                if (f != null) f.Note = P.Str(p, 1, "");
+                return new JObject { ["id"] = P.Int(p, 0), ["note"] = P.Str(p, 1, "") };
+            });
+            r.Add("friends", "createMessage", p => Send(s, new[] { P.Str(p, 0, "") }, P.Str(p, 1, ""), P.Str(p, 2, "")));
+            r.Add("friends", "createMultiMessage", p =>
+            {
+                var ids = (P.At(p, 0) as JArray ?? new JArray()).Select(t => (int)t);
+                var names = s.Friends.Where(f => ids.Contains(f.UserId) || ids.Contains(f.Id)).Select(f => f.Name).ToArray();
+                return Send(s, names, P.Str(p, 1, ""), P.Str(p, 2, ""));
+            });
+            r.Add("friends", "jobDone", p =>
+            {
+                var f = s.Friends.FirstOrDefault(x => x.UserId == P.Int(p, 0) || x.Id == P.Int(p, 0));
+                int n = Math.Max(1, P.Int(p, 3, 1));
+                if (f == null) return new JObject { ["jobs_open"] = 0, ["jobs_done"] = 0 };
+                n = Math.Min(n, f.JobsOpen);
+                f.JobsOpen -= n;
+                f.JobsDone += n;
+                if (f.JobsOpen == 0) s.Stars += 1;
+                return new JObject { ["jobs_open"] = f.JobsOpen, ["jobs_done"] = f.JobsDone, ["granted_xp"] = Formats.GrantXp(s, 5 * n) };
+            });
+            r.Add("friends", "getFriendSuggestions", p => new JObject
+            {
+                ["data"] = new JArray(new JObject { ["id"] = 3001, ["username"] = "Dora", ["level"] = 4, ["avatar_id"] = 102 }),
+            });
+
+            // ignore
+            r.Add("ignore", "getIgnores", p => new JObject
+            {
+                ["offset"] = P.Int(p, 1), ["total"] = s.Ignored.Count,
+                ["data"] = new JArray(s.Ignored.Select(id => new JObject { ["id"] = id, ["userId"] = id, ["username"] = "user" + id, ["state"] = 0, ["level"] = 1, ["created"] = "2026-01-01 00:00:00" })),
+            });
+            r.Add("ignore", "createIgnoreByUsername", p =>
+            {
+                var name = P.Str(p, 0, "");
+                if (name.Length == 0 || name == s.UserName) return new JObject { ["success"] = false, ["reason"] = "unknown" };
+                s.Ignored.Add(4000 + s.Ignored.Count);
+                return new JObject { ["success"] = true, ["reason"] = "" };
+            });
+            r.Add("ignore", "removeIgnore", p => s.Ignored.Remove(P.Int(p, 0)));
+        }
+
+        private static JArray Generate(GameState s)
+        {
+            var active = s.UserTasks.Select(t => (int)t["task_id"]).ToList();
+            var template = s.MiniTasks.Where(m => !active.Contains((int)m["id"])).OrderBy(m => (int)m["id"] == s.LastTaskDone).FirstOrDefault();
+            if (template == null) return new JArray();
+            var task = new JObject { ["id"] = s.NextId(), ["count"] = 0, ["progress"] = 0, ["task_id"] = template["id"] };
+            s.UserTasks.Add(task);
+            return new JArray(task);
+        }
+
+        private static JObject Rewards(int money, JObject xp)
+        {
+            var o = new JObject { ["rewards"] = new JArray(), ["balance_gain"] = money, ["balance_premium_gain"] = 0 };
+            if (xp != null) o["granted_xp"] = xp;
+            return o;
+        }
+
+        public static JObject Friend(GameState s, Friend f)
+        {
+            return new JObject
+            {
+                ["id"] = f.Id, ["state"] = 2, ["note"] = f.Note, ["occupied"] = false, ["jobs_done"] = f.JobsDone, ["jobs_open"] = f.JobsOpen,
+                ["userId"] = f.UserId, ["level"] = f.Level, ["zooSize"] = f.Park.Expansions + 1, ["trading_possible"] = true,
+                ["username"] = f.Name, ["avatar_id"] = f.AvatarId, ["created"] = "2026-01-01 00:00:00", ["friend_collected_star"] = f.JobsOpen == 0,
+                ["animal_common"] = 0, ["animal_uncommon"] = f.Park.Entities.Count(e => e.Kind == "animals"), ["animal_rare"] = 0, ["animal_unique"] = 0,
+                ["baby_common"] = 0, ["baby_uncommon"] = 0, ["baby_rare"] = 0, ["baby_unique"] = 0,
+            };
+        }
+
+        private static JObject Messages(GameState s, JArray p, int box)
+        {
+            int count = P.Int(p, 0, 20), offset = P.Int(p, 1);
+            var list = s.Messages.Where(m => m.Box == box).OrderByDescending(m => m.Id).ToList();
+            var o = new JObject { ["offset"] = offset, ["total"] = list.Count, ["data"] = new JArray(list.Skip(offset).Take(count).Select(Message)) };
+            if (box == 0) o["inboxEnabled"] = true;
+            return o;
+        }
+
+        // VOMessage: type is FriendMessageState (only New = 0), messageBox is MessageBoxType (0 Inbox, 1 Outbox)
+        private static JObject Message(Message m)
+        {
+            return new JObject
+            {
+                ["id"] = m.Id, ["sender"] = m.Sender, ["type"] = 0, ["created"] = Formats.Date(m.Created), ["title"] = m.Title,
+                ["data"] = m.Text, ["receiver"] = m.Receiver, ["messageBox"] = m.Box,
+            };
+        }
+
+        private static JObject Send(GameState s, string[] recipients, string subject, string text)
+        {
+            var ids = new JArray();
+            foreach (var name in recipients)
+            {
+                var m = new Message { Id = s.NextId(), Sender = s.UserName, Receiver = name, Title = subject, Text = text, Box = 1 };
+                s.Messages.Add(m);
+                ids.Add(m.Id);
+            }
+            return new JObject { ["success"] = ids.Count > 0, ["ids"] = ids };
+        }
+    }
+}

@@ -1,0 +1,170 @@
+// Stand-in for the game's server: the in-memory state (one player, card catalogue, park, friends...).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class Card
+    {
+        public int Id;
+        public string Name;
+        public string Type;             // animal, baby, building, decoration, enclosure, enclosure_attachment, enclosure_object, employee
+        public string Rarity = "common";
+        public string Currency = "default";
+        public int Price;
+        public int Level = 1;
+        public int PlacementXp = 5;
+        public int Category = 1;
+        public string Dimension = "2x2";
+        public string FreeSpace = "0";
+        public bool Unique;
+        public JObject Info = new JObject();    // card-info fields (breeding_prob, employee_id, ...)
+    }
+
+    public class Template
+    {
+        public int Id;
+        public int CardId;
+        public string Kind;             // animals, buildings, decorations, enclosures, enclosureObjects, attachments
+        public string Type;             // game_object_type (ground_type for attachments)
+        public JObject Extra = new JObject();
+    }
+
+    public class Entity
+    {
+        public int Id;
+        public string Kind;             // animals, buildings, decorations, enclosures, enclosureObjects, npcs
+        public int TemplateId;
+        public int X, Y;
+        public bool Flipped;
+        public int? EnclosureId;
+        public JObject Extra = new JObject();
+    }
+
+    public class Park
+    {
+        public int Id;
+        public int UserId;
+        public string Name;
+        public int X = 50, Y = 50, Width = 50, Height = 50;
+        public int Expansions;
+        public float Money;
+        public float Waste;
+        public List<Entity> Entities = new List<Entity>();
+        public Dictionary<(int, int), int> Paths = new Dictionary<(int, int), int>();
+    }
+
+    public class Friend
+    {
+        public int Id;                  // friendship id
+        public int UserId;
+        public string Name;
+        public int Level;
+        public int AvatarId;
+        public int JobsDone;
+        public int JobsOpen = 3;
+        public string Note = "";
+        public Park Park;
+    }
+
+    public class Message
+    {
+        public int Id;
+        public string Sender, Receiver, Title, Text;
+        public int Box;                 // 0 inbox, 1 outbox
+        public DateTime Created = DateTime.UtcNow;
+        public bool Read;
+    }
+
+    public class GameState
+    {
+        public const string AcceptedVersion = "1.0.0";
+        public const string VersionSalt = "GAME_VERSION_SALT_PLACEHOLDER";
+
+        // player
+        public int UserId = 1001;
+        public string UserName = "Zookeeper";
+        public bool UsernameValidated = true;
+        public string Email = "player@example.com";
+        public string Password = "secret";
+        public int AvatarId = 101;
+        public int Level = 3;
+        public long Xp = 350;
+        public int Balance = 5000;
+        public int Premium = 50;
+        public bool LoggedIn;
+        public JObject Settings;
+
+        public List<Card> Cards = new List<Card>();
+        public Dictionary<int, int> Library = new Dictionary<int, int>();
+        public HashSet<int> Unlocked = new HashSet<int>();
+        public Dictionary<int, int> CardParts = new Dictionary<int, int>();
+        public List<Template> Templates = new List<Template>();
+        public Park Park;
+        public Dictionary<string, object> Constants;
+        public Dictionary<string, string> Loca;
+        public Dictionary<string, float> Statistics = new Dictionary<string, float>();
+        public List<JObject> Notifications = new List<JObject>();
+        public List<JObject> SystemLog = new List<JObject>();
+        public List<JObject> Tutorials = new List<JObject>();
+        public List<JObject> BuyOptions = new List<JObject>();
+
+        public List<JObject> MiniTasks = new List<JObject>();
+        public List<JObject> UserTasks = new List<JObject>();
+        public int LastTaskDone;
+        public List<JObject> StoryTasks = new List<JObject>();
+        public List<JObject> StorySubTasks = new List<JObject>();
+        public List<JObject> UserSubTasks = new List<JObject>();
+        public List<JObject> Achievements = new List<JObject>();
+        public List<JObject> UserAchievements = new List<JObject>();
+
+        public List<JObject> BreedingSlots = new List<JObject>();
+        public List<JObject> Employees = new List<JObject>();
+        public List<JObject> EmployeeSlots = new List<JObject>();
+        public Dictionary<int, int> Boosters = new Dictionary<int, int> { { 1, 1 }, { 2, 0 }, { 3, 0 } };
+        public JObject OpenBooster;
+
+        public List<Friend> Friends = new List<Friend>();
+        public List<int> Ignored = new List<int>();
+        public List<Message> Messages = new List<Message>();
+        public float Stars = 2;
+
+        private int _nextId = 1000;
+        public int NextId() { return ++_nextId; }
+
+        public GameState()
+        {
+            Seed.Fill(this);
+        }
+
+        public Card GetCard(int id) { return Cards.FirstOrDefault(c => c.Id == id); }
+
+        public int CountOf(int cardId) { int n; return Library.TryGetValue(cardId, out n) ? n : 0; }
+
+        public void AddCards(int cardId, int amount)
+        {
+            Library[cardId] = Math.Max(0, CountOf(cardId) + amount);
+        }
+
+        public Template GetTemplate(string kind, int id) { return Templates.FirstOrDefault(t => t.Kind == kind && t.Id == id); }
+
+        public Template TemplateOfCard(int cardId) { return Templates.FirstOrDefault(t => t.CardId == cardId); }
+
+        public Park ParkOfUser(int userId)
+        {
+            if (userId == UserId || userId == 0 || userId == Park.Id) return Park;
+            var f = Friends.FirstOrDefault(x => x.UserId == userId || x.Park.Id == userId);
+            return f != null ? f.Park : null;
+        }
+
+        // xp needed to reach a level: 0, 100, 300, 600, 1000, ...
+        public static long LevelXp(int level) { return 50L * (level - 1) * level; }
+
+        public float Const(string key)
+        {
+            return Convert.ToSingle(Constants[key], System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Plays the host's (Unity player's) part: builds the object the first scene holds (Bootstrap and the components
+// it reads), then drives the Unity stand-in's frame loop at 30 frames a second. Usage: Player <seconds> [--game stonies]
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Threading;
+using GalsaNia.Quatatia.Games.Stonies;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        private const int FramesPerSecond = 30;
+
+        // The scene's sound effect object: SoundManager plays each effect on the first of these that is free.
+        private const int SoundEffectSources = 4;
+
+        public static int Main(string[] args)
+        {
+            float seconds;
+            if (args.Length < 1 || !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+            {
+                Console.Error.WriteLine("Usage: Player <seconds> [--game stonies]");
+                return 2;
+            }
+            var stonies = false;
+            for (var i = 1; i < args.Length; i++)
+            {
+                if (args[i] == "--game" && i + 1 < args.Length)
+                {
+                    stonies = args[++i] == "stonies";
+                }
+            }
+
+            // Scenes are not written: a level loaded by name (Navigator's window scenes) is an empty root
+            // object of that name, which Navigator then finds with GameObject.Find.
+            FrameLoop.LevelLoader = name => new GameObject(name);
+
+            var soundEffectSource = new GameObject("SoundEffectSource");
+            for (var i = 0; i < SoundEffectSources; i++)
+            {
+                soundEffectSource.AddComponent<AudioSource>();
+            }
+
+            // Built inactive so the inspector field is set before Awake runs, as when Unity loads a scene.
+            var main = new GameObject("Bootstrap");
+            main.SetActive(false);
+            main.AddComponent<UniWebMessageQueue>();
+            main.AddComponent<WWWResourceLoader>();
+            main.AddComponent<ResourcesResourceLoader>();
+            main.AddComponent<AllResourcesResourceLoader>();
+            var bootstrap = stonies ? main.AddComponent<StoniesBootstrap>() : main.AddComponent<Bootstrap>();
+            bootstrap.SoundEffectSource = soundEffectSource;
+            Console.WriteLine("[Player] " + bootstrap.GetType().Name + " for " + seconds + " s at " + FramesPerSecond + " fps");
+            main.SetActive(true);
+
+            var stop = false;
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop = true;
+            };
+
+            // Each frame gets the time that really passed since the last one (at most a third of a second,
+            // like Unity's maximum delta time); frames are paced to 30 a second.
+            var clock = Stopwatch.StartNew();
+            var last = 0.0;
+            var frames = 0L;
+            while (!stop && clock.Elapsed.TotalSeconds < seconds)
+            {
+                var now = clock.Elapsed.TotalSeconds;
+                FrameLoop.Tick(frames == 0 ? 1f / FramesPerSecond : (float)Math.Min(now - last, 1.0 / 3));
+                last = now;
+                if (frames++ == 0)
+                {
+                    FrameLoop.ApplicationFocus(true);
+                }
+                var wait = (double)frames / FramesPerSecond - clock.Elapsed.TotalSeconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+            }
+            Console.WriteLine("[Player] stopped after " + frames + " frames, " + clock.Elapsed.TotalSeconds.ToString("F1", CultureInfo.InvariantCulture) + " s");
+            return 0;
+        }
+    }
+}
