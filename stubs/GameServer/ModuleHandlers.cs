@@ -135,11 +135,14 @@ namespace GameServer
             r.Add("trade", "redeemParts", p =>
             {
                 int id = P.Int(p, 0), n;
-                if (!s.CardParts.TryGetValue(id, out n) || n < 1 || s.GetCard(id) == null)
+                var part = s.GetCard(id);
+                int needed = part == null ? 0 : (int)part.Info["parts"];
+                if (!s.CardParts.TryGetValue(id, out n) || part == null || n < needed)
                     return new JObject { ["success"] = false, ["part_card_id"] = id, ["new_part_count"] = n };
-                s.CardParts[id] = n - 1;
-                s.AddCards(id, 1);
-                return new JObject { ["success"] = true, ["new_card"] = Formats.CardCount(s, id), ["part_card_id"] = id, ["new_part_count"] = n - 1 };
+                s.CardParts[id] = n - needed;
+                int redeem = (int)part.Info["redeem_card_id"];
+                s.AddCards(redeem, 1);
+                return new JObject { ["success"] = true, ["new_card"] = Formats.CardCount(s, redeem), ["part_card_id"] = id, ["new_part_count"] = n - needed };
             });
         }
 

@@ -188,13 +188,14 @@ namespace GameServer
             r.Add("Payment", "completeCardParts", p =>
             {
                 int id = P.Int(p, 0);
-                var card = s.GetCard(id);
-                if (card == null || !s.CardParts.ContainsKey(id)) return Formats.Payment(s, Invalid);
+                var part = s.GetCard(id);
+                if (part == null || !s.CardParts.ContainsKey(id)) return Formats.Payment(s, Invalid);
                 int fail = Pay(s, 5, "premium", 1);
                 if (fail != None) return Formats.Payment(s, fail);
                 s.CardParts.Remove(id);
-                s.AddCards(id, 1);
-                return Formats.Payment(s, None, "data", Formats.Card(card, s.CountOf(id)));
+                var card = s.GetCard((int)part.Info["redeem_card_id"]);
+                s.AddCards(card.Id, 1);
+                return Formats.Payment(s, None, "data", Formats.Card(card, s.CountOf(card.Id)));
             });
 
             // park

@@ -42,11 +42,73 @@ namespace GameServer
         public IEnumerable<string> Routes { get { return _routes.Keys; } }
     }
 
+    /// <summary>
+    /// The server: listens on 127.0.0.1:port on a thread of its own until Stop.
+    /// </summary>
+    public class Server
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Router _router = new Router();
+        private Thread _thread;
+        private volatile bool _stopping;
+
+        public Server(int port)
+        {
+            State = new GameState();
+            UserHandlers.Register(_router, State);
+            ParkHandlers.Register(_router, State);
+            ModuleHandlers.Register(_router, State);
+            SocialHandlers.Register(_router, State);
+            PaymentHandlers.Register(_router, State);
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public GameState State { get; private set; }
+
+        public void Start()
+        {
+            _listener.Start();
+            _thread = new Thread(Listen) { IsBackground = true, Name = "GameServer" };
+            _thread.Start();
+        }
+
+        public void Stop()
+        {
+            if (_stopping) return;
+            _stopping = true;
+            try { _listener.Stop(); } catch (Exception) { }
+            _thread.Join();
+        }
+
+        private void Listen()
+        {
+            while (!_stopping)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    break;  // listener stopped
+                }
+                try
+                {
+                    // the state is one player's: calls are handled one at a time
+                    lock (State) Program.Handle(context, _router);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("[error] " + e.Message);
+                    try { context.Response.Abort(); } catch (Exception) { }
+                }
+            }
+        }
+    }
+
     public static class Program
     {
-        private static HttpListener _listener;
-        private static volatile bool _stopping;
-
         public static int Main(string[] args)
         {
             int port = 18080;
@@ -55,57 +117,23 @@ namespace GameServer
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
             }
 
-            var state = new GameState();
-            var router = new Router();
-            UserHandlers.Register(router, state);
-            ParkHandlers.Register(router, state);
-            ModuleHandlers.Register(router, state);
-            SocialHandlers.Register(router, state);
-            PaymentHandlers.Register(router, state);
-
-            _listener = new HttpListener();
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            _listener.Start();
+            var server = new Server(port);
+            server.Start();
             Console.WriteLine("GameServer (stand-in) listening on http://127.0.0.1:" + port + "/");
 
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; Stop(); };
-            using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, ctx => { ctx.Cancel = true; Stop(); }))
-            using (PosixSignalRegistration.Create(PosixSignal.SIGINT, ctx => { ctx.Cancel = true; Stop(); }))
+            var stopped = new ManualResetEventSlim();
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
+            using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, ctx => { ctx.Cancel = true; stopped.Set(); }))
+            using (PosixSignalRegistration.Create(PosixSignal.SIGINT, ctx => { ctx.Cancel = true; stopped.Set(); }))
             {
-                while (!_stopping)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = _listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        break;  // listener stopped
-                    }
-                    try
-                    {
-                        Handle(context, router);
-                    }
-                    catch (Exception e)
-                    {
-                        Console.WriteLine("[error] " + e.Message);
-                        try { context.Response.Abort(); } catch (Exception) { }
-                    }
-                }
+                stopped.Wait();
             }
+            server.Stop();
             Console.WriteLine("GameServer stopped.");
             return 0;
         }
 
-        private static void Stop()
-        {
-            if (_stopping) return;
-            _stopping = true;
-            try { _listener.Stop(); } catch (Exception) { }
-        }
-
-        private static void Handle(HttpListenerContext context, Router router)
+        public static void Handle(HttpListenerContext context, Router router)
         {
             string body;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))

@@ -34,11 +34,13 @@ namespace GameServer
             Card(s, 602, "ground_path_brick", "decoration", 20, 4, "common", null).PlacementXp = 0;
             Card(s, 701, "employee_keeper", "employee", 5, 1, "common", new JObject { ["employee_id"] = 1 }).Currency = "premium";
             Card(s, 801, "tiger", "animal", 20, 8, "rare", null).Currency = "premium";
+            // a card part: "parts" of it redeem one card redeem_card_id
+            Card(s, 802, "tiger_part", "part", 5, 1, "rare", new JObject { ["parts"] = 3, ["redeem_card_id"] = 801, ["completable"] = 1 });
 
             foreach (var c in new[] { 101, 201, 301, 401, 601 }) s.Library[c] = 2;
             s.Library[102] = 1;
             s.Library[501] = 1;
-            s.CardParts[801] = 1;
+            s.CardParts[802] = 1;
 
             // prototypes (templates)
             Tmpl(s, "animals", 1, 101, "lion", new JObject { ["animal_id"] = 1, ["need_food"] = "1.5", ["need_fun"] = "1", ["need_care"] = "1", ["need_xp"] = "2", ["species"] = "cat", ["allowed_enclosure_types"] = 1, ["allowed_guild_enclosure_types"] = 0, ["required_space"] = 4, ["max_roommates"] = 3, ["breeding_prob"] = 30, ["breeding_duration"] = 3600, ["breeding_price"] = 200, ["breeding_fodder_premium"] = 2, ["popularity"] = 5, ["favored_by"] = "kids", ["grow_up_time"] = 0, ["allowed_enclosure_building_types"] = 0 });
@@ -70,6 +72,7 @@ namespace GameServer
                 ["unlock_shop_card_level_cap"] = 5, ["unlock_shop_card_level_cap_exponential_increase"] = 2,
                 ["unlock_shop_card_level_cap_linear_increase"] = 2, ["xp_animal_need_faktor"] = 1, ["xp_per_trash_unit"] = 1,
                 ["unlock_shop_card_max_level_difference"] = 5, ["employee_radius_gardener"] = 10, ["employee_radius_keeper"] = 10,
+                ["employee_radius_cashier"] = 10, ["employee_radius_dustman"] = 10,
             };
 
             s.Loca = new Dictionary<string, string>

@@ -13,9 +13,6 @@ namespace Player
     {
         private const int FramesPerSecond = 30;
 
-        // The scene's sound effect object: SoundManager plays each effect on the first of these that is free.
-        private const int SoundEffectSources = 4;
-
         public static int Main(string[] args)
         {
             float seconds;
@@ -33,27 +30,8 @@ namespace Player
                 }
             }
 
-            // Scenes are not written: a level loaded by name (Navigator's window scenes) is an empty root
-            // object of that name, which Navigator then finds with GameObject.Find.
-            FrameLoop.LevelLoader = name => new GameObject(name);
-
-            var soundEffectSource = new GameObject("SoundEffectSource");
-            for (var i = 0; i < SoundEffectSources; i++)
-            {
-                soundEffectSource.AddComponent<AudioSource>();
-            }
-
-            // Built inactive so the inspector field is set before Awake runs, as when Unity loads a scene.
-            var main = new GameObject("Bootstrap");
-            main.SetActive(false);
-            main.AddComponent<UniWebMessageQueue>();
-            main.AddComponent<WWWResourceLoader>();
-            main.AddComponent<ResourcesResourceLoader>();
-            main.AddComponent<AllResourcesResourceLoader>();
-            var bootstrap = stonies ? main.AddComponent<StoniesBootstrap>() : main.AddComponent<Bootstrap>();
-            bootstrap.SoundEffectSource = soundEffectSource;
+            var bootstrap = Scene.Build(stonies);
             Console.WriteLine("[Player] " + bootstrap.GetType().Name + " for " + seconds + " s at " + FramesPerSecond + " fps");
-            main.SetActive(true);
 
             var stop = false;
             Console.CancelKeyPress += (sender, e) =>
@@ -84,6 +62,51 @@ namespace Player
             }
             Console.WriteLine("[Player] stopped after " + frames + " frames, " + clock.Elapsed.TotalSeconds.ToString("F1", CultureInfo.InvariantCulture) + " s");
             return 0;
+        }
+    }
+
+    /// <summary>
+    /// What the first scene holds, as the host builds it: Bootstrap (or StoniesBootstrap) with the components
+    /// it reads, and the objects it is given.
+    /// </summary>
+    public static class Scene
+    {
+        // The scene's sound effect object: SoundManager plays each effect on the first of these that is free.
+        private const int SoundEffectSources = 4;
+
+        public static Bootstrap Build(bool stonies)
+        {
+            // Scenes are not written: a level loaded by name (Navigator's window scenes) is an empty root
+            // object of that name, which Navigator then finds with GameObject.Find.
+            FrameLoop.LevelLoader = name => new GameObject(name);
+
+            var soundEffectSource = new GameObject("SoundEffectSource");
+            for (var i = 0; i < SoundEffectSources; i++)
+            {
+                soundEffectSource.AddComponent<AudioSource>();
+            }
+
+            // The one HUD widget of the UI scene that the start reaches (UserManager hands it the first-purchase
+            // offer through FirstPremiumWidget.Instance on each simulation tick).
+            var firstPremium = new GameObject("FirstPremiumWidget");
+            firstPremium.SetActive(false);
+            var widget = firstPremium.AddComponent<FirstPremiumWidget>();
+            widget.Rabbit = new GameObject("Rabbit").transform;
+            widget.StartPackage = new GameObject("StartPackage").transform;
+            widget.Rabbit.parent = widget.StartPackage.parent = firstPremium.transform;
+
+            // Built inactive so the inspector field is set before Awake runs, as when Unity loads a scene.
+            var main = new GameObject("Bootstrap");
+            main.SetActive(false);
+            main.AddComponent<UniWebMessageQueue>();
+            main.AddComponent<WWWResourceLoader>();
+            main.AddComponent<ResourcesResourceLoader>();
+            main.AddComponent<AllResourcesResourceLoader>();
+            Bootstrap bootstrap = stonies ? main.AddComponent<StoniesBootstrap>() : main.AddComponent<Bootstrap>();
+            bootstrap.SoundEffectSource = soundEffectSource;
+            main.SetActive(true);
+            firstPremium.SetActive(true);
+            return bootstrap;
         }
     }
 }

@@ -1,0 +1,82 @@
+using System.Net;
+using System.Net.Sockets;
+using GalsaNia.Core.Application;
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Park;
+using UnityEngine;
+
+namespace Quatatia.Tests
+{
+    /// <summary>
+    /// The program as the player starts it: the stand-in game server on a free port of 127.0.0.1, the data
+    /// files pointed at it, and the first scene's object with Bootstrap, driven frame by frame.
+    /// </summary>
+    public sealed class Game : IDisposable
+    {
+        private readonly string _resources;
+        private readonly List<string> _log = new List<string>();
+
+        public Game(bool stonies = false)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            _resources = Path.Combine(Path.GetTempPath(), "quatatia-tests-" + port);
+            var source = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(_resources, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.WriteAllText(target, File.ReadAllText(file).Replace("127.0.0.1:18080", "127.0.0.1:" + port));
+            }
+
+            FrameLoop.Reset();
+            Resources.RootPath = _resources;
+            Application.RegisterLogCallback((text, stack, type) => { lock (_log) _log.Add(type + " " + text); });
+            Server = new GameServer.Server(port);
+            Server.Start();
+            Bootstrap = Player.Scene.Build(stonies);
+        }
+
+        public GameServer.Server Server { get; }
+        public Bootstrap Bootstrap { get; }
+        public IMessageBus Bus => Service<IMessageBus>();
+        public Instance Own => Service<IInstanceManager>().Own;
+
+        public T Service<T>() => ServiceLocator.Instance.GetService<T>();
+
+        /// <summary>Errors and exceptions logged so far (each one ends the game outside the editor).</summary>
+        public IEnumerable<string> Errors { get { lock (_log) return _log.Where(each => !each.StartsWith("Log ") && !each.StartsWith("Warning ")).ToList(); } }
+
+        /// <summary>Runs frames of 1/30 s until the condition holds; false after the given real seconds.</summary>
+        public bool RunUntil(Func<bool> condition, double seconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                FrameLoop.Tick(1f / 30);
+                Thread.Sleep(2);
+            }
+            return true;
+        }
+
+        /// <summary>Starts the game and runs it until every service is initialized and the own park is loaded.</summary>
+        public Game Started()
+        {
+            var ready = RunUntil(() => Service<IInitializer>().AllInitialized && Own != null && Own.EntityManager.GetEntities().Any());
+            Assert.True(ready, "the game did not start: " + string.Join("\n", Errors));
+            return this;
+        }
+
+        public void Dispose()
+        {
+            FrameLoop.Reset();
+            Server.Stop();
+            Directory.Delete(_resources, true);
+        }
+    }
+}
