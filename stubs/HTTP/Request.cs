@@ -1,4 +1,5 @@
 // Stand-in for the UniWeb HTTP client's Request: sends the request with System.Net.Http on a worker task.
+// Requests go one after another in the order sent, as over the one kept-alive connection to the server.
 using System;
 using System.Collections;
 using System.Net;
@@ -20,6 +21,8 @@ namespace HTTP
         public Response response;
 
         private Task task;
+        private static Task last = Task.CompletedTask;
+        private static readonly object gate = new object();
 
         public Request(string method, string uri) : this(method, uri, null)
         {
@@ -46,7 +49,7 @@ namespace HTTP
         /// </summary>
         public IEnumerator Send()
         {
-            task = Task.Run(Run);
+            lock (gate) task = last = last.ContinueWith(t => Run()).Unwrap();
             return Wait();
         }
 

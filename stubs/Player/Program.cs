@@ -4,7 +4,13 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
+using System.Linq;
+using GalsaNia.Core.Application;
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Games.Stonies;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Messages;
 using UnityEngine;
 
 namespace Player
@@ -32,6 +38,10 @@ namespace Player
 
             var bootstrap = Scene.Build(stonies);
             Console.WriteLine("[Player] " + bootstrap.GetType().Name + " for " + seconds + " s at " + FramesPerSecond + " fps");
+            // The start's milestones, which the game does not log itself.
+            var bus = ServiceLocator.Instance.GetService<IMessageBus>();
+            bus.Subscribe<AllInitializedMessage>(m => Console.WriteLine("[Player] AllInitializedMessage"));
+            bus.Subscribe<SimTickMessage>(m => Console.WriteLine("[Player] SimTickMessage, own park entities: " + OwnEntities()));
 
             var stop = false;
             Console.CancelKeyPress += (sender, e) =>
@@ -60,8 +70,14 @@ namespace Player
                     Thread.Sleep(TimeSpan.FromSeconds(wait));
                 }
             }
-            Console.WriteLine("[Player] stopped after " + frames + " frames, " + clock.Elapsed.TotalSeconds.ToString("F1", CultureInfo.InvariantCulture) + " s");
+            Console.WriteLine("[Player] stopped after " + frames + " frames, " + clock.Elapsed.TotalSeconds.ToString("F1", CultureInfo.InvariantCulture) + " s, own park entities: " + OwnEntities());
             return 0;
+        }
+
+        private static int OwnEntities()
+        {
+            var own = ServiceLocator.Instance.GetService<IInstanceManager>().Own;
+            return own == null ? 0 : own.EntityManager.GetEntities().Count();
         }
     }
 

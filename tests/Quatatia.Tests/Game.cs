@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Modules.Error;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
 
@@ -39,6 +40,9 @@ namespace Quatatia.Tests
             Server = new GameServer.Server(port);
             Server.Start();
             Bootstrap = Player.Scene.Build(stonies);
+            // Bootstrap's own log callback replaces the one above (Unity keeps one); every error or exception
+            // it gets, like every server fault, ends the game with a TerminateGameMessage.
+            Bus.Subscribe<TerminateGameMessage>(each => { lock (_log) _log.Add("Terminate " + each.ErrorType + " " + (each.Error == null ? null : each.Error.message)); });
         }
 
         public GameServer.Server Server { get; }
@@ -74,6 +78,8 @@ namespace Quatatia.Tests
 
         public void Dispose()
         {
+            // De-initializes every service as Bootstrap does before a restart, which also clears their static state.
+            Bus.Publish(new DeInitializeApplicationMessage(this));
             FrameLoop.Reset();
             Server.Stop();
             Directory.Delete(_resources, true);
