@@ -137,6 +137,7 @@ namespace GameServer
             int oldLevel = s.Level;
             s.Xp += amount;
             while (s.Xp >= GameState.LevelXp(s.Level + 1)) s.Level++;
+            if (s.Level > oldLevel) LevelUp(s, oldLevel);
             return new JObject
             {
                 ["xp_granted"] = amount, ["xp"] = oldXp, ["level"] = oldLevel, ["new_xp"] = s.Xp, ["new_level"] = s.Level,
@@ -146,6 +147,20 @@ namespace GameServer
                 ["story_tasks"] = new JArray(),
                 ["Rewards"] = new JArray(),
             };
+        }
+
+        /// <summary>
+        /// A level up: the money of each new level (as user.getLevelUnlockRewards shows it) and the
+        /// level-up popup (backend notification 131, params.result = LevelUpInfo).
+        /// </summary>
+        private static void LevelUp(GameState s, int oldLevel)
+        {
+            int money = 0;
+            for (int level = oldLevel + 1; level <= s.Level; level++) money += 500 * level;
+            s.Balance += money;
+            var cards = new JArray(s.Cards.Where(c => c.Level > oldLevel && c.Level <= s.Level).Select(c => new JObject { ["id"] = c.Id }));
+            var result = new JObject { ["new_level"] = s.Level, ["money_granted"] = money, ["premium_granted"] = 0, ["cards"] = cards, ["rewards"] = new JArray() };
+            s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 131, ["params"] = new JObject { ["result"] = result } });
         }
 
         public static JObject Price(int id, int price, string currency, int minLevel, string identifier = null)

@@ -21,12 +21,20 @@ namespace GameServer
                 var task = s.UserTasks.FirstOrDefault(t => (int)t["id"] == id);
                 if (task == null) return new JObject { ["user_task_id"] = id, ["task_done"] = false, ["progress"] = 0, ["new_tasks"] = new JArray() };
                 var template = s.MiniTasks.First(m => (int)m["id"] == (int)task["task_id"]);
+                // a task counted on a statistic is done only when the server's own statistic has
+                // grown by the target since the task was given (count)
+                int progress;
+                if (!Met(s, (string)template["task"], (float)task["count"], out progress))
+                {
+                    task["progress"] = progress - (int)task["count"];
+                    return new JObject { ["user_task_id"] = id, ["task_done"] = false, ["progress"] = progress, ["new_tasks"] = new JArray() };
+                }
                 s.UserTasks.Remove(task);
                 s.LastTaskDone = (int)template["id"];
                 return new JObject
                 {
                     ["user_task_id"] = id, ["task_done"] = true, ["granted_xp"] = Formats.GrantXp(s, (int)template["xp"]),
-                    ["progress"] = 100, ["new_tasks"] = Generate(s),
+                    ["progress"] = progress, ["new_tasks"] = Generate(s),
                 };
             });
             r.Add("Tasks", "generateTask", p => Generate(s));
@@ -41,16 +49,26 @@ namespace GameServer
                 int id = P.Int(p, 1);
                 var sub = s.UserSubTasks.FirstOrDefault(t => (int)t["id"] == id);
                 if (sub == null) throw new RpcException(404, "Unknown user story sub task " + id);
+                var subTask = s.StorySubTasks.First(t => (int)t["id"] == (int)sub["story_sub_task_id"]);
+                int storyId = (int)subTask["story_task_id"];
+                int progress;
+                if (!Met(s, (string)subTask["task"], (float)sub["count"], out progress))
+                {
+                    return new JObject
+                    {
+                        ["sub_task_done"] = false, ["user_story_sub_task_id"] = id, ["story_task_id"] = storyId, ["story_task_done"] = false, ["progress"] = progress,
+                    };
+                }
                 sub["sub_task_done"] = true;
                 sub["was_fullfilled"] = true;
                 sub["progress"] = sub["target"];
-                var subTask = s.StorySubTasks.First(t => (int)t["id"] == (int)sub["story_sub_task_id"]);
-                int storyId = (int)subTask["story_task_id"];
                 var story = s.StoryTasks.First(t => (int)t["id"] == storyId);
                 bool storyDone = s.StorySubTasks.Where(t => (int)t["story_task_id"] == storyId)
                     .All(t => s.UserSubTasks.Any(u => (int)u["story_sub_task_id"] == (int)t["id"] && (bool)u["sub_task_done"]));
                 int money = storyDone ? 500 : 0;
                 s.Balance += money;
+                // the "story task done" popup (backend notification 161) the client fetches next
+                if (storyDone) s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 161, ["params"] = new JObject { ["story_task_id"] = storyId } });
                 return new JObject
                 {
                     ["sub_task_done"] = true, ["user_story_sub_task_id"] = id, ["completed"] = Formats.Date(DateTime.Now), ["story_task_id"] = storyId,
@@ -62,7 +80,8 @@ namespace GameServer
             r.Add("tasks", "storyTaskRead", p =>
             {
                 int id = P.Int(p, 1);
-                foreach (var sub in s.UserSubTasks) sub["read"] = true;
+                var subs = s.StorySubTasks.Where(t => (int)t["story_task_id"] == id).Select(t => (int)t["id"]).ToList();
+                foreach (var sub in s.UserSubTasks.Where(u => subs.Contains((int)u["story_sub_task_id"]))) sub["read"] = true;
                 return new JObject { ["story_task_id"] = id };
             });
 
@@ -71,13 +90,16 @@ namespace GameServer
             r.Add("Achievements", "getUserAchievementsAndProgress", p => new JArray(s.UserAchievements.Select(u => new JObject
             {
                 ["user_achievement"] = u, ["was_finished"] = u["finished"].Type != JTokenType.Null, ["achievement_done"] = u["finished"].Type != JTokenType.Null,
-                ["error"] = false, ["progress"] = 0, ["achievement_rewards"] = Rewards(0, null),
+                ["error"] = false, ["progress"] = (int)Progress(s, AchievementTask(s, u)), ["achievement_rewards"] = Rewards(0, null),
             })));
             r.Add("Achievements", "evaluateUserAchievement", p =>
             {
                 int id = P.Int(p, 0);
                 var u = s.UserAchievements.FirstOrDefault(x => (int)x["id"] == id);
                 if (u == null) return new JObject { ["user_achievement_id"] = id, ["achievement_done"] = false, ["error"] = true, ["progress"] = 0 };
+                int progress;
+                if (!Met(s, AchievementTask(s, u), 0, out progress))
+                    return new JObject { ["user_achievement_id"] = id, ["achievement_done"] = false, ["error"] = false, ["progress"] = progress };
                 bool first = u["finished"].Type == JTokenType.Null;
                 if (first) u["finished"] = Formats.Date(DateTime.Now);
                 int money = first ? 250 : 0;
@@ -178,12 +200,48 @@ namespace GameServer
             r.Add("ignore", "removeIgnore", p => s.Ignored.Remove(P.Int(p, 0)));
         }
 
+        // The statistics a task counts, by its first part (as the client's task handlers count them).
+        private static readonly System.Collections.Generic.Dictionary<string, string[]> TaskStats = new System.Collections.Generic.Dictionary<string, string[]>
+        {
+            ["visitorstotal"] = new[] { "visitors" }, ["removetrash"] = new[] { "trashcans_emptied", "trash_picked" }, ["trash"] = new[] { "trash_picked" },
+            ["emptycans"] = new[] { "trashcans_emptied" }, ["collect"] = new[] { "collected_money" }, ["expand"] = new[] { "zoo_extensions" },
+            ["release"] = new[] { "releases" }, ["trade"] = new[] { "trades" },
+        };
+
+        private static string AchievementTask(GameState s, JObject u)
+        {
+            return (string)s.Achievements.First(a => (int)a["id"] == (int)u["achievement_id"])["task"];
+        }
+
+        /// <summary>The server's count for a task counted on statistics (0 for the others).</summary>
+        public static float Progress(GameState s, string task)
+        {
+            string[] stats;
+            if (!TaskStats.TryGetValue(task.Split(':')[0], out stats)) return 0;
+            float sum = 0, v;
+            foreach (var stat in stats) sum += s.Statistics.TryGetValue(stat, out v) ? v : 0;
+            return sum;
+        }
+
+        /// <summary>
+        /// Whether a task is met: one counted on statistics when they have grown by its target (last
+        /// part) since count; the others (built entities...) are taken as the client reports them.
+        /// </summary>
+        public static bool Met(GameState s, string task, float count, out int progress)
+        {
+            var parts = task.Split(':');
+            float target = float.Parse(parts[parts.Length - 1], System.Globalization.CultureInfo.InvariantCulture);
+            if (!TaskStats.ContainsKey(parts[0])) { progress = (int)(count + target); return true; }
+            progress = (int)Progress(s, task);
+            return progress >= count + target;
+        }
+
         private static JArray Generate(GameState s)
         {
             var active = s.UserTasks.Select(t => (int)t["task_id"]).ToList();
             var template = s.MiniTasks.Where(m => !active.Contains((int)m["id"])).OrderBy(m => (int)m["id"] == s.LastTaskDone).FirstOrDefault();
             if (template == null) return new JArray();
-            var task = new JObject { ["id"] = s.NextId(), ["count"] = 0, ["progress"] = 0, ["task_id"] = template["id"] };
+            var task = new JObject { ["id"] = s.NextId(), ["count"] = (int)Progress(s, (string)template["task"]), ["progress"] = 0, ["task_id"] = template["id"] };
             s.UserTasks.Add(task);
             return new JArray(task);
         }
