@@ -10,6 +10,9 @@ using GalsaNia.Quatatia.Modules.Statistics.Scripts;
 using GalsaNia.Quatatia.Modules.StoryTasks;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.Messages;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.StoryTasks.Messages;
+using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.User;
@@ -78,6 +81,142 @@ namespace Quatatia.Tests
             var fresh = state.UserTasks.Single(t => (int)t["task_id"] != 1);
             Assert.NotNull(MiniTask(game, (int)fresh["id"]));
             Assert.Contains(popups, p => p.PopupType.Name.Contains("Notification"));
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void Achievement_VisitorsReachingTheGoalFinishItWithMoneyXpAndAPopup()
+        {
+            using var game = Boot();
+            Assert.True(game.RunUntil(() => game.Service<IAchievementManager>().GetUserAchievements() != null));
+            var achievement = game.Service<IAchievementManager>().GetUserAchievements().Single();
+            var popups = Popups(game);
+
+            SimTick(game);   // visitors 120 -> more: the "visitorstotal:100" goal is reached
+
+            Assert.True(game.RunUntil(() => achievement.IsFinished() && popups.Any()), string.Join("\n", game.Errors));
+            var state = game.Server.State;
+            Assert.NotEqual(JTokenType.Null, state.UserAchievements.Single()["finished"].Type);
+            Assert.Equal(5250, state.Balance);
+            Assert.Equal(390, state.Xp);
+            Assert.Equal(5250, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+            Assert.Equal(390, game.Service<IUserLevelProvider>().Level.Xp);
+            Assert.Contains(popups, p => p.PopupType.Name == "StandardNotification");
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void StoryTask_BuildingTheFlowersFinishesTheQuestShowsItsPopupAndIsRead()
+        {
+            using var game = Boot(s => s.UserAchievements.Clear());
+            var story = game.Service<IStoryTaskManager>();
+            Assert.True(game.RunUntil(() => story.GetUserStorySubTasks() != null && story.HasNewStoryTasks()));
+            var popups = Popups(game);
+            var done = new List<StoryTaskDoneMessage>();
+            var read = new List<StoryTaskReadMessage>();
+            game.Bus.Subscribe<StoryTaskDoneMessage>(done.Add);
+            game.Bus.Subscribe<StoryTaskReadMessage>(read.Add);
+
+            // a flower bed (decoration 401) is built: the batch manager announces it once the server confirmed it
+            var flowers = game.Service<ICardManager>().GetCard(401);
+            game.Bus.Publish(new GameEntityBuiltMessage(game, game.Own.EntityManager.GetEntities().First(), flowers, true));
+
+            Assert.True(game.RunUntil(() => done.Any() && popups.Any(p => p.PopupType == typeof(StoryTaskDoneNotification))), string.Join("\n", game.Errors));
+            var state = game.Server.State;
+            Assert.True((bool)state.UserSubTasks.Single()["sub_task_done"]);
+            Assert.Equal(400, state.Xp);
+            Assert.Equal(5500, state.Balance);
+            Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == 400 && game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default) == 5500));
+            Assert.True(story.GetUserStorySubTasks().Single().WasFullfilled);
+
+            // the advisor window marks the quest read
+            story.StoryTaskRead(1);
+            Assert.True(game.RunUntil(() => read.Any()));
+            Assert.Equal(1, read.Single().TaskId);
+            Assert.True((bool)state.UserSubTasks.Single()["read"]);
+            Assert.False(story.HasNewStoryTasks());
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void StatisticsWindow_ShowsTheServersStatisticsAsTheyGrow()
+        {
+            using var game = Boot(s => s.UserAchievements.Clear());
+            var statistics = game.Service<IStatistics>();
+            Assert.True(game.RunUntil(() => statistics.HasStat("visitors")));
+            var go = new GameObject("StatisticsWindow");
+            go.SetActive(false);
+            var window = go.AddComponent<StatisticsWindow>();
+            window.StatNames = new[] { "visitors", "zoo_extensions" };
+            window.ValueLabels = new[] { new GameObject("a").AddComponent<UILabel>(), new GameObject("b").AddComponent<UILabel>() };
+            go.SetActive(true);
+            Assert.EndsWith(": " + statistics.GetStatValue("visitors"), window.ValueLabels[0].text);
+            Assert.EndsWith(": 0", window.ValueLabels[1].text);
+
+            var before = statistics.GetStatValue("visitors");
+            SimTick(game);
+            Assert.True(game.RunUntil(() => statistics.GetStatValue("visitors") > before));
+            go.SetActive(false);
+            go.SetActive(true);
+            Assert.EndsWith(": " + statistics.GetStatValue("visitors"), window.ValueLabels[0].text);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void LevelUp_XpOverTheBoundaryRaisesTheLevelShowsItsPopupAndPreviewsTheNextLevel()
+        {
+            MainMenu menu = null;
+            // 10 xp short of level 4; the main scene's menu (with the level bar) is there from the start
+            using var game = Boot(s => { s.Xp = 590; menu = new GameObject("MainMenu").AddComponent<MainMenu>(); });
+            var levelUps = new List<LevelUp>();
+            game.Bus.Subscribe<LevelUp>(levelUps.Add);
+            var popups = Popups(game);
+            Assert.True(game.RunUntil(() => game.Service<IAchievementManager>().GetUserAchievements() != null));
+
+            SimTick(game);   // the achievement grants 40 xp
+
+            Assert.True(game.RunUntil(() => levelUps.Any() && popups.Any(p => p.PopupType == typeof(LevelUpNotification))), string.Join("\n", game.Errors));
+            var state = game.Server.State;
+            Assert.Equal(4, state.Level);
+            Assert.Equal(4, game.Service<IUserLevelProvider>().Level.Level);
+            Assert.Equal(3, levelUps.Single().OldLevel);
+            var data = (LevelUpNotificationData)popups.First(p => p.PopupType == typeof(LevelUpNotification)).Data;
+            Assert.Equal(4, data.LevelRewards.NewLevel);
+            Assert.Equal(2000, data.LevelRewards.Money);
+            Assert.Equal(5000 + 250 + 2000, state.Balance);
+            Assert.True(game.RunUntil(() => game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default) == state.Balance));
+
+            // the level bar: what level 5 brings
+            menu.OnLevelBarClicked();
+            Assert.True(game.RunUntil(() => popups.Any(p => p.PopupType == typeof(LevelUpPreviewNotification))));
+            var preview = (LevelUpPreviewNotificationData)popups.Single(p => p.PopupType == typeof(LevelUpPreviewNotification)).Data;
+            Assert.Equal(5, preview.PreviewRewards.NewLevel);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void Settings_SavedSettingsAndANewPasswordReachTheServer()
+        {
+            using var game = Boot(s => s.UserAchievements.Clear());
+            var settings = game.Service<ISettingsManager>();
+            var popups = Popups(game);
+            var current = settings.Settings;
+            current.VisitorCapLevel = VisitorCap.Medium;
+            current.AnimationsDisabled = true;
+            current.PopupNotificationFilterLevel = NotificationFilter.Miniquests;
+            current.AllowFriendRequests = false;
+            settings.SaveSettings(current);
+            settings.ChangePassword("secret", "n3w");
+            settings.ChangeEmail("keeper@zoo.example", "n3w");
+
+            Assert.True(game.RunUntil(() => popups.Any() && game.Server.State.Email == "keeper@zoo.example" && settings.Settings.Email == "keeper@zoo.example"), string.Join("\n", game.Errors));
+            var state = game.Server.State;
+            Assert.Equal(2, (int)state.Settings["graphic_settings_visitor_cap"]);
+            Assert.True((bool)state.Settings["graphic_settings_animations_off"]);
+            Assert.Equal(1, (int)state.Settings["popup_notification_filter"]);
+            Assert.False((bool)state.Settings["invite_enabled"]);
+            Assert.Equal("n3w", state.Password);
+            Assert.Equal("ShowTextMessage", popups.Single().GetType().Name);
             Assert.Empty(game.Errors);
         }
     }
