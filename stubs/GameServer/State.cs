@@ -95,6 +95,7 @@ namespace GameServer
         public int Balance = 5000;
         public int Premium = 50;
         public bool LoggedIn;
+        public bool AccountDeleted;
         public JObject Settings;
 
         public List<Card> Cards = new List<Card>();

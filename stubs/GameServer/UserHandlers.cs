@@ -127,7 +127,13 @@ namespace GameServer
                 s.Password = P.Str(p, 1);
                 return true;
             });
-            r.Add("user", "deleteAccount", p => P.Str(p, 0) == s.Password);
+            r.Add("user", "deleteAccount", p =>
+            {
+                if (P.Str(p, 0) != s.Password) return false;
+                s.AccountDeleted = true;
+                s.LoggedIn = false;
+                return true;
+            });
             r.Add("user", "changeGraphicAnimationsDisabled", p => Set(s, "graphic_settings_animations_off", P.Bool(p, 0)));
             r.Add("user", "changeGraphicVisitorCap", p => Set(s, "graphic_settings_visitor_cap", P.Int(p, 0, 3)));
             r.Add("user", "changePopupNotificationFilter", p => Set(s, "popup_notification_filter", P.Int(p, 0)));

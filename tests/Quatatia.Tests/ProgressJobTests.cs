@@ -219,5 +219,79 @@ namespace Quatatia.Tests
             Assert.Equal("ShowTextMessage", popups.Single().GetType().Name);
             Assert.Empty(game.Errors);
         }
+
+        [Fact]
+        public void TaskRules_RemovingTrashCountsPickedAndEmptiedTrashOnlyAndTheServerRefusesAnUnmetTask()
+        {
+            using var game = Boot(s => { AddMiniTask(s, "visitorstotal:500", 20, 120); s.UserAchievements.Clear(); });
+            Assert.True(game.RunUntil(() => MiniTask(game, 12) != null));
+            var statistics = game.Service<IStatistics>();
+            var trash = game.Service<ITaskFactory>().CreateTask("removetrash:3", 0, 0);
+            var fulfilled = 0;
+            trash.OnTaskFullfilled += (sender, args) => fulfilled++;
+
+            statistics.IncrementStat("visitors", 50);
+            Assert.Equal(0, trash.CurrentProgress);
+            statistics.IncrementStat("trash_picked", 1);
+            statistics.IncrementStat("trashcans_emptied", 1);
+            Assert.Equal(2, trash.CurrentProgress);
+            Assert.Equal(0, fulfilled);
+            statistics.IncrementStat("trash_picked", 1);
+            Assert.Equal(1, fulfilled);
+
+            // the client asks for the visitors task although the server counted only 141 of 620 visitors
+            game.Service<TaskService>().EvaluateUserTask(12);
+            var task = MiniTask(game, 12);
+            Assert.True(game.RunUntil(() => task.Task.CurrentProgress == 141), string.Join("\n", game.Errors));
+            Assert.False(task.Task.IsFinished);
+            Assert.Equal(350, game.Server.State.Xp);
+            Assert.Contains(game.Server.State.UserTasks, t => (int)t["id"] == 12);
+            Assert.Empty(game.Errors);
+        }
+
+        [Theory]
+        [InlineData(580, 4)]   // 580 + 20 = 600: exactly the xp of level 4
+        [InlineData(579, 3)]   // 599: one short
+        public void LevelRule_ALevelIsReachedAtItsXpExactly(int xp, int level)
+        {
+            using var game = Boot(s => { s.Xp = xp; AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); });
+            var levelUps = new List<LevelUp>();
+            game.Bus.Subscribe<LevelUp>(levelUps.Add);
+            Assert.True(game.RunUntil(() => MiniTask(game, 12) != null));
+
+            SimTick(game);
+
+            Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == xp + 20), string.Join("\n", game.Errors));
+            Assert.Equal(level, game.Server.State.Level);
+            Assert.Equal(level, game.Service<IUserLevelProvider>().Level.Level);
+            Assert.Equal(level > 3 ? 1 : 0, levelUps.Count);
+            Assert.Equal(level > 3 ? 1 : 0, game.Server.State.Notifications.Count(n => (int)n["type"] == 131));
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void SettingsRule_AWrongPasswordIsRefusedAndTheRightOneDeletesTheAccount()
+        {
+            using var game = Boot(s => s.UserAchievements.Clear());
+            var settings = game.Service<ISettingsManager>();
+            var popups = Popups(game);
+
+            settings.ChangePassword("wrong", "n3w");
+            settings.ChangeEmail("keeper@zoo.example", "wrong");
+            settings.DeleteAccount("wrong");
+            Assert.True(game.RunUntil(() => popups.Count == 3), string.Join("\n", game.Errors));
+            Assert.All(popups, p => Assert.IsType<ShowErrorMessage>(p));
+            var state = game.Server.State;
+            Assert.Equal("secret", state.Password);
+            Assert.Equal("player@example.com", state.Email);
+            Assert.Equal("player@example.com", settings.Settings.Email);
+            Assert.False(state.AccountDeleted);
+
+            settings.DeleteAccount("secret");
+            Assert.True(game.RunUntil(() => popups.Count == 4));
+            Assert.IsType<ShowTextMessage>(popups[3]);
+            Assert.True(state.AccountDeleted);
+            Assert.Empty(game.Errors);
+        }
     }
 }
