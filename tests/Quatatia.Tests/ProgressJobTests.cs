@@ -10,6 +10,8 @@ using GalsaNia.Quatatia.Modules.Statistics.Scripts;
 using GalsaNia.Quatatia.Modules.StoryTasks;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.Messages;
+using GalsaNia.Quatatia.Modules.Tasks.Scripts;
+using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.StoryTasks.Messages;
 using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
@@ -60,11 +62,39 @@ namespace Quatatia.Tests
             return tasks == null ? null : tasks.FirstOrDefault(t => t.Id == id);
         }
 
+        /// <summary>The main scene's task bar: five slots from a prefab with the task label, its info panel and the description button.</summary>
+        private static MiniTaskBarViewModel TaskBar()
+        {
+            var prefab = new GameObject("MiniTask");
+            var slot = prefab.AddComponent<MiniTaskViewModel>();
+            slot.TaskInfo = new GameObject("Info");
+            slot.TaskInfo.transform.parent = prefab.transform;
+            slot.TaskLabel = new GameObject("Label").AddComponent<UILabel>();
+            slot.TaskLabel.transform.parent = prefab.transform;
+            var description = new GameObject("Description");
+            description.transform.parent = prefab.transform;
+            description.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            var go = new GameObject("MiniTaskBar");
+            go.SetActive(false);
+            var bar = go.AddComponent<MiniTaskBarViewModel>();
+            bar.Prefab = prefab;
+            bar.Table = new GameObject("Table").AddComponent<UIGrid>();
+            go.SetActive(true);
+            return bar;
+        }
+
+        private static MiniTaskViewModel[] Slots(MiniTaskBarViewModel bar)
+        {
+            return bar.Table.GetComponentsInChildren<MiniTaskViewModel>(true).Where(each => each.gameObject.activeSelf).ToArray();
+        }
+
         [Fact]
         public void MiniTask_CountedVisitorsFinishTheTaskGrantXpAndBringANewTask()
         {
-            using var game = Boot(s => { AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); });
-            Assert.True(game.RunUntil(() => MiniTask(game, 12) != null));
+            MiniTaskBarViewModel bar = null;
+            using var game = Boot(s => { AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); bar = TaskBar(); });
+            Assert.True(game.RunUntil(() => Slots(bar).Length == 2));
+            Assert.EndsWith(" 0/5", Slots(bar)[1].TaskLabel.text);
             var popups = Popups(game);
             var done = new List<MiniTaskDoneMessage>();
             game.Bus.Subscribe<MiniTaskDoneMessage>(done.Add);
@@ -76,11 +106,16 @@ namespace Quatatia.Tests
             Assert.Equal(370, state.Xp);
             Assert.Equal(370, game.Service<IUserLevelProvider>().Level.Xp);
             Assert.DoesNotContain(state.UserTasks, t => (int)t["id"] == 12);
-            Assert.Null(MiniTask(game, 12));
-            // the server's next task is on the bar, and the done popup shows the task
+            // the server's next task takes the finished one's place on the bar, and the done popup shows
             var fresh = state.UserTasks.Single(t => (int)t["task_id"] != 1);
-            Assert.NotNull(MiniTask(game, (int)fresh["id"]));
-            Assert.Contains(popups, p => p.PopupType.Name.Contains("Notification"));
+            Assert.Equal(new[] { 11, (int)fresh["id"] }, Slots(bar).Select(each => each.Task.Id));
+            Assert.Contains(popups, p => p.PopupType == typeof(StandardNotification));
+
+            // the lion task's description leads to the shop
+            var navigations = new List<Navigate>();
+            game.Bus.Subscribe<Navigate>(navigations.Add);
+            bar.OnTaskDescriptionClicked(Slots(bar)[0].transform.Find("Description").gameObject);
+            Assert.Contains(navigations, n => n.ScreenType.Name == "ShopWindow");
             Assert.Empty(game.Errors);
         }
 
