@@ -137,30 +137,52 @@ namespace GameServer
             int oldLevel = s.Level;
             s.Xp += amount;
             while (s.Xp >= GameState.LevelXp(s.Level + 1)) s.Level++;
-            if (s.Level > oldLevel) LevelUp(s, oldLevel);
+            var storyTasks = new JArray();
+            if (s.Level > oldLevel) storyTasks = LevelUp(s, oldLevel);
             return new JObject
             {
                 ["xp_granted"] = amount, ["xp"] = oldXp, ["level"] = oldLevel, ["new_xp"] = s.Xp, ["new_level"] = s.Level,
                 ["level_up"] = s.Level > oldLevel,
                 ["current_level_xp"] = new JObject { ["level"] = s.Level, ["xp_needed"] = GameState.LevelXp(s.Level) },
                 ["next_level_xp"] = new JObject { ["level"] = s.Level + 1, ["xp_needed"] = GameState.LevelXp(s.Level + 1) },
-                ["story_tasks"] = new JArray(),
+                ["story_tasks"] = storyTasks,
                 ["Rewards"] = new JArray(),
             };
         }
 
         /// <summary>
-        /// A level up: the money of each new level (as user.getLevelUnlockRewards shows it) and the
-        /// level-up popup (backend notification 131, params.result = LevelUpInfo).
+        /// A level up: the money of each new level (as user.getLevelUnlockRewards shows it), the
+        /// level-up popup (backend notification 131, params.result = LevelUpInfo) and the story tasks
+        /// of the new levels, given to the player (answered as granted_xp.story_tasks, each with a
+        /// "new story task" popup, backend notification 160).
         /// </summary>
-        private static void LevelUp(GameState s, int oldLevel)
+        private static JArray LevelUp(GameState s, int oldLevel)
         {
+            var storyTasks = new JArray();
+            foreach (var story in s.StoryTasks.Where(t => (int)t["level"] > oldLevel && (int)t["level"] <= s.Level))
+            {
+                var subs = new JArray();
+                foreach (var sub in s.StorySubTasks.Where(t => (int)t["story_task_id"] == (int)story["id"]))
+                {
+                    var parts = ((string)sub["task"]).Split(':');
+                    var user = new JObject
+                    {
+                        ["id"] = s.NextId(), ["user_id"] = s.UserId, ["story_sub_task_id"] = sub["id"], ["count"] = (int)SocialHandlers.Progress(s, (string)sub["task"]),
+                        ["read"] = false, ["was_fullfilled"] = false, ["sub_task_done"] = false, ["progress"] = 0, ["target"] = int.Parse(parts[parts.Length - 1]),
+                    };
+                    s.UserSubTasks.Add(user);
+                    subs.Add(user.DeepClone());
+                }
+                storyTasks.Add(new JObject { ["story_task_id"] = story["id"], ["sub_tasks"] = subs });
+                s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 160, ["params"] = new JObject { ["story_task_id"] = story["id"] } });
+            }
             int money = 0;
             for (int level = oldLevel + 1; level <= s.Level; level++) money += 500 * level;
             s.Balance += money;
             var cards = new JArray(s.Cards.Where(c => c.Level > oldLevel && c.Level <= s.Level).Select(c => new JObject { ["id"] = c.Id }));
             var result = new JObject { ["new_level"] = s.Level, ["money_granted"] = money, ["premium_granted"] = 0, ["cards"] = cards, ["rewards"] = new JArray() };
             s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 131, ["params"] = new JObject { ["result"] = result } });
+            return storyTasks;
         }
 
         public static JObject Price(int id, int price, string currency, int minLevel, string identifier = null)

@@ -202,7 +202,14 @@ namespace Quatatia.Tests
         {
             MainMenu menu = null;
             // 10 xp short of level 4; the main scene's menu (with the level bar) is there from the start
-            using var game = Boot(s => { s.Xp = 590; menu = new GameObject("MainMenu").AddComponent<MainMenu>(); });
+            // a quest for level 4: its sub task is given with the level
+            using var game = Boot(s =>
+            {
+                s.Xp = 590;
+                s.StoryTasks.Add(new JObject { ["id"] = 2, ["name"] = "story_lions", ["xp"] = 80, ["level"] = 4, ["reward"] = "", ["character"] = "advisor" });
+                s.StorySubTasks.Add(new JObject { ["id"] = 2, ["story_task_id"] = 2, ["task"] = "build:animal:101:1", ["name"] = "story_build_lion", ["progress_dependent"] = false });
+                menu = new GameObject("MainMenu").AddComponent<MainMenu>();
+            });
             var levelUps = new List<LevelUp>();
             game.Bus.Subscribe<LevelUp>(levelUps.Add);
             var popups = Popups(game);
@@ -220,6 +227,11 @@ namespace Quatatia.Tests
             Assert.Equal(2000, data.LevelRewards.Money);
             Assert.Equal(5000 + 250 + 2000, state.Balance);
             Assert.True(game.RunUntil(() => game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default) == state.Balance));
+            // the level's quest: on the server, in the advisor's list, and its popup
+            var quest = state.UserSubTasks.Single(u => (int)u["story_sub_task_id"] == 2);
+            Assert.Contains(game.Service<IStoryTaskManager>().GetUserStorySubTasks(), u => u.Id == (int)quest["id"]);
+            Assert.Contains(game.Service<IStoryTaskManager>().GetUnlockedTasks(), info => info.Task.Id == 2);
+            Assert.True(game.RunUntil(() => popups.Any(p => p.PopupType == typeof(StoryTaskReceivedNotification))));
 
             // the level bar: what level 5 brings
             menu.OnLevelBarClicked();
