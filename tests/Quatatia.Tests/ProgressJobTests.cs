@@ -4,7 +4,9 @@ using System.Linq;
 using GalsaNia.Quatatia.Modules.Achievements;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Modules.Settings.Scripts;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Statistics.Scripts;
 using GalsaNia.Quatatia.Modules.StoryTasks;
@@ -188,12 +190,16 @@ namespace Quatatia.Tests
             Assert.EndsWith(": " + statistics.GetStatValue("visitors"), window.ValueLabels[0].text);
             Assert.EndsWith(": 0", window.ValueLabels[1].text);
 
+            // new visitors come with the next simulation step; a park expansion is read back from the server
             var before = statistics.GetStatValue("visitors");
             SimTick(game);
-            Assert.True(game.RunUntil(() => statistics.GetStatValue("visitors") > before));
+            lock (game.Server.State) game.Server.State.Statistics["zoo_extensions"] = 1;
+            statistics.RefreshStat("zoo_extensions");
+            Assert.True(game.RunUntil(() => statistics.GetStatValue("visitors") > before && statistics.GetStatValue("zoo_extensions") == 1));
             go.SetActive(false);
             go.SetActive(true);
             Assert.EndsWith(": " + statistics.GetStatValue("visitors"), window.ValueLabels[0].text);
+            Assert.EndsWith(": 1", window.ValueLabels[1].text);
             Assert.Empty(game.Errors);
         }
 
@@ -241,28 +247,92 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        private static T Widget<T>(string name, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.parent = parent;
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>The main scene's popup layer holding the game settings popup, and the settings window.</summary>
+        private static (SettingsWindow, GameSettingsNotification) SettingsScene()
+        {
+            var layer = new GameObject("Popups");
+            layer.SetActive(false);
+            var manager = layer.AddComponent<PopupManager>();
+            manager.ModalOverlay = Widget<UIPanel>("Overlay");
+            var popupGo = new GameObject("GameSettings");
+            popupGo.transform.parent = layer.transform;
+            popupGo.SetActive(false);
+            var popup = popupGo.AddComponent<GameSettingsNotification>();
+            popup.Manager = manager;
+            popup.Title = Widget<UILabel>("Title", popupGo.transform);
+            popup.VisitorsNone = Widget<UIToggle>("None", popupGo.transform);
+            popup.VisitorsMedium = Widget<UIToggle>("Medium", popupGo.transform);
+            popup.VisitorsHigh = Widget<UIToggle>("High", popupGo.transform);
+            popup.Effects = Widget<UIToggle>("Effects", popupGo.transform);
+            popup.Music = Widget<UIToggle>("Music", popupGo.transform);
+            popup.BlockMiniquests = Widget<UIToggle>("Miniquests", popupGo.transform);
+            popup.BlockInvites = Widget<UIToggle>("Invites", popupGo.transform);
+            popup.ButtonContainer = Widget<GalsaNia.Scripts.Layout.LayoutGroup>("Buttons", popupGo.transform);
+            popup.ButtonPrefab = Widget<UIButton>("Button").gameObject;
+            Widget<UILabel>("Label", popup.ButtonPrefab.transform);
+            layer.SetActive(true);
+
+            var avatars = new GameObject("Avatars");
+            avatars.AddComponent<UIPanel>();
+            var pages = Widget<UICenterOnChild>("Pages", avatars.transform).gameObject;
+            new GameObject("Page").transform.parent = pages.transform;
+            pages.AddComponent<UpdatableWrapContent>();
+            var windowGo = new GameObject("SettingsWindow");
+            windowGo.SetActive(false);
+            var window = windowGo.AddComponent<SettingsWindow>();
+            window.SwipeListConfig = avatars.AddComponent<SwipeListConfig>();
+            window.SwipeListConfig.ItemsPerPage = 6;
+            window.LayoutGroup = Widget<GalsaNia.Scripts.Layout.LayoutGroup>("Layout", windowGo.transform);
+            windowGo.SetActive(true);
+            return (window, popup);
+        }
+
         [Fact]
         public void Settings_SavedSettingsAndANewPasswordReachTheServer()
         {
             using var game = Boot(s => s.UserAchievements.Clear());
+            var (window, popup) = SettingsScene();
             var settings = game.Service<ISettingsManager>();
+
+            // the game settings popup: medium visitors, no music, miniquest popups and invites blocked
+            window.OnGameSettingsClicked();
+            Assert.True(game.RunUntil(() => popup.gameObject.activeSelf && popup.ButtonContainer.transform.childCount == 2));
+            Assert.True(popup.VisitorsHigh.value);
+            popup.VisitorsHigh.value = false;
+            popup.VisitorsMedium.value = true;
+            popup.Music.value = false;
+            popup.BlockMiniquests.value = true;
+            popup.BlockInvites.value = true;
+            var save = popup.ButtonContainer.transform.GetChild(0).gameObject;
+            UIEventListener.Get(save).onClick(save);
+
             var popups = Popups(game);
-            var current = settings.Settings;
-            current.VisitorCapLevel = VisitorCap.Medium;
-            current.AnimationsDisabled = true;
-            current.PopupNotificationFilterLevel = NotificationFilter.Miniquests;
-            current.AllowFriendRequests = false;
-            settings.SaveSettings(current);
             settings.ChangePassword("secret", "n3w");
             settings.ChangeEmail("keeper@zoo.example", "n3w");
+            settings.ChangeAvatar(102);   // the settings window sends the picked avatar when it closes
 
             Assert.True(game.RunUntil(() => popups.Any() && game.Server.State.Email == "keeper@zoo.example" && settings.Settings.Email == "keeper@zoo.example"), string.Join("\n", game.Errors));
             var state = game.Server.State;
+            Assert.False(popup.gameObject.activeSelf);
             Assert.Equal(2, (int)state.Settings["graphic_settings_visitor_cap"]);
-            Assert.True((bool)state.Settings["graphic_settings_animations_off"]);
+            Assert.False((bool)state.Settings["graphic_settings_animations_off"]);
             Assert.Equal(1, (int)state.Settings["popup_notification_filter"]);
             Assert.False((bool)state.Settings["invite_enabled"]);
+            Assert.Equal(VisitorCap.Medium, settings.Settings.VisitorCapLevel);
+            Assert.Equal(0f, PlayerPrefs.GetFloat("mfzm_music"));
+            Assert.Equal(1f, PlayerPrefs.GetFloat("mfzm_sound"));
+            PlayerPrefs.DeleteKey("mfzm_music");
+            PlayerPrefs.DeleteKey("mfzm_sound");
             Assert.Equal("n3w", state.Password);
+            Assert.Equal(102, state.AvatarId);
+            Assert.Equal(102, settings.Settings.AvatarId);
             Assert.Equal("ShowTextMessage", popups.Single().GetType().Name);
             Assert.Empty(game.Errors);
         }
