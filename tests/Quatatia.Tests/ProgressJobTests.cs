@@ -30,7 +30,7 @@ namespace Quatatia.Tests
     /// <summary>Jobs 22-27: mini tasks, story tasks, achievements, statistics, level up, settings.</summary>
     public class ProgressJobTests
     {
-        /// <summary>Boots with a change to the server's seed made first (under the server's lock).</summary>
+        /// <summary>Boots with changes made first: to the server's seed (under its lock) and to the scene (its menus).</summary>
         private static Game Boot(Action<GameServer.GameState> seed = null)
         {
             var game = new Game();
@@ -52,7 +52,7 @@ namespace Quatatia.Tests
             game.Bus.Publish(new GameResumedMessage(game));
         }
 
-        private static void AddMiniTask(GameServer.GameState s, string task, int xp, float count)
+        private static void AddMiniTask(GameServer.GameState s, string task, int xp, int count)
         {
             s.MiniTasks.Add(new JObject { ["id"] = 3, ["task"] = task, ["category"] = "care", ["xp"] = xp, ["importance"] = 1, ["condition"] = "", ["name"] = "task_visitors", ["image"] = "care" });
             s.UserTasks.Add(new JObject { ["id"] = 12, ["count"] = count, ["progress"] = 0, ["task_id"] = 3 });
