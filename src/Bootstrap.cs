@@ -643,7 +643,7 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
             errorText += "\n\n" + error.Error.message;
         }
 
-        _attemptingRestart = false;
+        _attemptingRestart = true;
 
         _eventBus.Publish(new DeInitializeApplicationMessage(this));
         _eventBus.Publish(new ShowLoadingScreenMessage(string.Empty, this));

@@ -137,6 +137,7 @@ namespace GameServer
             int oldLevel = s.Level;
             s.Xp += amount;
             while (s.Xp >= GameState.LevelXp(s.Level + 1)) s.Level++;
+            if (s.Level > oldLevel) Notices.LevelUp(s, oldLevel);
             return new JObject
             {
                 ["xp_granted"] = amount, ["xp"] = oldXp, ["level"] = oldLevel, ["new_xp"] = s.Xp, ["new_level"] = s.Level,

@@ -40,6 +40,12 @@ namespace GameServer
         }
 
         public IEnumerable<string> Routes { get { return _routes.Keys; } }
+
+        /// <summary>
+        /// Whether a call (lower-cased "source.method") is answered now; a refused one gets the error
+        /// code -2 the client reads as "no longer logged in".
+        /// </summary>
+        public Func<string, bool> Allowed = name => true;
     }
 
     /// <summary>
@@ -60,6 +66,9 @@ namespace GameServer
             ModuleHandlers.Register(_router, State);
             SocialHandlers.Register(_router, State);
             PaymentHandlers.Register(_router, State);
+            // Only the calls before and of the login are answered while the player is not logged in (a
+            // session the server ended, e.g. by a login elsewhere).
+            _router.Allowed = name => State.LoggedIn || name.StartsWith("util.") || name == "user.validateversion" || name == "user.loginaction" || name == "user.validatelogin";
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
@@ -184,6 +193,12 @@ namespace GameServer
             {
                 Console.WriteLine(name + " -> unknown method (-32601)");
                 return Error(id, -32601, "Method not found: " + name);
+            }
+
+            if (!router.Allowed(name.ToLowerInvariant()))
+            {
+                Console.WriteLine(name + " -> not logged in (-2)");
+                return Error(id, -2, "No longer logged in: " + name);
             }
 
             try

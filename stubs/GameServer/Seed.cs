@@ -84,6 +84,8 @@ namespace GameServer
                 ["url_terms"] = "http://127.0.0.1/terms", ["url_imprint"] = "http://127.0.0.1/imprint", ["url_privacy"] = "http://127.0.0.1/privacy",
             };
             foreach (var c in s.Cards) { s.Loca[c.Name + "_name"] = Title(c.Name); s.Loca[c.Name + "_description"] = Title(c.Name) + " for your zoo."; }
+            // Texts of the tutorial, tips, rating popup and system log (manifest "tutorials" / "tipps").
+            foreach (var loca in new[] { "tutorial_welcome_headline", "tutorial_shop_headline", "tip_shop_title", "tip_shop_content", "tip_visitors_title", "tip_visitors_content", "label_ratingtitle", "system_notification_level_up_content" }) s.Loca[loca] = Title(loca);
 
             s.BuyOptions.Add(Option(1, "exchange", 1, "premium"));
             s.BuyOptions.Add(Option(2, "finish_building_fee", 1, "premium"));

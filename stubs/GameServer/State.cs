@@ -109,6 +109,8 @@ namespace GameServer
         public List<JObject> Notifications = new List<JObject>();
         public List<JObject> SystemLog = new List<JObject>();
         public List<JObject> Tutorials = new List<JObject>();
+        /// <summary>Account role sent by user.getAccountSettings: "user" or "admin" (an admin gets the debug panel).</summary>
+        public string Role = "user";
         public List<JObject> BuyOptions = new List<JObject>();
 
         public List<JObject> MiniTasks = new List<JObject>();

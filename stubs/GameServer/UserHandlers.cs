@@ -66,7 +66,7 @@ namespace GameServer
             });
             r.Add("user", "getAccountSettings", p =>
             {
-                var o = new JObject { ["id"] = s.UserId, ["email"] = s.Email, ["role"] = "user", ["username"] = s.UserName, ["avatar_id"] = s.AvatarId };
+                var o = new JObject { ["id"] = s.UserId, ["email"] = s.Email, ["role"] = s.Role, ["username"] = s.UserName, ["avatar_id"] = s.AvatarId };
                 foreach (var prop in s.Settings.Properties()) o[prop.Name] = prop.Value;
                 o["username_validated"] = s.UsernameValidated;
                 o["HasPaidPremium"] = false;

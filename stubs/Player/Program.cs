@@ -122,6 +122,9 @@ namespace Player
             bootstrap.SoundEffectSource = soundEffectSource;
             main.SetActive(true);
             firstPremium.SetActive(true);
+
+            // The analytics sample beside the game: a Flurry session from start to end, an event every 300 frames.
+            new GameObject("main").AddComponent<main>();
             return bootstrap;
         }
     }

@@ -40,7 +40,10 @@ namespace UnityEngine
         // Unity 4: a single handler; registering replaces the previous one (null removes it).
         public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
 
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        /// <summary>The last URL the game opened in the browser.</summary>
+        public static string LastOpenedUrl { get; private set; }
+
+        public static void OpenURL(string url) { LastOpenedUrl = url; Debug.Log("Application.OpenURL: " + url); }
         public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); }
         public static void Quit() { Debug.Log("Application.Quit"); }
 

@@ -1,0 +1,360 @@
+using System.Reflection;
+using GalsaNia.Core.Application;
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.WebServices;
+using GalsaNia.Quatatia.Modules.Error;
+using GalsaNia.Quatatia.Modules.Navigator.Messages;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Notifications.Scripts;
+using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Modules.Settings.Scripts;
+using GalsaNia.Quatatia.Modules.SystemLog;
+using GalsaNia.Quatatia.Modules.SystemLog.Scripts;
+using GalsaNia.Quatatia.Modules.Tips;
+using GalsaNia.Quatatia.Modules.Tips.Scripts;
+using GalsaNia.Quatatia.Modules.Tutorial;
+using GalsaNia.Quatatia.Modules.Tutorial.Messages;
+using GalsaNia.Quatatia.User;
+using GalsaNia.Scripts.Layout;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace Quatatia.Tests
+{
+    /// <summary>
+    /// Tutorial, backend notifications and popups, system log, tips, news, rating, info popup, error
+    /// restart and the debug panel (jobs 29-35, 37, 38).
+    /// </summary>
+    public class NotificationJobTests
+    {
+        // ---- helpers: the parts of the UI scene a job's handler reads ----
+
+        /// <summary>Gives a script every NGUI widget / layout group / GameObject field it leaves empty.</summary>
+        private static T Widgets<T>(T script) where T : Component
+        {
+            foreach (var field in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.GetValue(script) != null) continue;
+                var type = field.FieldType;
+                var child = new GameObject(field.Name);
+                child.transform.parent = script.transform;
+                if (field.Name == "ButtonPrefab") { child.AddComponent<UIButton>(); child.AddComponent<UILabel>(); }
+                if (type == typeof(LayoutGroup)) child.AddComponent<UIWidget>();
+                if (type == typeof(GameObject)) field.SetValue(script, child);
+                else if (type == typeof(Transform)) field.SetValue(script, child.transform);
+                else if (type.Name.StartsWith("UI") && typeof(Component).IsAssignableFrom(type) || type == typeof(LayoutGroup))
+                    field.SetValue(script, child.AddComponent(type));
+            }
+            return script;
+        }
+
+        /// <summary>Builds a script inactive, gives it its widgets, then activates it (Awake, OnEnable).</summary>
+        private static T Build<T>(Action<T> setup = null) where T : Component
+        {
+            return (T)Build(typeof(T), each => setup?.Invoke((T)each));
+        }
+
+        private static Component Build(Type type, Action<Component> setup)
+        {
+            var go = new GameObject(type.Name);
+            go.SetActive(false);
+            var script = Widgets(go.AddComponent(type));
+            setup(script);
+            go.SetActive(true);
+            return script;
+        }
+
+        private static Type Internal(string name) { return typeof(Bootstrap).Assembly.GetType(name, true); }
+
+        private static void Field(object script, string name, object value) { script.GetType().GetField(name).SetValue(script, value); }
+
+        private static T Field<T>(object script, string name) { return (T)script.GetType().GetField(name).GetValue(script); }
+
+        /// <summary>The UI scene's PopupManager with one (hidden) popup of each given type as its children.</summary>
+        private static PopupManager Popups(params Type[] popupTypes)
+        {
+            var root = new GameObject("PopupManager");
+            root.SetActive(false);
+            var manager = root.AddComponent<PopupManager>();
+            manager.ModalOverlay = new GameObject("ModalOverlay").AddComponent<UIPanel>();
+            foreach (var type in popupTypes)
+            {
+                var child = new GameObject(type.Name);
+                child.SetActive(false);
+                child.transform.parent = root.transform;
+                var popup = child.AddComponent(type);
+                popup.GetType().GetField("Manager").SetValue(popup, manager);
+                Widgets(popup);
+            }
+            root.SetActive(true);
+            return manager;
+        }
+
+        private static T Shown<T>(PopupManager manager) where T : Component
+        {
+            var popup = manager.GetComponentsInChildren<T>(true).FirstOrDefault();
+            return popup != null && popup.gameObject.activeSelf ? popup : null;
+        }
+
+        private static List<ShowPopupMessage> Record(Game game)
+        {
+            var shown = new List<ShowPopupMessage>();
+            game.Bus.Subscribe<ShowPopupMessage>(each => shown.Add(each));
+            return shown;
+        }
+
+        /// <summary>Xp granted on the server as any rewarded call does; the client reads the answer as the call's handler does.</summary>
+        private static void GrantXp(Game game, int amount)
+        {
+            JObject answer;
+            lock (game.Server.State) answer = GameServer.Formats.GrantXp(game.Server.State, amount);
+            game.Service<IUserLevelProvider>().GrantedXp(GalsaNia.RemoteServices.Converter.DeserializeObject<ReceivedXp>(answer.ToString()));
+        }
+
+        // ---- 29. Tutorial ----
+
+        [Fact]
+        public void Tutorial_NewPlayerRunsTheManifestTutorialAndTheServerKeepsItsProgress()
+        {
+            using var game = new Game();
+            var state = game.Server.State;
+            state.Tutorials.Add(new JObject { ["type"] = "main", ["fullfilled"] = false, ["progress"] = new JArray() });
+            game.Started();
+            var tutorials = game.Service<ITutorialManager>();
+            Assert.True(game.RunUntil(() => tutorials.TutorialsInitialized));
+            var main = tutorials.GetTutorial(TutorialType.Main);
+            Assert.Equal("welcome", main.CurrentStep.StepID);
+            Assert.True(tutorials.InTutorial);
+            Assert.True(game.RunUntil(() => { lock (state) return ((JArray)state.Tutorials[0]["progress"]).Count == 2; }), "steps not stored");
+
+            var finished = false;
+            game.Bus.Subscribe<TutorialFinishedMessage>(each => finished = true);
+            game.Bus.Publish(new PopupClosedMessage(this, typeof(InfoPopupNotification)));   // as PopupManager, closing a popup
+            Assert.Equal("open_shop", main.CurrentStep.StepID);
+            game.Bus.Publish(new WindowOpenedMessage(this, typeof(ShopWindow)));            // as Navigator, opening the shop
+
+            Assert.True(finished);
+            Assert.False(tutorials.InTutorial);
+            Assert.True(game.RunUntil(() => { lock (state) return (bool)state.Tutorials[0]["fullfilled"]; }), "tutorial not finished on the server");
+            lock (state) Assert.All((JArray)state.Tutorials[0]["progress"], step => Assert.True((bool)step["fullfilled"]));
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 30. Backend notifications and popups ----
+
+        [Fact]
+        public void Notifications_LevelUpOnTheServerPopsUpOnceAndIsSetFetched()
+        {
+            using var game = new Game().Started();
+            var shown = Record(game);
+            var popups = Popups(typeof(StandardNotification));
+            Build<MainMenu>();   // the UI scene's menu, whose level bar brings up the RewardManager (level-up popups)
+            var standard = popups.GetComponentsInChildren<StandardNotification>(true)[0];
+            Widgets(standard.DataDisplayPrefab.AddComponent<PopupDisplayViewModel>());
+
+            int level;
+            lock (game.Server.State) { GameServer.Formats.GrantXp(game.Server.State, 1000); level = game.Server.State.Level; }
+            game.Service<IBackendNotificationManager>().RefreshNotifications();   // as on each simulation tick
+            Func<IEnumerable<ShowPopupMessage>> levelUps = () => shown.Where(each => each.PopupType == typeof(LevelUpNotification)).ToList();
+            Assert.True(game.RunUntil(() => levelUps().Any()), "no popup: " + string.Join("\n", game.Errors));
+            var data = Assert.IsType<LevelUpNotificationData>(levelUps().Single().Data);
+            Assert.Equal(level, data.LevelRewards.NewLevel);
+
+            // A second poll shows nothing new; the popup's close sets the notification fetched.
+            game.Service<IBackendNotificationManager>().RefreshNotifications();
+            game.Service<IBackendNotificationManager>().SetNotificationFetched(data.Id);
+            Assert.True(game.RunUntil(() => { lock (game.Server.State) return game.Server.State.Notifications.Count == 0; }));
+            Assert.Single(levelUps());
+
+            // PopupManager shows a popup of its scene and the close publishes PopupClosedMessage.
+            Type closed = null;
+            game.Bus.Subscribe<PopupClosedMessage>(each => closed = each.PopupType);
+            game.Bus.Publish(new ShowTextMessage(this, "Saved", "Info", "success"));
+            Assert.True(game.RunUntil(() => Shown<StandardNotification>(popups) != null), "popup not shown");
+            Assert.True(popups.ModalOverlay.gameObject.activeSelf);
+            Shown<StandardNotification>(popups).Close();
+            Assert.Equal(typeof(StandardNotification), closed);
+            Assert.False(popups.ModalOverlay.gameObject.activeSelf);
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 31. System log ----
+
+        [Fact]
+        public void SystemLog_WindowListsTheServerLogPageByPage()
+        {
+            using var game = new Game().Started();
+            lock (game.Server.State) for (var i = 0; i < 3; i++) GameServer.Formats.GrantXp(game.Server.State, (int)GameServer.GameState.LevelXp(game.Server.State.Level + 1));
+
+            // SystemLogWindow is internal to the game: its inspector fields and button handler are reached by name.
+            var window = Build(Internal("GalsaNia.Quatatia.Modules.SystemLog.Scripts.SystemLogWindow"), each =>
+            {
+                Field(each, "MaxRows", 2);
+                var entry = new GameObject("Entry");
+                Widgets(entry.AddComponent<LogEntryViewModel>());
+                Field(each, "EntryPrefab", entry);
+            });
+            var pager = Field<UILabel>(window, "PagerLabel");
+            Assert.True(game.RunUntil(() => pager.text == "1/2"), "log not shown: " + pager.text);
+            var rows = Field<UITable>(window, "EntryList").GetComponentsInChildren<LogEntryViewModel>(true);
+            Assert.Equal("System Notification Level Up Content", rows[0].Message.text);
+            Assert.True(Field<UIButton>(window, "NextButton").isEnabled);
+
+            window.GetType().GetMethod("NextPage").Invoke(window, null);
+            Assert.True(game.RunUntil(() => pager.text == "2/2"));
+            Assert.False(rows[1].gameObject.activeSelf);   // the last page has one entry
+            Assert.Equal(3, game.Service<ILogManager>().TotalMessages);
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 32. Tips ----
+
+        [Fact]
+        public void Tips_WindowShowsTheManifestTips()
+        {
+            using var game = new Game().Started();
+            var window = Build<TipWindow>(each =>
+            {
+                each.Grid.AddComponent<UIGrid>();
+                each.Grid.AddComponent<UICenterOnChild>();
+                each.Prefab = new GameObject("Tip");
+                Widgets((Component)each.Prefab.AddComponent(Internal("GalsaNia.Quatatia.Modules.Tips.Scripts.TipSelectionViewModel")));
+            });
+            Assert.Equal("Tip Shop Title", window.TipTitle.text);
+            Assert.Equal("Tip Shop Content", window.TipText.text);
+            Assert.Equal(2, window.Grid.transform.childCount);               // one row per manifest tip
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 33. News popup ----
+
+        [Fact]
+        public void News_ServerNewsShowsInTheNewsPopupAndOkaySetsItFetched()
+        {
+            using var game = new Game().Started();
+            var popups = Popups(typeof(NewsPopup));
+            int id;
+            lock (game.Server.State) id = GameServer.Notices.News(game.Server.State, "Zoo fair", "Tigers are here", closable: true);
+
+            game.Service<IBackendNotificationManager>().RefreshNotifications();
+            Assert.True(game.RunUntil(() => Shown<NewsPopup>(popups) != null && Shown<NewsPopup>(popups).Background.activeSelf), "news not shown");
+            var news = Shown<NewsPopup>(popups);
+            Assert.Equal("[000000]Zoo fair[-]", news.HeadlineText.text);
+            Assert.True(news.CloseButton.activeSelf);
+
+            news.OnOkay();
+            Assert.False(news.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => { lock (game.Server.State) return !game.Server.State.Notifications.Any(n => (int)n["id"] == id); }), "news not fetched");
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 34. Rating popup ----
+
+        [Fact]
+        public void Rating_LevelSevenAsksForARatingUntilTheOptOut()
+        {
+            PlayerPrefs.DeleteKey("MFZMobile_Rating_hide");
+            using var game = new Game().Started();
+            var popups = Popups(typeof(RatingPopup));
+            var shown = Record(game);
+
+            GrantXp(game, 10);                                                        // level 3: no rating
+            Assert.DoesNotContain(shown, each => each.PopupType == typeof(RatingPopup));
+            GrantXp(game, (int)GameServer.GameState.LevelXp(7));                       // level 7 and more
+            Assert.True(game.RunUntil(() => Shown<RatingPopup>(popups) != null), "no rating popup");
+
+            var rating = Shown<RatingPopup>(popups);
+            Assert.Equal("Label Ratingtitle", rating.TitleLabel.text);
+            rating.Toggle.value = true;
+            rating.OnClose();
+            Assert.Equal(1, PlayerPrefs.GetInt("MFZMobile_Rating_hide"));
+            shown.Clear();
+            GrantXp(game, (int)GameServer.GameState.LevelXp(9));
+            Assert.DoesNotContain(shown, each => each.PopupType == typeof(RatingPopup));
+            PlayerPrefs.DeleteKey("MFZMobile_Rating_hide");
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 35. Info popup ----
+
+        [Fact]
+        public void Info_MainMenuOpensTheInfoPopupWhoseLinksOpenTheLegalPages()
+        {
+            using var game = new Game().Started();
+            var popups = Popups(typeof(InfoPopupNotification));
+            var menu = Build<MainMenu>();
+
+            menu.OnInfoClicked();
+            Assert.True(game.RunUntil(() => Shown<InfoPopupNotification>(popups) != null), "no info popup");
+            var info = Shown<InfoPopupNotification>(popups);
+            info.OnPrivacyClick();
+            Assert.Equal("http://127.0.0.1/privacy", Application.LastOpenedUrl);
+            info.OnAGBClick();
+            Assert.Equal("http://127.0.0.1/terms", Application.LastOpenedUrl);
+            info.Close();
+            Assert.False(info.gameObject.activeSelf);
+            Assert.Empty(game.Errors);
+        }
+
+        // ---- 37. Error handling and restart ----
+
+        [Fact]
+        public void ServerError_EndsInTheErrorPopupWhoseCloseRestartsTheGame()
+        {
+            using var game = new Game().Started();
+            var popups = Popups(typeof(ErrorNotification));
+            var initializer = game.Service<IInitializer>();
+
+            lock (game.Server.State) game.Server.State.LoggedIn = false;   // the server ended the session
+            game.Service<IBackendNotificationManager>().RefreshNotifications();
+            Assert.True(game.RunUntil(() => Shown<ErrorNotification>(popups) != null), "no error popup");
+            Assert.False(initializer.AllInitialized);                          // de-initialized behind the popup
+            Assert.Contains(game.Errors, each => each.StartsWith("Terminate CriticalCommunicationFault"));
+
+            Shown<ErrorNotification>(popups).OnClose();                          // restart: login and every service again
+            Assert.True(game.RunUntil(() => initializer.AllInitialized && game.Own != null && game.Own.EntityManager.GetEntities().Any()), "no restart");
+            lock (game.Server.State) Assert.True(game.Server.State.LoggedIn);
+            Assert.Null(Shown<ErrorNotification>(popups));
+        }
+
+        [Fact]
+        public void LostServer_EndsInTheConnectionErrorPopup()
+        {
+            using var game = new Game().Started();
+            var popups = Popups(typeof(ErrorNotification));
+            game.Server.Stop();
+            game.Service<ILogManager>().RetrieveNotifications(10, 0);
+            Assert.True(game.RunUntil(() => Shown<ErrorNotification>(popups) != null), "no error popup");
+            Assert.Equal("Connection Error", Shown<ErrorNotification>(popups).Title.text);
+        }
+
+        // ---- 38. Debug panel ----
+
+        [Theory]
+        [InlineData("admin", true)]
+        [InlineData("user", false)]
+        public void DebugPanel_OnlyAnAdminAccountGetsItAndItListsEveryCall(string role, bool access)
+        {
+            using var game = new Game();
+            game.Server.State.Role = role;
+            var panel = Build<DebugPanel>(each =>
+            {
+                each.DetailTable.transform.parent = new GameObject("DetailPanel").AddComponent<UIPanel>().transform;
+                each.EntryPrefab = new GameObject("Entry");
+                Widgets(each.EntryPrefab.AddComponent<DebugPanelEntry>());
+            });
+            game.Started();
+            Assert.Equal(access, Bootstrap.DebugAccess);
+            if (!access) return;
+
+            var wasActive = panel.Background.activeSelf;
+            panel.ToggleActive();                                   // the "DebugPanel" button of Bootstrap.OnGUI
+            Assert.NotEqual(wasActive, panel.Background.activeSelf);
+            game.Service<IBackendNotificationManager>().RefreshNotifications();
+            Assert.True(game.RunUntil(() => panel.DoneRequests.Values.Any(each => each.Request.Contains("\"getNotifications\""))), "call not listed");
+            Assert.NotEmpty(panel.RequestGrid.GetComponentsInChildren<DebugPanelEntry>(true));
+            Assert.Empty(game.Errors);
+        }
+    }
+}
