@@ -141,6 +141,23 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        [Fact]
+        public void Tutorial_PlayerFromLevelTenSkipsTheTutorials()
+        {
+            using var game = new Game();
+            var state = game.Server.State;
+            state.Level = 10;
+            state.Xp = GameServer.GameState.LevelXp(10);
+            state.Tutorials.Add(new JObject { ["type"] = "main", ["fullfilled"] = false, ["progress"] = new JArray() });
+            game.Started();
+            var tutorials = game.Service<ITutorialManager>();
+            Assert.True(game.RunUntil(() => tutorials.TutorialsInitialized));
+            Assert.False(tutorials.InTutorial);
+            Assert.Null(tutorials.GetTutorial(TutorialType.Main));
+            Assert.True(game.RunUntil(() => { lock (state) return (bool)state.Tutorials[0]["fullfilled"]; }), "not finished on the server");
+            Assert.Empty(game.Errors);
+        }
+
         // ---- 30. Backend notifications and popups ----
 
         [Fact]
@@ -312,6 +329,12 @@ namespace Quatatia.Tests
             Assert.False(initializer.AllInitialized);                          // de-initialized behind the popup
             Assert.Contains(game.Errors, each => each.StartsWith("Terminate CriticalCommunicationFault"));
 
+            // While the popup waits for the restart, further errors bring no second popup.
+            var shown = Record(game);
+            game.Bus.Publish(new TerminateGameMessage(this, TerminateError.UncaughtException, new WebError { message = "later" }));
+            game.RunUntil(() => false, 1);
+            Assert.Empty(shown);
+
             Shown<ErrorNotification>(popups).OnClose();                          // restart: login and every service again
             Assert.True(game.RunUntil(() => initializer.AllInitialized && game.Own != null && game.Own.EntityManager.GetEntities().Any()), "no restart");
             lock (game.Server.State) Assert.True(game.Server.State.LoggedIn);
@@ -343,6 +366,7 @@ namespace Quatatia.Tests
                 each.DetailTable.transform.parent = new GameObject("DetailPanel").AddComponent<UIPanel>().transform;
                 each.EntryPrefab = new GameObject("Entry");
                 Widgets(each.EntryPrefab.AddComponent<DebugPanelEntry>());
+                each.DetailPrefab.AddComponent<UILabel>();
             });
             game.Started();
             Assert.Equal(access, Bootstrap.DebugAccess);
@@ -353,7 +377,15 @@ namespace Quatatia.Tests
             Assert.NotEqual(wasActive, panel.Background.activeSelf);
             game.Service<IBackendNotificationManager>().RefreshNotifications();
             Assert.True(game.RunUntil(() => panel.DoneRequests.Values.Any(each => each.Request.Contains("\"getNotifications\""))), "call not listed");
-            Assert.NotEmpty(panel.RequestGrid.GetComponentsInChildren<DebugPanelEntry>(true));
+            var entry = panel.RequestGrid.GetComponentsInChildren<DebugPanelEntry>(true).Last();
+            Assert.Contains(": {", entry.RequestLabel.text);
+
+            entry.OnClick();                                        // details of the call: request and response
+            var details = string.Concat(panel.DetailTable.GetComponentsInChildren<UILabel>(true).Select(each => each.text));
+            Assert.Contains("Request: ", details);
+            Assert.Contains("Response: ", details);
+            panel.OnClear();
+            Assert.True(game.RunUntil(() => entry == null), "entry not cleared");   // destroyed at the frame's end
             Assert.Empty(game.Errors);
         }
     }
