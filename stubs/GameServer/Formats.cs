@@ -181,7 +181,8 @@ namespace GameServer
             s.Balance += money;
             var cards = new JArray(s.Cards.Where(c => c.Level > oldLevel && c.Level <= s.Level).Select(c => new JObject { ["id"] = c.Id }));
             var result = new JObject { ["new_level"] = s.Level, ["money_granted"] = money, ["premium_granted"] = 0, ["cards"] = cards, ["rewards"] = new JArray() };
-            s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 131, ["params"] = new JObject { ["result"] = result } });
+            Notices.Add(s, Notices.LevelUpType, new JObject { ["result"] = result, ["old_level"] = oldLevel });
+            Notices.Log(s, "level_up", new JObject { ["level"] = s.Level.ToString() });
             return storyTasks;
         }
 
