@@ -204,8 +204,10 @@ namespace GameServer
                 var e = s.Park.Entities.FirstOrDefault(x => x.Kind == "buildings" && x.Id == P.Int(p, 0));
                 if (e == null) return Formats.Payment(s, Invalid);
                 var option = Option(s, "finish_building_fee");
-                int hours = Math.Max(1, (int)Math.Ceiling(Formats.Remaining(e) / 3600.0));
-                int fail = Pay(s, (int)option["price"] * hours, (string)option["currency"], 1);
+                // the fee as the client shows it: the base price + finish_building_hour_cap_increase per started hour cap left
+                double hours = Math.Ceiling(Formats.Remaining(e) / 3600.0);
+                int fee = (int)option["price"] + (int)(Math.Ceiling(hours / s.Const("finish_building_hour_cap")) * s.Const("finish_building_hour_cap_increase"));
+                int fail = Pay(s, fee, (string)option["currency"], 1);
                 if (fail != None) return Formats.Payment(s, fail);
                 e.Extra.Remove("_done");
                 return Formats.Payment(s, None, "data", Formats.Entity(e));

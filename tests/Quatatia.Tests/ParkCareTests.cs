@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using GalsaNia.Quatatia.Input.ContextMenu;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Park;
@@ -81,6 +86,80 @@ namespace Quatatia.Tests
             Assert.Equal(serverBalance + parkMoney + shopMoney, state.Balance);
             Assert.Equal(coins + parkMoney + shopMoney, Coins(game));
             Assert.DoesNotContain(litter, game.Own.EntityManager.GetEntities());
+            Assert.Empty(game.Errors);
+        }
+
+        // The administration building (unique) under construction for two more hours.
+        private static void AddConstruction(GameServer.GameState s)
+        {
+            s.Park.Entities.Add(new GameServer.Entity { Id = s.NextId(), Kind = "buildings", TemplateId = 3, X = 90, Y = 60, Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f, ["_done"] = DateTime.UtcNow.AddHours(2) } });
+        }
+
+        private static GameEntity Administration(Game game) => game.Own.EntityManager.GetEntities().First(e => e.HasModule<BuildingDataProvider>() && e.GetModule<BuildingDataProvider>().BuildingType == BuildingType.ADMINISTRATION);
+
+        // Presses a context menu button of the entity (found by icon) and answers the popups it opens with their first button.
+        private static List<ShowPopupMessage> Press(Game game, GameEntity entity, string icon)
+        {
+            var popups = new List<ShowPopupMessage>();
+            using (game.Bus.Subscribe<ShowPopupMessage>(popups.Add))
+            {
+                var config = entity.GetModules<IContextMenuButtonProvider>().SelectMany(p => p.GetButtonConfig()).First(c => c.Icon == icon);
+                config.ClickDelegate(null);
+            }
+            return popups;
+        }
+
+        private static void Confirm(ShowPopupMessage popup)
+        {
+            var button = popup.Buttons.First();
+            typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, null);
+        }
+
+        // Job 10: the construction pin accelerates the building by the bonus; "finish" pays the fee and completes it,
+        // which enables the administration.
+        [Fact]
+        public void ConstructionIsAcceleratedAndFinished()
+        {
+            using var game = Boot(AddConstruction);
+            var state = game.Server.State;
+            var site = Administration(game);
+            var building = site.GetModule<BuildingDataProvider>();
+            var server = state.Park.Entities.Last(e => e.Kind == "buildings");
+            int remaining = GameServer.Formats.Remaining(server);
+            Assert.True(game.RunUntil(() => site.GetModule<PinModule>().VisiblePins.Contains("build")), "no construction pin");
+
+            site.GetModule<PinModule>().PinClicked("build");
+            Assert.InRange(building.Data.CompletionTime.GetRemainingSeconds(), remaining - 610, remaining - 590);
+            Assert.True(game.RunUntil(() => (int?)server.Extra["next_acc_delta_time"] == 600), "acceleration not sent");
+            Assert.InRange(GameServer.Formats.Remaining(server), remaining - 610, remaining - 590);
+
+            int premium = state.Premium;
+            var popups = Press(game, site, "fertigstellen_n");
+            Confirm(popups.Single());
+            Assert.True(game.RunUntil(() => !building.Data.UnderConstruction && game.Own.ParkManager.ParkData.CanAdminister), "not finished");
+            Assert.True(game.RunUntil(() => state.Xp > 350), "uniqueBuildingFinished not sent");
+
+            // fee: 1 premium + 1 per started 24 hours left
+            Assert.Equal(premium - 2, state.Premium);
+            Assert.Equal(premium - 2, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
+            Assert.Equal(0, GameServer.Formats.Remaining(server));
+            Assert.Empty(game.Errors);
+        }
+
+        // A fee the premium balance cannot cover is refused before the server is asked; the building stays a site.
+        [Fact]
+        public void FinishingWithoutEnoughPremiumIsRefused()
+        {
+            using var game = Boot(s => { AddConstruction(s); s.Premium = 1; });
+            var site = Administration(game);
+
+            var popups = Press(game, site, "fertigstellen_n");
+            game.RunUntil(() => false, 1);
+
+            Assert.Contains(popups, p => p.Data is StandardNotificationData d && d.Content == "purchase_error_balance_premium_text");
+            Assert.True(site.GetModule<BuildingDataProvider>().Data.UnderConstruction);
+            Assert.Equal(1, game.Server.State.Premium);
+            Assert.NotEqual(0, GameServer.Formats.Remaining(game.Server.State.Park.Entities.Last(e => e.Kind == "buildings")));
             Assert.Empty(game.Errors);
         }
     }

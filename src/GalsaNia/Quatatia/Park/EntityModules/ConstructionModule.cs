@@ -136,9 +136,9 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 
 			// Starts the cooldown: the pin is shown again only after AccelerationTime has passed.
 			_data.AccelerationTime = new DeltaTime(_data.AccelerationInterval);
-			// AccelerationBonus is taken as TimeSpan ticks, and the negative sign moves completion
+			// AccelerationBonus is taken as seconds, and the negative sign moves completion
 			// earlier.
-			_data.CompletionTime.Add(new TimeSpan(-1 * _data.AccelerationBonus));
+			_data.CompletionTime.Add(new TimeSpan(0, 0, -1 * _data.AccelerationBonus));
 
 			// Runs right after the completion time changes, so a build finished by this speed-up
 			// leaves the construction state at once.
