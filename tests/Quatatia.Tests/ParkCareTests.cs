@@ -12,6 +12,10 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Trash;
 using Newtonsoft.Json.Linq;
+using GalsaNia.Quatatia.Modules.Statistics;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Park.Scripts;
+using GalsaNia.Quatatia.Payment.Requests;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -160,6 +164,46 @@ namespace Quatatia.Tests
             Assert.True(site.GetModule<BuildingDataProvider>().Data.UnderConstruction);
             Assert.Equal(1, game.Server.State.Premium);
             Assert.NotEqual(0, GameServer.Formats.Remaining(game.Server.State.Park.Entities.Last(e => e.Kind == "buildings")));
+            Assert.Empty(game.Errors);
+        }
+
+        // Job 11: an expansion button's request (ParkExpansions.ExpandBuildingZone) for the first expansion pays its fee and
+        // widens the park; the next one costs more than the balance left and is refused.
+        [Fact]
+        public void ParkIsExpandedOnceTheBalanceCoversTheFee()
+        {
+            using var game = Boot();
+            var state = game.Server.State;
+            var park = game.Own.ParkManager;
+            var payment = game.Service<IPaymentManager>();
+            int width = park.ParkData.cell_width, coins = Coins(game);
+            var resized = 0;
+            game.Bus.Subscribe<ParkResizeMessage>(m => resized++);
+            Func<List<ShowPopupMessage>> expand = () =>
+            {
+                var popups = new List<ShowPopupMessage>();
+                using (game.Bus.Subscribe<ShowPopupMessage>(popups.Add))
+                {
+                    var fee = payment.GetBuyOption(ParkExpansions.EXPAND_PARK_FEE_BASEIDENTIFIER + park.ParkData.Expansions);
+                    payment.ExecuteRequest(new ExpandBuildingZoneRequest(park, game.Service<IStatistics>(), new[] { fee }, "se", payment.PaymentService));
+                }
+                return popups;
+            };
+
+            expand();
+            Assert.True(game.RunUntil(() => resized > 0), "park not resized");
+            Assert.Equal(width + 20, park.ParkData.cell_width);
+            Assert.Equal(1, park.ParkData.Expansions);
+            Assert.Equal(width + 20, state.Park.Width);
+            Assert.Equal(coins - 2000, state.Balance);
+            Assert.Equal(coins - 2000, Coins(game));
+            Assert.True(game.RunUntil(() => game.Service<IStatistics>().GetStatValue("zoo_extensions") == 1), "statistic not refreshed");
+
+            var refused = expand();
+            game.RunUntil(() => false, 0.5);
+            Assert.Contains(refused, p => p.Data is StandardNotificationData d && d.Content == "purchase_error_balance_default_text");
+            Assert.Equal(1, state.Park.Expansions);
+            Assert.Equal(coins - 2000, state.Balance);
             Assert.Empty(game.Errors);
         }
     }
