@@ -23,15 +23,20 @@ namespace GameServer
         /// A VOCard as VOCardConverter reads it: flat, scalar values only (a nested object or array
         /// would end its token loop early); the count is included when given.
         /// </summary>
+        // cards in one stack: the client divides a card's sell price ("normalized") and release xp by it
+        public const int StackSize = 1;
+
+        public static int SellPrice(Card c) { return c.Price / 2; }
+
         public static JObject Card(Card c, int? count = null)
         {
             var o = new JObject
             {
                 ["id"] = c.Id, ["name"] = c.Name, ["type"] = c.Type, ["placement_xp"] = c.PlacementXp, ["exclude_terrain_type"] = 0,
-                ["category"] = c.Category, ["rarity"] = c.Rarity, ["stack_size"] = 99, ["unique"] = c.Unique ? "1" : "0",
+                ["category"] = c.Category, ["rarity"] = c.Rarity, ["stack_size"] = StackSize, ["unique"] = c.Unique ? "1" : "0",
                 ["in_shop"] = "1", ["in_trade"] = "1", ["dimension"] = c.Dimension, ["free_space"] = c.FreeSpace,
                 ["price_id"] = 1000 + c.Id, ["currency"] = c.Currency, ["price"] = c.Price, ["level"] = c.Level,
-                ["normalized"] = c.Price / 2,
+                ["normalized"] = SellPrice(c),
             };
             if (count.HasValue)
             {

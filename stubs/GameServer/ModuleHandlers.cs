@@ -33,7 +33,8 @@ namespace GameServer
                 if (ok)
                 {
                     s.AddCards(id, -amount);
-                    s.Balance += (int)(card.Price * s.Const("sell_price_factor")) * amount;
+                    // as the client's sell popup shows it: amount * sell price * sell_price_factor / stack size
+                    s.Balance += (int)(amount * (Formats.SellPrice(card) * s.Const("sell_price_factor") / Formats.StackSize));
                 }
                 return new JObject { ["card"] = Formats.CardCount(s, id), ["success"] = ok };
             });
@@ -46,7 +47,7 @@ namespace GameServer
                 if (ok)
                 {
                     s.AddCards(id, -amount);
-                    o["granted_xp"] = Formats.GrantXp(s, (int)Math.Floor(card.Price / 2 * 0.02) * amount);
+                    o["granted_xp"] = Formats.GrantXp(s, amount * ((int)Math.Floor(Formats.SellPrice(card) * 0.02) / Formats.StackSize));
                 }
                 o["card"] = Formats.CardCount(s, id);
                 return o;

@@ -16,6 +16,10 @@ using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Scripts;
 using GalsaNia.Quatatia.Payment.Requests;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
+using GalsaNia.Quatatia.Services;
+using UnityEngine;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -204,6 +208,50 @@ namespace Quatatia.Tests
             Assert.Contains(refused, p => p.Data is StandardNotificationData d && d.Content == "purchase_error_balance_default_text");
             Assert.Equal(1, state.Park.Expansions);
             Assert.Equal(coins - 2000, state.Balance);
+            Assert.Empty(game.Errors);
+        }
+
+        // Answers CardManager.SellCard's popup with OK on a sell notification showing the given amount and option.
+        private static void SellOrRelease(Game game, ICard card, int amount, bool sell)
+        {
+            var popups = new List<ShowPopupMessage>();
+            using (game.Bus.Subscribe<ShowPopupMessage>(popups.Add)) game.Service<ICardManager>().SellCard(card);
+            var popup = new GameObject("sell").AddComponent<SellCardNotification>();
+            popup.Card = card;
+            popup.SellAmount = amount;
+            popup.SellToggle = new GameObject("toggle").AddComponent<UIToggle>();
+            popup.SellToggle.value = sell;
+            var ok = popups.Single(p => p.PopupType == typeof(SellCardNotification)).Buttons.Single();
+            ok.Notification = popup;
+            typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ok, null);
+        }
+
+        // Job 12: selling cards pays amount * sell price * sell_price_factor (per stack); releasing an animal gives xp.
+        [Fact]
+        public void CardsAreSoldForTheSellPriceAndAnimalsReleasedForXp()
+        {
+            using var game = Boot();
+            var state = game.Server.State;
+            var cards = game.Service<ICardManager>();
+            var flowers = cards.GetCard(401);
+            var lion = cards.GetCard(101);
+            int coins = Coins(game), balance = state.Balance, price = flowers.Price.SellPrice;
+            long xp = state.Xp;
+            float factor = game.Service<IGameConstants>().GetNumber("sell_price_factor");
+
+            SellOrRelease(game, flowers, 2, false);
+            SellOrRelease(game, lion, 1, false);
+            Assert.True(game.RunUntil(() => Coins(game) != coins && cards.GetCard(101).Count == 1), "not sold and released");
+
+            int earned = (int)(2 * (price * factor / flowers.stack_size));
+            Assert.Equal(25, earned);
+            Assert.Equal(balance + earned, state.Balance);
+            Assert.Equal(coins + earned, Coins(game));
+            Assert.Equal(0, state.CountOf(401));
+            Assert.Equal(0, cards.GetCard(401).Count);
+            Assert.Equal(1, state.CountOf(101));
+            Assert.Equal(xp + lion.ReleaseXp, state.Xp);
+            Assert.Equal(1, game.Service<IStatistics>().GetStatValue("releases"));
             Assert.Empty(game.Errors);
         }
     }
