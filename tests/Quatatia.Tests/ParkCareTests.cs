@@ -254,5 +254,35 @@ namespace Quatatia.Tests
             Assert.Equal(1, game.Service<IStatistics>().GetStatValue("releases"));
             Assert.Empty(game.Errors);
         }
+
+        // Job 14: a baby whose adult date has passed grows up on a simulation update: the server turns it into the adult,
+        // the client replaces the baby by an adult entity and tells the player.
+        [Fact]
+        public void BabyAnimalGrowsUp()
+        {
+            int babyId = 0;
+            using var game = Boot(s =>
+            {
+                var enclosure = s.Park.Entities.First(e => e.Kind == "enclosures");
+                var baby = new GameServer.Entity { Id = babyId = s.NextId(), Kind = "animals", TemplateId = 3, X = enclosure.X + 1, Y = enclosure.Y + 1, EnclosureId = enclosure.Id,
+                    Extra = new JObject { ["current_food"] = 80f, ["current_care"] = 80f, ["current_fun"] = 80f, ["adult_date_delta"] = 0, ["born"] = "2026-01-01 00:00:00", ["gender"] = "female", ["name"] = "Cub",
+                        ["adult_date"] = GameServer.Formats.Date(DateTime.Now.AddSeconds(2)) } };
+                s.Park.Entities.Add(baby);
+            });
+            var state = game.Server.State;
+            var popups = new List<ShowPopupMessage>();
+            game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+            Func<IEnumerable<AnimalDataProvider>> animals = () => game.Own.EntityManager.GetEntities().Select(e => e.GetModule<AnimalDataProvider>()).Where(a => a != null && a.Id == babyId);
+            Assert.True(animals().Single().IsBaby);
+
+            Assert.True(game.RunUntil(() => animals().Any(a => !a.IsBaby)), "the baby did not grow up");
+
+            var adult = animals().Single();
+            Assert.Equal(1, adult.AnimalID);
+            Assert.NotNull(adult.EnclosureEntity);
+            Assert.Equal(1, state.Park.Entities.Single(e => e.Id == babyId).TemplateId);
+            Assert.Contains(popups, p => p.Data is StandardNotificationData d && d.Title == "notification_baby_grown_title");
+            Assert.Empty(game.Errors);
+        }
     }
 }
