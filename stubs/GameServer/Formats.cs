@@ -74,13 +74,14 @@ namespace GameServer
             if (e.Kind == "animals" || e.Kind == "enclosureObjects") o["enclosure_instance_id"] = e.EnclosureId ?? 0;
             foreach (var p in e.Extra.Properties().Where(x => !x.Name.StartsWith("_"))) o[p.Name] = p.Value;
             if (e.Extra["_done"] != null) o["completion_delta_time"] = Remaining(e);
+            if (e.Kind == "npcs") o["cooldown_expires_delta"] = Remaining(e, "_cooldown");
             return o;
         }
 
-        // seconds until a building under construction is finished (0 when finished)
-        public static int Remaining(Entity e)
+        // seconds until a building under construction is finished (0 when finished), or until another time of the entity
+        public static int Remaining(Entity e, string time = "_done")
         {
-            var done = e.Extra["_done"];
+            var done = e.Extra[time];
             return done == null ? 0 : Math.Max(0, (int)Math.Ceiling(((DateTime)done - DateTime.UtcNow).TotalSeconds));
         }
 

@@ -25,7 +25,7 @@ namespace GameServer
                     ["checksum_matches"] = false, ["checksum"] = "proto-" + s.Templates.Count,
                     ["buildings"] = list("buildings"), ["attachments"] = list("attachments"), ["animals"] = list("animals"),
                     ["enclosures"] = list("enclosures"), ["enclosureObjects"] = list("enclosureObjects"),
-                    ["Npcs"] = new JArray(), ["decorations"] = list("decorations"),
+                    ["Npcs"] = list("npcs"), ["decorations"] = list("decorations"),
                 };
             });
             r.Add("park", "getCompleteParkOfUser", p =>
@@ -307,11 +307,52 @@ namespace GameServer
                 case "addNpc":
                 case "removeNpc":
                 case "useNpc":
-                    // no NPC prototypes in this stand-in: refused, the client rolls back
-                    return false;
+                    return ApplyNpc(s, action, a, result);
             }
             Console.WriteLine("  unknown batch action " + action);
             return false;
+        }
+
+        /// <summary>
+        /// NPCs: addNpc {card_id} places the card's NPC at the entrance (answers card and npc); useNpc {id} gives
+        /// its reward (xp and coins, answered as rewards.rewards [{type, value}]) and starts its cooldown;
+        /// removeNpc {id} takes it back to the library.
+        /// </summary>
+        private static bool ApplyNpc(GameState s, string action, JObject a, JObject result)
+        {
+            var park = s.Park;
+            if (action == "addNpc")
+            {
+                int cardId = (int?)a["card_id"] ?? 0;
+                var t = s.TemplateOfCard(cardId);
+                if (t == null || t.Kind != "npcs" || s.CountOf(cardId) <= 0) return false;
+                var npc = new Entity { Id = s.NextId(), Kind = "npcs", TemplateId = t.Id, X = 75, Y = 92, Extra = new JObject() };
+                park.Entities.Add(npc);
+                s.AddCards(cardId, -1);
+                result["card"] = Formats.CardCount(s, cardId);
+                result["npc"] = Formats.Entity(npc);
+                return true;
+            }
+            var e = Find(park, "npcs", (int?)a["id"]);
+            if (e == null) return false;
+            var template = s.GetTemplate("npcs", e.TemplateId);
+            if (action == "removeNpc")
+            {
+                park.Entities.Remove(e);
+                s.AddCards(template.CardId, 1);
+                result["card"] = Formats.CardCount(s, template.CardId);
+                return true;
+            }
+            result["npc"] = Formats.Entity(e);
+            if (Formats.Remaining(e, "_cooldown") > 0) return false;
+            int xp = (int)template.Extra["reward_xp"], coins = (int)template.Extra["reward_money"];
+            e.Extra["_cooldown"] = DateTime.UtcNow.AddSeconds((int)template.Extra["cooldown"]);
+            s.Balance += coins;
+            result["npc"] = Formats.Entity(e);
+            result["granted_xp"] = Formats.GrantXp(s, xp);
+            result["balance"] = Formats.BalanceChange(coins, 0);
+            result["rewards"] = new JObject { ["rewards"] = new JArray(new JObject { ["type"] = "xp", ["value"] = xp }, new JObject { ["type"] = "money", ["value"] = coins }) };
+            return true;
         }
 
         private static bool Create(GameState s, string kind, JObject a, JObject result)

@@ -37,9 +37,13 @@ namespace GameServer
             // a card part: "parts" of it redeem one card redeem_card_id
             Card(s, 802, "tiger_part", "part", 5, 1, "rare", new JObject { ["parts"] = 3, ["redeem_card_id"] = 801, ["completable"] = 1 });
 
+            // an NPC (a clown walking the paths; tapped, it rewards xp and coins, then rests for its cooldown)
+            Card(s, 901, "clown", "npc", 300, 1, "rare", null);
+
             foreach (var c in new[] { 101, 201, 301, 401, 601 }) s.Library[c] = 2;
             s.Library[102] = 1;
             s.Library[501] = 1;
+            s.Library[901] = 1;
             s.CardParts[802] = 1;
 
             // prototypes (templates)
@@ -55,6 +59,7 @@ namespace GameServer
             Tmpl(s, "buildings", 1, 501, "snack_bar", new JObject { ["build_duration"] = 60, ["income"] = "2.5", ["max_income"] = 200, ["building_type"] = "food", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 2, 502, "toilet", new JObject { ["build_duration"] = 30, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "toilet", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 3, 503, "administration", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "administration", ["allowed_enclosure_building_types"] = 0 });
+            Tmpl(s, "npcs", 1, 901, "clown", new JObject { ["reward_xp"] = 10, ["reward_money"] = 50, ["cooldown"] = 3600 });
             Tmpl(s, "attachments", 1, 601, "ground_path_sand", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 2, 602, "ground_path_brick", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 3, 202, "enc_savanna_attachment", new JObject { ["type_flags"] = 2, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "enclosure" });

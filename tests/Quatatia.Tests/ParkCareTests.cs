@@ -20,6 +20,7 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
+using GalsaNia.Quatatia.Modules.Npcs;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -282,6 +283,36 @@ namespace Quatatia.Tests
             Assert.NotNull(adult.EnclosureEntity);
             Assert.Equal(1, state.Park.Entities.Single(e => e.Id == babyId).TemplateId);
             Assert.Contains(popups, p => p.Data is StandardNotificationData d && d.Title == "notification_baby_grown_title");
+            Assert.Empty(game.Errors);
+        }
+
+        // Job 36: an NPC card is spawned into the park (addNpc); tapping its pin uses it (useNpc): the reward is paid
+        // and the cooldown starts, which greys its context button.
+        [Fact]
+        public void NpcIsSpawnedAndUsedForItsReward()
+        {
+            using var game = Boot();
+            var state = game.Server.State;
+            var cards = game.Service<ICardManager>();
+            Func<GameEntity> npc = () => game.Own.EntityManager.GetEntities().FirstOrDefault(e => e.HasModule<NpcDataProvider>());
+
+            game.Service<NpcManager>().Spawn(cards.GetCard(901));
+            Assert.True(game.RunUntil(() => npc() != null && npc().GetModule<PinModule>().VisiblePins.Contains("npcStar")), "no npc");
+            var server = state.Park.Entities.Single(e => e.Kind == "npcs");
+            Assert.Equal(server.Id, npc().GetModule<NpcDataProvider>().Data.id);
+            Assert.Equal(0, state.CountOf(901));
+            Assert.Equal(0, cards.GetCard(901).Count);
+
+            int coins = Coins(game), balance = state.Balance;
+            long xp = state.Xp;
+            npc().GetModule<PinModule>().PinClicked("npcStar");
+            Assert.True(game.RunUntil(() => Coins(game) > coins), "npc not used");
+
+            Assert.Equal(balance + 50, state.Balance);
+            Assert.Equal(coins + 50, Coins(game));
+            Assert.Equal(xp + 10, state.Xp);
+            Assert.InRange(npc().GetModule<NpcDataProvider>().Data.cooldown_expires_delta.Value, 3500, 3600);
+            Assert.False(npc().GetModule<NpcDataProvider>().GetButtonConfig().Single().Enabled);
             Assert.Empty(game.Errors);
         }
     }
