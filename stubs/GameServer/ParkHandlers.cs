@@ -203,14 +203,21 @@ namespace GameServer
                 {
                     var need = action == "handleManyAnimalCare" ? "current_care" : action == "handleManyAnimalFood" ? "current_food" : "current_fun";
                     var done = new JArray();
+                    var used = new Dictionary<int, Entity>();
                     foreach (var inst in Instances(a))
                     {
                         var e = Find(park, "animals", (int?)inst["id"]);
                         if (e == null) continue;
                         e.Extra[need] = 100f;
                         done.Add(new JObject { ["id"] = e.Id, [need] = 100f });
+                        // the enclosure object used (-1: none) spends one charge per animal
+                        var feeder = Find(park, "enclosureObjects", (int?)inst["enclosure_object_id"]);
+                        if (feeder == null || (int)feeder.Extra["charges"] <= 0) continue;
+                        feeder.Extra["charges"] = (int)feeder.Extra["charges"] - 1;
+                        used[feeder.Id] = feeder;
                     }
                     result["objects"] = new JObject { ["animals"] = done };
+                    if (used.Count > 0) result["objects"]["enclosureObjects"] = new JArray(used.Values.Select(f => new JObject { ["id"] = f.Id, ["charges"] = f.Extra["charges"] }));
                     result["granted_xp"] = Formats.GrantXp(s, 2 * done.Count);
                     return done.Count > 0;
                 }

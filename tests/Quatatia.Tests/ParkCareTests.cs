@@ -86,6 +86,9 @@ namespace Quatatia.Tests
 
             var server = state.Park.Entities;
             Assert.Equal(100f, (float)server.First(e => e.Kind == "animals").Extra["current_food"]);
+            // the feed pin used the enclosure's feeding trough: one charge spent, on the server and in the client
+            Assert.Equal(4, (int)server.First(e => e.Kind == "enclosureObjects").Extra["charges"]);
+            Assert.Equal(4, Find<EnclosureObjectDataProvider>(game).GetModule<EnclosureObjectDataProvider>().Charges);
             Assert.Equal(100f, (float)server.First(e => e.Kind == "decorations").Extra["current_water"]);
             Assert.Equal(0f, (float)server.Last(e => e.Kind == "buildings").Extra["fillage"]);
             Assert.Equal(0f, (float)server.First(e => e.Kind == "buildings").Extra["money"]);
