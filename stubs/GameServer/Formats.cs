@@ -23,15 +23,20 @@ namespace GameServer
         /// A VOCard as VOCardConverter reads it: flat, scalar values only (a nested object or array
         /// would end its token loop early); the count is included when given.
         /// </summary>
+        // cards in one stack: the client divides a card's sell price ("normalized") and release xp by it
+        public const int StackSize = 1;
+
+        public static int SellPrice(Card c) { return c.Price / 2; }
+
         public static JObject Card(Card c, int? count = null)
         {
             var o = new JObject
             {
                 ["id"] = c.Id, ["name"] = c.Name, ["type"] = c.Type, ["placement_xp"] = c.PlacementXp, ["exclude_terrain_type"] = 0,
-                ["category"] = c.Category, ["rarity"] = c.Rarity, ["stack_size"] = 99, ["unique"] = c.Unique ? "1" : "0",
+                ["category"] = c.Category, ["rarity"] = c.Rarity, ["stack_size"] = StackSize, ["unique"] = c.Unique ? "1" : "0",
                 ["in_shop"] = "1", ["in_trade"] = "1", ["dimension"] = c.Dimension, ["free_space"] = c.FreeSpace,
                 ["price_id"] = 1000 + c.Id, ["currency"] = c.Currency, ["price"] = c.Price, ["level"] = c.Level,
-                ["normalized"] = c.Price / 2,
+                ["normalized"] = SellPrice(c),
             };
             if (count.HasValue)
             {
@@ -69,13 +74,14 @@ namespace GameServer
             if (e.Kind == "animals" || e.Kind == "enclosureObjects") o["enclosure_instance_id"] = e.EnclosureId ?? 0;
             foreach (var p in e.Extra.Properties().Where(x => !x.Name.StartsWith("_"))) o[p.Name] = p.Value;
             if (e.Extra["_done"] != null) o["completion_delta_time"] = Remaining(e);
+            if (e.Kind == "npcs") o["cooldown_expires_delta"] = Remaining(e, "_cooldown");
             return o;
         }
 
-        // seconds until a building under construction is finished (0 when finished)
-        public static int Remaining(Entity e)
+        // seconds until a building under construction is finished (0 when finished), or until another time of the entity
+        public static int Remaining(Entity e, string time = "_done")
         {
-            var done = e.Extra["_done"];
+            var done = e.Extra[time];
             return done == null ? 0 : Math.Max(0, (int)Math.Ceiling(((DateTime)done - DateTime.UtcNow).TotalSeconds));
         }
 
