@@ -32,12 +32,15 @@ namespace GameServer
             Card(s, 503, "administration", "building", 3000, 5, "rare", null).Unique = true;
             Card(s, 601, "ground_path_sand", "decoration", 10, 1, "common", null).PlacementXp = 0;
             Card(s, 602, "ground_path_brick", "decoration", 20, 4, "common", null).PlacementXp = 0;
+            // the path card whose name ends in "none" clears paths (PathPlacementInputMode)
+            Card(s, 603, "ground_path_none", "decoration", 0, 1, "common", null).PlacementXp = 0;
             Card(s, 701, "employee_keeper", "employee", 5, 1, "common", new JObject { ["employee_id"] = 1 }).Currency = "premium";
             Card(s, 801, "tiger", "animal", 20, 8, "rare", null).Currency = "premium";
             // a card part: "parts" of it redeem one card redeem_card_id
             Card(s, 802, "tiger_part", "part", 5, 1, "rare", new JObject { ["parts"] = 3, ["redeem_card_id"] = 801, ["completable"] = 1 });
 
             foreach (var c in new[] { 101, 201, 301, 401, 601 }) s.Library[c] = 2;
+            s.Library[603] = 1;
             s.Library[102] = 1;
             s.Library[501] = 1;
             s.CardParts[802] = 1;
