@@ -7,6 +7,10 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Modules.Sound;
+using Galsania.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.ToolTips;
+using UnityEngine;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -36,12 +40,13 @@ namespace Quatatia.Tests
         {
             using var game = Boot();
             var input = game.Service<IInputManager>();
+            var buttons = PlacementButtons();
             var card = Card(game, 401);
             var mode = new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false, false, true);
             input.StartInputMode(mode);
             game.RunUntil(() => false, 0.2);
             input.InjectCurrentCell(Cell.GetCell(70, 70));
-            input.StopInputMode(InputModeStop.SMInputModeStopByOK);
+            buttons.ConfirmInputMode();
 
             Assert.True(game.RunUntil(() => game.Server.State.Park.Entities.Any(e => e.Kind == "decorations" && e.X == 70 && e.Y == 70) && card.Count == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(1, ServerCount(game, 401));
@@ -56,21 +61,112 @@ namespace Quatatia.Tests
         {
             using var game = Boot();
             var input = game.Service<IInputManager>();
+            var buttons = PlacementButtons();
             var paths = game.Own.PathManager;
             var sand = Card(game, 601);
 
             input.StartInputMode(new PathPlacementInputMode(sand));
             input.InjectCurrentCell(Cell.GetCell(70, 66));
-            input.StopInputMode(InputModeStop.SMInputModeStopByOK);
+            buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => sand.Count == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(1, game.Server.State.Park.Paths[(35, 33)]);
             Assert.Equal(601, paths.GetPathCardId(Cell.GetCell(71, 67)));
 
             input.StartInputMode(new PathPlacementInputMode(Card(game, 603)));
             input.InjectCurrentCell(Cell.GetCell(74, 60));
-            input.StopInputMode(InputModeStop.SMInputModeStopByOK);
+            buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => !game.Server.State.Park.Paths.ContainsKey((37, 30)), 10), string.Join("\n", game.Errors));
             Assert.Equal(0, paths.GetPathCardId(Cell.GetCell(74, 60)));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // The placement buttons as their scene has them; the input mode gets them when it starts.
+        private static PlacementButtonProvider PlacementButtons()
+        {
+            var go = new GameObject("PlacementButtons");
+            go.SetActive(false);
+            var buttons = go.AddComponent<PlacementButtonProvider>();
+            buttons.GameCam = new GameObject("GameCam").AddComponent<Camera>();
+            buttons.ConfirmButton = PlacementButton(go);
+            buttons.CancelButton = PlacementButton(go);
+            buttons.FlipButton = PlacementButton(go);
+            go.SetActive(true);
+            return buttons;
+        }
+
+        private static PlacementButton PlacementButton(GameObject parent)
+        {
+            var button = new GameObject("Button").AddComponent<PlacementButton>();
+            button.transform.parent = parent.transform;
+            button.Button = button.gameObject.AddComponent<UIButton>();
+            button.IconActive = new GameObject("Active").AddComponent<UISprite>();
+            button.IconInactive = new GameObject("Inactive").AddComponent<UISprite>();
+            return button;
+        }
+
+        // The context menu as its scene has it: remove, move and flip are the first three of its button slots.
+        private static ContextMenuBase ContextMenu()
+        {
+            var go = new GameObject("ContextMenu");
+            go.SetActive(false);
+            var menu = go.AddComponent<ContextMenuBase>();
+            menu.GameCam = new GameObject("GameCam").AddComponent<Camera>();
+            menu.Image = Image();
+            menu.AnimalImage = Image();
+            menu.Buttons = Enumerable.Range(0, 6).Select(each =>
+            {
+                var button = new GameObject("Button" + each).AddComponent<ContextMenuButton>();
+                button.Button = button.gameObject.AddComponent<UIButton>();
+                button.ToolTip = button.gameObject.AddComponent<ToolTip>();
+                button.ProgressBar = new GameObject("Progress");
+                button.ProgressBarFill = button.ProgressBar.AddComponent<UISprite>();
+                return button;
+            }).ToArray();
+            go.SetActive(true);
+            return menu;
+        }
+
+        private static CardImage Image()
+        {
+            var image = new GameObject("Image").AddComponent<CardImage>();
+            image.Container = image.gameObject.AddComponent<UIWidget>();
+            return image;
+        }
+
+        private static void Click(ContextMenuBase menu, GameEntity entity, int slot)
+        {
+            menu.Show(entity, entity.Spatial.Cell);
+            menu.Buttons[slot].Clicked();
+        }
+
+        // Job 6: move, flip and remove a flower bed from its context menu (MoveEntityInputMode, CommitEntityRemoval).
+        [Fact]
+        public void ContextMenu_MovesFlipsAndRemovesAnEntity()
+        {
+            using var game = Boot();
+            var input = game.Service<IInputManager>();
+            var buttons = PlacementButtons();
+            var menu = ContextMenu();
+            var bed = game.Own.EntityManager.GetEntities().First(each => each.HasModule<DecorationDataProvider>() && each.Spatial.Cell == Cell.GetCell(80, 70));
+            var onServer = game.Server.State.Park.Entities.First(each => each.Kind == "decorations" && each.X == 80 && each.Y == 70);
+
+            Click(menu, bed, 1);
+            input.InjectCurrentCell(Cell.GetCell(70, 70));
+            buttons.ConfirmInputMode();
+            Assert.True(game.RunUntil(() => onServer.X == 70 && bed.CurrentState == GameEntityState.Selected, 10), string.Join("\n", game.Errors));
+            Assert.Equal(Cell.GetCell(70, 70), bed.Spatial.Cell);
+
+            Click(menu, bed, 2);
+            buttons.ConfirmInputMode();
+            Assert.True(game.RunUntil(() => onServer.Flipped, 10), string.Join("\n", game.Errors));
+            Assert.True(bed.Spatial.Flipped);
+
+            var card = Card(game, 401);
+            Click(menu, bed, 0);
+            Assert.True(game.RunUntil(() => card.Count == 3, 10), string.Join("\n", game.Errors));
+            Assert.DoesNotContain(onServer, game.Server.State.Park.Entities);
+            Assert.Equal(3, ServerCount(game, 401));
+            Assert.DoesNotContain(bed, game.Own.EntityManager.GetEntities());
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
     }
