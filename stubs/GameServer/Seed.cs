@@ -41,6 +41,7 @@ namespace GameServer
 
             foreach (var c in new[] { 101, 201, 301, 401, 601 }) s.Library[c] = 2;
             s.Library[603] = 1;
+            s.Library[202] = 1;
             s.Library[102] = 1;
             s.Library[501] = 1;
             s.CardParts[802] = 1;
@@ -60,7 +61,7 @@ namespace GameServer
             Tmpl(s, "buildings", 3, 503, "administration", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "administration", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "attachments", 1, 601, "ground_path_sand", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 2, 602, "ground_path_brick", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
-            Tmpl(s, "attachments", 3, 202, "enc_savanna_attachment", new JObject { ["type_flags"] = 2, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "enclosure" });
+            Tmpl(s, "attachments", 3, 202, "enc_savanna_attachment", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "enclosure" });
 
             // own park: an enclosure with a lion and a feeder, a path from the entrance, a flower bed, a snack bar
             s.Park = new Park { Id = 1, UserId = s.UserId, Name = "Sunny Zoo", Money = 40 };

@@ -169,5 +169,27 @@ namespace Quatatia.Tests
             Assert.DoesNotContain(bed, game.Own.EntityManager.GetEntities());
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
+
+        // Job 7: an enclosure attachment card grows the enclosure by a 4x4 block (EnclosureExtensionPlacementInputMode).
+        [Fact]
+        public void ExtendingAnEnclosure_GrowsItOnTheServerAndInThePark()
+        {
+            using var game = Boot();
+            var input = game.Service<IInputManager>();
+            var buttons = PlacementButtons();
+            var card = Card(game, 202);
+            var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>() && each.Spatial.Cell == Cell.GetCell(58, 58));
+            var onServer = game.Server.State.Park.Entities.First(each => each.Kind == "enclosures" && each.X == 58);
+
+            input.StartInputMode(new EnclosureExtensionPlacementInputMode(card, true));
+            input.InjectCurrentCell(Cell.GetCell(62, 58));
+            Assert.True(buttons.ConfirmEnabled);
+            buttons.ConfirmInputMode();
+
+            Assert.True(game.RunUntil(() => card.Count == 0 && (int)onServer.Extra["attachement_count"] == 1, 10), string.Join("\n", game.Errors));
+            Assert.Equal(32, enclosure.Spatial.OccupiedCells.Count);
+            Assert.Equal(0, ServerCount(game, 202));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
     }
 }

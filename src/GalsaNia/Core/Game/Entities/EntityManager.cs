@@ -8,7 +8,8 @@ namespace GalsaNia.Core.Game.Entities
     /// <summary>
     /// The entities of one park, in the order they were added, plus its static entities (entrance,
     /// fences) kept apart. Adding and removing publish EntitiesAddedMessage / EntitiesRemovedMessage.
-    /// Ground entities are those with a GroundModule.
+    /// Ground entities are the tiles on the renderer layer "Ground" (with a GroundModule); an enclosure
+    /// carries a GroundModule for its floor but stands on the "GameObject" layer, so it is not ground.
     /// </summary>
     public class EntityManager : IEntityManager
     {
@@ -50,7 +51,7 @@ namespace GalsaNia.Core.Game.Entities
         public IEnumerable<GameEntity> GetNonGroundEntitiesAt(Cell cell, bool includeStatics = false)
         {
             var candidates = includeStatics ? _entities.Concat(_statics.Where(each => !_contained.Contains(each))) : _entities;
-            return candidates.Where(each => each.Spatial != null && each.Spatial.OccupiedCells.Contains(cell) && !each.HasModule<GroundModule>()).ToList();
+            return candidates.Where(each => each.Spatial != null && each.Spatial.OccupiedCells.Contains(cell) && !IsGround(each)).ToList();
         }
 
         /// <summary>
@@ -58,7 +59,12 @@ namespace GalsaNia.Core.Game.Entities
         /// </summary>
         public GameEntity GetGroundEntity(Cell cell)
         {
-            return _entities.FirstOrDefault(each => each.Spatial != null && each.Spatial.Cell == cell && each.HasModule<GroundModule>());
+            return _entities.FirstOrDefault(each => each.Spatial != null && each.Spatial.Cell == cell && IsGround(each));
+        }
+
+        private static bool IsGround(GameEntity entity)
+        {
+            return entity.HasModule<GroundModule>() && entity.Renderer != null && entity.Renderer.Layer == "Ground";
         }
 
         public IEnumerable<GameEntity> GetStaticEntities()

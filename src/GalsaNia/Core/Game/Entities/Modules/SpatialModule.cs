@@ -60,13 +60,14 @@ namespace GalsaNia.Core.Game.Entities.Modules
         }
 
         /// <summary>
-        /// Places the entity with a new footprint and reports it as deformed.
+        /// Places the entity with a new footprint and reports it as deformed; an entity in no manager
+        /// yet (a factory shaping a preview) is only placed, as by Init.
         /// </summary>
         public void Reset(float x, float y, CellSet localCells)
         {
             var old = OccupiedCells;
             Init(x, y, localCells);
-            foreach (var each in Listeners())
+            foreach (var each in _entity.EntityManager == null ? Enumerable.Empty<ISpatialStateListener>() : Listeners())
             {
                 each.OnDeformed(old);
             }
