@@ -25,6 +25,8 @@ namespace GameServer
             Card(s, 202, "enc_savanna_attachment", "enclosure_attachment", 200, 2, "common", null);
             Card(s, 301, "feeding_trough", "enclosure_object", 100, 1, "common", null).Dimension = "1x1";
             Card(s, 302, "drinking_trough", "enclosure_object", 100, 1, "common", null).Dimension = "1x1";
+            // fodder: dropped on an enclosure it refills an empty enclosure object (fillEnclosureObject)
+            Card(s, 303, "big_fodder", "fodder", 50, 1, "common", null).PlacementXp = 0;
             Card(s, 401, "flower_bed", "decoration", 50, 1, "common", null);
             Card(s, 402, "park_bench", "decoration", 80, 2, "common", null);
             Card(s, 501, "snack_bar", "building", 1000, 1, "common", null);
@@ -42,6 +44,7 @@ namespace GameServer
             foreach (var c in new[] { 101, 201, 301, 401, 601 }) s.Library[c] = 2;
             s.Library[603] = 1;
             s.Library[202] = 1;
+            s.Library[303] = 1;
             s.Library[102] = 1;
             s.Library[501] = 1;
             s.CardParts[802] = 1;

@@ -11,6 +11,9 @@ using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.ToolTips;
 using UnityEngine;
+using GalsaNia.Quatatia.Input.DragDrop;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Park.EntityModules;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -18,9 +21,10 @@ namespace Quatatia.Tests
     public class ParkPlacementTests
     {
         // Boots and waits for the complete park. No art is shipped, so no sound clip can load: the sound is switched off as the settings screen does.
-        private static Game Boot()
+        private static Game Boot(System.Action<GameServer.GameState> seed = null)
         {
             var game = new Game();
+            seed?.Invoke(game.Server.State);
             bool loaded = false;
             game.Bus.Subscribe<ParkMessage>(each => loaded = true);
             // the park is complete (paths, entities, enclosure contents) once ParkMessage is out
@@ -189,6 +193,58 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => card.Count == 0 && (int)onServer.Extra["attachement_count"] == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(32, enclosure.Spatial.OccupiedCells.Count);
             Assert.Equal(0, ServerCount(game, 202));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        private static GameServer.Entity Feeder(GameServer.GameState state) => state.Park.Entities.First(each => each.Kind == "enclosureObjects" && each.X == 59 && each.Y == 61);
+
+        // Job 8: an animal card placed inside an enclosure joins it; a fodder card dragged onto the enclosure refills
+        // its empty feeder (CardPlacementInputmode.SetEnclosures, DragDropManager, EnclosureContainerModule.OnDragDrop).
+        [Fact]
+        public void EnclosureContents_ALionIsPlacedInsideAndFodderDroppedOnItRefillsTheFeeder()
+        {
+            // the enclosure holds only its empty feeder: room for one lion
+            using var game = Boot(state =>
+            {
+                Feeder(state).Extra["charges"] = 0;
+                state.Park.Entities.RemoveAll(each => each.Kind == "animals");
+            });
+            var input = game.Service<IInputManager>();
+            var buttons = PlacementButtons();
+            var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>() && each.Spatial.Cell == Cell.GetCell(58, 58));
+            var encId = enclosure.GetModule<EnclosureDataProvider>().Id;
+
+            // the scene's parent of the entity objects, asked for enclosures when an animal starts on no free spot
+            new GameObject("Entities").AddComponent<GameEntityCollector>();
+            var lion = new CardPlacementInputmode(Card(game, 101), game.Service<IFactoryManager>(), false, false, true);
+            input.StartInputMode(lion);
+            game.RunUntil(() => false, 0.2);
+            input.InjectCurrentCell(Cell.GetCell(59, 59));
+            Assert.True(buttons.ConfirmEnabled);
+            buttons.ConfirmInputMode();
+            Assert.True(game.RunUntil(() => game.Server.State.Park.Entities.Any(e => e.Kind == "animals" && e.EnclosureId == encId && e.X == 59), 10), string.Join("\n", game.Errors));
+            Assert.Contains(lion.Entity, enclosure.GetModule<EnclosureContainerModule>().ContainedUnits);
+
+            var cursor = new GameObject("DragDropCursor");
+            cursor.SetActive(false);
+            var dragDrop = cursor.AddComponent<DragDropCursor>();
+            dragDrop.DragDropIcon = cursor.AddComponent<UISprite>();
+            dragDrop.UICamera = cursor.AddComponent<Camera>();
+            var cardBarObject = new GameObject("CardBar");
+            cardBarObject.SetActive(false);
+            dragDrop.CardBar = cardBarObject.AddComponent<CardBar>();
+            dragDrop.CardBar.CardScrollViewConfig = cardBarObject.AddComponent<SwipeListConfig>();
+            cursor.SetActive(true);
+
+            var fodder = Card(game, 303);
+            game.Service<DragDropManager>().DoDragDrop(fodder, DragDropMode.Charge);
+            input.InjectCurrentCell(Cell.GetCell(60, 59));
+            input.InjectUp(Cell.GetCell(60, 59));
+            Assert.Equal(0, fodder.Count);
+            var feeder = enclosure.GetModule<EnclosureContainerModule>().ContainedUnits.First(each => each.HasModule<ChargeModule>()).GetModule<ChargeModule>();
+            Assert.True(game.RunUntil(() => (int)Feeder(game.Server.State).Extra["charges"] == 10 && feeder.Charges == 10, 10), string.Join("\n", game.Errors));
+            Assert.Equal(0, fodder.Count);
+            Assert.Equal(0, ServerCount(game, 303));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
     }
