@@ -14,6 +14,9 @@ using UnityEngine;
 using GalsaNia.Quatatia.Input.DragDrop;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Park.EntityModules;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Payment;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -245,6 +248,94 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => (int)Feeder(game.Server.State).Extra["charges"] == 10 && feeder.Charges == 10, 10), string.Join("\n", game.Errors));
             Assert.Equal(0, fodder.Count);
             Assert.Equal(0, ServerCount(game, 303));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // Rule: a card cannot be placed on a cell that another entity occupies or a path blocks; the confirm
+        // button stays disabled and confirming anyway sends nothing.
+        [Fact]
+        public void Placement_OnAnOccupiedOrPathCell_IsRefused()
+        {
+            using var game = Boot();
+            var input = game.Service<IInputManager>();
+            var buttons = PlacementButtons();
+            var card = Card(game, 401);
+            var entities = game.Server.State.Park.Entities.Count;
+            input.StartInputMode(new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false, false, true));
+            game.RunUntil(() => false, 0.2);
+
+            input.InjectCurrentCell(Cell.GetCell(80, 80));   // the snack bar
+            Assert.False(buttons.ConfirmEnabled);
+            input.InjectCurrentCell(Cell.GetCell(74, 60));   // the path from the entrance
+            Assert.False(buttons.ConfirmEnabled);
+            game.RunUntil(() => false, 0.1);
+            Assert.False(buttons.ConfirmButton.isEnabled);
+            buttons.ConfirmInputMode();
+            game.RunUntil(() => false, 0.5);
+
+            Assert.Equal(entities, game.Server.State.Park.Entities.Count);
+            Assert.Equal(2, ServerCount(game, 401));
+            Assert.Equal(2, card.Count);
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // Rule: removing an enclosure gives back its card and the cards of the lion and feeder inside it.
+        [Fact]
+        public void RemovingAnEnclosure_RefundsItsCardAndTheCardsOfItsContents()
+        {
+            using var game = Boot();
+            var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>() && each.Spatial.Cell == Cell.GetCell(58, 58));
+            var contents = enclosure.GetModule<EnclosureContainerModule>().ContainedUnits.ToList();
+            Assert.Equal(2, contents.Count);
+
+            Click(ContextMenu(), enclosure, 0);
+
+            var cards = new[] { 201, 101, 301 }.Select(id => Card(game, id)).ToList();
+            Assert.True(game.RunUntil(() => cards.All(each => each.Count == 3), 10), string.Join("\n", game.Errors));
+            Assert.All(new[] { 201, 101, 301 }, id => Assert.Equal(3, ServerCount(game, id)));
+            Assert.DoesNotContain(game.Server.State.Park.Entities, each => each.Kind == "enclosures" || each.Kind == "animals" || each.Kind == "enclosureObjects");
+            Assert.DoesNotContain(game.Own.EntityManager.GetEntities(), each => each == enclosure || contents.Contains(each));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // Rule: the premium refill of an empty feeder (its context menu button, RechargeEnclosureObjectRequest) is
+        // paid only when the balance covers the fee; otherwise it is refused before any server call.
+        [Theory]
+        [InlineData(50, true)]
+        [InlineData(0, false)]
+        public void Refill_IsPaidOnlyWhenTheBalanceCoversIt(int premium, bool refilled)
+        {
+            using var game = Boot(state =>
+            {
+                Feeder(state).Extra["charges"] = 0;
+                state.Premium = premium;
+            });
+            var popups = new System.Collections.Generic.List<ShowPopupMessage>();
+            game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+            bool failed = false;
+            game.Bus.Subscribe<GalsaNia.Quatatia.Payment.Messages.PaymentFailMessage<RechargeEnclosureObjectResponse>>(each => failed = true);
+            var feeder = game.Own.EntityManager.GetEntities().First(each => each.HasModule<ChargeModule>());
+            var menu = ContextMenu();
+            menu.Show(feeder, feeder.Spatial.Cell);
+            menu.Buttons.First(each => each.Config != null && each.Config.Label == "recharge").Clicked();
+
+            Assert.True(game.RunUntil(() => popups.Any(), 10), string.Join("\n", game.Errors));
+            if (refilled)
+            {
+                // the confirmation popup's "yes"
+                var yes = popups.Last().Buttons.First();
+                typeof(NotificationButton).GetMethod("OnClickHandler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(yes, null);
+                Assert.True(game.RunUntil(() => feeder.GetModule<ChargeModule>().Charges == 10, 10), string.Join("\n", game.Errors));
+            }
+            else
+            {
+                game.RunUntil(() => false, 0.5);
+                Assert.Equal(0, feeder.GetModule<ChargeModule>().Charges);
+            }
+            Assert.Equal(!refilled, failed);
+            Assert.Equal(refilled ? 10 : 0, (int)Feeder(game.Server.State).Extra["charges"]);
+            Assert.Equal(refilled ? premium - 1 : premium, game.Server.State.Premium);
+            Assert.Equal(refilled ? premium - 1 : premium, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
     }
