@@ -25,6 +25,8 @@ namespace GameServer
             Card(s, 202, "enc_savanna_attachment", "enclosure_attachment", 200, 2, "common", null);
             Card(s, 301, "feeding_trough", "enclosure_object", 100, 1, "common", null).Dimension = "1x1";
             Card(s, 302, "drinking_trough", "enclosure_object", 100, 1, "common", null).Dimension = "1x1";
+            // fodder: dropped on an enclosure it refills an empty enclosure object (fillEnclosureObject)
+            Card(s, 303, "big_fodder", "fodder", 50, 1, "common", null).PlacementXp = 0;
             Card(s, 401, "flower_bed", "decoration", 50, 1, "common", null);
             Card(s, 402, "park_bench", "decoration", 80, 2, "common", null);
             Card(s, 501, "snack_bar", "building", 1000, 1, "common", null);
@@ -32,6 +34,8 @@ namespace GameServer
             Card(s, 503, "administration", "building", 3000, 5, "rare", null).Unique = true;
             Card(s, 601, "ground_path_sand", "decoration", 10, 1, "common", null).PlacementXp = 0;
             Card(s, 602, "ground_path_brick", "decoration", 20, 4, "common", null).PlacementXp = 0;
+            // the path card whose name ends in "none" clears paths (PathPlacementInputMode)
+            Card(s, 603, "ground_path_none", "decoration", 0, 1, "common", null).PlacementXp = 0;
             Card(s, 701, "employee_keeper", "employee", 5, 1, "common", new JObject { ["employee_id"] = 1 }).Currency = "premium";
             Card(s, 801, "tiger", "animal", 20, 8, "rare", null).Currency = "premium";
             // a card part: "parts" of it redeem one card redeem_card_id
@@ -41,6 +45,9 @@ namespace GameServer
             Card(s, 901, "clown", "npc", 300, 1, "rare", null);
 
             foreach (var c in new[] { 101, 201, 301, 401, 601 }) s.Library[c] = 2;
+            s.Library[603] = 1;
+            s.Library[202] = 1;
+            s.Library[303] = 1;
             s.Library[102] = 1;
             s.Library[501] = 1;
             s.Library[901] = 1;
@@ -62,7 +69,7 @@ namespace GameServer
             Tmpl(s, "npcs", 1, 901, "clown", new JObject { ["reward_xp"] = 10, ["reward_money"] = 50, ["cooldown"] = 3600 });
             Tmpl(s, "attachments", 1, 601, "ground_path_sand", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 2, 602, "ground_path_brick", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
-            Tmpl(s, "attachments", 3, 202, "enc_savanna_attachment", new JObject { ["type_flags"] = 2, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "enclosure" });
+            Tmpl(s, "attachments", 3, 202, "enc_savanna_attachment", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "enclosure" });
 
             // own park: an enclosure with a lion and a feeder, a path from the entrance, a flower bed, a snack bar
             s.Park = new Park { Id = 1, UserId = s.UserId, Name = "Sunny Zoo", Money = 40 };
