@@ -116,8 +116,9 @@ namespace GalsaNia.Core.Game.Entities
         }
 
         /// <summary>
-        /// Removes the entities (from the statics too) and publishes those that were held; they keep
-        /// their EntityManager until the message is handled, then lose it.
+        /// Removes the entities (from the statics too) and publishes those that were held. A removed
+        /// entity keeps its EntityManager, so removing it again (the game removes an entity at once and
+        /// again when the server confirms) does nothing.
         /// </summary>
         public void RemoveEntities(IEnumerable<GameEntity> entities)
         {
@@ -134,18 +135,11 @@ namespace GalsaNia.Core.Game.Entities
                     _entities.Remove(each);
                     removed.Add(each);
                 }
-                if (_statics.Remove(each) && !held)
-                {
-                    each.EntityManager = null;
-                }
+                _statics.Remove(each);
             }
             if (removed.Count > 0)
             {
                 Publish(new EntitiesRemovedMessage(this, removed));
-            }
-            foreach (var each in removed)
-            {
-                each.EntityManager = null;
             }
         }
 

@@ -442,10 +442,11 @@ namespace Galsania.Quatatia.Input.Scripts {
                 pausedbatches.Add(gameEntityData.StandardExecutionBatch);
             }
 
-            // The entity leaves its manager when the server confirms the removal (ExecutionBatchManager.ActionDone).
             gameEntityData.CommitEntityRemoval();
+            entity.EntityManager.RemoveEntity(entity);
 
-            // Batches resume only after the entity and everything inside it have been committed.
+            // Batches resume only after the entity and everything inside it have been committed
+            // and removed.
             if (removePausedBatches) {
                 foreach (ExecutionBatch each in pausedbatches) {
                     each.Resume();
