@@ -103,7 +103,8 @@ namespace GameServer
                 // success chance from breeding_prob (+50 with fodder)
                 float prob = (float)slot["breeding_prob"] + ((bool)slot["fodder"] ? 50f : 0f);
                 bool born = Rng.Next(100) < prob;
-                var o = new JObject { ["error"] = "", ["success"] = born, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId };
+                // no "error" key when it is settled: the client reads any error value, even "", as "not finished yet"
+                var o = new JObject { ["success"] = born, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId };
                 if (born)
                 {
                     var baby = s.Cards.First(c => c.Type == "baby");

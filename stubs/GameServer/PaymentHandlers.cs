@@ -68,8 +68,11 @@ namespace GameServer
             {
                 var card = s.GetCard(P.Int(p, 0));
                 if (card == null) return Formats.Payment(s, Invalid);
+                // the base price grows with the levels still missing, as CardManager.CalcUnlockPriceForCard shows it
                 var price = ModuleHandlers.UnlockPrice();
-                int fail = Pay(s, (int)price["price"], (string)price["currency"], 1);
+                double steps = Math.Max(Math.Ceiling((card.Level - s.Level) / s.Const("unlock_shop_card_level_cap")) * s.Const("unlock_shop_card_level_cap_linear_increase"), 1);
+                int fail = card.Level - s.Level > s.Const("unlock_shop_card_max_level_difference") ? Level
+                    : Pay(s, (int)((int)price["price"] + Math.Pow(steps, s.Const("unlock_shop_card_level_cap_exponential_increase"))), (string)price["currency"], 1);
                 if (fail != None) return Formats.Payment(s, fail);
                 s.Unlocked.Add(card.Id);
                 return Formats.Payment(s, None, "data", new JObject { ["card"] = Formats.Card(card, s.CountOf(card.Id)) });

@@ -1,0 +1,302 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Quatatia.Modules.Booster;
+using GalsaNia.Quatatia.Modules.Booster.Messages;
+using GalsaNia.Quatatia.Modules.Booster.Payment;
+using GalsaNia.Quatatia.Modules.Breeding;
+using GalsaNia.Quatatia.Modules.Breeding.Payment;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Cards.Messages;
+using GalsaNia.Quatatia.Modules.Cards.Payment;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Employees.Payment;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.Payment.Requests;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests
+{
+    /// <summary>
+    /// Shop, library, unlock, breeding, employees, boosters and the bank, through the game's own payment requests
+    /// against the stand-in server.
+    /// </summary>
+    public class ShopJobTests
+    {
+        /// <summary>Records every popup the game asks for; Click presses a button of the last one as the player would.</summary>
+        private sealed class Popups
+        {
+            public readonly List<ShowPopupMessage> Shown = new List<ShowPopupMessage>();
+            public Popups(Game game) { game.Bus.Subscribe<ShowPopupMessage>(Shown.Add); }
+            public ShowPopupMessage Last => Shown.Last();
+
+            public void Click(int button = 0)
+            {
+                var each = Last.Buttons.ElementAt(button);
+                typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(each, null);
+            }
+        }
+
+        /// <summary>
+        /// Starts the game and also waits for what arrives after the start: the player's library, the employee slots
+        /// and the park's enclosure.
+        /// </summary>
+        private static Game Boot()
+        {
+            var game = new Game().Started();
+            Assert.True(game.RunUntil(() => game.Service<ICardManager>().GetCard(101).Count > 0
+                && game.Service<IEmployeeManager>().GetEmployeeSlots().Any()
+                && game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).Any()), string.Join("\n", game.Errors));
+            return game;
+        }
+
+        private static IBalance Balance(Game game) => game.Service<IBalanceProvider>().Balance;
+
+        [Fact]
+        public void BuyingCardsForCoinsAndPremiumRaisesTheCountAndLowersTheBalance()
+        {
+            using var game = Boot();
+            var cards = game.Service<ICardManager>();
+            var payment = game.Service<IPaymentManager>();
+            var service = game.Service<CardPaymentService>();
+            var changed = new List<UserCardChangedMessage>();
+            game.Bus.Subscribe<UserCardChangedMessage>(changed.Add);
+
+            // the shop view of a card: its view model shows the count the player owns
+            var view = new GameObject("card").AddComponent<CardViewModel>();
+            view.Count = view.gameObject.AddComponent<UILabel>();
+            var zebra = cards.GetCard(102);
+            view.Card = zebra;
+            Assert.Equal(1, zebra.Count);
+
+            payment.ExecuteRequest(new BuyCardRequest(zebra, 1, service));
+            Assert.True(game.RunUntil(() => zebra.Count == 2), string.Join("\n", game.Errors));
+            view.Refresh();
+
+            var keeper = cards.GetCard(701);
+            payment.ExecuteRequest(new BuyCardRequest(keeper, 2, service));
+            Assert.True(game.RunUntil(() => keeper.Count == 2), string.Join("\n", game.Errors));
+
+            Assert.Equal(5000 - 300, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(50 - 10, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(4700, game.Server.State.Balance);
+            Assert.Equal(40, game.Server.State.Premium);
+            Assert.Equal(2, game.Server.State.CountOf(102));
+            Assert.Equal(2, game.Server.State.CountOf(701));
+            Assert.Contains(changed, each => each.ChangedCard.Id == 102 && each.NewCount == 2);
+            Assert.Equal("2x", view.Count.text);
+            Assert.Contains(cards.GetUserCards(), each => each.Id == 701);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void UnlockingALevelLockedCardMakesItBuyable()
+        {
+            using var game = Boot();
+            var cards = game.Service<ICardManager>();
+            var popups = new Popups(game);
+            var tiger = cards.GetCard(801);
+            var view = new GameObject("card").AddComponent<CardViewModel>();
+            view.Card = tiger;
+            Assert.True(view.Locked);
+            Assert.True(view.MayUnlock);
+
+            var price = cards.CalcUnlockPriceForCard(tiger);
+            game.Service<IPaymentManager>().ExecuteRequest(new UnlockCardRequest(tiger, price, game.Service<CardPaymentService>()));
+            popups.Click();
+            Assert.True(game.RunUntil(() => tiger.ManuallyUnlocked), string.Join("\n", game.Errors));
+            view.Card = tiger;
+
+            Assert.False(view.Locked);
+            Assert.Contains(801, game.Server.State.Unlocked);
+            Assert.Equal(50 - price.Price, game.Server.State.Premium);
+            Assert.Equal(50 - price.Price, Balance(game).GetBalance(Currency.Premium));
+            Assert.Empty(game.Errors);
+        }
+            [Fact]
+        public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
+        {
+            using var game = Boot();
+            // the lion breeds at once and, with fodder, surely
+            var lionTemplate = game.Server.State.GetTemplate("animals", 1).Extra;
+            lionTemplate["breeding_duration"] = 0;
+            lionTemplate["breeding_prob"] = 50;
+            var popups = new Popups(game);
+            var breeding = game.Service<IBreedingManager>();
+            var service = game.Service<BreedingPaymentService>();
+            var payment = game.Service<IPaymentManager>();
+            var cards = game.Service<ICardManager>();
+            var finished = new List<BreedingFinishedMessage>();
+            game.Bus.Subscribe<BreedingFinishedMessage>(finished.Add);
+            var slot = breeding.GetBreedingSlots().First(each => each.Id == 1);
+            var enclosure = game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).First();
+            var lion = cards.GetCard(101);
+            var baby = cards.GetCard(103);
+            // what BreedingWindow.OnBreedClicked, OnFodderClicked and OnUpgradeClicked send
+            payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => slot.Breeding != null), string.Join("\n", game.Errors));
+            Assert.Equal(enclosure.GetModule<EnclosureDataProvider>().Id, game.Server.State.BreedingSlots[0]["enclosure_instance_id"].Value<int>());
+            payment.ExecuteRequest(new BuyBreedingFodderRequest(slot.Breeding, lion.GetCardInfo<BreedingCardInfo>().BreedingFodderPrice, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => slot.Breeding == null || slot.Breeding.Fodder), string.Join("\n", game.Errors));
+            var locked = breeding.GetBreedingSlots().First(each => each.Locked);
+            payment.ExecuteRequest(new BuyBreedingSlotRequest(locked, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => !locked.Locked && finished.Count == 1), string.Join("\n", game.Errors));
+
+            Assert.Equal(1, baby.Count);
+            Assert.Equal(1, game.Server.State.CountOf(103));
+            Assert.Null(slot.Breeding);
+            Assert.False((bool)game.Server.State.BreedingSlots[1]["locked"]);
+            Assert.Equal(5000 - 200, game.Server.State.Balance);
+            Assert.Equal(50 - 2 - 10, game.Server.State.Premium);
+            Assert.Equal(50 - 2 - 10, Balance(game).GetBalance(Currency.Premium));
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void UnlockingAnEmployeeSlotAndHiringAKeeper()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var employees = game.Service<IEmployeeManager>();
+            var service = game.Service<EmployeePaymentService>();
+            var payment = game.Service<IPaymentManager>();
+            var changed = 0;
+            game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Employees.Messages.EmployeeSlotChanged>(each => changed++);
+            var locked = employees.GetEmployeeSlots().First(each => each.Locked);
+            var free = employees.GetEmployeeSlots().First(each => !each.Locked);
+            var keeper = employees.GetEmployees().First(each => each.Id == 1);
+
+            // what EmployeeWindow.OnEmployeeSlotSelected (locked slot) and OnOkClicked (free slot) send
+            payment.ExecuteRequest(new BuyEmployeeSlotRequest(locked, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => !locked.Locked), string.Join("\n", game.Errors));
+            payment.ExecuteRequest(new BuyEmployeeRequest(free, keeper, service, game.Service<ICardManager>()));
+            popups.Click();
+            Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
+
+            Assert.Same(keeper, free.Employee);
+            Assert.Equal(2, changed);
+            Assert.False((bool)game.Server.State.EmployeeSlots[1]["locked"]);
+            Assert.Equal(1, game.Server.State.EmployeeSlots[0]["employee_id"].Value<int>());
+            Assert.Equal(5000 - 300, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(50 - 5, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(45, game.Server.State.Premium);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void BuyingOpeningRevealingAndRedeemingABooster()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var boosters = game.Service<IBoosterManager>();
+            IEnumerable<VOBoosterPrice> prices = null;
+            IBoosterGameData open = null;
+            int count = -1;
+            var revealed = new List<CardRevealedMessage>();
+            BoosterClosedMessage closed = null;
+            game.Bus.Subscribe<BoostersReceivedMessage>(each => prices = each.Prices);
+            game.Bus.Subscribe<BoosterOpenedMessage>(each => open = each.BoosterGameData);
+            game.Bus.Subscribe<BoosterCountChangedMessage>(each => count = each.NewCount);
+            game.Bus.Subscribe<CardRevealedMessage>(revealed.Add);
+            game.Bus.Subscribe<BoosterClosedMessage>(each => closed = each);
+
+            // the BoosterWindow: the list with prices, SilverClicked buys, the booster opens, a card and then the rest are revealed, redeem
+            boosters.CheckForOpenBooster();
+            Assert.True(game.RunUntil(() => prices != null), string.Join("\n", game.Errors));
+            var silver = prices.First(each => each.Quality == BoosterQuality.Silver);
+            game.Service<IPaymentManager>().ExecuteRequest(new BuyBoosterRequest(silver, game.Service<BoosterPaymentService>(), "b_silver_n"));
+            popups.Click();
+            Assert.True(game.RunUntil(() => count == 2), string.Join("\n", game.Errors));
+            boosters.OpenBooster((int)BoosterQuality.Silver);
+            Assert.True(game.RunUntil(() => open != null), string.Join("\n", game.Errors));
+            boosters.RevealCard(0);
+            Assert.True(game.RunUntil(() => revealed.Count == 1), string.Join("\n", game.Errors));
+            boosters.RevealRandomCards(open.BoosterId);
+            Assert.True(game.RunUntil(() => revealed.Count == 4), string.Join("\n", game.Errors));
+            boosters.RedeemCards(open.BoosterId);
+            Assert.True(game.RunUntil(() => closed != null), string.Join("\n", game.Errors));
+
+            Assert.Equal(0, open.RevealsLeft);
+            Assert.Equal(1, open.CardsLeft);
+            Assert.Equal(4, closed.Cards.Count);
+            Assert.All(closed.Cards, each => Assert.Equal(game.Server.State.CountOf(each.Id), each.Count));
+            Assert.Null(game.Server.State.OpenBooster);
+            Assert.Equal(45, game.Server.State.Premium);
+            Assert.Equal(45, Balance(game).GetBalance(Currency.Premium));
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void BankExchangesPremiumForCoinsButAnUnpaidRealMoneyPurchaseGrantsNothing()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var payment = game.Service<IPaymentManager>();
+
+            // BankWindow.Exchange with 3 premium chosen
+            payment.ExecuteRequest(new ExchangeMoneyRequest(payment.GetBuyOption("exchange"), 3, payment.PaymentService, 100));
+            popups.Click();
+            Assert.True(game.RunUntil(() => Balance(game).GetBalance(Currency.Premium) == 47), string.Join("\n", game.Errors));
+            Assert.Equal(5300, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(5300, game.Server.State.Balance);
+            Assert.Equal(47, game.Server.State.Premium);
+
+            // PaymentItem.OnPurchase: the store answers unpaid, so nothing goes to the payment server
+            PaymentController.Instance.Purchase("premium_100");
+            game.RunUntil(() => false, 1);
+            Assert.Equal(47, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(47, game.Server.State.Premium);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void TheServerRefusesTooLowALevelTooLittleBalanceAndAFullSlot()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var payment = game.Service<IPaymentManager>();
+            var cards = game.Service<ICardManager>();
+            var failures = new List<PaymentFailure>();
+            game.Bus.Subscribe<PaymentFailMessage<BuyCardResponse>>(each => failures.Add(((BuyCardRequest)each.Sender).Response.ErrorReason));
+            game.Bus.Subscribe<PaymentFailMessage<StartBreedingResponse>>(each => failures.Add(((StartBreedingRequest)each.Sender).Response.ErrorReason));
+
+            // a second breeding into the slot that is breeding already
+            var breeding = game.Service<IBreedingManager>();
+            var slot = breeding.GetBreedingSlots().First(each => !each.Locked);
+            var enclosure = game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).First();
+            var lion = cards.GetCard(101);
+            for (int i = 0; i < 2; i++)
+            {
+                payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, game.Service<BreedingPaymentService>()));
+                popups.Click();
+            }
+            Assert.True(game.RunUntil(() => failures.Count == 1), string.Join("\n", game.Errors));
+
+            // the tiger needs level 8 (the player has 3)
+            payment.ExecuteRequest(new BuyCardRequest(cards.GetCard(801), 1, game.Service<CardPaymentService>()));
+            Assert.True(game.RunUntil(() => failures.Count == 2), string.Join("\n", game.Errors));
+            // coins spent elsewhere: the client still shows enough, the server has 100
+            game.Server.State.Balance = 100;
+            payment.ExecuteRequest(new BuyCardRequest(cards.GetCard(102), 1, game.Service<CardPaymentService>()));
+            Assert.True(game.RunUntil(() => failures.Count == 3), string.Join("\n", game.Errors));
+            Assert.Equal(100, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(new[] { PaymentFailure.Invalid, PaymentFailure.Level, PaymentFailure.Balance }, failures);
+            Assert.Equal(0, game.Server.State.CountOf(801));
+            Assert.Equal(1, game.Server.State.CountOf(102));
+            Assert.Equal(100, game.Server.State.Balance);
+            Assert.NotNull(slot.Breeding);
+            Assert.Empty(game.Errors);
+        }
+    }
+}
