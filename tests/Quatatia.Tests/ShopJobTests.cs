@@ -14,6 +14,7 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Payment;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment.Messages;
@@ -80,7 +81,10 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => zebra.Count == 2), string.Join("\n", game.Errors));
             view.Refresh();
 
+            // the library lists what the player owns (ShopWindow.RefreshUserCards); the keeper is not there yet
             var keeper = cards.GetCard(701);
+            Assert.False(new ShopCard(keeper).IsCollected);
+            Assert.DoesNotContain(keeper, cards.GetUserCards().Where(each => each.Count != 0));
             payment.ExecuteRequest(new BuyCardRequest(keeper, 2, service));
             Assert.True(game.RunUntil(() => keeper.Count == 2), string.Join("\n", game.Errors));
 
@@ -92,7 +96,8 @@ namespace Quatatia.Tests
             Assert.Equal(2, game.Server.State.CountOf(701));
             Assert.Contains(changed, each => each.ChangedCard.Id == 102 && each.NewCount == 2);
             Assert.Equal("2x", view.Count.text);
-            Assert.Contains(cards.GetUserCards(), each => each.Id == 701);
+            Assert.Contains(keeper, cards.GetUserCards().Where(each => each.Count != 0));
+            Assert.True(new ShopCard(keeper).IsCollected);
             Assert.Empty(game.Errors);
         }
 
@@ -244,8 +249,20 @@ namespace Quatatia.Tests
             var popups = new Popups(game);
             var payment = game.Service<IPaymentManager>();
 
-            // BankWindow.Exchange with 3 premium chosen
-            payment.ExecuteRequest(new ExchangeMoneyRequest(payment.GetBuyOption("exchange"), 3, payment.PaymentService, 100));
+            // the BankWindow with its widgets: the player picks 3 premium and exchanges them
+            var window = new GameObject("bank");
+            window.SetActive(false);
+            var bank = window.AddComponent<BankWindow>();
+            bank.ExchangeLabel = window.AddComponent<UILabel>();
+            bank.ExchangeButton = window.AddComponent<UIButton>();
+            bank.IncreaseButton = window.AddComponent<UIButton>();
+            bank.DecreaseButton = window.AddComponent<UIButton>();
+            bank.Input = window.AddComponent<UIInput>();
+            window.SetActive(true);
+            for (int i = 0; i < 3; i++) bank.IncreaseMoney();
+            bank.CalcMoney();
+            Assert.Equal("300", bank.ExchangeLabel.text);
+            bank.Exchange();
             popups.Click();
             Assert.True(game.RunUntil(() => Balance(game).GetBalance(Currency.Premium) == 47), string.Join("\n", game.Errors));
             Assert.Equal(5300, Balance(game).GetBalance(Currency.Default));
@@ -253,8 +270,11 @@ namespace Quatatia.Tests
             Assert.Equal(47, game.Server.State.Premium);
 
             // PaymentItem.OnPurchase: the store answers unpaid, so nothing goes to the payment server
-            PaymentController.Instance.Purchase("premium_100");
+            var succeeded = 0;
+            game.Bus.Subscribe<PremiumPaymentSucceededMessage>(each => succeeded++);
+            PaymentController.Instance.Purchase(PaymentController.Instance.PaymentConfig.Keys.First());
             game.RunUntil(() => false, 1);
+            Assert.Equal(0, succeeded);
             Assert.Equal(47, Balance(game).GetBalance(Currency.Premium));
             Assert.Equal(47, game.Server.State.Premium);
             Assert.Empty(game.Errors);
