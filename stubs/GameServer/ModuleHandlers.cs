@@ -112,6 +112,12 @@ namespace GameServer
                     o["granted_card"] = Formats.CardCount(s, baby.Id);
                     o["granted_xp"] = Formats.GrantXp(s, 30);
                 }
+                // the backend notification 150 (BreedingManager's popup: outcome, card, xp)
+                s.Notifications.Add(new JObject
+                {
+                    ["id"] = s.NextId(), ["type"] = 150,
+                    ["params"] = new JObject { ["success"] = born, ["breeding_card"] = born ? (int)o["granted_card"]["id"] : (int)slot["card_id"], ["granted_xp"] = born ? 30 : 0 },
+                });
                 foreach (var key in new[] { "breeding_id", "enclosure_instance_id", "fodder", "finished", "breeding_prob", "completion_delta_time", "card_id", "_completes" }) slot.Remove(key);
                 slot["breeding_id"] = null;
                 o["slot"] = Slot(slot);

@@ -157,6 +157,7 @@ namespace Quatatia.Tests
             popups.Click();
             Assert.True(game.RunUntil(() => !locked.Locked && finished.Count == 1), string.Join("\n", game.Errors));
 
+            Assert.True(game.RunUntil(() => popups.Shown.Any(each => each.Data is BackendNotificationData data && data.Card == baby)), "no breeding popup");
             Assert.Equal(1, baby.Count);
             Assert.Equal(1, game.Server.State.CountOf(103));
             Assert.Null(slot.Breeding);
@@ -177,6 +178,8 @@ namespace Quatatia.Tests
             var payment = game.Service<IPaymentManager>();
             var changed = 0;
             game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Employees.Messages.EmployeeSlotChanged>(each => changed++);
+            GameEntity worker = null;
+            game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Effects.Messages.ShowEffectMessage>(each => worker = each.Employee ?? worker);
             var locked = employees.GetEmployeeSlots().First(each => each.Locked);
             var free = employees.GetEmployeeSlots().First(each => !each.Locked);
             var keeper = employees.GetEmployees().First(each => each.Id == 1);
@@ -190,6 +193,9 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
 
             Assert.Same(keeper, free.Employee);
+            // the keeper walks in the park
+            Assert.NotNull(worker);
+            Assert.Contains(worker, game.Own.EntityManager.GetEntities());
             Assert.Equal(2, changed);
             Assert.False((bool)game.Server.State.EmployeeSlots[1]["locked"]);
             Assert.Equal(1, game.Server.State.EmployeeSlots[0]["employee_id"].Value<int>());
@@ -215,6 +221,8 @@ namespace Quatatia.Tests
             game.Bus.Subscribe<BoosterCountChangedMessage>(each => count = each.NewCount);
             game.Bus.Subscribe<CardRevealedMessage>(revealed.Add);
             game.Bus.Subscribe<BoosterClosedMessage>(each => closed = each);
+            VOBooster bought = null;
+            game.Bus.Subscribe<PaymentSuccessMessage<BuyBoosterResponse>>(each => bought = each.Response.Data.Booster);
 
             // the BoosterWindow: the list with prices, SilverClicked buys, the booster opens, a card and then the rest are revealed, redeem
             boosters.CheckForOpenBooster();
@@ -232,6 +240,8 @@ namespace Quatatia.Tests
             boosters.RedeemCards(open.BoosterId);
             Assert.True(game.RunUntil(() => closed != null), string.Join("\n", game.Errors));
 
+            Assert.Equal(BoosterQuality.Silver, bought.Quality);
+            Assert.Equal(1, bought.Count);
             Assert.Equal(0, open.RevealsLeft);
             Assert.Equal(1, open.CardsLeft);
             Assert.Equal(4, closed.Cards.Count);
