@@ -123,6 +123,12 @@ namespace Quatatia.Tests
             Assert.Contains(801, game.Server.State.Unlocked);
             Assert.Equal(50 - price.Price, game.Server.State.Premium);
             Assert.Equal(50 - price.Price, Balance(game).GetBalance(Currency.Premium));
+
+            // the server now sells it below its level too
+            game.Service<IPaymentManager>().ExecuteRequest(new BuyCardRequest(tiger, 1, game.Service<CardPaymentService>()));
+            Assert.True(game.RunUntil(() => tiger.Count == 1), string.Join("\n", game.Errors));
+            Assert.Equal(1, game.Server.State.CountOf(801));
+            Assert.Equal(50 - price.Price - 20, game.Server.State.Premium);
             Assert.Empty(game.Errors);
         }
             [Fact]
