@@ -10,6 +10,7 @@ using GalsaNia.Quatatia.Modules.Breeding.Payment;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Cards.Payment;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Payment;
 using GalsaNia.Quatatia.Modules.Notifications;
@@ -38,9 +39,10 @@ namespace Quatatia.Tests
             public Popups(Game game) { game.Bus.Subscribe<ShowPopupMessage>(Shown.Add); }
             public ShowPopupMessage Last => Shown.Last();
 
-            public void Click(int button = 0)
+            public void Click(int button = 0, INotification notification = null)
             {
                 var each = Last.Buttons.ElementAt(button);
+                each.Notification = notification;
                 typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(each, null);
             }
         }
@@ -60,45 +62,99 @@ namespace Quatatia.Tests
 
         private static IBalance Balance(Game game) => game.Service<IBalanceProvider>().Balance;
 
+        private static T Widget<T>(GameObject window, string name) where T : Component
+        {
+            var each = new GameObject(name);
+            each.transform.parent = window.transform;
+            return each.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The ShopWindow with the widgets it reads (its scene is not written); the card list has no pages to draw into,
+        /// so the window selects the first card of a list itself.
+        /// </summary>
+        private static ShopWindow OpenShop()
+        {
+            var window = new GameObject("shop");
+            window.SetActive(false);
+            var shop = window.AddComponent<ShopWindow>();
+            window.AddComponent<GalsaNia.Quatatia.Modules.Tutorial.Scripts.TutorialProvider>();
+            shop.ButtonBuy = Widget<UIButton>(window, "buy");
+            shop.ButtonPlace = Widget<UIButton>(window, "place");
+            shop.ButtonSell = Widget<UIButton>(window, "sell");
+            shop.ButtonUnlock = Widget<UIButton>(window, "unlock");
+            shop.CardBoughtAnimation = Widget<UIPlayAnimation>(window, "bought");
+            shop.CardSelection = Widget<CardViewModel>(window, "selection").gameObject;
+            shop.DotPager = Widget<GalsaNia.Quatatia.Helper.SwipeListPager>(window, "dots");
+            shop.TextPager = Widget<GalsaNia.Quatatia.Helper.SwipeListPager>(window, "text");
+            shop.PreselectableTabs = Widget<UIWidget>(window, "tabs");
+            shop.ProgressBar = Widget<GalsaNia.Scripts.ViewModels.ProgressBarWithText>(window, "progress");
+            shop.ProgressBar.Bar = Widget<UIProgressBar>(window, "bar");
+            shop.ProgressBar.ProgressText = Widget<UILabel>(window, "progress text");
+            shop.ProgressBar.Foreground = new GameObject("foreground");
+            shop.LibraryFilters = Widget<GalsaNia.Quatatia.Modules.Cards.Scripts.CardFilterList>(window, "filters");
+            shop.LibraryFilters.FilterOptions = new UIToggle[0];
+            var list = new GameObject("list");
+            list.SetActive(false);
+            shop.SwipeListConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
+            shop.SwipeListConfig.ItemsPerPage = 6;
+            window.SetActive(true);
+            return shop;
+        }
+
         [Fact]
-        public void BuyingCardsForCoinsAndPremiumRaisesTheCountAndLowersTheBalance()
+        public void BrowsingTheShopAndLibraryAndBuyingForCoinsAndPremium()
         {
             using var game = Boot();
             var cards = game.Service<ICardManager>();
-            var payment = game.Service<IPaymentManager>();
-            var service = game.Service<CardPaymentService>();
-            var changed = new List<UserCardChangedMessage>();
-            game.Bus.Subscribe<UserCardChangedMessage>(changed.Add);
-
-            // the shop view of a card: its view model shows the count the player owns
-            var view = new GameObject("card").AddComponent<CardViewModel>();
-            view.Count = view.gameObject.AddComponent<UILabel>();
-            var zebra = cards.GetCard(102);
-            view.Card = zebra;
-            Assert.Equal(1, zebra.Count);
-
-            payment.ExecuteRequest(new BuyCardRequest(zebra, 1, service));
-            Assert.True(game.RunUntil(() => zebra.Count == 2), string.Join("\n", game.Errors));
-            view.Refresh();
-
-            // the library lists what the player owns (ShopWindow.RefreshUserCards); the keeper is not there yet
+            var popups = new Popups(game);
+            var lion = cards.GetCard(101);
             var keeper = cards.GetCard(701);
-            Assert.False(new ShopCard(keeper).IsCollected);
-            Assert.DoesNotContain(keeper, cards.GetUserCards().Where(each => each.Count != 0));
-            payment.ExecuteRequest(new BuyCardRequest(keeper, 2, service));
+
+            // the shop opens on the animals: lion, zebra, tiger; two of them collected
+            var shop = OpenShop();
+            var selection = shop.CardSelection.GetComponent<CardViewModel>();
+            Assert.True(game.RunUntil(() => selection.Card != null), string.Join("\n", game.Errors));
+            Assert.Same(lion, selection.Card);
+            Assert.Equal("2/3", shop.ProgressBar.ProgressText.text);
+            Assert.True(shop.ButtonBuy.isEnabled);
+
+            // coins: one lion
+            shop.OnBuyClicked(null);
+            Assert.False(shop.ButtonBuy.isEnabled);
+            Assert.True(game.RunUntil(() => lion.Count == 3), string.Join("\n", game.Errors));
+            Assert.True(shop.ButtonBuy.isEnabled);
+
+            // premium: the keeper is picked in the card list, two of them in the amount popup
+            Select(shop, keeper);
+            shop.OnBuyClicked(null);
+            var amount = new GameObject("amount").AddComponent<BuyCardNotification>();
+            amount.Amount = 2;
+            popups.Click(0, amount);
             Assert.True(game.RunUntil(() => keeper.Count == 2), string.Join("\n", game.Errors));
 
-            Assert.Equal(5000 - 300, Balance(game).GetBalance(Currency.Default));
-            Assert.Equal(50 - 10, Balance(game).GetBalance(Currency.Premium));
-            Assert.Equal(4700, game.Server.State.Balance);
-            Assert.Equal(40, game.Server.State.Premium);
-            Assert.Equal(2, game.Server.State.CountOf(102));
-            Assert.Equal(2, game.Server.State.CountOf(701));
-            Assert.Contains(changed, each => each.ChangedCard.Id == 102 && each.NewCount == 2);
-            Assert.Equal("2x", view.Count.text);
+            // the library lists the owned cards, the keeper among them, all collected
+            shop.ShowUserLibraryCards();
+            var owned = cards.GetUserCards().Count(each => each.Count != 0);
+            Assert.Equal(owned + "/" + owned, shop.ProgressBar.ProgressText.text);
             Assert.Contains(keeper, cards.GetUserCards().Where(each => each.Count != 0));
-            Assert.True(new ShopCard(keeper).IsCollected);
+
+            Assert.Equal(5000 - 500, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+            Assert.Equal(50 - 10, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(4500, game.Server.State.Balance);
+            Assert.Equal(40, game.Server.State.Premium);
+            Assert.Equal(3, game.Server.State.CountOf(101));
+            Assert.Equal(2, game.Server.State.CountOf(701));
             Assert.Empty(game.Errors);
+        }
+
+        /// <summary>The player clicks a card of the shop's list.</summary>
+        private static void Select(ShopWindow shop, ICard card)
+        {
+            var item = Widget<CardViewModel>(shop.gameObject, card.name);
+            item.Toggle = item.gameObject.AddComponent<UIToggle>();
+            item.Card = card;
+            shop.OnCardSelected(item.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
         }
 
         [Fact]
@@ -108,30 +164,37 @@ namespace Quatatia.Tests
             var cards = game.Service<ICardManager>();
             var popups = new Popups(game);
             var tiger = cards.GetCard(801);
-            var view = new GameObject("card").AddComponent<CardViewModel>();
-            view.Card = tiger;
-            Assert.True(view.Locked);
-            Assert.True(view.MayUnlock);
+            var shop = OpenShop();
+            var selection = shop.CardSelection.GetComponent<CardViewModel>();
+            Assert.True(game.RunUntil(() => selection.Card != null), string.Join("\n", game.Errors));
 
+            // the tiger needs level 8, the player has 3: it may be unlocked for premium
+            Select(shop, tiger);
+            Assert.True(selection.Locked && selection.MayUnlock);
+            Assert.True(shop.ButtonUnlock.gameObject.activeSelf && shop.ButtonUnlock.isEnabled);
+            Assert.False(shop.ButtonBuy.gameObject.activeSelf);
             var price = cards.CalcUnlockPriceForCard(tiger);
-            game.Service<IPaymentManager>().ExecuteRequest(new UnlockCardRequest(tiger, price, game.Service<CardPaymentService>()));
+            shop.OnUnlockClicked(null);
             popups.Click();
             Assert.True(game.RunUntil(() => tiger.ManuallyUnlocked), string.Join("\n", game.Errors));
-            view.Card = tiger;
-
-            Assert.False(view.Locked);
+            Assert.False(selection.Locked);
+            Assert.True(shop.ButtonBuy.gameObject.activeSelf);
             Assert.Contains(801, game.Server.State.Unlocked);
             Assert.Equal(50 - price.Price, game.Server.State.Premium);
             Assert.Equal(50 - price.Price, Balance(game).GetBalance(Currency.Premium));
 
             // the server now sells it below its level too
-            game.Service<IPaymentManager>().ExecuteRequest(new BuyCardRequest(tiger, 1, game.Service<CardPaymentService>()));
+            shop.OnBuyClicked(null);
+            var amount = new GameObject("amount").AddComponent<BuyCardNotification>();
+            amount.Amount = 1;
+            popups.Click(0, amount);
             Assert.True(game.RunUntil(() => tiger.Count == 1), string.Join("\n", game.Errors));
             Assert.Equal(1, game.Server.State.CountOf(801));
             Assert.Equal(50 - price.Price - 20, game.Server.State.Premium);
             Assert.Empty(game.Errors);
         }
-            [Fact]
+
+        [Fact]
         public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
         {
             using var game = Boot();
