@@ -54,7 +54,7 @@ namespace GameServer
             Tmpl(s, "decorations", 2, 402, "park_bench", new JObject { ["popularity"] = 1, ["favored_by"] = "adults", ["decoration_type"] = "object", ["need_xp"] = 0, ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 1, 501, "snack_bar", new JObject { ["build_duration"] = 60, ["income"] = "2.5", ["max_income"] = 200, ["building_type"] = "food", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 2, 502, "toilet", new JObject { ["build_duration"] = 30, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "toilet", ["allowed_enclosure_building_types"] = 0 });
-            Tmpl(s, "buildings", 3, 503, "administration", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "administration", ["allowed_enclosure_building_types"] = 0 });
+            Tmpl(s, "buildings", 3, 503, "special_admin", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "administration", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "attachments", 1, 601, "ground_path_sand", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 2, 602, "ground_path_brick", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 3, 202, "enc_savanna_attachment", new JObject { ["type_flags"] = 2, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "enclosure" });

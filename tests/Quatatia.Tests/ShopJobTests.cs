@@ -13,6 +13,7 @@ using GalsaNia.Quatatia.Modules.Cards.Payment;
 using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Payment;
+using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Windows;
@@ -51,9 +52,11 @@ namespace Quatatia.Tests
         /// Starts the game and also waits for what arrives after the start: the player's library, the employee slots
         /// and the park's enclosure.
         /// </summary>
-        private static Game Boot()
+        private static Game Boot(System.Action<GameServer.GameState> prepare = null)
         {
-            var game = new Game().Started();
+            var game = new Game();
+            prepare?.Invoke(game.Server.State);
+            game.Started();
             Assert.True(game.RunUntil(() => game.Service<ICardManager>().GetCard(101).Count > 0
                 && game.Service<IEmployeeManager>().GetEmployeeSlots().Any()
                 && game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).Any()), string.Join("\n", game.Errors));
@@ -237,14 +240,34 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        /// <summary>An employee slot of the EmployeeWindow's list, with the widgets its view model sets; the player clicks it.</summary>
+        private static void ClickSlot(EmployeeWindow window, IEmployeeSlot slot)
+        {
+            var view = Widget<EmployeeSlotViewModel>(window.gameObject, "slot " + slot.Id);
+            view.EmptyState = new GameObject("empty");
+            view.UnlockedState = new GameObject("unlocked");
+            view.OccupiedState = new GameObject("occupied");
+            view.LockedState = new GameObject("locked");
+            view.ToolTip = view.gameObject.AddComponent<GalsaNia.Quatatia.Modules.ToolTips.ToolTip>();
+            view.CurrencyLabel = view.gameObject.AddComponent<GalsaNia.Quatatia.Payment.Scripts.CurrencyLabel>();
+            view.CurrencyLabel.Value = view.gameObject.AddComponent<UILabel>();
+            view.CurrencyLabel.Layout = view.gameObject.AddComponent<GalsaNia.Scripts.Layout.LayoutGroup>();
+            view.Slot = slot;
+            window.OnEmployeeSlotSelected(view.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
+        }
+
         [Fact]
         public void UnlockingAnEmployeeSlotAndHiringAKeeper()
         {
-            using var game = Boot();
+            // the park has an administration building, which employees need
+            using var game = Boot(state => state.Park.Entities.Add(new GameServer.Entity
+            {
+                Id = state.NextId(), Kind = "buildings", TemplateId = 3, X = 70, Y = 80,
+                Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
+            }));
+            Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanAdminister), "no administration");
             var popups = new Popups(game);
             var employees = game.Service<IEmployeeManager>();
-            var service = game.Service<EmployeePaymentService>();
-            var payment = game.Service<IPaymentManager>();
             var changed = 0;
             game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Employees.Messages.EmployeeSlotChanged>(each => changed++);
             GameEntity worker = null;
@@ -253,14 +276,33 @@ namespace Quatatia.Tests
             var free = employees.GetEmployeeSlots().First(each => !each.Locked);
             var keeper = employees.GetEmployees().First(each => each.Id == 1);
 
-            // what EmployeeWindow.OnEmployeeSlotSelected (locked slot) and OnOkClicked (free slot) send
-            payment.ExecuteRequest(new BuyEmployeeSlotRequest(locked, service));
+            // the EmployeeWindow with its slot list
+            var window = new GameObject("employees");
+            window.SetActive(false);
+            var employeeWindow = window.AddComponent<EmployeeWindow>();
+            var list = new GameObject("slots");
+            list.SetActive(false);
+            employeeWindow.EmployeeSlotsConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
+            employeeWindow.EmployeeSlotsConfig.ItemsPerPage = 4;
+            window.SetActive(true);
+            var shown = popups.Shown.Count;
+
+            // a locked slot is bought; in a free one the player picks the keeper
+            ClickSlot(employeeWindow, locked);
             popups.Click();
             Assert.True(game.RunUntil(() => !locked.Locked), string.Join("\n", game.Errors));
-            payment.ExecuteRequest(new BuyEmployeeRequest(free, keeper, service, game.Service<ICardManager>()));
+            var coins = game.Server.State.Balance;
+            ClickSlot(employeeWindow, free);
+            var selection = new GameObject("selection");
+            selection.SetActive(false);
+            // (the popup class is internal to the game)
+            var choice = selection.AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
+            choice.GetType().GetProperty("SelectedEmployee").SetValue(choice, keeper);
+            popups.Click(0, (INotification)choice);
             popups.Click();
             Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
 
+            Assert.Equal(0, popups.Shown.Take(shown).Count(each => each.Sender == employeeWindow));
             Assert.Same(keeper, free.Employee);
             // the keeper walks in the park
             Assert.NotNull(worker);
@@ -268,7 +310,8 @@ namespace Quatatia.Tests
             Assert.Equal(2, changed);
             Assert.False((bool)game.Server.State.EmployeeSlots[1]["locked"]);
             Assert.Equal(1, game.Server.State.EmployeeSlots[0]["employee_id"].Value<int>());
-            Assert.Equal(5000 - 300, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(coins - 300, game.Server.State.Balance);
+            Assert.Equal(coins - 300, Balance(game).GetBalance(Currency.Default));
             Assert.Equal(50 - 5, Balance(game).GetBalance(Currency.Premium));
             Assert.Equal(45, game.Server.State.Premium);
             Assert.Empty(game.Errors);
