@@ -142,7 +142,7 @@ namespace Quatatia.Tests
             Assert.Equal(owned + "/" + owned, shop.ProgressBar.ProgressText.text);
             Assert.Contains(keeper, cards.GetUserCards().Where(each => each.Count != 0));
 
-            Assert.Equal(5000 - 500, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+            Assert.Equal(5000 - 500, Balance(game).GetBalance(Currency.Default));
             Assert.Equal(50 - 10, Balance(game).GetBalance(Currency.Premium));
             Assert.Equal(4500, game.Server.State.Balance);
             Assert.Equal(40, game.Server.State.Premium);
