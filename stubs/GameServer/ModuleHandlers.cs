@@ -104,7 +104,8 @@ namespace GameServer
                 // success chance from breeding_prob (+50 with fodder)
                 float prob = (float)slot["breeding_prob"] + ((bool)slot["fodder"] ? 50f : 0f);
                 bool born = Rng.Next(100) < prob;
-                var o = new JObject { ["error"] = "", ["success"] = born, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId };
+                // no "error" key when it is settled: the client reads any error value, even "", as "not finished yet"
+                var o = new JObject { ["success"] = born, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId };
                 if (born)
                 {
                     var baby = s.Cards.First(c => c.Type == "baby");
@@ -112,6 +113,12 @@ namespace GameServer
                     o["granted_card"] = Formats.CardCount(s, baby.Id);
                     o["granted_xp"] = Formats.GrantXp(s, 30);
                 }
+                // the backend notification 150 (BreedingManager's popup: outcome, card, xp)
+                s.Notifications.Add(new JObject
+                {
+                    ["id"] = s.NextId(), ["type"] = 150,
+                    ["params"] = new JObject { ["success"] = born, ["breeding_card"] = born ? (int)o["granted_card"]["id"] : (int)slot["card_id"], ["granted_xp"] = born ? 30 : 0 },
+                });
                 foreach (var key in new[] { "breeding_id", "enclosure_instance_id", "fodder", "finished", "breeding_prob", "completion_delta_time", "card_id", "_completes" }) slot.Remove(key);
                 slot["breeding_id"] = null;
                 o["slot"] = Slot(slot);

@@ -1,0 +1,444 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Quatatia.Modules.Booster;
+using GalsaNia.Quatatia.Modules.Booster.Messages;
+using GalsaNia.Quatatia.Modules.Booster.Payment;
+using GalsaNia.Quatatia.Modules.Breeding;
+using GalsaNia.Quatatia.Modules.Breeding.Payment;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Cards.Messages;
+using GalsaNia.Quatatia.Modules.Cards.Payment;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Employees.Payment;
+using GalsaNia.Quatatia.Modules.Employees.Scripts;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Windows;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.Payment.Requests;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests
+{
+    /// <summary>
+    /// Shop, library, unlock, breeding, employees, boosters and the bank, through the game's own payment requests
+    /// against the stand-in server.
+    /// </summary>
+    public class ShopJobTests
+    {
+        /// <summary>Records every popup the game asks for; Click presses a button of the last one as the player would.</summary>
+        private sealed class Popups
+        {
+            public readonly List<ShowPopupMessage> Shown = new List<ShowPopupMessage>();
+            public Popups(Game game) { game.Bus.Subscribe<ShowPopupMessage>(Shown.Add); }
+            public ShowPopupMessage Last => Shown.Last();
+
+            public void Click(int button = 0, INotification notification = null)
+            {
+                var each = Last.Buttons.ElementAt(button);
+                each.Notification = notification;
+                typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(each, null);
+            }
+        }
+
+        /// <summary>
+        /// Starts the game and also waits for what arrives after the start: the player's library, the employee slots
+        /// and the park's enclosure.
+        /// </summary>
+        private static Game Boot(System.Action<GameServer.GameState> prepare = null)
+        {
+            var game = new Game();
+            prepare?.Invoke(game.Server.State);
+            game.Started();
+            Assert.True(game.RunUntil(() => game.Service<ICardManager>().GetCard(101).Count > 0
+                && game.Service<IEmployeeManager>().GetEmployeeSlots().Any()
+                && game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).Any()), string.Join("\n", game.Errors));
+            return game;
+        }
+
+        private static IBalance Balance(Game game) => game.Service<IBalanceProvider>().Balance;
+
+        private static T Widget<T>(GameObject window, string name) where T : Component
+        {
+            var each = new GameObject(name);
+            each.transform.parent = window.transform;
+            return each.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The ShopWindow with the widgets it reads (its scene is not written); the card list has no pages to draw into,
+        /// so the window selects the first card of a list itself.
+        /// </summary>
+        private static ShopWindow OpenShop()
+        {
+            var window = new GameObject("shop");
+            window.SetActive(false);
+            var shop = window.AddComponent<ShopWindow>();
+            window.AddComponent<GalsaNia.Quatatia.Modules.Tutorial.Scripts.TutorialProvider>();
+            shop.ButtonBuy = Widget<UIButton>(window, "buy");
+            shop.ButtonPlace = Widget<UIButton>(window, "place");
+            shop.ButtonSell = Widget<UIButton>(window, "sell");
+            shop.ButtonUnlock = Widget<UIButton>(window, "unlock");
+            shop.CardBoughtAnimation = Widget<UIPlayAnimation>(window, "bought");
+            shop.CardSelection = Widget<CardViewModel>(window, "selection").gameObject;
+            shop.DotPager = Widget<GalsaNia.Quatatia.Helper.SwipeListPager>(window, "dots");
+            shop.TextPager = Widget<GalsaNia.Quatatia.Helper.SwipeListPager>(window, "text");
+            shop.PreselectableTabs = Widget<UIWidget>(window, "tabs");
+            shop.ProgressBar = Widget<GalsaNia.Scripts.ViewModels.ProgressBarWithText>(window, "progress");
+            shop.ProgressBar.Bar = Widget<UIProgressBar>(window, "bar");
+            shop.ProgressBar.ProgressText = Widget<UILabel>(window, "progress text");
+            shop.ProgressBar.Foreground = new GameObject("foreground");
+            shop.LibraryFilters = Widget<GalsaNia.Quatatia.Modules.Cards.Scripts.CardFilterList>(window, "filters");
+            shop.LibraryFilters.FilterOptions = new UIToggle[0];
+            var list = new GameObject("list");
+            list.SetActive(false);
+            shop.SwipeListConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
+            shop.SwipeListConfig.ItemsPerPage = 6;
+            window.SetActive(true);
+            return shop;
+        }
+
+        [Fact]
+        public void BrowsingTheShopAndLibraryAndBuyingForCoinsAndPremium()
+        {
+            using var game = Boot();
+            var cards = game.Service<ICardManager>();
+            var popups = new Popups(game);
+            var lion = cards.GetCard(101);
+            var keeper = cards.GetCard(701);
+
+            // the shop opens on the animals: lion, zebra, tiger; two of them collected
+            var shop = OpenShop();
+            var selection = shop.CardSelection.GetComponent<CardViewModel>();
+            Assert.True(game.RunUntil(() => selection.Card != null), string.Join("\n", game.Errors));
+            Assert.Same(lion, selection.Card);
+            Assert.Equal("2/3", shop.ProgressBar.ProgressText.text);
+            Assert.True(shop.ButtonBuy.isEnabled);
+
+            // coins: one lion
+            shop.OnBuyClicked(null);
+            Assert.False(shop.ButtonBuy.isEnabled);
+            Assert.True(game.RunUntil(() => lion.Count == 3), string.Join("\n", game.Errors));
+            Assert.True(shop.ButtonBuy.isEnabled);
+
+            // premium: the keeper is picked in the card list, two of them in the amount popup
+            Select(shop, keeper);
+            shop.OnBuyClicked(null);
+            var amount = new GameObject("amount").AddComponent<BuyCardNotification>();
+            amount.Amount = 2;
+            popups.Click(0, amount);
+            Assert.True(game.RunUntil(() => keeper.Count == 2), string.Join("\n", game.Errors));
+
+            // the library lists the owned cards, the keeper among them, all collected
+            shop.ShowUserLibraryCards();
+            var owned = cards.GetUserCards().Count(each => each.Count != 0);
+            Assert.Equal(owned + "/" + owned, shop.ProgressBar.ProgressText.text);
+            Assert.Contains(keeper, cards.GetUserCards().Where(each => each.Count != 0));
+
+            Assert.Equal(5000 - 500, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(50 - 10, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(4500, game.Server.State.Balance);
+            Assert.Equal(40, game.Server.State.Premium);
+            Assert.Equal(3, game.Server.State.CountOf(101));
+            Assert.Equal(2, game.Server.State.CountOf(701));
+            Assert.Empty(game.Errors);
+        }
+
+        /// <summary>The player clicks a card of the shop's list.</summary>
+        private static void Select(ShopWindow shop, ICard card)
+        {
+            var item = Widget<CardViewModel>(shop.gameObject, card.name);
+            item.Toggle = item.gameObject.AddComponent<UIToggle>();
+            item.Card = card;
+            shop.OnCardSelected(item.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
+        }
+
+        [Fact]
+        public void UnlockingALevelLockedCardMakesItBuyable()
+        {
+            using var game = Boot();
+            var cards = game.Service<ICardManager>();
+            var popups = new Popups(game);
+            var tiger = cards.GetCard(801);
+            var shop = OpenShop();
+            var selection = shop.CardSelection.GetComponent<CardViewModel>();
+            Assert.True(game.RunUntil(() => selection.Card != null), string.Join("\n", game.Errors));
+
+            // the tiger needs level 8, the player has 3: it may be unlocked for premium
+            Select(shop, tiger);
+            Assert.True(selection.Locked && selection.MayUnlock);
+            Assert.True(shop.ButtonUnlock.gameObject.activeSelf && shop.ButtonUnlock.isEnabled);
+            Assert.False(shop.ButtonBuy.gameObject.activeSelf);
+            var price = cards.CalcUnlockPriceForCard(tiger);
+            shop.OnUnlockClicked(null);
+            popups.Click();
+            Assert.True(game.RunUntil(() => tiger.ManuallyUnlocked), string.Join("\n", game.Errors));
+            Assert.False(selection.Locked);
+            Assert.True(shop.ButtonBuy.gameObject.activeSelf);
+            Assert.Contains(801, game.Server.State.Unlocked);
+            Assert.Equal(50 - price.Price, game.Server.State.Premium);
+            Assert.Equal(50 - price.Price, Balance(game).GetBalance(Currency.Premium));
+
+            // the server now sells it below its level too
+            shop.OnBuyClicked(null);
+            var amount = new GameObject("amount").AddComponent<BuyCardNotification>();
+            amount.Amount = 1;
+            popups.Click(0, amount);
+            Assert.True(game.RunUntil(() => tiger.Count == 1), string.Join("\n", game.Errors));
+            Assert.Equal(1, game.Server.State.CountOf(801));
+            Assert.Equal(50 - price.Price - 20, game.Server.State.Premium);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
+        {
+            using var game = Boot();
+            // the lion breeds at once and, with fodder, surely
+            var lionTemplate = game.Server.State.GetTemplate("animals", 1).Extra;
+            lionTemplate["breeding_duration"] = 0;
+            lionTemplate["breeding_prob"] = 50;
+            var popups = new Popups(game);
+            var breeding = game.Service<IBreedingManager>();
+            var service = game.Service<BreedingPaymentService>();
+            var payment = game.Service<IPaymentManager>();
+            var cards = game.Service<ICardManager>();
+            var finished = new List<BreedingFinishedMessage>();
+            game.Bus.Subscribe<BreedingFinishedMessage>(finished.Add);
+            var slot = breeding.GetBreedingSlots().First(each => each.Id == 1);
+            var enclosure = game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).First();
+            var lion = cards.GetCard(101);
+            var baby = cards.GetCard(103);
+            // what BreedingWindow.OnBreedClicked, OnFodderClicked and OnUpgradeClicked send
+            payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => slot.Breeding != null), string.Join("\n", game.Errors));
+            Assert.Equal(enclosure.GetModule<EnclosureDataProvider>().Id, game.Server.State.BreedingSlots[0]["enclosure_instance_id"].Value<int>());
+            payment.ExecuteRequest(new BuyBreedingFodderRequest(slot.Breeding, lion.GetCardInfo<BreedingCardInfo>().BreedingFodderPrice, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => slot.Breeding == null || slot.Breeding.Fodder), string.Join("\n", game.Errors));
+            var locked = breeding.GetBreedingSlots().First(each => each.Locked);
+            payment.ExecuteRequest(new BuyBreedingSlotRequest(locked, service));
+            popups.Click();
+            Assert.True(game.RunUntil(() => !locked.Locked && finished.Count == 1), string.Join("\n", game.Errors));
+
+            Assert.True(game.RunUntil(() => popups.Shown.Any(each => each.Data is BackendNotificationData data && data.Card == baby)), "no breeding popup");
+            Assert.Equal(1, baby.Count);
+            Assert.Equal(1, game.Server.State.CountOf(103));
+            Assert.Null(slot.Breeding);
+            Assert.False((bool)game.Server.State.BreedingSlots[1]["locked"]);
+            Assert.Equal(5000 - 200, game.Server.State.Balance);
+            Assert.Equal(50 - 2 - 10, game.Server.State.Premium);
+            Assert.Equal(50 - 2 - 10, Balance(game).GetBalance(Currency.Premium));
+            Assert.Empty(game.Errors);
+        }
+
+        /// <summary>An employee slot of the EmployeeWindow's list, with the widgets its view model sets; the player clicks it.</summary>
+        private static void ClickSlot(EmployeeWindow window, IEmployeeSlot slot)
+        {
+            var view = Widget<EmployeeSlotViewModel>(window.gameObject, "slot " + slot.Id);
+            view.EmptyState = new GameObject("empty");
+            view.UnlockedState = new GameObject("unlocked");
+            view.OccupiedState = new GameObject("occupied");
+            view.LockedState = new GameObject("locked");
+            view.ToolTip = view.gameObject.AddComponent<GalsaNia.Quatatia.Modules.ToolTips.ToolTip>();
+            view.CurrencyLabel = view.gameObject.AddComponent<GalsaNia.Quatatia.Payment.Scripts.CurrencyLabel>();
+            view.CurrencyLabel.Value = view.gameObject.AddComponent<UILabel>();
+            view.CurrencyLabel.Layout = view.gameObject.AddComponent<GalsaNia.Scripts.Layout.LayoutGroup>();
+            view.Slot = slot;
+            window.OnEmployeeSlotSelected(view.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
+        }
+
+        [Fact]
+        public void UnlockingAnEmployeeSlotAndHiringAKeeper()
+        {
+            // the park has an administration building, which employees need
+            using var game = Boot(state => state.Park.Entities.Add(new GameServer.Entity
+            {
+                Id = state.NextId(), Kind = "buildings", TemplateId = 3, X = 70, Y = 80,
+                Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
+            }));
+            Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanAdminister), "no administration");
+            var popups = new Popups(game);
+            var employees = game.Service<IEmployeeManager>();
+            var changed = 0;
+            game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Employees.Messages.EmployeeSlotChanged>(each => changed++);
+            GameEntity worker = null;
+            game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Effects.Messages.ShowEffectMessage>(each => worker = each.Employee ?? worker);
+            var locked = employees.GetEmployeeSlots().First(each => each.Locked);
+            var free = employees.GetEmployeeSlots().First(each => !each.Locked);
+            var keeper = employees.GetEmployees().First(each => each.Id == 1);
+
+            // the EmployeeWindow with its slot list
+            var window = new GameObject("employees");
+            window.SetActive(false);
+            var employeeWindow = window.AddComponent<EmployeeWindow>();
+            var list = new GameObject("slots");
+            list.SetActive(false);
+            employeeWindow.EmployeeSlotsConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
+            employeeWindow.EmployeeSlotsConfig.ItemsPerPage = 4;
+            window.SetActive(true);
+            var shown = popups.Shown.Count;
+
+            // a locked slot is bought; in a free one the player picks the keeper
+            ClickSlot(employeeWindow, locked);
+            popups.Click();
+            Assert.True(game.RunUntil(() => !locked.Locked), string.Join("\n", game.Errors));
+            var coins = game.Server.State.Balance;
+            ClickSlot(employeeWindow, free);
+            var selection = new GameObject("selection");
+            selection.SetActive(false);
+            // (the popup class is internal to the game)
+            var choice = selection.AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
+            choice.GetType().GetProperty("SelectedEmployee").SetValue(choice, keeper);
+            popups.Click(0, (INotification)choice);
+            popups.Click();
+            Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
+
+            Assert.Equal(0, popups.Shown.Take(shown).Count(each => each.Sender == employeeWindow));
+            Assert.Same(keeper, free.Employee);
+            // the keeper walks in the park
+            Assert.NotNull(worker);
+            Assert.Contains(worker, game.Own.EntityManager.GetEntities());
+            Assert.Equal(2, changed);
+            Assert.False((bool)game.Server.State.EmployeeSlots[1]["locked"]);
+            Assert.Equal(1, game.Server.State.EmployeeSlots[0]["employee_id"].Value<int>());
+            Assert.Equal(coins - 300, game.Server.State.Balance);
+            Assert.Equal(coins - 300, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(50 - 5, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(45, game.Server.State.Premium);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void BuyingOpeningRevealingAndRedeemingABooster()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var boosters = game.Service<IBoosterManager>();
+            IEnumerable<VOBoosterPrice> prices = null;
+            IBoosterGameData open = null;
+            int count = -1;
+            var revealed = new List<CardRevealedMessage>();
+            BoosterClosedMessage closed = null;
+            game.Bus.Subscribe<BoostersReceivedMessage>(each => prices = each.Prices);
+            game.Bus.Subscribe<BoosterOpenedMessage>(each => open = each.BoosterGameData);
+            game.Bus.Subscribe<BoosterCountChangedMessage>(each => count = each.NewCount);
+            game.Bus.Subscribe<CardRevealedMessage>(revealed.Add);
+            game.Bus.Subscribe<BoosterClosedMessage>(each => closed = each);
+            VOBooster bought = null;
+            game.Bus.Subscribe<PaymentSuccessMessage<BuyBoosterResponse>>(each => bought = each.Response.Data.Booster);
+
+            // the BoosterWindow: the list with prices, SilverClicked buys, the booster opens, a card and then the rest are revealed, redeem
+            boosters.CheckForOpenBooster();
+            Assert.True(game.RunUntil(() => prices != null), string.Join("\n", game.Errors));
+            var silver = prices.First(each => each.Quality == BoosterQuality.Silver);
+            game.Service<IPaymentManager>().ExecuteRequest(new BuyBoosterRequest(silver, game.Service<BoosterPaymentService>(), "b_silver_n"));
+            popups.Click();
+            Assert.True(game.RunUntil(() => count == 2), string.Join("\n", game.Errors));
+            boosters.OpenBooster((int)BoosterQuality.Silver);
+            Assert.True(game.RunUntil(() => open != null), string.Join("\n", game.Errors));
+            boosters.RevealCard(0);
+            Assert.True(game.RunUntil(() => revealed.Count == 1), string.Join("\n", game.Errors));
+            boosters.RevealRandomCards(open.BoosterId);
+            Assert.True(game.RunUntil(() => revealed.Count == 4), string.Join("\n", game.Errors));
+            boosters.RedeemCards(open.BoosterId);
+            Assert.True(game.RunUntil(() => closed != null), string.Join("\n", game.Errors));
+
+            Assert.Equal(BoosterQuality.Silver, bought.Quality);
+            Assert.Equal(1, bought.Count);
+            Assert.Equal(0, open.RevealsLeft);
+            Assert.Equal(1, open.CardsLeft);
+            Assert.Equal(4, closed.Cards.Count);
+            Assert.All(closed.Cards, each => Assert.Equal(game.Server.State.CountOf(each.Id), each.Count));
+            Assert.Null(game.Server.State.OpenBooster);
+            Assert.Equal(45, game.Server.State.Premium);
+            Assert.Equal(45, Balance(game).GetBalance(Currency.Premium));
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void BankExchangesPremiumForCoinsButAnUnpaidRealMoneyPurchaseGrantsNothing()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var payment = game.Service<IPaymentManager>();
+
+            // the BankWindow with its widgets: the player picks 3 premium and exchanges them
+            var window = new GameObject("bank");
+            window.SetActive(false);
+            var bank = window.AddComponent<BankWindow>();
+            bank.ExchangeLabel = window.AddComponent<UILabel>();
+            bank.ExchangeButton = window.AddComponent<UIButton>();
+            bank.IncreaseButton = window.AddComponent<UIButton>();
+            bank.DecreaseButton = window.AddComponent<UIButton>();
+            bank.Input = window.AddComponent<UIInput>();
+            window.SetActive(true);
+            for (int i = 0; i < 3; i++) bank.IncreaseMoney();
+            bank.CalcMoney();
+            Assert.Equal("300", bank.ExchangeLabel.text);
+            bank.Exchange();
+            popups.Click();
+            Assert.True(game.RunUntil(() => Balance(game).GetBalance(Currency.Premium) == 47), string.Join("\n", game.Errors));
+            Assert.Equal(5300, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(5300, game.Server.State.Balance);
+            Assert.Equal(47, game.Server.State.Premium);
+
+            // PaymentItem.OnPurchase: the store answers unpaid, so nothing goes to the payment server
+            var succeeded = 0;
+            game.Bus.Subscribe<PremiumPaymentSucceededMessage>(each => succeeded++);
+            PaymentController.Instance.Purchase(PaymentController.Instance.PaymentConfig.Keys.First());
+            game.RunUntil(() => false, 1);
+            Assert.Equal(0, succeeded);
+            Assert.Equal(47, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(47, game.Server.State.Premium);
+            Assert.Empty(game.Errors);
+        }
+
+        [Fact]
+        public void TheServerRefusesTooLowALevelTooLittleBalanceAndAFullSlot()
+        {
+            using var game = Boot();
+            var popups = new Popups(game);
+            var payment = game.Service<IPaymentManager>();
+            var cards = game.Service<ICardManager>();
+            var failures = new List<PaymentFailure>();
+            game.Bus.Subscribe<PaymentFailMessage<BuyCardResponse>>(each => failures.Add(((BuyCardRequest)each.Sender).Response.ErrorReason));
+            game.Bus.Subscribe<PaymentFailMessage<StartBreedingResponse>>(each => failures.Add(((StartBreedingRequest)each.Sender).Response.ErrorReason));
+
+            // a second breeding into the slot that is breeding already
+            var breeding = game.Service<IBreedingManager>();
+            var slot = breeding.GetBreedingSlots().First(each => !each.Locked);
+            var enclosure = game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).First();
+            var lion = cards.GetCard(101);
+            for (int i = 0; i < 2; i++)
+            {
+                payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, game.Service<BreedingPaymentService>()));
+                popups.Click();
+            }
+            Assert.True(game.RunUntil(() => failures.Count == 1), string.Join("\n", game.Errors));
+
+            // the tiger needs level 8 (the player has 3)
+            payment.ExecuteRequest(new BuyCardRequest(cards.GetCard(801), 1, game.Service<CardPaymentService>()));
+            Assert.True(game.RunUntil(() => failures.Count == 2), string.Join("\n", game.Errors));
+            // coins spent elsewhere: the client still shows enough, the server has 100
+            game.Server.State.Balance = 100;
+            payment.ExecuteRequest(new BuyCardRequest(cards.GetCard(102), 1, game.Service<CardPaymentService>()));
+            Assert.True(game.RunUntil(() => failures.Count == 3), string.Join("\n", game.Errors));
+            Assert.Equal(100, Balance(game).GetBalance(Currency.Default));
+            Assert.Equal(new[] { PaymentFailure.Invalid, PaymentFailure.Level, PaymentFailure.Balance }, failures);
+            Assert.Equal(0, game.Server.State.CountOf(801));
+            Assert.Equal(1, game.Server.State.CountOf(102));
+            Assert.Equal(100, game.Server.State.Balance);
+            Assert.NotNull(slot.Breeding);
+            Assert.Empty(game.Errors);
+        }
+    }
+}
