@@ -36,6 +36,8 @@ namespace Quatatia.Tests
 
             FrameLoop.Reset();
             Resources.RootPath = _resources;
+            // the game's cache files of this game alone
+            Application.persistentDataPath = Path.Combine(_resources, "persistent");
             Application.RegisterLogCallback((text, stack, type) => { lock (_log) _log.Add(type + " " + text); });
             Server = new GameServer.Server(port);
             Server.Start();

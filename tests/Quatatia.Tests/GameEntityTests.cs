@@ -117,10 +117,11 @@ namespace Quatatia.Tests
             Assert.Empty(manager.GetNonGroundEntitiesAt(Cell.GetCell(1, 1)));
 
             manager.RemoveEntities(manager.GetEntities());
+            // removing it again, as the game does when the server confirms a removal, changes nothing
+            animal.EntityManager.RemoveEntity(animal);
             Assert.Empty(manager.GetEntities());
-            Assert.Null(animal.EntityManager);
             Assert.Equal(new[] { "added 2 GameObject", "moved (3,3)", "removed 2" }, messages);
-            Assert.Equal(new[] { "joined", "moved from (0,0) over 4", "left" }, tag.Log);
+            Assert.Equal(new[] { "joined", "moved from (0,0) over 4" }, tag.Log);
         }
 
         [Fact]

@@ -9,7 +9,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Npcs;
-using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Trash;
 using GalsaNia.Quatatia.Park.EntityModules;
@@ -28,8 +27,7 @@ namespace Quatatia.Tests
     public class ParkCareTests
     {
         /// <summary>
-        /// The started game once the park's objects are placed. No sound files are shipped, and a sound effect whose
-        /// clip is missing is logged as an error that ends the game; the player's sound-effects switch is turned off.
+        /// The started game once the park's objects are placed.
         /// </summary>
         private static Game Boot(Action<GameServer.GameState> seed = null)
         {
@@ -37,7 +35,6 @@ namespace Quatatia.Tests
             if (seed != null) seed(game.Server.State);
             game.Started();
             Assert.True(game.RunUntil(() => game.Own.EntityManager.GetEntities().Any(e => e.HasModule<AnimalDataProvider>())), "park objects not placed");
-            SoundManager.SoundEnabled = false;
             return game;
         }
 

@@ -6,7 +6,6 @@ using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Modules.Sound;
 using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.ToolTips;
@@ -32,7 +31,6 @@ namespace Quatatia.Tests
             game.Bus.Subscribe<ParkMessage>(each => loaded = true);
             // the park is complete (paths, entities, enclosure contents) once ParkMessage is out
             Assert.True(game.Started().RunUntil(() => loaded), "park not loaded");
-            SoundManager.SoundEnabled = false;
             return game;
         }
 
