@@ -124,6 +124,16 @@ namespace GameServer
                 FillPark(s, f.Park, 56 + i * 4, 60);
                 s.Friends.Add(f);
             }
+            // other players: not friends yet (invites, suggestions, ignore)
+            string[] others = { "Dora", "Emil" };
+            for (int i = 0; i < others.Length; i++)
+            {
+                var u = new Friend { Id = 0, UserId = 3001 + i, Name = others[i], Level = 4 + i, AvatarId = 102 + i, JobsOpen = 0 };
+                u.Park = new Park { Id = 10 + i, UserId = u.UserId, Name = others[i] + "'s Zoo" };
+                FillPark(s, u.Park, 56, 60);
+                s.Users.Add(u);
+            }
+            s.Messages.Add(new Message { Id = 2, Sender = "Emil", Receiver = s.UserName, Title = "Buy now", Text = "Cheap coins!", Box = 0 });
             s.Messages.Add(new Message { Id = 1, Sender = "Anna", Receiver = s.UserName, Title = "Hello", Text = "Welcome to the zoo!", Box = 0 });
 
             s.Statistics["visitors"] = 120; s.Statistics["releases"] = 0; s.Statistics["zoo_extensions"] = 0;

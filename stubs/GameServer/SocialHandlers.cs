@@ -105,18 +105,44 @@ namespace GameServer
             {
                 var name = P.Str(p, 0, "");
                 bool isEmail = name.Contains("@");
-                var known = s.Friends.FirstOrDefault(f => f.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
-                // ValidateInviteState: 0 New, 1 Email, 2 Unknown, 3 User, 4 Accepted
-                int state = isEmail ? 1 : known != null ? 4 : name == s.UserName ? 2 : 3;
-                return new JObject { ["isEmail"] = isEmail, ["username"] = name, ["state"] = state, ["email"] = isEmail ? name : "" };
+                var user = s.UserNamed(name);
+                // ValidateInviteState: 0 New, 1 Email, 2 Unknown, 4 Accepted, 6 Amount, 8 Blocked, 10 Invite
+                int state = isEmail ? 1 : user == null ? 2 : s.Friends.Contains(user) ? 4 : s.Ignored.Contains(user.UserId) ? 8
+                    : s.Invites.Any(i => i.User == user) ? 10 : s.Friends.Count >= (int)s.Const("max_friend_amount") ? 6 : 0;
+                return new JObject { ["isEmail"] = isEmail, ["username"] = user != null ? user.Name : name, ["state"] = state, ["email"] = isEmail ? name : "" };
             });
-            r.Add("friends", "createInviteByUsername", p => !s.Friends.Any(f => f.Name.Equals(P.Str(p, 0, ""), StringComparison.OrdinalIgnoreCase)));
-            r.Add("friends", "acceptInvite", p => new JObject { ["success"] = true, ["reason"] = 4 });
-            r.Add("friends", "declineInvite", p => true);
-            r.Add("friends", "removeFriend", p => s.Friends.RemoveAll(f => f.Id == P.Int(p, 0) || f.UserId == P.Int(p, 0)) > 0);
+            r.Add("friends", "createInviteByUsername", p =>
+            {
+                var user = s.UserNamed(P.Str(p, 0, ""));
+                if (user == null || s.Friends.Contains(user) || s.Invites.Any(i => i.User == user)) return false;
+                s.Invites.Add(new Invite { Id = s.NextId(), User = user, Incoming = false });
+                return true;
+            });
+            r.Add("friends", "acceptInvite", p =>
+            {
+                var invite = s.Invites.FirstOrDefault(i => i.Id == P.Int(p, 0) && i.Incoming);
+                // AcceptInviteResult.Reason is a ValidateInviteState: 5 Deleted, 6 Amount
+                if (invite == null) return new JObject { ["success"] = false, ["reason"] = 5 };
+                if (s.Friends.Count >= (int)s.Const("max_friend_amount")) return new JObject { ["success"] = false, ["reason"] = 6 };
+                s.Invites.Remove(invite);
+                s.Users.Remove(invite.User);
+                invite.User.Id = s.NextId();
+                invite.User.JobsOpen = 3;
+                s.Friends.Add(invite.User);
+                return new JObject { ["success"] = true, ["reason"] = 4 };
+            });
+            r.Add("friends", "declineInvite", p => s.Invites.RemoveAll(i => i.Id == P.Int(p, 0) && i.Incoming) > 0);
+            r.Add("friends", "removeFriend", p =>
+            {
+                var f = s.Friends.FirstOrDefault(x => x.Id == P.Int(p, 0) || x.UserId == P.Int(p, 0));
+                if (f == null) return false;
+                s.Friends.Remove(f);
+                s.Users.Add(f);
+                return true;
+            });
             r.Add("friends", "getMessages", p => Messages(s, p, 0));
             r.Add("friends", "getOutboxMessages", p => Messages(s, p, 1));
-            r.Add("friends", "getUnreadMessageCount", p => s.Messages.Count(m => m.Box == 0 && !m.Read));
+            r.Add("friends", "getUnreadMessageCount", p => Box(s, 0).Count(m => !m.Read));
             r.Add("friends", "getMessage", p =>
             {
                 var m = s.Messages.FirstOrDefault(x => x.Id == P.Int(p, 0));
@@ -139,40 +165,50 @@ namespace GameServer
                 if (f != null) f.Note = P.Str(p, 1, "");
                 return new JObject { ["id"] = P.Int(p, 0), ["note"] = P.Str(p, 1, "") };
             });
-            r.Add("friends", "createMessage", p => Send(s, new[] { P.Str(p, 0, "") }, P.Str(p, 1, ""), P.Str(p, 2, "")));
+            r.Add("friends", "createMessage", p =>
+            {
+                var user = s.UserNamed(P.Str(p, 0, ""));
+                return Send(s, user == null ? new string[0] : new[] { user.Name }, P.Str(p, 1, ""), P.Str(p, 2, ""));
+            });
             r.Add("friends", "createMultiMessage", p =>
             {
-                var ids = (P.At(p, 0) as JArray ?? new JArray()).Select(t => (int)t);
+                var ids = (P.At(p, 0) as JArray ?? new JArray()).Select(t => (int)t).ToList();
                 var names = s.Friends.Where(f => ids.Contains(f.UserId) || ids.Contains(f.Id)).Select(f => f.Name).ToArray();
+                if (names.Length < ids.Count) names = new string[0];
                 return Send(s, names, P.Str(p, 1, ""), P.Str(p, 2, ""));
             });
             r.Add("friends", "jobDone", p =>
             {
                 var f = s.Friends.FirstOrDefault(x => x.UserId == P.Int(p, 0) || x.Id == P.Int(p, 0));
-                int n = Math.Max(1, P.Int(p, 3, 1));
                 if (f == null) return new JObject { ["jobs_open"] = 0, ["jobs_done"] = 0 };
-                n = Math.Min(n, f.JobsOpen);
+                // the count is the visit's total of done jobs (those done before included)
+                int n = Math.Max(0, Math.Min(P.Int(p, 3, 1), f.JobsDone + f.JobsOpen) - f.JobsDone);
                 f.JobsOpen -= n;
                 f.JobsDone += n;
-                if (f.JobsOpen == 0) s.Stars += 1;
+                if (n > 0 && f.JobsOpen == 0) s.Stars += 1;
                 return new JObject { ["jobs_open"] = f.JobsOpen, ["jobs_done"] = f.JobsDone, ["granted_xp"] = Formats.GrantXp(s, 5 * n) };
             });
             r.Add("friends", "getFriendSuggestions", p => new JObject
             {
-                ["data"] = new JArray(new JObject { ["id"] = 3001, ["username"] = "Dora", ["level"] = 4, ["avatar_id"] = 102 }),
+                ["data"] = new JArray(s.Users.Where(u => !s.Ignored.Contains(u.UserId) && !s.Invites.Any(i => i.User == u))
+                    .Select(u => new JObject { ["id"] = u.UserId, ["username"] = u.Name, ["level"] = u.Level, ["avatar_id"] = u.AvatarId })),
             });
 
             // ignore
             r.Add("ignore", "getIgnores", p => new JObject
             {
                 ["offset"] = P.Int(p, 1), ["total"] = s.Ignored.Count,
-                ["data"] = new JArray(s.Ignored.Select(id => new JObject { ["id"] = id, ["userId"] = id, ["username"] = "user" + id, ["state"] = 0, ["level"] = 1, ["created"] = "2026-01-01 00:00:00" })),
+                ["data"] = new JArray(s.Ignored.Skip(P.Int(p, 1)).Take(P.Int(p, 0, 20)).Select(id => s.Friends.Concat(s.Users).First(u => u.UserId == id)).Select(u => new JObject
+                {
+                    ["id"] = u.UserId, ["userId"] = u.UserId, ["username"] = u.Name, ["state"] = 0, ["level"] = u.Level, ["avatar_id"] = u.AvatarId, ["created"] = "2026-01-01 00:00:00",
+                })),
             });
             r.Add("ignore", "createIgnoreByUsername", p =>
             {
-                var name = P.Str(p, 0, "");
-                if (name.Length == 0 || name == s.UserName) return new JObject { ["success"] = false, ["reason"] = "unknown" };
-                s.Ignored.Add(4000 + s.Ignored.Count);
+                var user = s.UserNamed(P.Str(p, 0, ""));
+                if (user == null) return new JObject { ["success"] = false, ["reason"] = "unknown user" };
+                if (s.Ignored.Contains(user.UserId)) return new JObject { ["success"] = false, ["reason"] = "already ignored" };
+                s.Ignored.Add(user.UserId);
                 return new JObject { ["success"] = true, ["reason"] = "" };
             });
             r.Add("ignore", "removeIgnore", p => s.Ignored.Remove(P.Int(p, 0)));
@@ -210,10 +246,17 @@ namespace GameServer
         private static JObject Messages(GameState s, JArray p, int box)
         {
             int count = P.Int(p, 0, 20), offset = P.Int(p, 1);
-            var list = s.Messages.Where(m => m.Box == box).OrderByDescending(m => m.Id).ToList();
+            var list = Box(s, box).OrderByDescending(m => m.Id).ToList();
             var o = new JObject { ["offset"] = offset, ["total"] = list.Count, ["data"] = new JArray(list.Skip(offset).Take(count).Select(Message)) };
             if (box == 0) o["inboxEnabled"] = true;
             return o;
+        }
+
+        // a box's messages; the inbox hides those of ignored senders
+        private static System.Collections.Generic.IEnumerable<Message> Box(GameState s, int box)
+        {
+            var ignored = s.Ignored.Select(id => s.Friends.Concat(s.Users).First(u => u.UserId == id).Name).ToList();
+            return s.Messages.Where(m => m.Box == box && (box != 0 || !ignored.Contains(m.Sender)));
         }
 
         // VOMessage: type is FriendMessageState (only New = 0), messageBox is MessageBoxType (0 Inbox, 1 Outbox)
@@ -226,16 +269,12 @@ namespace GameServer
             };
         }
 
-        private static JObject Send(GameState s, string[] recipients, string subject, string text)
+        // answers a CreateMessageResult: 1 SUCCESS, 2 ERROR_UNKNOWN_RECIPIENT
+        private static int Send(GameState s, string[] recipients, string subject, string text)
         {
-            var ids = new JArray();
             foreach (var name in recipients)
-            {
-                var m = new Message { Id = s.NextId(), Sender = s.UserName, Receiver = name, Title = subject, Text = text, Box = 1 };
-                s.Messages.Add(m);
-                ids.Add(m.Id);
-            }
-            return new JObject { ["success"] = ids.Count > 0, ["ids"] = ids };
+                s.Messages.Add(new Message { Id = s.NextId(), Sender = s.UserName, Receiver = name, Title = subject, Text = text, Box = 1 });
+            return recipients.Length > 0 ? 1 : 2;
         }
     }
 }

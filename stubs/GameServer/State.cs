@@ -69,6 +69,13 @@ namespace GameServer
         public Park Park;
     }
 
+    public class Invite
+    {
+        public int Id;
+        public Friend User;             // the other player (a friend once accepted)
+        public bool Incoming;           // sent to the player (accept/decline) or by the player
+    }
+
     public class Message
     {
         public int Id;
@@ -127,7 +134,10 @@ namespace GameServer
         public JObject OpenBooster;
 
         public List<Friend> Friends = new List<Friend>();
-        public List<int> Ignored = new List<int>();
+        public List<Friend> Users = new List<Friend>();     // other players known to the server, not (yet) friends
+        public List<Invite> Invites = new List<Invite>();
+        public List<int> Ignored = new List<int>();         // user ids the player ignores
+        public List<JObject> TradeOffers = new List<JObject>();
         public List<Message> Messages = new List<Message>();
         public float Stars = 2;
 
@@ -137,6 +147,25 @@ namespace GameServer
         public GameState()
         {
             Seed.Fill(this);
+        }
+
+        public Friend UserNamed(string name)
+        {
+            return Friends.Concat(Users).FirstOrDefault(f => f.Name.Equals(name ?? "", StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>An invite from another known player, announced by backend notification 100.</summary>
+        public Invite ReceiveInvite(string name)
+        {
+            var user = UserNamed(name);
+            var invite = new Invite { Id = NextId(), User = user, Incoming = true };
+            Invites.Add(invite);
+            Notifications.Add(new JObject
+            {
+                ["id"] = NextId(), ["type"] = 100,
+                ["params"] = new JObject { ["id"] = invite.Id, ["username"] = user.Name, ["user_level"] = user.Level.ToString() },
+            });
+            return invite;
         }
 
         public Card GetCard(int id) { return Cards.FirstOrDefault(c => c.Id == id); }

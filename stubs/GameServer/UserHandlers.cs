@@ -103,7 +103,7 @@ namespace GameServer
             {
                 var name = (P.Str(p, 0) ?? "").Trim();
                 if (name == s.UserName) return new JObject { ["username"] = name, ["success"] = false, ["state"] = "same_name" };
-                if (name.Length == 0 || s.Friends.Any(f => f.Name.Equals(name, StringComparison.OrdinalIgnoreCase)))
+                if (name.Length == 0 || s.UserNamed(name) != null)
                     return new JObject { ["username"] = name, ["success"] = false, ["state"] = "user_exists" };
                 s.UserName = name;
                 s.UsernameValidated = true;

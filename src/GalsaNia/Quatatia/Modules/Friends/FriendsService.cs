@@ -162,14 +162,13 @@ namespace GalsaNia.Quatatia.Modules.Friends
         }
 
         /// <summary>
-        /// The message is built with createMultiMessage but queued under createMessage, so
-        /// completion is reported on createMessage's events. Both calls return CreateMessageResult.
+        /// Completion is reported on createMultiMessage's events. Both calls return CreateMessageResult.
         /// </summary>
         public void CreateMultiMessage(int[] recipients, string subject, string text)
         {
             var msg = RemoteServices.CreateMessage();
             createMultiMessage.PrepareMessage(msg, recipients, subject, text);
-            RemoteServices.QueueMessage(createMessage, msg);
+            RemoteServices.QueueMessage(createMultiMessage, msg);
         }
 
         public void DeleteMessage(int messageId)

@@ -1,0 +1,209 @@
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Friends;
+using GalsaNia.Quatatia.Modules.Friends.Backend;
+using GalsaNia.Quatatia.Modules.Friends.Messages;
+using GalsaNia.Quatatia.Modules.Friends.Ignore;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Sound;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.User;
+using GalsaNia.Quatatia.User.Messages;
+
+namespace Quatatia.Tests
+{
+    public class SocialJobTests
+    {
+        /// <summary>The popup a button belongs to, as the popup manager hands it to its buttons.</summary>
+        private sealed class Popup : INotification
+        {
+            private INotificationData _data;
+            public Popup(INotificationData data) { _data = data; }
+            public int NotificationId { get; set; }
+            public int Id { get; set; }
+            public float Delay { get { return 0; } }
+            public void SetData(INotificationData data) { _data = data; }
+            public INotificationData GetData() { return _data; }
+            public void Close() { }
+            public void AddButtons(IEnumerable<NotificationButton> buttons) { }
+        }
+
+        private static List<ShowPopupMessage> Popups(Game game)
+        {
+            var popups = new List<ShowPopupMessage>();
+            game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+            return popups;
+        }
+
+        /// <summary>Clicks the given button of a popup.</summary>
+        private static void Click(ShowPopupMessage popup, int button = 0)
+        {
+            var b = popup.Buttons.ElementAt(button);
+            b.Notification = new Popup(popup.Data);
+            b.OnUIButtonClicked(null);
+        }
+
+        private static bool Shows(ShowPopupMessage popup, string text)
+        {
+            var data = popup.Data as StandardNotificationData;
+            return data != null && (data.Content ?? "").Contains(text);
+        }
+
+        private static List<IFriend> Friends(Game game)
+        {
+            List<IFriend> friends = null;
+            game.Bus.Subscribe<FriendsChangedMessage>(m => friends = m.Friends.ToList());
+            game.Service<IFriendsManager>().RefreshFriends();
+            Assert.True(game.RunUntil(() => friends != null), "no friend list");
+            return friends;
+        }
+
+        // Job 19: visit a friend's park, do its jobs, return to the own park with its entities.
+        [Fact]
+        public void VisitFriendPark_HelpsAndReturnsToOwnPark()
+        {
+            using var game = new Game().Started();
+            // No art is shipped: helping the lion plays "lion_sound", which has no clip; sound is off as in the settings.
+            SoundManager.SoundEnabled = false;
+            var friends = game.Service<IFriendsManager>();
+            var instances = game.Service<IInstanceManager>();
+            var ben = Friends(game).Single(f => f.Name == "Ben");
+            var before = game.Own.EntityManager.GetEntities().ToList();
+
+            friends.VisitFriend(ben);
+            Assert.True(game.RunUntil(() => instances.Friend != null && instances.Current == instances.Friend && friends.GetVisitingFriend().TotalJobs > 0), "no visit: " + string.Join("\n", game.Errors));
+            Assert.False(instances.IsOwn);
+            Assert.True(instances.Friend.EntityManager.GetEntities().Count() >= game.Server.State.Friends.Single(f => f.Name == "Ben").Park.Entities.Count);
+
+            var visit = friends.GetVisitingFriend();
+            foreach (var task in instances.Friend.EntityManager.GetEntities().SelectMany(e => e.GetModules<FriendTask>()).ToList()) task.PinClicked(task.VisiblePins.FirstOrDefault());
+            visit.GoBack();
+            Assert.True(game.RunUntil(() => instances.IsOwn && instances.Friend == null));
+            Assert.Same(game.Own, instances.Current);
+            Assert.True(before.Intersect(game.Own.EntityManager.GetEntities()).Count() >= game.Server.State.Park.Entities.Count);
+            var server = game.Server.State.Friends.Single(f => f.Name == "Ben");
+            Assert.True(game.RunUntil(() => server.JobsDone == visit.TotalJobs));
+            SoundManager.SetSound();
+            Assert.Empty(game.Errors);
+        }
+
+        // Job 20: a mass mail goes out to each chosen friend and is answered as a mass mail.
+        [Fact]
+        public void MassMail_ReachesEachFriendAndIsAnswered()
+        {
+            using var game = new Game().Started();
+            var friends = Friends(game);
+            var results = new List<CreateMessageResult>();
+            game.Bus.Subscribe<FriendMessageCreatedMessage>(m => results.Add(m.Result));
+
+            game.Service<IFriendsManager>().SendMessage(friends.Take(2).Select(f => f.UserId).ToArray(), "Party", "Come over");
+            Assert.True(game.RunUntil(() => results.Count > 0));
+            Assert.Equal(CreateMessageResult.SUCCESS, results.Single());
+            Assert.Equal(2, game.Server.State.Messages.Count(m => m.Box == 1 && m.Title == "Party"));
+            Assert.Empty(game.Errors);
+        }
+    
+        // Job 18: invite a player by name, accept an invite, note, star log, remove a friend, change the user name.
+        [Fact]
+        public void Friends_InviteAcceptNoteRemoveAndRename()
+        {
+            using var game = new Game().Started();
+            var manager = game.Service<IFriendsManager>();
+            var state = game.Server.State;
+            var popups = Popups(game);
+            var events = new List<object>();
+            game.Bus.Subscribe<FriendInvitedMessage>(events.Add);
+            game.Bus.Subscribe<FriendNoteChangedMessage>(events.Add);
+            game.Bus.Subscribe<FriendRemovedMessage>(events.Add);
+            game.Bus.Subscribe<FriendStarLogEntriesChangedMessage>(events.Add);
+            game.Bus.Subscribe<UserNameChangedMessage>(events.Add);
+            var anna = Friends(game).Single(f => f.Name == "Anna");
+
+            manager.ValidateInvite("dora");
+            Assert.True(game.RunUntil(() => events.OfType<FriendInvitedMessage>().Any()));
+            Assert.Contains(state.Invites, i => i.User.Name == "Dora" && !i.Incoming);
+
+            var invite = state.ReceiveInvite("Emil");
+            Assert.True(game.RunUntil(() => popups.Any(p => p.Data is FriendInviteNotificationData)), "no invite popup");
+            Click(popups.Single(p => p.Data is FriendInviteNotificationData));
+            Assert.True(game.RunUntil(() => state.Friends.Any(f => f.Name == "Emil")));
+            Assert.DoesNotContain(invite, state.Invites);
+
+            manager.UpdateNote(anna.Id, "waters the lions");
+            manager.GetFriendStarLogJobs(anna);
+            manager.RemoveFriend(anna.Id);
+            ((UserManager)game.Service<IUserManager>()).ChangeUserName("Keeper");
+            Assert.True(game.RunUntil(() => events.Count == 5), string.Join("\n", game.Errors));
+            Assert.Equal("waters the lions", state.Users.Single(u => u.Name == "Anna").Note);
+            Assert.DoesNotContain(state.Friends, f => f.Name == "Anna");
+            Assert.NotEmpty(events.OfType<FriendStarLogEntriesChangedMessage>().Single().Entries);
+            Assert.Equal("Keeper", state.UserName);
+            Assert.Empty(game.Errors);
+        }
+
+        // Rules: an unknown name or an existing friend cannot be invited; a user name in use cannot be taken.
+        [Fact]
+        public void Friends_InviteOfUnknownOrFriendAndTakenNameAreRefused()
+        {
+            using var game = new Game().Started();
+            var manager = game.Service<IFriendsManager>();
+            var popups = Popups(game);
+            UserNameChangedMessage renamed = null;
+            game.Bus.Subscribe<UserNameChangedMessage>(m => renamed = m);
+
+            manager.ValidateInvite("Nobody");
+            manager.ValidateInvite("Ben");
+            ((UserManager)game.Service<IUserManager>()).ChangeUserName("Dora");
+            Assert.True(game.RunUntil(() => popups.Count == 2 && renamed != null));
+            Assert.Empty(game.Server.State.Invites);
+            Assert.Contains(popups, p => ((StandardNotificationData)p.Data).Icon == "error");
+            Assert.Equal("user_exists", renamed.Response.State);
+            Assert.Equal("Zookeeper", game.Server.State.UserName);
+            Assert.Empty(game.Errors);
+        }
+
+        // Job 20: inbox, outbox, write, read and delete messages; ignoring a player hides their messages.
+        [Fact]
+        public void Messages_WriteReadDeleteAndIgnore()
+        {
+            using var game = new Game().Started();
+            var manager = game.Service<IFriendsManager>();
+            var ignore = game.Service<IgnoreManager>();
+            var state = game.Server.State;
+            var boxes = new List<FriendMessagesChangedMessage>();
+            game.Bus.Subscribe<FriendMessagesChangedMessage>(boxes.Add);
+            var events = new List<object>();
+            game.Bus.Subscribe<FriendMessageCreatedMessage>(events.Add);
+            game.Bus.Subscribe<FriendMessageReceivedMessage>(events.Add);
+            game.Bus.Subscribe<FriendMessageDeletedMessage>(events.Add);
+            var ignored = new List<IgnoreEventArgs>();
+            ignore.OnIgnoreUserComplete += (o, e) => ignored.Add(e);
+            ignore.OnGetIgnoresComplete += (o, e) => ignored.Add(e);
+
+            manager.GetOffsettedInboxMessages(10, 0);
+            Assert.True(game.RunUntil(() => boxes.Count == 1));
+            Assert.Equal(2, boxes[0].Total);
+
+            manager.SendMessage("Ben", "Hi", "How are the zebras?");
+            manager.GetMessage(1);
+            Assert.True(game.RunUntil(() => events.Count == 2));
+            Assert.Equal(CreateMessageResult.SUCCESS, events.OfType<FriendMessageCreatedMessage>().Single().Result);
+            Assert.Equal("Welcome to the zoo!", events.OfType<FriendMessageReceivedMessage>().Single().Message.Data);
+            manager.GetOutboxMessages(10, 0);
+            Assert.True(game.RunUntil(() => boxes.Count == 2));
+            var sent = boxes[1].Messages.Single();
+            Assert.Equal("Ben", sent.Receiver);
+
+            manager.DeleteMessages(new[] { sent.Id });
+            ignore.createIgnoreByUsername("Emil");
+            Assert.True(game.RunUntil(() => events.Count == 3 && ignored.Count == 1));
+            ignore.getIgnores(10, 0);
+            manager.GetOffsettedInboxMessages(10, 0);
+            Assert.True(game.RunUntil(() => boxes.Count == 3 && ignored.Count == 2));
+            Assert.Equal("Emil", ignored[1].data.Single().Name);
+            Assert.Equal("Hello", boxes[2].Messages.Single().Title);
+            Assert.DoesNotContain(state.Messages, m => m.Box == 1);
+            Assert.Empty(game.Errors);
+        }
+    }
+}
