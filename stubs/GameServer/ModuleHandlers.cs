@@ -121,13 +121,23 @@ namespace GameServer
             r.Add("employees", "getEmployees", p => new JArray(s.Employees));
             r.Add("employees", "getEmployeeSlots", p => new JArray(s.EmployeeSlots.Select(EmployeeSlot)));
 
-            // trade (trade offers are not simulated: the market is empty) and card parts
-            r.Add("trade", "getTradeSlots", p => new JArray(
-                new JObject { ["buy_option_id"] = 10, ["identifier"] = "trade_slot", ["type"] = "public", ["offer"] = null, ["price_id"] = 110, ["price"] = 0, ["currency"] = "default", ["min_level"] = 1 }));
-            r.Add("trade", "getOffers", p => new JArray());
+            // trade: the player's slots (with the offers inserted there) and the offers made to the player
+            r.Add("trade", "getTradeSlots", p => new JArray(s.TradeSlots.Select(TradeSlot)));
+            r.Add("trade", "getOffers", p => new JArray(s.TradeOffers));
             r.Add("trade", "getInsertPrice", p => new JObject { ["price"] = Formats.Price(120, 50, "default", 1, "trade_insert"), ["identifier"] = "trade_insert" });
-            r.Add("trade", "cancelOffer", p => new JObject { ["success"] = false, ["offer_id"] = P.Int(p, 0) });
-            r.Add("trade", "declineOffer", p => new JObject { ["success"] = false, ["offer_id"] = P.Int(p, 0) });
+            r.Add("trade", "cancelOffer", p =>
+            {
+                var slot = s.TradeSlots.FirstOrDefault(x => x["_offer"] != null && (int)x["_offer"]["id"] == P.Int(p, 0));
+                if (slot == null) return new JObject { ["success"] = false, ["offer_id"] = P.Int(p, 0) };
+                int part = (int)slot["_offer"]["offer_id"];
+                slot.Remove("_offer");
+                s.CardParts[part] = PartCount(s, part) + 1;
+                // the restored part as a VOCard
+                var o = Formats.Card(s.GetCard(part), s.CardParts[part]);
+                o["success"] = true;
+                return o;
+            });
+            r.Add("trade", "declineOffer", p => new JObject { ["success"] = s.TradeOffers.RemoveAll(o => (int)o["id"] == P.Int(p, 0)) > 0, ["offer_id"] = P.Int(p, 0) });
             r.Add("trade", "getCardParts", p => new JArray(s.CardParts.Select(kv => new JObject
             {
                 ["id"] = kv.Key, ["count"] = kv.Value, ["last_action"] = 0, ["xp_count"] = 0, ["built"] = false, ["man_unlocked"] = false,
@@ -144,6 +154,24 @@ namespace GameServer
                 s.AddCards(redeem, 1);
                 return new JObject { ["success"] = true, ["new_card"] = Formats.CardCount(s, redeem), ["part_card_id"] = id, ["new_part_count"] = n - needed };
             });
+        }
+
+        public static int PartCount(GameState s, int part) { int n; return s.CardParts.TryGetValue(part, out n) ? n : 0; }
+
+        // a slot as BaseTradeManager reads it: an inserted offer's fields flat in the slot (the whole slot is read as the
+        // VOTradeOffer, so no "offer" object), with trade_offer_id, offer_card and request_card (none: random)
+        private static JObject TradeSlot(JObject slot)
+        {
+            var o = new JObject(slot.Properties().Where(x => !x.Name.StartsWith("_")));
+            var offer = slot["_offer"] as JObject;
+            if (offer != null)
+            {
+                foreach (var x in offer.Properties().Where(x => x.Name != "id" && x.Name != "offer_id" && x.Name != "request_id")) o[x.Name] = x.Value;
+                o["trade_offer_id"] = offer["id"];
+                o["offer_card"] = new JObject { ["card_id"] = offer["offer_id"] };
+                if (offer["request_id"].Type != JTokenType.Null) o["request_card"] = new JObject { ["card_id"] = offer["request_id"] };
+            }
+            return o;
         }
 
         public static JObject UnlockPrice()

@@ -182,20 +182,56 @@ namespace GameServer
                 return Formats.Payment(s, None, "data", new JObject { ["Stars"] = (int)s.Stars, ["granted_xp"] = Formats.GrantXp(s, 5 * n) });
             });
 
-            // trade and card parts: no market to trade with in this stand-in
-            r.Add("Payment", "insertTradeOffer", p => Formats.Payment(s, Invalid, detail: "trading is not available"));
-            r.Add("Payment", "acceptTradeOffer", p => Formats.Payment(s, Invalid, detail: "offer not found"));
+            // trade (each costs the insert price of trade.getInsertPrice) and card parts
+            r.Add("Payment", "insertTradeOffer", p =>
+            {
+                int offer = P.Int(p, 0), request = P.Int(p, 1);
+                bool random = P.Bool(p, 3);
+                var slot = s.TradeSlots.FirstOrDefault(x => (string)x["type"] == P.Str(p, 2, "") && x["_offer"] == null);
+                var friend = s.Friends.FirstOrDefault(f => f.Id == P.Int(p, 4) || f.UserId == P.Int(p, 4));
+                if (slot == null || ModuleHandlers.PartCount(s, offer) < 1 || (!random && s.GetCard(request) == null) || (P.Int(p, 4) > 0 && friend == null))
+                    return Formats.Payment(s, Invalid, detail: "offer not possible");
+                int fail = Pay(s, 50, "default", 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.CardParts[offer]--;
+                slot["_offer"] = new JObject
+                {
+                    ["id"] = s.NextId(), ["user_id"] = friend != null ? friend.UserId : 0, ["username"] = friend != null ? friend.Name : "", ["is_personal"] = friend != null,
+                    ["state"] = "new", ["expires_delta"] = 86400, ["offer_id"] = offer, ["request_id"] = random ? null : (JToken)request,
+                };
+                return Formats.Payment(s, None, "data", new JObject { ["traded"] = false, ["lost_card"] = Formats.Card(s.GetCard(offer), s.CardParts[offer]) });
+            });
+            r.Add("Payment", "acceptTradeOffer", p =>
+            {
+                var offer = s.TradeOffers.FirstOrDefault(o => (int)o["id"] == P.Int(p, 0));
+                if (offer == null) return Formats.Payment(s, Invalid, detail: "offer not found");
+                var gained = s.GetCard((int)offer["offer_id"]);
+                // a random offer takes any part of the offered part's rarity
+                var lost = offer["request_id"].Type != JTokenType.Null ? s.GetCard((int)offer["request_id"])
+                    : s.Cards.FirstOrDefault(c => c.Type == "part" && c.Rarity == gained.Rarity && c.Id != gained.Id && ModuleHandlers.PartCount(s, c.Id) > 0);
+                if (lost == null || ModuleHandlers.PartCount(s, lost.Id) < 1) return Formats.Payment(s, Invalid, detail: "requested part missing");
+                int fail = Pay(s, 50, "default", 1);
+                if (fail != None) return Formats.Payment(s, fail);
+                s.TradeOffers.Remove(offer);
+                s.CardParts[lost.Id]--;
+                s.CardParts[gained.Id] = ModuleHandlers.PartCount(s, gained.Id) + 1;
+                return Formats.Payment(s, None, "data", new JObject
+                {
+                    ["traded"] = true, ["gained_card"] = Formats.Card(gained, s.CardParts[gained.Id]), ["lost_card"] = Formats.Card(lost, s.CardParts[lost.Id]),
+                });
+            });
             r.Add("Payment", "completeCardParts", p =>
             {
+                // buys the parts missing to a full set (redeemed later with trade.redeemParts)
                 int id = P.Int(p, 0);
                 var part = s.GetCard(id);
-                if (part == null || !s.CardParts.ContainsKey(id)) return Formats.Payment(s, Invalid);
-                int fail = Pay(s, 5, "premium", 1);
+                if (part == null || part.Info["parts"] == null) return Formats.Payment(s, Invalid);
+                int parts = (int)part.Info["parts"], have = ModuleHandlers.PartCount(s, id);
+                if (have >= parts) return Formats.Payment(s, Invalid, detail: "parts complete");
+                int fail = Pay(s, (int)Math.Ceiling(part.Price / 2 * (parts - have) / 250f), "premium", 1);
                 if (fail != None) return Formats.Payment(s, fail);
-                s.CardParts.Remove(id);
-                var card = s.GetCard((int)part.Info["redeem_card_id"]);
-                s.AddCards(card.Id, 1);
-                return Formats.Payment(s, None, "data", Formats.Card(card, s.CountOf(card.Id)));
+                s.CardParts[id] = parts;
+                return Formats.Payment(s, None, "data", new JObject { ["card_id"] = id, ["new_count"] = parts });
             });
 
             // park

@@ -41,6 +41,9 @@ namespace GameServer
             s.Library[102] = 1;
             s.Library[501] = 1;
             s.CardParts[802] = 1;
+            // a second part of the same rarity, which friends and the market offer for trade
+            Card(s, 803, "zebra_part", "part", 4, 1, "rare", new JObject { ["parts"] = 2, ["redeem_card_id"] = 102, ["completable"] = 1 });
+            s.CardParts[803] = 0;
 
             // prototypes (templates)
             Tmpl(s, "animals", 1, 101, "lion", new JObject { ["animal_id"] = 1, ["need_food"] = "1.5", ["need_fun"] = "1", ["need_care"] = "1", ["need_xp"] = "2", ["species"] = "cat", ["allowed_enclosure_types"] = 1, ["allowed_guild_enclosure_types"] = 0, ["required_space"] = 4, ["max_roommates"] = 3, ["breeding_prob"] = 30, ["breeding_duration"] = 3600, ["breeding_price"] = 200, ["breeding_fodder_premium"] = 2, ["popularity"] = 5, ["favored_by"] = "kids", ["grow_up_time"] = 0, ["allowed_enclosure_building_types"] = 0 });
@@ -133,6 +136,10 @@ namespace GameServer
                 FillPark(s, u.Park, 56, 60);
                 s.Users.Add(u);
             }
+            // the trade market: a personal offer of a friend and a random one of another player
+            s.TradeSlots.Add(new JObject { ["buy_option_id"] = 10, ["identifier"] = "trade_slot", ["type"] = "public", ["price_id"] = 110, ["price"] = 0, ["currency"] = "default", ["min_level"] = 1 });
+            s.TradeOffers.Add(new JObject { ["id"] = 71, ["user_id"] = 2001, ["username"] = "Anna", ["is_personal"] = true, ["state"] = "new", ["expires_delta"] = 86400, ["offer_id"] = 803, ["request_id"] = 802 });
+            s.TradeOffers.Add(new JObject { ["id"] = 72, ["user_id"] = 3002, ["username"] = "Emil", ["is_personal"] = false, ["state"] = "new", ["expires_delta"] = 86400, ["offer_id"] = 803, ["request_id"] = null });
             s.Messages.Add(new Message { Id = 2, Sender = "Emil", Receiver = s.UserName, Title = "Buy now", Text = "Cheap coins!", Box = 0 });
             s.Messages.Add(new Message { Id = 1, Sender = "Anna", Receiver = s.UserName, Title = "Hello", Text = "Welcome to the zoo!", Box = 0 });
 

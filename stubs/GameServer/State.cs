@@ -137,7 +137,8 @@ namespace GameServer
         public List<Friend> Users = new List<Friend>();     // other players known to the server, not (yet) friends
         public List<Invite> Invites = new List<Invite>();
         public List<int> Ignored = new List<int>();         // user ids the player ignores
-        public List<JObject> TradeOffers = new List<JObject>();
+        public List<JObject> TradeOffers = new List<JObject>();  // offers to the player: friends' (is_personal) and the random market's
+        public List<JObject> TradeSlots = new List<JObject>();   // the player's own slots; "_offer" holds an inserted offer
         public List<Message> Messages = new List<Message>();
         public float Stars = 2;
 

@@ -1,4 +1,7 @@
 using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.CardParts;
+using GalsaNia.Quatatia.Modules.CardParts.Messages;
+using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
@@ -6,6 +9,9 @@ using GalsaNia.Quatatia.Modules.Friends.Ignore;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Trade;
+using GalsaNia.Quatatia.Modules.Trade.Messages;
+using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
@@ -203,6 +209,105 @@ namespace Quatatia.Tests
             Assert.Equal("Emil", ignored[1].data.Single().Name);
             Assert.Equal("Hello", boxes[2].Messages.Single().Title);
             Assert.DoesNotContain(state.Messages, m => m.Box == 1);
+            Assert.Empty(game.Errors);
+        }
+    
+        // Job 17: accept a friend's offer, put an own offer to a friend, cancel it, decline a market offer.
+        [Fact]
+        public void Trade_AcceptInsertCancelAndDecline()
+        {
+            using var game = new Game().Started();
+            var trade = game.Service<ITradeManager<ICard>>();
+            var parts = game.Service<ICardPartManager>();
+            var state = game.Server.State;
+            var popups = Popups(game);
+            var events = new List<object>();
+            IPrice price = null;
+            game.Bus.Subscribe<InsertPriceReceivedMessage>(m => price = m.Price);
+            game.Bus.Subscribe<TradeOffersChangedMessage>(events.Add);
+            game.Bus.Subscribe<TradeSlotsChangedMessage>(events.Add);
+            game.Bus.Subscribe<TradeOfferAcceptedMessage>(events.Add);
+            game.Bus.Subscribe<TradeOfferInserted>(events.Add);
+            game.Bus.Subscribe<TradeOfferCanceledMessage>(events.Add);
+            game.Bus.Subscribe<TradeOfferDeclinedMessage>(events.Add);
+            var ben = Friends(game).Single(f => f.Name == "Ben");
+            trade.GetInsertPrice();
+            trade.RefreshOffers();
+            Assert.True(game.RunUntil(() => price != null && trade.Offers != null));
+            var fromAnna = trade.Offers.Single(o => o.IsPersonalOffer);
+            var market = trade.Offers.Single(o => !o.IsPersonalOffer);
+            Assert.Equal(802, fromAnna.Request.Id);
+            var balance = state.Balance;
+
+            trade.AcceptOffer(fromAnna, price, "public");
+            Assert.True(game.RunUntil(() => popups.Count == 1));
+            Click(popups[0]);
+            Assert.True(game.RunUntil(() => events.OfType<TradeOfferAcceptedMessage>().Any()), string.Join("\n", game.Errors));
+            Assert.Equal(1, parts.GetCard(803).Count);
+            Assert.Equal(0, parts.GetCard(802).Count);
+            Assert.Equal(balance - 50, state.Balance);
+
+            trade.Trade(parts.GetCard(803), parts.GetCard(802), price, "public", false, ben);
+            Assert.True(game.RunUntil(() => popups.Count == 2));
+            Click(popups[1]);
+            Assert.True(game.RunUntil(() => events.OfType<TradeOfferInserted>().Any()));
+            trade.RefreshTradeSlots();
+            Assert.True(game.RunUntil(() => events.OfType<TradeSlotsChangedMessage>().Any()), string.Join("\n", game.Errors));
+            var mine = trade.TradeSlots.Single().Offer;
+            Assert.Equal(803, mine.Offer.Id);
+            Assert.Equal(0, state.CardParts[803]);
+
+            trade.CancelOffer(mine.Id);
+            Assert.True(game.RunUntil(() => popups.Count == 3));
+            Click(popups[2]);
+            trade.DeclineOffer(market);
+            Assert.True(game.RunUntil(() => popups.Count == 4));
+            Click(popups[3]);
+            Assert.True(game.RunUntil(() => events.OfType<TradeOfferCanceledMessage>().Any() && events.OfType<TradeOfferDeclinedMessage>().Any()));
+            Assert.Equal(1, state.CardParts[803]);
+            Assert.Equal(1, parts.GetCard(803).Count);
+            Assert.Empty(state.TradeOffers);
+            Assert.Null(state.TradeSlots.Single()["_offer"]);
+            Assert.Empty(game.Errors);
+        }
+
+        // Job 17: complete a part set for premium and redeem it for its card; redeeming too few parts is refused.
+        [Fact]
+        public void CardParts_RedeemNeedsAFullSetAndCompleteBuysIt()
+        {
+            using var game = new Game().Started();
+            var parts = game.Service<ICardPartManager>();
+            var cards = game.Service<ICardManager>();
+            var state = game.Server.State;
+            var popups = Popups(game);
+            var redeemed = new List<CardRedeemedMessage>();
+            game.Bus.Subscribe<CardRedeemedMessage>(redeemed.Add);
+            var answered = 0;
+            game.Bus.Subscribe<ToggleWaitingForResponseMessage>(m => answered += m.ShowElements ? 0 : 1);
+            var tigers = state.CountOf(801);
+
+            parts.RedeemCard(802);
+            Assert.True(game.RunUntil(() => popups.Count == 1));
+            Click(popups[0]);
+            Assert.True(game.RunUntil(() => answered == 1));
+            Assert.Empty(redeemed);
+            Assert.Equal(1, state.CardParts[802]);
+            Assert.Equal(tigers, state.CountOf(801));
+
+            var premium = state.Premium;
+            parts.CompleteCard(parts.GetCard(802));
+            Assert.True(game.RunUntil(() => popups.Count == 2));
+            Click(popups[1]);
+            Assert.True(game.RunUntil(() => parts.GetCard(802).Count == 3), string.Join("\n", game.Errors));
+            Assert.Equal(premium - 1, state.Premium);
+
+            parts.RedeemCard(802);
+            Assert.True(game.RunUntil(() => popups.Count == 3));
+            Click(popups[2]);
+            Assert.True(game.RunUntil(() => redeemed.Count == 1));
+            Assert.Equal(0, parts.GetCard(802).Count);
+            Assert.Equal(tigers + 1, state.CountOf(801));
+            Assert.Equal(tigers + 1, cards.GetCard(801).Count);
             Assert.Empty(game.Errors);
         }
     }
