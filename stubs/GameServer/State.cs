@@ -169,6 +169,23 @@ namespace GameServer
             return invite;
         }
 
+        /// <summary>Cards gifted by friends, announced by backend notification 120.</summary>
+        public void ReceiveGift(string friend, params int[] cards)
+        {
+            foreach (var c in cards) AddCards(c, 1);
+            Notifications.Add(new JObject
+            {
+                ["id"] = NextId(), ["type"] = 120,
+                ["params"] = new JObject { ["card"] = new JArray(cards), ["user"] = new JArray(cards.Select(c => friend)) },
+            });
+        }
+
+        /// <summary>A level-up choice of cards from friends (backend notification 130); the chosen one is given on fetch.</summary>
+        public void OfferCardChoice(params int[] cards)
+        {
+            Notifications.Add(new JObject { ["id"] = NextId(), ["type"] = 130, ["params"] = new JObject { ["cards"] = new JArray(cards) } });
+        }
+
         public Card GetCard(int id) { return Cards.FirstOrDefault(c => c.Id == id); }
 
         public int CountOf(int cardId) { int n; return Library.TryGetValue(cardId, out n) ? n : 0; }

@@ -87,7 +87,14 @@ namespace GameServer
             r.Add("user", "setNotificationFetched", p =>
             {
                 int id = P.Int(p, 0);
-                s.Notifications.RemoveAll(n => (int)n["id"] == id);
+                var n = s.Notifications.FirstOrDefault(x => (int)x["id"] == id);
+                if (n == null) return id;
+                s.Notifications.Remove(n);
+                var offered = (n["params"]["cards"] as JArray ?? new JArray()).Select(t => (int)t).ToList();
+                // 130: the card the player chose of the offered ones; 103: the first of the friend's cards
+                var chosen = P.At(p, 1) is JObject param && param["card"] != null ? (int)param["card"] : 0;
+                if ((int)n["type"] == 130 && offered.Contains(chosen)) s.AddCards(chosen, 1);
+                if ((int)n["type"] == 103 && offered.Count > 0) s.AddCards(offered[0], 1);
                 return id;
             });
             r.Add("user", "getStatistics", p => JObject.FromObject(s.Statistics));

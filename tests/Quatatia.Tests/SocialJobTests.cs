@@ -6,6 +6,8 @@ using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Ignore;
+using GalsaNia.Quatatia.Modules.Friends.Scripts;
+using Galsania.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
@@ -93,7 +95,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 20: a mass mail goes out to each chosen friend and is answered as a mass mail.
+        // Job 20: a mass mail goes out to each chosen friend and is answered as a mass mail; a mail to an unknown name is refused.
         [Fact]
         public void MassMail_ReachesEachFriendAndIsAnswered()
         {
@@ -101,10 +103,14 @@ namespace Quatatia.Tests
             var friends = Friends(game);
             var results = new List<CreateMessageResult>();
             game.Bus.Subscribe<FriendMessageCreatedMessage>(m => results.Add(m.Result));
+            var multi = new List<CreateMessageResult>();
+            game.Service<FriendsService>().createMultiMessage.OnComplete += multi.Add;
 
             game.Service<IFriendsManager>().SendMessage(friends.Take(2).Select(f => f.UserId).ToArray(), "Party", "Come over");
-            Assert.True(game.RunUntil(() => results.Count > 0));
-            Assert.Equal(CreateMessageResult.SUCCESS, results.Single());
+            game.Service<IFriendsManager>().SendMessage("Nobody", "Party", "Come over");
+            Assert.True(game.RunUntil(() => results.Count == 2));
+            Assert.Equal(new[] { CreateMessageResult.SUCCESS, CreateMessageResult.ERROR_UNKNOWN_RECIPIENT }, results);
+            Assert.Equal(CreateMessageResult.SUCCESS, multi.Single());
             Assert.Equal(2, game.Server.State.Messages.Count(m => m.Box == 1 && m.Title == "Party"));
             Assert.Empty(game.Errors);
         }
@@ -308,6 +314,42 @@ namespace Quatatia.Tests
             Assert.Equal(0, parts.GetCard(802).Count);
             Assert.Equal(tigers + 1, state.CountOf(801));
             Assert.Equal(tigers + 1, cards.GetCard(801).Count);
+            Assert.Empty(game.Errors);
+        }
+    
+        // Job 21: a friend's gift arrives as a popup and reaches the cards; of a level-up card choice the chosen card is given.
+        [Fact]
+        public void Gifts_ReceivedAndLevelUpCardChosen()
+        {
+            using var game = new Game().Started();
+            var cards = game.Service<ICardManager>();
+            var notifications = game.Service<IBackendNotificationManager>();
+            var state = game.Server.State;
+            var popups = Popups(game);
+            int benches = state.CountOf(402), zebras = state.CountOf(102);
+
+            state.ReceiveGift("Anna", 402);
+            state.OfferCardChoice(101, 102, 401);
+            Assert.True(game.RunUntil(() => popups.Count == 2), string.Join("\n", game.Errors));
+            var gift = popups.Select(p => p.Data).OfType<FriendGiftReceivedNotificationData>().Single();
+            Assert.Equal("Anna", gift.Gifts.Single().Username);
+            Assert.Equal(402, gift.Gifts.Single().Card.Id);
+            // closing the gift popup: fetched, then its close handler
+            notifications.SetNotificationFetched(gift.Id);
+            gift.OnClose(new Popup(gift));
+            Assert.True(game.RunUntil(() => cards.GetCard(402).Count == benches + 1));
+
+            // the player picks the zebra in the choice popup (OnCardSelected), which closes it
+            var choice = popups.Select(p => p.Data).OfType<FriendGiftNotificationData>().Single();
+            var zebra = choice.Cards.Single(c => c.Id == 102);
+            var popup = new UnityEngine.GameObject().AddComponent<FriendGiftNotification>();
+            typeof(FriendGiftNotification).GetProperty("SelectedCard").SetValue(popup, zebra);
+            notifications.SetNotificationFetched(choice.Id, new Dictionary<string, object> { { "card", zebra.Id } });
+            choice.OnClose(popup);
+            Assert.Equal(zebras + 1, cards.GetCard(102).Count);
+            Assert.True(game.RunUntil(() => !state.Notifications.Any()));
+            Assert.Equal(zebras + 1, state.CountOf(102));
+            Assert.Equal(benches + 1, state.CountOf(402));
             Assert.Empty(game.Errors);
         }
     }
