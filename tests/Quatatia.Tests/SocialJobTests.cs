@@ -85,12 +85,14 @@ namespace Quatatia.Tests
 
             var visit = friends.GetVisitingFriend();
             foreach (var task in instances.Friend.EntityManager.GetEntities().SelectMany(e => e.GetModules<FriendTask>()).ToList()) task.PinClicked(task.VisiblePins.FirstOrDefault());
+            var stars = game.Server.State.Stars;
             visit.GoBack();
             Assert.True(game.RunUntil(() => instances.IsOwn && instances.Friend == null));
             Assert.Same(game.Own, instances.Current);
             Assert.True(before.Intersect(game.Own.EntityManager.GetEntities()).Count() >= game.Server.State.Park.Entities.Count);
             var server = game.Server.State.Friends.Single(f => f.Name == "Ben");
             Assert.True(game.RunUntil(() => server.JobsDone == visit.TotalJobs));
+            Assert.Equal(stars + 1, game.Server.State.Stars);
             SoundManager.SetSound();
             Assert.Empty(game.Errors);
         }
@@ -131,6 +133,11 @@ namespace Quatatia.Tests
             game.Bus.Subscribe<UserNameChangedMessage>(events.Add);
             var anna = Friends(game).Single(f => f.Name == "Anna");
 
+            manager.OpenFriendInvite();
+            Click(popups.Single());
+            Assert.True(game.RunUntil(() => popups.Count == 2));
+            Assert.Equal(new[] { "Dora", "Emil" }, ((FriendSuggestionsNotificationData)popups[1].Data).FriendSuggestions.Select(f => f.Name));
+
             manager.ValidateInvite("dora");
             Assert.True(game.RunUntil(() => events.OfType<FriendInvitedMessage>().Any()));
             Assert.Contains(state.Invites, i => i.User.Name == "Dora" && !i.Incoming);
@@ -153,7 +160,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Rules: an unknown name or an existing friend cannot be invited; a user name in use cannot be taken.
+        // Rules: an unknown name or an existing friend cannot be invited; a declined invite makes no friend; a user name in use cannot be taken.
         [Fact]
         public void Friends_InviteOfUnknownOrFriendAndTakenNameAreRefused()
         {
@@ -168,6 +175,11 @@ namespace Quatatia.Tests
             ((UserManager)game.Service<IUserManager>()).ChangeUserName("Dora");
             Assert.True(game.RunUntil(() => popups.Count == 2 && renamed != null));
             Assert.Empty(game.Server.State.Invites);
+            game.Server.State.ReceiveInvite("Dora");
+            Assert.True(game.RunUntil(() => popups.Count == 3));
+            Click(popups[2], 1);
+            Assert.True(game.RunUntil(() => !game.Server.State.Invites.Any()));
+            Assert.DoesNotContain(game.Server.State.Friends, f => f.Name == "Dora");
             Assert.Contains(popups, p => ((StandardNotificationData)p.Data).Icon == "error");
             Assert.Equal("user_exists", renamed.Response.State);
             Assert.Equal("Zookeeper", game.Server.State.UserName);
