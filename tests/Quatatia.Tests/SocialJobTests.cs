@@ -9,7 +9,6 @@ using GalsaNia.Quatatia.Modules.Friends.Ignore;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using Galsania.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Modules.Trade.Messages;
@@ -71,8 +70,6 @@ namespace Quatatia.Tests
         public void VisitFriendPark_HelpsAndReturnsToOwnPark()
         {
             using var game = new Game().Started();
-            // No art is shipped: helping the lion plays "lion_sound", which has no clip; sound is off as in the settings.
-            SoundManager.SoundEnabled = false;
             var friends = game.Service<IFriendsManager>();
             var instances = game.Service<IInstanceManager>();
             var ben = Friends(game).Single(f => f.Name == "Ben");
@@ -93,7 +90,6 @@ namespace Quatatia.Tests
             var server = game.Server.State.Friends.Single(f => f.Name == "Ben");
             Assert.True(game.RunUntil(() => server.JobsDone == visit.TotalJobs));
             Assert.Equal(stars + 1, game.Server.State.Stars);
-            SoundManager.SetSound();
             Assert.Empty(game.Errors);
         }
 
