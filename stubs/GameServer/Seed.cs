@@ -32,6 +32,7 @@ namespace GameServer
             Card(s, 501, "snack_bar", "building", 1000, 1, "common", null);
             Card(s, 502, "toilet", "building", 600, 1, "common", null);
             Card(s, 503, "administration", "building", 3000, 5, "rare", null).Unique = true;
+            Card(s, 504, "breeding_station", "building", 2500, 4, "rare", null).Unique = true;
             Card(s, 601, "ground_path_sand", "decoration", 10, 1, "common", null).PlacementXp = 0;
             Card(s, 602, "ground_path_brick", "decoration", 20, 4, "common", null).PlacementXp = 0;
             // the path card whose name ends in "none" clears paths (PathPlacementInputMode)
@@ -69,6 +70,7 @@ namespace GameServer
             Tmpl(s, "buildings", 1, 501, "snack_bar", new JObject { ["build_duration"] = 60, ["income"] = "2.5", ["max_income"] = 200, ["building_type"] = "food", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 2, 502, "toilet", new JObject { ["build_duration"] = 30, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "toilet", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 3, 503, "special_admin", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "administration", ["allowed_enclosure_building_types"] = 0 });
+            Tmpl(s, "buildings", 4, 504, "special_breeding", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "breeding", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "npcs", 1, 901, "clown", new JObject { ["reward_xp"] = 10, ["reward_money"] = 50, ["cooldown"] = 3600 });
             Tmpl(s, "attachments", 1, 601, "ground_path_sand", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 2, 602, "ground_path_brick", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
