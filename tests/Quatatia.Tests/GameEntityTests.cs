@@ -16,7 +16,7 @@ namespace Quatatia.Tests
             public TypeTag(string name) { TemplateName = name; }
             public string TemplateName { get; private set; }
             public List<string> Log = new List<string>();
-            public void OnNewEntityManager(IEntityManager oldValue) { Log.Add(oldValue == null ? "joined" : "left"); }
+            public void OnNewEntityManager(IEntityManager oldValue) { Log.Add("joined"); }
             public void OnSpatialMoved(Cell old, Cell @new, IEnumerable<Cell> oldOccupiedCells) { Log.Add("moved from " + old + " over " + oldOccupiedCells.Count()); }
             public void OnSpatialFlipped(IEnumerable<Cell> oldOccupiedCells) { Log.Add("flipped"); }
             public void OnDeformed(IEnumerable<Cell> oldOccupiedCells) { Log.Add("deformed"); }
@@ -117,8 +117,11 @@ namespace Quatatia.Tests
             Assert.Empty(manager.GetNonGroundEntitiesAt(Cell.GetCell(1, 1)));
 
             manager.RemoveEntities(manager.GetEntities());
-            // removing it again, as the game does when the server confirms a removal, changes nothing
+            // removing it again, as the game does when the server confirms a removal, changes nothing; nor does
+            // removing an entity that is in no park
             animal.EntityManager.RemoveEntity(animal);
+            var fresh = new GameEntity();
+            fresh.EntityManager.RemoveEntity(fresh);
             Assert.Empty(manager.GetEntities());
             Assert.Equal(new[] { "added 2 GameObject", "moved (3,3)", "removed 2" }, messages);
             Assert.Equal(new[] { "joined", "moved from (0,0) over 4" }, tag.Log);

@@ -289,7 +289,7 @@ namespace Quatatia.Tests
         // Job 36: an NPC card is spawned into the park (addNpc); tapping its pin uses it (useNpc): the reward is paid
         // and the cooldown starts, which greys its context button.
         [Fact]
-        public void NpcIsSpawnedAndUsedForItsReward()
+        public void NpcIsSpawnedUsedForItsRewardAndRemoved()
         {
             using var game = Boot();
             var state = game.Server.State;
@@ -313,6 +313,15 @@ namespace Quatatia.Tests
             Assert.Equal(xp + 10, state.Xp);
             Assert.InRange(npc().GetModule<NpcDataProvider>().Data.cooldown_expires_delta.Value, 3500, 3600);
             Assert.False(npc().GetModule<NpcDataProvider>().GetButtonConfig().Single().Enabled);
+
+            // removed from its context menu (what ContextMenuBase.RemoveEntity does): the card comes back
+            var clown = npc();
+            clown.GetModule<NpcDataProvider>().CommitEntityRemoval();
+            clown.EntityManager.RemoveEntity(clown);
+            Assert.Null(npc());
+            Assert.True(game.RunUntil(() => cards.GetCard(901).Count == 1), "npc not removed");
+            Assert.DoesNotContain(state.Park.Entities, e => e.Kind == "npcs");
+            Assert.Equal(1, state.CountOf(901));
             Assert.Empty(game.Errors);
         }
     }

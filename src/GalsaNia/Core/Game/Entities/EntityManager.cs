@@ -147,7 +147,7 @@ namespace GalsaNia.Core.Game.Entities
         {
             foreach (var each in _entities.Concat(_statics).ToList())
             {
-                each.EntityManager = null;
+                each.EntityManager = GameEntity.Detached;
             }
             _entities.Clear();
             _contained.Clear();

@@ -11,8 +11,14 @@ namespace GalsaNia.Core.Game.Entities
     /// </summary>
     public class GameEntity : IDisposable
     {
+        /// <summary>
+        /// The manager of an entity in no park yet: empty and silent. The game asks a new entity's manager
+        /// too (removing the entity that stands for a manager-level batch target, as NpcManager's).
+        /// </summary>
+        internal static readonly IEntityManager Detached = new SilentEntityManager(null);
+
         private readonly List<object> _modules = new List<object>();
-        private IEntityManager _entityManager;
+        private IEntityManager _entityManager = Detached;
 
         public GameEntity()
         {
