@@ -72,17 +72,25 @@ namespace GameServer
         {
             var o = new JObject { ["id"] = e.Id, ["cell_x"] = e.X, ["cell_y"] = e.Y, ["flipped"] = e.Flipped, [TemplateField[e.Kind]] = e.TemplateId };
             if (e.Kind == "animals" || e.Kind == "enclosureObjects") o["enclosure_instance_id"] = e.EnclosureId ?? 0;
-            foreach (var p in e.Extra.Properties().Where(x => !x.Name.StartsWith("_"))) o[p.Name] = p.Value;
+            CopyPublic(e.Extra, o);
             if (e.Extra["_done"] != null) o["completion_delta_time"] = Remaining(e);
             if (e.Kind == "npcs") o["cooldown_expires_delta"] = Remaining(e, "_cooldown");
             return o;
         }
 
         // seconds until a building under construction is finished (0 when finished), or until another time of the entity
-        public static int Remaining(Entity e, string time = "_done")
+        public static int Remaining(Entity e, string time = "_done") { return SecondsLeft(e.Extra[time]); }
+
+        /// <summary>Whole seconds until a time the server keeps (UTC), 0 when none or past.</summary>
+        public static int SecondsLeft(JToken time)
         {
-            var done = e.Extra[time];
-            return done == null ? 0 : Math.Max(0, (int)Math.Ceiling(((DateTime)done - DateTime.UtcNow).TotalSeconds));
+            return time == null ? 0 : Math.Max(0, (int)Math.Ceiling(((DateTime)time - DateTime.UtcNow).TotalSeconds));
+        }
+
+        /// <summary>Copies the fields the client sees: those whose names do not start with "_" (the server's own).</summary>
+        public static void CopyPublic(JObject from, JObject to)
+        {
+            foreach (var p in from.Properties().Where(x => !x.Name.StartsWith("_"))) to[p.Name] = p.Value;
         }
 
         public static JObject CompletePark(GameState s, Park p)
@@ -180,10 +188,10 @@ namespace GameServer
                     subs.Add(user.DeepClone());
                 }
                 storyTasks.Add(new JObject { ["story_task_id"] = story["id"], ["sub_tasks"] = subs });
-                s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 160, ["params"] = new JObject { ["story_task_id"] = story["id"] } });
+                Notices.Add(s, 160, new JObject { ["story_task_id"] = story["id"] });
             }
             int money = 0;
-            for (int level = oldLevel + 1; level <= s.Level; level++) money += 500 * level;
+            for (int level = oldLevel + 1; level <= s.Level; level++) money += GameState.LevelMoney(level);
             s.Balance += money;
             var cards = new JArray(s.Cards.Where(c => c.Level > oldLevel && c.Level <= s.Level).Select(c => new JObject { ["id"] = c.Id }));
             var result = new JObject { ["new_level"] = s.Level, ["money_granted"] = money, ["premium_granted"] = 0, ["cards"] = cards, ["rewards"] = new JArray() };

@@ -8,8 +8,6 @@ namespace GameServer
 {
     public static class ModuleHandlers
     {
-        private static readonly Random Rng = new Random(7);
-
         public static void Register(Router r, GameState s)
         {
             // Shop
@@ -47,6 +45,7 @@ namespace GameServer
                 if (ok)
                 {
                     s.AddCards(id, -amount);
+                    s.Count("releases", amount);
                     o["granted_xp"] = Formats.GrantXp(s, amount * ((int)Math.Floor(Formats.SellPrice(card) * 0.02) / Formats.StackSize));
                 }
                 o["card"] = Formats.CardCount(s, id);
@@ -63,7 +62,7 @@ namespace GameServer
                 s.Boosters[quality] = n - 1;
                 var pool = s.Cards.Where(c => c.Type == "animal" || c.Type == "decoration" || c.Type == "enclosure_object").ToList();
                 var cards = new JArray();
-                for (int i = 0; i < 5; i++) cards.Add(new JObject { ["card_id"] = pool[Rng.Next(pool.Count)].Id, ["revealed"] = false });
+                for (int i = 0; i < 5; i++) cards.Add(new JObject { ["card_id"] = pool[s.Rng.Next(pool.Count)].Id, ["revealed"] = false });
                 s.OpenBooster = new JObject { ["id"] = s.NextId(), ["quality"] = quality, ["reveals_left"] = 2 + quality, ["slots"] = cards };
                 return new JObject { ["success"] = true };
             });
@@ -99,11 +98,11 @@ namespace GameServer
                 int breedingId = P.Int(p, 0);
                 var slot = s.BreedingSlots.FirstOrDefault(x => (int?)x["breeding_id"] == breedingId);
                 if (slot == null) return new JObject { ["error"] = "unknown_breeding", ["success"] = false, ["slot_id"] = 0, ["breeding_id"] = breedingId };
-                if (Remaining(slot) > 0)
+                if (Formats.SecondsLeft(slot["_completes"]) > 0)
                     return new JObject { ["error"] = "not_finished", ["success"] = false, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId, ["slot"] = Slot(slot) };
                 // success chance from breeding_prob (+50 with fodder)
                 float prob = (float)slot["breeding_prob"] + ((bool)slot["fodder"] ? 50f : 0f);
-                bool born = Rng.Next(100) < prob;
+                bool born = s.Rng.Next(100) < prob;
                 // no "error" key when it is settled: the client reads any error value, even "", as "not finished yet"
                 var o = new JObject { ["success"] = born, ["slot_id"] = slot["id"], ["breeding_id"] = breedingId };
                 if (born)
@@ -114,11 +113,7 @@ namespace GameServer
                     o["granted_xp"] = Formats.GrantXp(s, 30);
                 }
                 // the backend notification 150 (BreedingManager's popup: outcome, card, xp)
-                s.Notifications.Add(new JObject
-                {
-                    ["id"] = s.NextId(), ["type"] = 150,
-                    ["params"] = new JObject { ["success"] = born, ["breeding_card"] = born ? (int)o["granted_card"]["id"] : (int)slot["card_id"], ["granted_xp"] = born ? 30 : 0 },
-                });
+                Notices.Add(s, 150, new JObject { ["success"] = born, ["breeding_card"] = born ? (int)o["granted_card"]["id"] : (int)slot["card_id"], ["granted_xp"] = born ? 30 : 0 });
                 foreach (var key in new[] { "breeding_id", "enclosure_instance_id", "fodder", "finished", "breeding_prob", "completion_delta_time", "card_id", "_completes" }) slot.Remove(key);
                 slot["breeding_id"] = null;
                 o["slot"] = Slot(slot);
@@ -132,7 +127,7 @@ namespace GameServer
             // trade: the player's slots (with the offers inserted there) and the offers made to the player
             r.Add("trade", "getTradeSlots", p => new JArray(s.TradeSlots.Select(TradeSlot)));
             r.Add("trade", "getOffers", p => new JArray(s.TradeOffers));
-            r.Add("trade", "getInsertPrice", p => new JObject { ["price"] = Formats.Price(120, 50, "default", 1, "trade_insert"), ["identifier"] = "trade_insert" });
+            r.Add("trade", "getInsertPrice", p => new JObject { ["price"] = InsertPrice(), ["identifier"] = "trade_insert" });
             r.Add("trade", "cancelOffer", p =>
             {
                 var slot = s.TradeSlots.FirstOrDefault(x => x["_offer"] != null && (int)x["_offer"]["id"] == P.Int(p, 0));
@@ -170,7 +165,8 @@ namespace GameServer
         // VOTradeOffer, so no "offer" object), with trade_offer_id, offer_card and request_card (none: random)
         private static JObject TradeSlot(JObject slot)
         {
-            var o = new JObject(slot.Properties().Where(x => !x.Name.StartsWith("_")));
+            var o = new JObject();
+            Formats.CopyPublic(slot, o);
             var offer = slot["_offer"] as JObject;
             if (offer != null)
             {
@@ -182,10 +178,13 @@ namespace GameServer
             return o;
         }
 
-        public static JObject UnlockPrice()
-        {
-            return new JObject { ["price_id"] = 130, ["price"] = 5, ["normalized"] = 0, ["min_level"] = 1, ["currency"] = "premium", ["identifier"] = "unlock_card" };
-        }
+        public static JObject UnlockPrice() { return Formats.Price(130, 5, "premium", 1, "unlock_card"); }
+
+        // what a trade offer costs, inserted or accepted
+        public static JObject InsertPrice() { return Formats.Price(120, 50, "default", 1, "trade_insert"); }
+
+        // one more reveal of the open booster
+        public static JObject BoosterTryPrice() { return Formats.Price(144, 1, "premium", 1, "booster_try"); }
 
         public static readonly Dictionary<int, JObject> BoosterPrices = new Dictionary<int, JObject>
         {
@@ -224,7 +223,7 @@ namespace GameServer
             var o2 = new JObject
             {
                 ["available"] = s.OpenBooster != null, ["reveals_left"] = 0, ["cards_left"] = 0,
-                ["price"] = Formats.Price(144, 1, "premium", 1, "booster_try"),
+                ["price"] = BoosterTryPrice(),
                 ["cards"] = new JArray(), ["names"] = new JArray(),
                 ["boosters"] = new JArray(s.Boosters.Keys.OrderBy(k => k).Select(q => BoosterEntry(s, q))),
                 ["booster_prices"] = prices, ["boosterId"] = 0,
@@ -248,7 +247,7 @@ namespace GameServer
             if (b == null) return new JObject { ["error"] = "no_booster", ["reveals_left"] = 0, ["cards_left"] = 0, ["nr"] = slotNr };
             var slots = (JArray)b["slots"];
             int left = (int)b["reveals_left"];
-            var o = new JObject { ["price"] = Formats.Price(144, 1, "premium", 1, "booster_try"), ["nr"] = slotNr };
+            var o = new JObject { ["price"] = BoosterTryPrice(), ["nr"] = slotNr };
             if (slotNr < 0 || slotNr >= slots.Count || left <= 0 || (bool)slots[slotNr]["revealed"])
             {
                 o["error"] = left <= 0 ? "no_reveals_left" : "invalid_slot";
@@ -266,12 +265,6 @@ namespace GameServer
             return o;
         }
 
-        public static int Remaining(JObject slot)
-        {
-            var t = slot["_completes"];
-            return t == null ? 0 : (int)Math.Ceiling(((DateTime)t - DateTime.UtcNow).TotalSeconds);
-        }
-
         /// <summary>
         /// A breeding slot as BreedingManager.CreateSlotFromToken reads it: flat, with price fields
         /// and breeding_id always present (null when empty).
@@ -279,18 +272,18 @@ namespace GameServer
         public static JObject Slot(JObject slot)
         {
             var o = new JObject();
-            foreach (var prop in slot.Properties().Where(x => !x.Name.StartsWith("_"))) o[prop.Name] = prop.Value;
-            if (slot["_completes"] != null) o["completion_delta_time"] = Math.Max(0, Remaining(slot));
+            Formats.CopyPublic(slot, o);
+            if (slot["_completes"] != null) o["completion_delta_time"] = Formats.SecondsLeft(slot["_completes"]);
             return o;
         }
 
         public static JObject EmployeeSlot(JObject slot)
         {
             var o = new JObject();
-            foreach (var prop in slot.Properties().Where(x => !x.Name.StartsWith("_"))) o[prop.Name] = prop.Value;
+            Formats.CopyPublic(slot, o);
             if (slot["_expires"] != null)
             {
-                int left = (int)Math.Ceiling(((DateTime)slot["_expires"] - DateTime.UtcNow).TotalSeconds);
+                int left = Formats.SecondsLeft(slot["_expires"]);
                 if (left <= 0) { slot["employee_id"] = null; slot.Remove("_expires"); o["employee_id"] = null; }
                 else o["employee_delta_expires"] = left;
             }

@@ -36,7 +36,8 @@ namespace GameServer
             });
             r.Add("park", "getForeignParkState", p =>
             {
-                var park = s.ParkOfUser(P.Int(p, 0, s.UserId)) ?? s.Park;
+                var park = s.ParkOfUser(P.Int(p, 0, s.UserId));
+                if (park == null) throw new RpcException(404, "No park for user " + P.Int(p, 0));
                 int visitors = Visitors(park);
                 return new JObject
                 {
@@ -84,9 +85,7 @@ namespace GameServer
                     if (e.Extra[need] != null && e.Extra[need].Type == JTokenType.Float) e.Extra[need] = Math.Max(0f, (float)e.Extra[need] - 2f);
                 }
             }
-            float total;
-            s.Statistics.TryGetValue("visitors", out total);
-            s.Statistics["visitors"] = total + visitors;
+            s.Count("visitors", visitors);
             int food = HasBuilding(s, "food") ? 100 : 20, toilet = HasBuilding(s, "toilet") ? 100 : 30;
             int veryHappy = visitors / 4, happy = visitors / 3, sad = visitors / 10, angry = visitors / 20;
             return new JObject
@@ -280,6 +279,7 @@ namespace GameServer
                     int money = (int)park.Money;
                     park.Money -= money;
                     s.Balance += money;
+                    s.Count("collected_money_park");
                     result["balance"] = Formats.BalanceChange(money, 0);
                     result["granted_xp"] = Formats.GrantXp(s, money > 0 ? 1 : 0);
                     return true;
@@ -291,6 +291,7 @@ namespace GameServer
                     int money = (int)((float?)e.Extra["money"] ?? 0f);
                     e.Extra["money"] = 0f;
                     s.Balance += money;
+                    s.Count("collected_money");
                     result["balance"] = Formats.BalanceChange(money, 0);
                     result["data"] = new JObject { ["money"] = 0f };
                     return true;
@@ -300,6 +301,7 @@ namespace GameServer
                     var e = Find(park, "buildings", (int?)a["id"]);
                     if (e == null) return false;
                     e.Extra["fillage"] = 0f;
+                    s.Count("trashcans_emptied");
                     result["data"] = new JObject { ["fillage"] = 0f };
                     result["granted_xp"] = Formats.GrantXp(s, 2);
                     return true;
@@ -308,6 +310,7 @@ namespace GameServer
                 {
                     int units = (int)Math.Ceiling(park.Waste);
                     park.Waste = 0;
+                    s.Count("trash_picked");
                     result["granted_xp"] = Formats.GrantXp(s, units * (int)s.Const("xp_per_trash_unit"));
                     return true;
                 }

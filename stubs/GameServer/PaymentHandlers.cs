@@ -92,7 +92,7 @@ namespace GameServer
             r.Add("Payment", "buyBoosterTry", p =>
             {
                 if (s.OpenBooster == null) return Formats.Payment(s, Invalid);
-                int fail = Pay(s, 1, "premium", 1);
+                int fail = Pay(s, ModuleHandlers.BoosterTryPrice());
                 if (fail != None) return Formats.Payment(s, fail);
                 s.OpenBooster["reveals_left"] = (int)s.OpenBooster["reveals_left"] + 1;
                 return Formats.Payment(s, None, "data", new JObject { ["reveal_left"] = true });
@@ -169,8 +169,7 @@ namespace GameServer
                 int fail = Pay(s, (int)option["price"], (string)option["currency"], 1);
                 if (fail != None) return Formats.Payment(s, fail);
                 int n = f.JobsOpen;
-                f.JobsDone += n;
-                f.JobsOpen = 0;
+                f.DoJobs(n);
                 s.Stars += 1;
                 return Formats.Payment(s, None, "data", new JObject { ["XpPerJob"] = 5, ["granted_xp"] = Formats.GrantXp(s, 5 * n) });
             });
@@ -181,7 +180,7 @@ namespace GameServer
                 var option = Option(s, "complete_all_friend_jobs");
                 int fail = Pay(s, (int)option["price"], (string)option["currency"], 1);
                 if (fail != None) return Formats.Payment(s, fail);
-                foreach (var f in s.Friends.Where(f => f.JobsOpen > 0)) { f.JobsDone += f.JobsOpen; f.JobsOpen = 0; s.Stars += 1; }
+                foreach (var f in s.Friends.Where(f => f.JobsOpen > 0)) { f.DoJobs(f.JobsOpen); s.Stars += 1; }
                 return Formats.Payment(s, None, "data", new JObject { ["Stars"] = (int)s.Stars, ["granted_xp"] = Formats.GrantXp(s, 5 * n) });
             });
 
@@ -194,7 +193,7 @@ namespace GameServer
                 var friend = s.Friends.FirstOrDefault(f => f.Id == P.Int(p, 4) || f.UserId == P.Int(p, 4));
                 if (slot == null || ModuleHandlers.PartCount(s, offer) < 1 || (!random && s.GetCard(request) == null) || (P.Int(p, 4) > 0 && friend == null))
                     return Formats.Payment(s, Invalid, detail: "offer not possible");
-                int fail = Pay(s, 50, "default", 1);
+                int fail = Pay(s, ModuleHandlers.InsertPrice());
                 if (fail != None) return Formats.Payment(s, fail);
                 s.CardParts[offer]--;
                 slot["_offer"] = new JObject
@@ -213,9 +212,10 @@ namespace GameServer
                 var lost = offer["request_id"].Type != JTokenType.Null ? s.GetCard((int)offer["request_id"])
                     : s.Cards.FirstOrDefault(c => c.Type == "part" && c.Rarity == gained.Rarity && c.Id != gained.Id && ModuleHandlers.PartCount(s, c.Id) > 0);
                 if (lost == null || ModuleHandlers.PartCount(s, lost.Id) < 1) return Formats.Payment(s, Invalid, detail: "requested part missing");
-                int fail = Pay(s, 50, "default", 1);
+                int fail = Pay(s, ModuleHandlers.InsertPrice());
                 if (fail != None) return Formats.Payment(s, fail);
                 s.TradeOffers.Remove(offer);
+                s.Count("trades");
                 s.CardParts[lost.Id]--;
                 s.CardParts[gained.Id] = ModuleHandlers.PartCount(s, gained.Id) + 1;
                 return Formats.Payment(s, None, "data", new JObject
@@ -256,6 +256,12 @@ namespace GameServer
         private static JObject Option(GameState s, string identifier)
         {
             return s.BuyOptions.FirstOrDefault(o => (string)o["identifier"] == identifier);
+        }
+
+        // a price as Formats.Price writes it
+        private static int Pay(GameState s, JObject price)
+        {
+            return Pay(s, (int)price["price"], (string)price["currency"], (int)price["min_level"]);
         }
 
         /// <summary>

@@ -39,8 +39,6 @@ namespace GameServer
             return _routes.TryGetValue((source ?? "").ToLowerInvariant() + "." + method, out handler) ? handler : null;
         }
 
-        public IEnumerable<string> Routes { get { return _routes.Keys; } }
-
         /// <summary>
         /// Whether a call (lower-cased "source.method") is answered now; a refused one gets the error
         /// code -2 the client reads as "no longer logged in".
@@ -131,7 +129,6 @@ namespace GameServer
             Console.WriteLine("GameServer (stand-in) listening on http://127.0.0.1:" + port + "/");
 
             var stopped = new ManualResetEventSlim();
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, ctx => { ctx.Cancel = true; stopped.Set(); }))
             using (PosixSignalRegistration.Create(PosixSignal.SIGINT, ctx => { ctx.Cancel = true; stopped.Set(); }))
             {

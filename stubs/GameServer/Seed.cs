@@ -141,6 +141,8 @@ namespace GameServer
                 var f = new Friend { Id = 50 + i, UserId = 2001 + i, Name = names[i], Level = 2 + i * 2, AvatarId = 101 + i };
                 f.Park = new Park { Id = 2 + i, UserId = f.UserId, Name = names[i] + "'s Zoo" };
                 FillPark(s, f.Park, 56 + i * 4, 60);
+                // the jobs the player did there yesterday
+                f.JobsLog.Add(new JObject { ["jobs_done"] = 3 - i, ["date"] = Formats.Date(DateTime.Today.AddDays(-1)), ["jobs_done_player"] = true });
                 s.Friends.Add(f);
             }
             // other players: not friends yet (invites, suggestions, ignore)

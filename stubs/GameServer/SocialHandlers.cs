@@ -68,7 +68,7 @@ namespace GameServer
                 int money = storyDone ? 500 : 0;
                 s.Balance += money;
                 // the "story task done" popup (backend notification 161) the client fetches next
-                if (storyDone) s.Notifications.Add(new JObject { ["id"] = s.NextId(), ["type"] = 161, ["params"] = new JObject { ["story_task_id"] = storyId } });
+                if (storyDone) Notices.Add(s, 161, new JObject { ["story_task_id"] = storyId });
                 return new JObject
                 {
                     ["sub_task_done"] = true, ["user_story_sub_task_id"] = id, ["completed"] = Formats.Date(DateTime.Now), ["story_task_id"] = storyId,
@@ -179,8 +179,12 @@ namespace GameServer
                 s.Messages.RemoveAll(m => ids.Contains(m.Id));
                 return new JArray(ids);
             });
-            r.Add("friends", "getFriendJobsLog", p => new JArray(
-                new JObject { ["jobs_done"] = 3, ["date"] = Formats.Date(DateTime.Today.AddDays(-1)), ["jobs_done_player"] = true }));
+            r.Add("friends", "getFriendJobsLog", p =>
+            {
+                var user = s.UserById(P.Int(p, 0));
+                if (user == null) throw new RpcException(404, "Unknown user " + P.Int(p, 0));
+                return new JArray(user.JobsLog);
+            });
             r.Add("friends", "updateNote", p =>
             {
                 var f = s.Friends.FirstOrDefault(x => x.Id == P.Int(p, 0));
@@ -205,8 +209,7 @@ namespace GameServer
                 if (f == null) return new JObject { ["jobs_open"] = 0, ["jobs_done"] = 0 };
                 // the count is the visit's total of done jobs (those done before included)
                 int n = Math.Max(0, Math.Min(P.Int(p, 3, 1), f.JobsDone + f.JobsOpen) - f.JobsDone);
-                f.JobsOpen -= n;
-                f.JobsDone += n;
+                f.DoJobs(n);
                 if (n > 0 && f.JobsOpen == 0) s.Stars += 1;
                 return new JObject { ["jobs_open"] = f.JobsOpen, ["jobs_done"] = f.JobsDone, ["granted_xp"] = Formats.GrantXp(s, 5 * n) };
             });
@@ -220,7 +223,7 @@ namespace GameServer
             r.Add("ignore", "getIgnores", p => new JObject
             {
                 ["offset"] = P.Int(p, 1), ["total"] = s.Ignored.Count,
-                ["data"] = new JArray(s.Ignored.Skip(P.Int(p, 1)).Take(P.Int(p, 0, 20)).Select(id => s.Friends.Concat(s.Users).First(u => u.UserId == id)).Select(u => new JObject
+                ["data"] = new JArray(s.Ignored.Skip(P.Int(p, 1)).Take(P.Int(p, 0, 20)).Select(s.UserById).Select(u => new JObject
                 {
                     ["id"] = u.UserId, ["userId"] = u.UserId, ["username"] = u.Name, ["state"] = 0, ["level"] = u.Level, ["avatar_id"] = u.AvatarId, ["created"] = "2026-01-01 00:00:00",
                 })),
@@ -240,7 +243,8 @@ namespace GameServer
         private static readonly System.Collections.Generic.Dictionary<string, string[]> TaskStats = new System.Collections.Generic.Dictionary<string, string[]>
         {
             ["visitorstotal"] = new[] { "visitors" }, ["removetrash"] = new[] { "trashcans_emptied", "trash_picked" }, ["trash"] = new[] { "trash_picked" },
-            ["emptycans"] = new[] { "trashcans_emptied" }, ["collect"] = new[] { "collected_money" }, ["expand"] = new[] { "zoo_extensions" },
+            ["emptycans"] = new[] { "trashcans_emptied" }, ["collect"] = new[] { "collected_money" }, ["collect_park"] = new[] { "collected_money_park" },
+            ["expand"] = new[] { "zoo_extensions" },
             ["release"] = new[] { "releases" }, ["trade"] = new[] { "trades" },
         };
 
@@ -313,7 +317,7 @@ namespace GameServer
         // a box's messages; the inbox hides those of ignored senders
         private static System.Collections.Generic.IEnumerable<Message> Box(GameState s, int box)
         {
-            var ignored = s.Ignored.Select(id => s.Friends.Concat(s.Users).First(u => u.UserId == id).Name).ToList();
+            var ignored = s.Ignored.Select(id => s.UserById(id).Name).ToList();
             return s.Messages.Where(m => m.Box == box && (box != 0 || !ignored.Contains(m.Sender)));
         }
 

@@ -67,6 +67,19 @@ namespace GameServer
         public int JobsOpen = 3;
         public string Note = "";
         public Park Park;
+        /// <summary>The star log of the jobs done in this friend's park, newest first (friends.getFriendJobsLog).</summary>
+        public List<JObject> JobsLog = new List<JObject>();
+
+        /// <summary>Counts jobs the player did in this park today, in the star log and in the totals.</summary>
+        public void DoJobs(int n)
+        {
+            JobsOpen -= n;
+            JobsDone += n;
+            var today = Formats.Date(DateTime.Today);
+            var entry = JobsLog.FirstOrDefault(e => (string)e["date"] == today);
+            if (entry == null) JobsLog.Insert(0, entry = new JObject { ["jobs_done"] = 0, ["date"] = today, ["jobs_done_player"] = true });
+            entry["jobs_done"] = (int)entry["jobs_done"] + n;
+        }
     }
 
     public class Invite
@@ -145,6 +158,9 @@ namespace GameServer
         public List<Message> Messages = new List<Message>();
         public float Stars = 2;
 
+        /// <summary>The server's dice (booster cards, breeding outcomes): the same sequence for each new state.</summary>
+        public readonly Random Rng = new Random(7);
+
         private int _nextId = 1000;
         public int NextId() { return ++_nextId; }
 
@@ -158,17 +174,26 @@ namespace GameServer
             return Friends.Concat(Users).FirstOrDefault(f => f.Name.Equals(name ?? "", StringComparison.OrdinalIgnoreCase));
         }
 
+        public Friend UserById(int userId)
+        {
+            return Friends.Concat(Users).FirstOrDefault(f => f.UserId == userId);
+        }
+
+        /// <summary>Adds to a statistic the server keeps (tasks and achievements are counted on them).</summary>
+        public void Count(string statistic, float amount = 1)
+        {
+            float total;
+            Statistics.TryGetValue(statistic, out total);
+            Statistics[statistic] = total + amount;
+        }
+
         /// <summary>An invite from another known player, announced by backend notification 100.</summary>
         public Invite ReceiveInvite(string name)
         {
             var user = UserNamed(name);
             var invite = new Invite { Id = NextId(), User = user, Incoming = true };
             Invites.Add(invite);
-            Notifications.Add(new JObject
-            {
-                ["id"] = NextId(), ["type"] = 100,
-                ["params"] = new JObject { ["id"] = invite.Id, ["username"] = user.Name, ["user_level"] = user.Level.ToString() },
-            });
+            Notices.Add(this, 100, new JObject { ["id"] = invite.Id, ["username"] = user.Name, ["user_level"] = user.Level.ToString() });
             return invite;
         }
 
@@ -176,17 +201,13 @@ namespace GameServer
         public void ReceiveGift(string friend, params int[] cards)
         {
             foreach (var c in cards) AddCards(c, 1);
-            Notifications.Add(new JObject
-            {
-                ["id"] = NextId(), ["type"] = 120,
-                ["params"] = new JObject { ["card"] = new JArray(cards), ["user"] = new JArray(cards.Select(c => friend)) },
-            });
+            Notices.Add(this, 120, new JObject { ["card"] = new JArray(cards), ["user"] = new JArray(cards.Select(c => friend)) });
         }
 
         /// <summary>A level-up choice of cards from friends (backend notification 130); the chosen one is given on fetch.</summary>
         public void OfferCardChoice(params int[] cards)
         {
-            Notifications.Add(new JObject { ["id"] = NextId(), ["type"] = 130, ["params"] = new JObject { ["cards"] = new JArray(cards) } });
+            Notices.Add(this, 130, new JObject { ["cards"] = new JArray(cards) });
         }
 
         public Card GetCard(int id) { return Cards.FirstOrDefault(c => c.Id == id); }
@@ -211,6 +232,9 @@ namespace GameServer
 
         // xp needed to reach a level: 0, 100, 300, 600, 1000, ...
         public static long LevelXp(int level) { return 50L * (level - 1) * level; }
+
+        // the money a level brings when it is reached
+        public static int LevelMoney(int level) { return 500 * level; }
 
         public float Const(string key)
         {

@@ -80,7 +80,7 @@ namespace GameServer
             r.Add("user", "getLevelUnlockRewards", p =>
             {
                 var cards = new JArray(s.Cards.Where(c => c.Level == s.Level + 1).Select(c => Formats.Card(c)));
-                var rewards = new JArray(new JObject { ["level"] = s.Level + 1, ["money"] = 500 * (s.Level + 1), ["reward"] = "" });
+                var rewards = new JArray(new JObject { ["level"] = s.Level + 1, ["money"] = GameState.LevelMoney(s.Level + 1), ["reward"] = "" });
                 return new JObject { ["old_level"] = s.Level, ["new_level"] = s.Level + 1, ["cards"] = cards, ["rewards"] = rewards };
             });
             r.Add("user", "getNotifications", p => new JArray(s.Notifications));

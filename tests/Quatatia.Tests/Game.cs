@@ -1,9 +1,12 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Error;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
 
@@ -20,10 +23,7 @@ namespace Quatatia.Tests
 
         public Game(bool stonies = false)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = FreePort();
 
             _resources = Path.Combine(Path.GetTempPath(), "quatatia-tests-" + port);
             var source = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
@@ -35,6 +35,8 @@ namespace Quatatia.Tests
             }
 
             FrameLoop.Reset();
+            // the player's preferences of this game alone
+            PlayerPrefs.DeleteAll();
             Resources.RootPath = _resources;
             // the game's cache files of this game alone
             Application.persistentDataPath = Path.Combine(_resources, "persistent");
@@ -53,6 +55,63 @@ namespace Quatatia.Tests
         public Instance Own => Service<IInstanceManager>().Own;
 
         public T Service<T>() => ServiceLocator.Instance.GetService<T>();
+
+        /// <summary>Reads the server's state under its lock, as the server thread handles a call.</summary>
+        public T OnServer<T>(Func<GameServer.GameState, T> read) { lock (Server.State) return read(Server.State); }
+
+        /// <summary>Changes the server's state under its lock, as the server thread handles a call.</summary>
+        public void OnServer(Action<GameServer.GameState> change) { lock (Server.State) change(Server.State); }
+
+        /// <summary>The popups the game asks for from now on.</summary>
+        public List<ShowPopupMessage> Popups()
+        {
+            var shown = new List<ShowPopupMessage>();
+            Bus.Subscribe<ShowPopupMessage>(shown.Add);
+            return shown;
+        }
+
+        /// <summary>
+        /// Presses a button of a popup as the player would: its handler gets the popup it belongs to (the given
+        /// notification, e.g. one the player filled in, or else one holding the popup's data).
+        /// </summary>
+        public static void Click(ShowPopupMessage popup, int button = 0, INotification notification = null)
+        {
+            var each = popup.Buttons.ElementAt(button);
+            each.Notification = notification ?? new Shown(popup.Data);
+            typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(each, null);
+        }
+
+        /// <summary>A popup as the popup manager hands it to its buttons.</summary>
+        public sealed class Shown : INotification
+        {
+            private INotificationData _data;
+            public Shown(INotificationData data) { _data = data; }
+            public int NotificationId { get; set; }
+            public int Id { get; set; }
+            public float Delay { get { return 0; } }
+            public void SetData(INotificationData data) { _data = data; }
+            public INotificationData GetData() { return _data; }
+            public void Close() { }
+            public void AddButtons(IEnumerable<NotificationButton> buttons) { }
+        }
+
+        /// <summary>A UI widget of a scene the tests build, under the given parent.</summary>
+        public static T Widget<T>(string name, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.parent = parent;
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>A port of 127.0.0.1 nobody listens on.</summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
 
         /// <summary>Errors and exceptions logged so far (each one ends the game outside the editor).</summary>
         public IEnumerable<string> Errors { get { lock (_log) return _log.Where(each => !each.StartsWith("Log ") && !each.StartsWith("Warning ")).ToList(); } }

@@ -97,18 +97,10 @@ namespace Quatatia.Tests
             return popup != null && popup.gameObject.activeSelf ? popup : null;
         }
 
-        private static List<ShowPopupMessage> Record(Game game)
-        {
-            var shown = new List<ShowPopupMessage>();
-            game.Bus.Subscribe<ShowPopupMessage>(each => shown.Add(each));
-            return shown;
-        }
-
         /// <summary>Xp granted on the server as any rewarded call does; the client reads the answer as the call's handler does.</summary>
         private static void GrantXp(Game game, int amount)
         {
-            JObject answer;
-            lock (game.Server.State) answer = GameServer.Formats.GrantXp(game.Server.State, amount);
+            var answer = game.OnServer(s => GameServer.Formats.GrantXp(s, amount));
             game.Service<IUserLevelProvider>().GrantedXp(GalsaNia.RemoteServices.Converter.DeserializeObject<ReceivedXp>(answer.ToString()));
         }
 
@@ -126,7 +118,7 @@ namespace Quatatia.Tests
             var main = tutorials.GetTutorial(TutorialType.Main);
             Assert.Equal("welcome", main.CurrentStep.StepID);
             Assert.True(tutorials.InTutorial);
-            Assert.True(game.RunUntil(() => { lock (state) return ((JArray)state.Tutorials[0]["progress"]).Count == 2; }), "steps not stored");
+            Assert.True(game.RunUntil(() => game.OnServer(s => ((JArray)s.Tutorials[0]["progress"]).Count == 2)), "steps not stored");
 
             var finished = false;
             game.Bus.Subscribe<TutorialFinishedMessage>(each => finished = true);
@@ -136,8 +128,8 @@ namespace Quatatia.Tests
 
             Assert.True(finished);
             Assert.False(tutorials.InTutorial);
-            Assert.True(game.RunUntil(() => { lock (state) return (bool)state.Tutorials[0]["fullfilled"]; }), "tutorial not finished on the server");
-            lock (state) Assert.All((JArray)state.Tutorials[0]["progress"], step => Assert.True((bool)step["fullfilled"]));
+            Assert.True(game.RunUntil(() => game.OnServer(s => (bool)s.Tutorials[0]["fullfilled"])), "tutorial not finished on the server");
+            game.OnServer(s => Assert.All((JArray)s.Tutorials[0]["progress"], step => Assert.True((bool)step["fullfilled"])));
             Assert.Empty(game.Errors);
         }
 
@@ -154,7 +146,7 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => tutorials.TutorialsInitialized));
             Assert.False(tutorials.InTutorial);
             Assert.Null(tutorials.GetTutorial(TutorialType.Main));
-            Assert.True(game.RunUntil(() => { lock (state) return (bool)state.Tutorials[0]["fullfilled"]; }), "not finished on the server");
+            Assert.True(game.RunUntil(() => game.OnServer(s => (bool)s.Tutorials[0]["fullfilled"])), "not finished on the server");
             Assert.Empty(game.Errors);
         }
 
@@ -164,14 +156,13 @@ namespace Quatatia.Tests
         public void Notifications_LevelUpOnTheServerPopsUpOnceAndIsSetFetched()
         {
             using var game = new Game().Started();
-            var shown = Record(game);
+            var shown = game.Popups();
             var popups = Popups(typeof(StandardNotification));
             Build<MainMenu>();   // the UI scene's menu, whose level bar brings up the RewardManager (level-up popups)
             var standard = popups.GetComponentsInChildren<StandardNotification>(true)[0];
             Widgets(standard.DataDisplayPrefab.AddComponent<PopupDisplayViewModel>());
 
-            int level;
-            lock (game.Server.State) { GameServer.Formats.GrantXp(game.Server.State, 1000); level = game.Server.State.Level; }
+            var level = game.OnServer(s => { GameServer.Formats.GrantXp(s, 1000); return s.Level; });
             game.Service<IBackendNotificationManager>().RefreshNotifications();   // as on each simulation tick
             Func<IEnumerable<ShowPopupMessage>> levelUps = () => shown.Where(each => each.PopupType == typeof(LevelUpNotification)).ToList();
             Assert.True(game.RunUntil(() => levelUps().Any()), "no popup: " + string.Join("\n", game.Errors));
@@ -181,7 +172,7 @@ namespace Quatatia.Tests
             // A second poll shows nothing new; the popup's close sets the notification fetched.
             game.Service<IBackendNotificationManager>().RefreshNotifications();
             game.Service<IBackendNotificationManager>().SetNotificationFetched(data.Id);
-            Assert.True(game.RunUntil(() => { lock (game.Server.State) return game.Server.State.Notifications.Count == 0; }));
+            Assert.True(game.RunUntil(() => game.OnServer(s => s.Notifications.Count == 0)));
             Assert.Single(levelUps());
 
             // PopupManager shows a popup of its scene and the close publishes PopupClosedMessage.
@@ -202,7 +193,7 @@ namespace Quatatia.Tests
         public void SystemLog_WindowListsTheServerLogPageByPage()
         {
             using var game = new Game().Started();
-            lock (game.Server.State) for (var i = 0; i < 3; i++) GameServer.Formats.GrantXp(game.Server.State, (int)GameServer.GameState.LevelXp(game.Server.State.Level + 1));
+            game.OnServer(s => { for (var i = 0; i < 3; i++) GameServer.Formats.GrantXp(s, (int)GameServer.GameState.LevelXp(s.Level + 1)); });
 
             // SystemLogWindow is internal to the game: its inspector fields and button handler are reached by name.
             var window = Build(Internal("GalsaNia.Quatatia.Modules.SystemLog.Scripts.SystemLogWindow"), each =>
@@ -251,8 +242,7 @@ namespace Quatatia.Tests
         {
             using var game = new Game().Started();
             var popups = Popups(typeof(NewsPopup));
-            int id;
-            lock (game.Server.State) id = GameServer.Notices.News(game.Server.State, "Zoo fair", "Tigers are here", closable: true);
+            var id = game.OnServer(s => GameServer.Notices.News(s, "Zoo fair", "Tigers are here", closable: true));
 
             game.Service<IBackendNotificationManager>().RefreshNotifications();
             Assert.True(game.RunUntil(() => Shown<NewsPopup>(popups) != null && Shown<NewsPopup>(popups).Background.activeSelf), "news not shown");
@@ -262,7 +252,7 @@ namespace Quatatia.Tests
 
             news.OnOkay();
             Assert.False(news.gameObject.activeSelf);
-            Assert.True(game.RunUntil(() => { lock (game.Server.State) return !game.Server.State.Notifications.Any(n => (int)n["id"] == id); }), "news not fetched");
+            Assert.True(game.RunUntil(() => game.OnServer(s => !s.Notifications.Any(n => (int)n["id"] == id))), "news not fetched");
             Assert.Empty(game.Errors);
         }
 
@@ -271,10 +261,9 @@ namespace Quatatia.Tests
         [Fact]
         public void Rating_LevelSevenAsksForARatingUntilTheOptOut()
         {
-            PlayerPrefs.DeleteKey("MFZMobile_Rating_hide");
             using var game = new Game().Started();
             var popups = Popups(typeof(RatingPopup));
-            var shown = Record(game);
+            var shown = game.Popups();
 
             GrantXp(game, 10);                                                        // level 3: no rating
             Assert.DoesNotContain(shown, each => each.PopupType == typeof(RatingPopup));
@@ -289,7 +278,6 @@ namespace Quatatia.Tests
             shown.Clear();
             GrantXp(game, (int)GameServer.GameState.LevelXp(9));
             Assert.DoesNotContain(shown, each => each.PopupType == typeof(RatingPopup));
-            PlayerPrefs.DeleteKey("MFZMobile_Rating_hide");
             Assert.Empty(game.Errors);
         }
 
@@ -323,21 +311,21 @@ namespace Quatatia.Tests
             var popups = Popups(typeof(ErrorNotification));
             var initializer = game.Service<IInitializer>();
 
-            lock (game.Server.State) game.Server.State.LoggedIn = false;   // the server ended the session
+            game.OnServer(s => s.LoggedIn = false);   // the server ended the session
             game.Service<IBackendNotificationManager>().RefreshNotifications();
             Assert.True(game.RunUntil(() => Shown<ErrorNotification>(popups) != null), "no error popup");
             Assert.False(initializer.AllInitialized);                          // de-initialized behind the popup
             Assert.Contains(game.Errors, each => each.StartsWith("Terminate CriticalCommunicationFault"));
 
             // While the popup waits for the restart, further errors bring no second popup.
-            var shown = Record(game);
+            var shown = game.Popups();
             game.Bus.Publish(new TerminateGameMessage(this, TerminateError.UncaughtException, new WebError { message = "later" }));
             game.RunUntil(() => false, 1);
             Assert.Empty(shown);
 
             Shown<ErrorNotification>(popups).OnClose();                          // restart: login and every service again
             Assert.True(game.RunUntil(() => initializer.AllInitialized && game.Own != null && game.Own.EntityManager.GetEntities().Any()), "no restart");
-            lock (game.Server.State) Assert.True(game.Server.State.LoggedIn);
+            Assert.True(game.OnServer(s => s.LoggedIn));
             Assert.Null(Shown<ErrorNotification>(popups));
         }
 

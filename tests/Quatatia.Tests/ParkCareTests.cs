@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Input.ContextMenu;
@@ -32,7 +31,7 @@ namespace Quatatia.Tests
         private static Game Boot(Action<GameServer.GameState> seed = null)
         {
             var game = new Game();
-            if (seed != null) seed(game.Server.State);
+            if (seed != null) game.OnServer(seed);
             game.Started();
             Assert.True(game.RunUntil(() => game.Own.EntityManager.GetEntities().Any(e => e.HasModule<AnimalDataProvider>())), "park objects not placed");
             return game;
@@ -95,6 +94,9 @@ namespace Quatatia.Tests
             Assert.Equal(serverBalance + parkMoney + shopMoney, state.Balance);
             Assert.Equal(coins + parkMoney + shopMoney, Coins(game));
             Assert.DoesNotContain(litter, game.Own.EntityManager.GetEntities());
+            // each collection and emptying counts in the server's statistics, which tasks are met on
+            foreach (var statistic in new[] { "collected_money_park", "collected_money", "trashcans_emptied", "trash_picked" })
+                Assert.Equal(1f, game.OnServer(s => s.Statistics[statistic]));
             Assert.Empty(game.Errors);
         }
 
@@ -109,19 +111,10 @@ namespace Quatatia.Tests
         // Presses a context menu button of the entity (found by icon) and answers the popups it opens with their first button.
         private static List<ShowPopupMessage> Press(Game game, GameEntity entity, string icon)
         {
-            var popups = new List<ShowPopupMessage>();
-            using (game.Bus.Subscribe<ShowPopupMessage>(popups.Add))
-            {
-                var config = entity.GetModules<IContextMenuButtonProvider>().SelectMany(p => p.GetButtonConfig()).First(c => c.Icon == icon);
-                config.ClickDelegate(null);
-            }
+            var popups = game.Popups();
+            var config = entity.GetModules<IContextMenuButtonProvider>().SelectMany(p => p.GetButtonConfig()).First(c => c.Icon == icon);
+            config.ClickDelegate(null);
             return popups;
-        }
-
-        private static void Confirm(ShowPopupMessage popup)
-        {
-            var button = popup.Buttons.First();
-            typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, null);
         }
 
         // Job 10: the construction pin accelerates the building by the bonus; "finish" pays the fee and completes it,
@@ -139,14 +132,14 @@ namespace Quatatia.Tests
 
             site.GetModule<PinModule>().PinClicked("build");
             Assert.InRange(building.Data.CompletionTime.GetRemainingSeconds(), remaining - 610, remaining - 590);
-            Assert.True(game.RunUntil(() => (int?)server.Extra["next_acc_delta_time"] == 600), "acceleration not sent");
+            Assert.True(game.RunUntil(() => game.OnServer(s => (int?)server.Extra["next_acc_delta_time"]) == 600), "acceleration not sent");
             Assert.InRange(GameServer.Formats.Remaining(server), remaining - 610, remaining - 590);
 
             int premium = state.Premium;
             var popups = Press(game, site, "fertigstellen_n");
-            Confirm(popups.Single());
+            Game.Click(popups.Single());
             Assert.True(game.RunUntil(() => !building.Data.UnderConstruction && game.Own.ParkManager.ParkData.CanAdminister), "not finished");
-            Assert.True(game.RunUntil(() => state.Xp > 350), "uniqueBuildingFinished not sent");
+            Assert.True(game.RunUntil(() => game.OnServer(s => s.Xp) > 350), "uniqueBuildingFinished not sent");
 
             // fee: 1 premium + 1 per started 24 hours left
             Assert.Equal(premium - 2, state.Premium);
@@ -186,12 +179,9 @@ namespace Quatatia.Tests
             game.Bus.Subscribe<ParkResizeMessage>(m => resized++);
             Func<List<ShowPopupMessage>> expand = () =>
             {
-                var popups = new List<ShowPopupMessage>();
-                using (game.Bus.Subscribe<ShowPopupMessage>(popups.Add))
-                {
-                    var fee = payment.GetBuyOption(ParkExpansions.EXPAND_PARK_FEE_BASEIDENTIFIER + park.ParkData.Expansions);
-                    payment.ExecuteRequest(new ExpandBuildingZoneRequest(park, game.Service<IStatistics>(), new[] { fee }, "se", payment.PaymentService));
-                }
+                var popups = game.Popups();
+                var fee = payment.GetBuyOption(ParkExpansions.EXPAND_PARK_FEE_BASEIDENTIFIER + park.ParkData.Expansions);
+                payment.ExecuteRequest(new ExpandBuildingZoneRequest(park, game.Service<IStatistics>(), new[] { fee }, "se", payment.PaymentService));
                 return popups;
             };
 
@@ -215,16 +205,14 @@ namespace Quatatia.Tests
         // Answers CardManager.SellCard's popup with OK on a sell notification showing the given amount and option.
         private static void SellOrRelease(Game game, ICard card, int amount, bool sell)
         {
-            var popups = new List<ShowPopupMessage>();
-            using (game.Bus.Subscribe<ShowPopupMessage>(popups.Add)) game.Service<ICardManager>().SellCard(card);
+            var popups = game.Popups();
+            game.Service<ICardManager>().SellCard(card);
             var popup = new GameObject("sell").AddComponent<SellCardNotification>();
             popup.Card = card;
             popup.SellAmount = amount;
             popup.SellToggle = new GameObject("toggle").AddComponent<UIToggle>();
             popup.SellToggle.value = sell;
-            var ok = popups.Single(p => p.PopupType == typeof(SellCardNotification)).Buttons.Single();
-            ok.Notification = popup;
-            typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ok, null);
+            Game.Click(popups.Single(p => p.PopupType == typeof(SellCardNotification)), 0, popup);
         }
 
         // Job 12: selling cards pays amount * sell price * sell_price_factor (per stack); releasing an animal gives xp.
@@ -253,6 +241,7 @@ namespace Quatatia.Tests
             Assert.Equal(1, state.CountOf(101));
             Assert.Equal(xp + lion.ReleaseXp, state.Xp);
             Assert.Equal(1, game.Service<IStatistics>().GetStatValue("releases"));
+            Assert.Equal(1f, game.OnServer(s => s.Statistics["releases"]));
             Assert.Empty(game.Errors);
         }
 
@@ -271,8 +260,7 @@ namespace Quatatia.Tests
                 s.Park.Entities.Add(baby);
             });
             var state = game.Server.State;
-            var popups = new List<ShowPopupMessage>();
-            game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+            var popups = game.Popups();
             Func<IEnumerable<AnimalDataProvider>> animals = () => game.Own.EntityManager.GetEntities().Select(e => e.GetModule<AnimalDataProvider>()).Where(a => a != null && a.Id == babyId);
             Assert.True(animals().Single().IsBaby);
 

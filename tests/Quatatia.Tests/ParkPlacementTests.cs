@@ -22,11 +22,11 @@ namespace Quatatia.Tests
 {
     public class ParkPlacementTests
     {
-        // Boots and waits for the complete park. No art is shipped, so no sound clip can load: the sound is switched off as the settings screen does.
+        // Boots and waits for the complete park.
         private static Game Boot(System.Action<GameServer.GameState> seed = null)
         {
             var game = new Game();
-            seed?.Invoke(game.Server.State);
+            if (seed != null) game.OnServer(seed);
             bool loaded = false;
             game.Bus.Subscribe<ParkMessage>(each => loaded = true);
             // the park is complete (paths, entities, enclosure contents) once ParkMessage is out
@@ -36,7 +36,19 @@ namespace Quatatia.Tests
 
         private static ICard Card(Game game, int id) => game.Service<ICardManager>().GetShopCards().First(each => each.Id == id);
 
-        private static int ServerCount(Game game, int cardId) => game.Server.State.CountOf(cardId);
+        private static int ServerCount(Game game, int cardId) => game.OnServer(s => s.CountOf(cardId));
+
+        // Starts a card placement and runs until it has started: at the end of its first frame it takes the
+        // entity's cell as the touched one and shows its move arrows.
+        private static void StartPlacement(Game game, CardPlacementInputmode mode)
+        {
+            var started = false;
+            using (game.Bus.Subscribe<ShowMoveArrowsMessage>(each => started |= each.Sender == mode))
+            {
+                game.Service<IInputManager>().StartInputMode(mode);
+                Assert.True(game.RunUntil(() => started, 10), "placement not started");
+            }
+        }
 
         // Job 4: a card from the card bar/shop is placed (CardBar/ShopWindow start CardPlacementInputmode; the
         // placement button confirms with SMInputModeStopByOK).
@@ -48,12 +60,11 @@ namespace Quatatia.Tests
             var buttons = PlacementButtons();
             var card = Card(game, 401);
             var mode = new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false, false, true);
-            input.StartInputMode(mode);
-            game.RunUntil(() => false, 0.2);
+            StartPlacement(game, mode);
             input.InjectCurrentCell(Cell.GetCell(70, 70));
             buttons.ConfirmInputMode();
 
-            Assert.True(game.RunUntil(() => game.Server.State.Park.Entities.Any(e => e.Kind == "decorations" && e.X == 70 && e.Y == 70) && card.Count == 1, 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.OnServer(s => s.Park.Entities.Any(e => e.Kind == "decorations" && e.X == 70 && e.Y == 70)) && card.Count == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(1, ServerCount(game, 401));
             Assert.Equal(GameEntityState.Placed, mode.Entity.CurrentState);
             Assert.Contains(game.Own.EntityManager.GetEntities(), e => e == mode.Entity);
@@ -74,13 +85,13 @@ namespace Quatatia.Tests
             input.InjectCurrentCell(Cell.GetCell(70, 66));
             buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => sand.Count == 1, 10), string.Join("\n", game.Errors));
-            Assert.Equal(1, game.Server.State.Park.Paths[(35, 33)]);
+            Assert.Equal(1, game.OnServer(s => s.Park.Paths[(35, 33)]));
             Assert.Equal(601, paths.GetPathCardId(Cell.GetCell(71, 67)));
 
             input.StartInputMode(new PathPlacementInputMode(Card(game, 603)));
             input.InjectCurrentCell(Cell.GetCell(74, 60));
             buttons.ConfirmInputMode();
-            Assert.True(game.RunUntil(() => !game.Server.State.Park.Paths.ContainsKey((37, 30)), 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.OnServer(s => !s.Park.Paths.ContainsKey((37, 30))), 10), string.Join("\n", game.Errors));
             Assert.Equal(0, paths.GetPathCardId(Cell.GetCell(74, 60)));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
@@ -153,23 +164,23 @@ namespace Quatatia.Tests
             var buttons = PlacementButtons();
             var menu = ContextMenu();
             var bed = game.Own.EntityManager.GetEntities().First(each => each.HasModule<DecorationDataProvider>() && each.Spatial.Cell == Cell.GetCell(80, 70));
-            var onServer = game.Server.State.Park.Entities.First(each => each.Kind == "decorations" && each.X == 80 && each.Y == 70);
+            var onServer = game.OnServer(s => s.Park.Entities.First(each => each.Kind == "decorations" && each.X == 80 && each.Y == 70));
 
             Click(menu, bed, 1);
             input.InjectCurrentCell(Cell.GetCell(70, 70));
             buttons.ConfirmInputMode();
-            Assert.True(game.RunUntil(() => onServer.X == 70 && bed.CurrentState == GameEntityState.Selected, 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.OnServer(s => onServer.X) == 70 && bed.CurrentState == GameEntityState.Selected, 10), string.Join("\n", game.Errors));
             Assert.Equal(Cell.GetCell(70, 70), bed.Spatial.Cell);
 
             Click(menu, bed, 2);
             buttons.ConfirmInputMode();
-            Assert.True(game.RunUntil(() => onServer.Flipped, 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.OnServer(s => onServer.Flipped), 10), string.Join("\n", game.Errors));
             Assert.True(bed.Spatial.Flipped);
 
             var card = Card(game, 401);
             Click(menu, bed, 0);
             Assert.True(game.RunUntil(() => card.Count == 3, 10), string.Join("\n", game.Errors));
-            Assert.DoesNotContain(onServer, game.Server.State.Park.Entities);
+            Assert.DoesNotContain(onServer, game.OnServer(s => s.Park.Entities.ToList()));
             Assert.Equal(3, ServerCount(game, 401));
             Assert.DoesNotContain(bed, game.Own.EntityManager.GetEntities());
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
@@ -184,14 +195,14 @@ namespace Quatatia.Tests
             var buttons = PlacementButtons();
             var card = Card(game, 202);
             var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>() && each.Spatial.Cell == Cell.GetCell(58, 58));
-            var onServer = game.Server.State.Park.Entities.First(each => each.Kind == "enclosures" && each.X == 58);
+            var onServer = game.OnServer(s => s.Park.Entities.First(each => each.Kind == "enclosures" && each.X == 58));
 
             input.StartInputMode(new EnclosureExtensionPlacementInputMode(card, true));
             input.InjectCurrentCell(Cell.GetCell(62, 58));
             Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
 
-            Assert.True(game.RunUntil(() => card.Count == 0 && (int)onServer.Extra["attachement_count"] == 1, 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => card.Count == 0 && game.OnServer(s => (int)onServer.Extra["attachement_count"]) == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(32, enclosure.Spatial.OccupiedCells.Count);
             Assert.Equal(0, ServerCount(game, 202));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
@@ -218,12 +229,11 @@ namespace Quatatia.Tests
             // the scene's parent of the entity objects, asked for enclosures when an animal starts on no free spot
             new GameObject("Entities").AddComponent<GameEntityCollector>();
             var lion = new CardPlacementInputmode(Card(game, 101), game.Service<IFactoryManager>(), false, false, true);
-            input.StartInputMode(lion);
-            game.RunUntil(() => false, 0.2);
+            StartPlacement(game, lion);
             input.InjectCurrentCell(Cell.GetCell(59, 59));
             Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
-            Assert.True(game.RunUntil(() => game.Server.State.Park.Entities.Any(e => e.Kind == "animals" && e.EnclosureId == encId && e.X == 59), 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.OnServer(s => s.Park.Entities.Any(e => e.Kind == "animals" && e.EnclosureId == encId && e.X == 59)), 10), string.Join("\n", game.Errors));
             Assert.Contains(lion.Entity, enclosure.GetModule<EnclosureContainerModule>().ContainedUnits);
 
             var cursor = new GameObject("DragDropCursor");
@@ -243,7 +253,7 @@ namespace Quatatia.Tests
             input.InjectUp(Cell.GetCell(60, 59));
             Assert.Equal(0, fodder.Count);
             var feeder = enclosure.GetModule<EnclosureContainerModule>().ContainedUnits.First(each => each.HasModule<ChargeModule>()).GetModule<ChargeModule>();
-            Assert.True(game.RunUntil(() => (int)Feeder(game.Server.State).Extra["charges"] == 10 && feeder.Charges == 10, 10), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.OnServer(s => (int)Feeder(s).Extra["charges"]) == 10 && feeder.Charges == 10, 10), string.Join("\n", game.Errors));
             Assert.Equal(0, fodder.Count);
             Assert.Equal(0, ServerCount(game, 303));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
@@ -258,9 +268,8 @@ namespace Quatatia.Tests
             var input = game.Service<IInputManager>();
             var buttons = PlacementButtons();
             var card = Card(game, 401);
-            var entities = game.Server.State.Park.Entities.Count;
-            input.StartInputMode(new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false, false, true));
-            game.RunUntil(() => false, 0.2);
+            var entities = game.OnServer(s => s.Park.Entities.Count);
+            StartPlacement(game, new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false, false, true));
 
             input.InjectCurrentCell(Cell.GetCell(80, 80));   // the snack bar
             Assert.False(buttons.ConfirmEnabled);
@@ -271,7 +280,7 @@ namespace Quatatia.Tests
             buttons.ConfirmInputMode();
             game.RunUntil(() => false, 0.5);
 
-            Assert.Equal(entities, game.Server.State.Park.Entities.Count);
+            Assert.Equal(entities, game.OnServer(s => s.Park.Entities.Count));
             Assert.Equal(2, ServerCount(game, 401));
             Assert.Equal(2, card.Count);
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
@@ -291,7 +300,7 @@ namespace Quatatia.Tests
             var cards = new[] { 201, 101, 301 }.Select(id => Card(game, id)).ToList();
             Assert.True(game.RunUntil(() => cards.All(each => each.Count == 3), 10), string.Join("\n", game.Errors));
             Assert.All(new[] { 201, 101, 301 }, id => Assert.Equal(3, ServerCount(game, id)));
-            Assert.DoesNotContain(game.Server.State.Park.Entities, each => each.Kind == "enclosures" || each.Kind == "animals" || each.Kind == "enclosureObjects");
+            Assert.DoesNotContain(game.OnServer(s => s.Park.Entities.ToList()), each => each.Kind == "enclosures" || each.Kind == "animals" || each.Kind == "enclosureObjects");
             Assert.DoesNotContain(game.Own.EntityManager.GetEntities(), each => each == enclosure || contents.Contains(each));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
@@ -308,8 +317,7 @@ namespace Quatatia.Tests
                 Feeder(state).Extra["charges"] = 0;
                 state.Premium = premium;
             });
-            var popups = new System.Collections.Generic.List<ShowPopupMessage>();
-            game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+            var popups = game.Popups();
             bool failed = false;
             game.Bus.Subscribe<GalsaNia.Quatatia.Payment.Messages.PaymentFailMessage<RechargeEnclosureObjectResponse>>(each => failed = true);
             var feeder = game.Own.EntityManager.GetEntities().First(each => each.HasModule<ChargeModule>());
@@ -321,8 +329,7 @@ namespace Quatatia.Tests
             if (refilled)
             {
                 // the confirmation popup's "yes"
-                var yes = popups.Last().Buttons.First();
-                typeof(NotificationButton).GetMethod("OnClickHandler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(yes, null);
+                Game.Click(popups.Last());
                 Assert.True(game.RunUntil(() => feeder.GetModule<ChargeModule>().Charges == 10, 10), string.Join("\n", game.Errors));
             }
             else
@@ -331,8 +338,8 @@ namespace Quatatia.Tests
                 Assert.Equal(0, feeder.GetModule<ChargeModule>().Charges);
             }
             Assert.Equal(!refilled, failed);
-            Assert.Equal(refilled ? 10 : 0, (int)Feeder(game.Server.State).Extra["charges"]);
-            Assert.Equal(refilled ? premium - 1 : premium, game.Server.State.Premium);
+            Assert.Equal(refilled ? 10 : 0, game.OnServer(s => (int)Feeder(s).Extra["charges"]));
+            Assert.Equal(refilled ? premium - 1 : premium, game.OnServer(s => s.Premium));
             Assert.Equal(refilled ? premium - 1 : premium, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }

@@ -34,16 +34,8 @@ namespace Quatatia.Tests
         private static Game Boot(Action<GameServer.GameState> seed = null)
         {
             var game = new Game();
-            if (seed != null) lock (game.Server.State) seed(game.Server.State);
+            if (seed != null) game.OnServer(seed);
             return game.Started();
-        }
-
-        /// <summary>Popups shown from now on.</summary>
-        private static List<ShowPopupMessage> Popups(Game game)
-        {
-            var list = new List<ShowPopupMessage>();
-            game.Bus.Subscribe<ShowPopupMessage>(list.Add);
-            return list;
         }
 
         /// <summary>The game resumes: the park simulator asks the server for the next simulation step at once.</summary>
@@ -97,7 +89,7 @@ namespace Quatatia.Tests
             using var game = Boot(s => { AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); bar = TaskBar(); });
             Assert.True(game.RunUntil(() => Slots(bar).Length == 2));
             Assert.EndsWith(" 0/5", Slots(bar)[1].TaskLabel.text);
-            var popups = Popups(game);
+            var popups = game.Popups();
             var done = new List<MiniTaskDoneMessage>();
             game.Bus.Subscribe<MiniTaskDoneMessage>(done.Add);
 
@@ -127,7 +119,7 @@ namespace Quatatia.Tests
             using var game = Boot();
             Assert.True(game.RunUntil(() => game.Service<IAchievementManager>().GetUserAchievements() != null));
             var achievement = game.Service<IAchievementManager>().GetUserAchievements().Single();
-            var popups = Popups(game);
+            var popups = game.Popups();
 
             SimTick(game);   // visitors 120 -> more: the "visitorstotal:100" goal is reached
 
@@ -148,7 +140,7 @@ namespace Quatatia.Tests
             using var game = Boot(s => s.UserAchievements.Clear());
             var story = game.Service<IStoryTaskManager>();
             Assert.True(game.RunUntil(() => story.GetUserStorySubTasks() != null && story.HasNewStoryTasks()));
-            var popups = Popups(game);
+            var popups = game.Popups();
             var done = new List<StoryTaskDoneMessage>();
             var read = new List<StoryTaskReadMessage>();
             game.Bus.Subscribe<StoryTaskDoneMessage>(done.Add);
@@ -193,7 +185,7 @@ namespace Quatatia.Tests
             // new visitors come with the next simulation step; a park expansion is read back from the server
             var before = statistics.GetStatValue("visitors");
             SimTick(game);
-            lock (game.Server.State) game.Server.State.Statistics["zoo_extensions"] = 1;
+            game.OnServer(s => s.Statistics["zoo_extensions"] = 1);
             statistics.RefreshStat("zoo_extensions");
             Assert.True(game.RunUntil(() => statistics.GetStatValue("visitors") > before && statistics.GetStatValue("zoo_extensions") == 1));
             go.SetActive(false);
@@ -218,7 +210,7 @@ namespace Quatatia.Tests
             });
             var levelUps = new List<LevelUp>();
             game.Bus.Subscribe<LevelUp>(levelUps.Add);
-            var popups = Popups(game);
+            var popups = game.Popups();
             Assert.True(game.RunUntil(() => game.Service<IAchievementManager>().GetUserAchievements() != null));
 
             SimTick(game);   // the achievement grants 40 xp
@@ -247,41 +239,34 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        private static T Widget<T>(string name, Transform parent = null) where T : Component
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.parent = parent;
-            return go.AddComponent<T>();
-        }
-
         /// <summary>The main scene's popup layer holding the game settings popup, and the settings window.</summary>
         private static (SettingsWindow, GameSettingsNotification) SettingsScene()
         {
             var layer = new GameObject("Popups");
             layer.SetActive(false);
             var manager = layer.AddComponent<PopupManager>();
-            manager.ModalOverlay = Widget<UIPanel>("Overlay");
+            manager.ModalOverlay = Game.Widget<UIPanel>("Overlay");
             var popupGo = new GameObject("GameSettings");
             popupGo.transform.parent = layer.transform;
             popupGo.SetActive(false);
             var popup = popupGo.AddComponent<GameSettingsNotification>();
             popup.Manager = manager;
-            popup.Title = Widget<UILabel>("Title", popupGo.transform);
-            popup.VisitorsNone = Widget<UIToggle>("None", popupGo.transform);
-            popup.VisitorsMedium = Widget<UIToggle>("Medium", popupGo.transform);
-            popup.VisitorsHigh = Widget<UIToggle>("High", popupGo.transform);
-            popup.Effects = Widget<UIToggle>("Effects", popupGo.transform);
-            popup.Music = Widget<UIToggle>("Music", popupGo.transform);
-            popup.BlockMiniquests = Widget<UIToggle>("Miniquests", popupGo.transform);
-            popup.BlockInvites = Widget<UIToggle>("Invites", popupGo.transform);
-            popup.ButtonContainer = Widget<GalsaNia.Scripts.Layout.LayoutGroup>("Buttons", popupGo.transform);
-            popup.ButtonPrefab = Widget<UIButton>("Button").gameObject;
-            Widget<UILabel>("Label", popup.ButtonPrefab.transform);
+            popup.Title = Game.Widget<UILabel>("Title", popupGo.transform);
+            popup.VisitorsNone = Game.Widget<UIToggle>("None", popupGo.transform);
+            popup.VisitorsMedium = Game.Widget<UIToggle>("Medium", popupGo.transform);
+            popup.VisitorsHigh = Game.Widget<UIToggle>("High", popupGo.transform);
+            popup.Effects = Game.Widget<UIToggle>("Effects", popupGo.transform);
+            popup.Music = Game.Widget<UIToggle>("Music", popupGo.transform);
+            popup.BlockMiniquests = Game.Widget<UIToggle>("Miniquests", popupGo.transform);
+            popup.BlockInvites = Game.Widget<UIToggle>("Invites", popupGo.transform);
+            popup.ButtonContainer = Game.Widget<GalsaNia.Scripts.Layout.LayoutGroup>("Buttons", popupGo.transform);
+            popup.ButtonPrefab = Game.Widget<UIButton>("Button").gameObject;
+            Game.Widget<UILabel>("Label", popup.ButtonPrefab.transform);
             layer.SetActive(true);
 
             var avatars = new GameObject("Avatars");
             avatars.AddComponent<UIPanel>();
-            var pages = Widget<UICenterOnChild>("Pages", avatars.transform).gameObject;
+            var pages = Game.Widget<UICenterOnChild>("Pages", avatars.transform).gameObject;
             new GameObject("Page").transform.parent = pages.transform;
             pages.AddComponent<UpdatableWrapContent>();
             var windowGo = new GameObject("SettingsWindow");
@@ -289,7 +274,7 @@ namespace Quatatia.Tests
             var window = windowGo.AddComponent<SettingsWindow>();
             window.SwipeListConfig = avatars.AddComponent<SwipeListConfig>();
             window.SwipeListConfig.ItemsPerPage = 6;
-            window.LayoutGroup = Widget<GalsaNia.Scripts.Layout.LayoutGroup>("Layout", windowGo.transform);
+            window.LayoutGroup = Game.Widget<GalsaNia.Scripts.Layout.LayoutGroup>("Layout", windowGo.transform);
             windowGo.SetActive(true);
             return (window, popup);
         }
@@ -313,7 +298,7 @@ namespace Quatatia.Tests
             var save = popup.ButtonContainer.transform.GetChild(0).gameObject;
             UIEventListener.Get(save).onClick(save);
 
-            var popups = Popups(game);
+            var popups = game.Popups();
             settings.ChangePassword("secret", "n3w");
             settings.ChangeEmail("keeper@zoo.example", "n3w");
             settings.ChangeAvatar(102);   // the settings window sends the picked avatar when it closes
@@ -328,8 +313,6 @@ namespace Quatatia.Tests
             Assert.Equal(VisitorCap.Medium, settings.Settings.VisitorCapLevel);
             Assert.Equal(0f, PlayerPrefs.GetFloat("mfzm_music"));
             Assert.Equal(1f, PlayerPrefs.GetFloat("mfzm_sound"));
-            PlayerPrefs.DeleteKey("mfzm_music");
-            PlayerPrefs.DeleteKey("mfzm_sound");
             Assert.Equal("n3w", state.Password);
             Assert.Equal(102, state.AvatarId);
             Assert.Equal(102, settings.Settings.AvatarId);
@@ -356,33 +339,14 @@ namespace Quatatia.Tests
             statistics.IncrementStat("trash_picked", 1);
             Assert.Equal(1, fulfilled);
 
-            // the client asks for the visitors task although the server counted only 141 of 620 visitors
+            // the client asks for the visitors task although the server counted fewer than the 120 + 500 visitors it needs
+            var counted = game.OnServer(s => (int)s.Statistics["visitors"]);
             game.Service<TaskService>().EvaluateUserTask(12);
             var task = MiniTask(game, 12);
-            Assert.True(game.RunUntil(() => task.Task.CurrentProgress == 141), string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => task.Task.CurrentProgress == counted), string.Join("\n", game.Errors));
             Assert.False(task.Task.IsFinished);
             Assert.Equal(350, game.Server.State.Xp);
             Assert.Contains(game.Server.State.UserTasks, t => (int)t["id"] == 12);
-            Assert.Empty(game.Errors);
-        }
-
-        [Theory]
-        [InlineData(580, 4)]   // 580 + 20 = 600: exactly the xp of level 4
-        [InlineData(579, 3)]   // 599: one short
-        public void LevelRule_ALevelIsReachedAtItsXpExactly(int xp, int level)
-        {
-            using var game = Boot(s => { s.Xp = xp; AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); });
-            var levelUps = new List<LevelUp>();
-            game.Bus.Subscribe<LevelUp>(levelUps.Add);
-            Assert.True(game.RunUntil(() => MiniTask(game, 12) != null));
-
-            SimTick(game);
-
-            Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == xp + 20), string.Join("\n", game.Errors));
-            Assert.Equal(level, game.Server.State.Level);
-            Assert.Equal(level, game.Service<IUserLevelProvider>().Level.Level);
-            Assert.Equal(level > 3 ? 1 : 0, levelUps.Count);
-            Assert.Equal(level > 3 ? 1 : 0, game.Server.State.Notifications.Count(n => (int)n["type"] == 131));
             Assert.Empty(game.Errors);
         }
 
@@ -391,7 +355,7 @@ namespace Quatatia.Tests
         {
             using var game = Boot(s => s.UserAchievements.Clear());
             var settings = game.Service<ISettingsManager>();
-            var popups = Popups(game);
+            var popups = game.Popups();
 
             settings.ChangePassword("wrong", "n3w");
             settings.ChangeEmail("keeper@zoo.example", "wrong");

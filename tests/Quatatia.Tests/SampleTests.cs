@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using HTTP;
 using HTTP.Server;
 
@@ -11,10 +9,7 @@ namespace Quatatia.Tests
         [Fact]
         public void HttpHandlers_AnswerAGetOnTheirPaths()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = Game.FreePort();
             var server = new HttpServer(port);
             server.Register("/hello", new HelloWorldHandler());
             server.Register("/json", new AnotherHelloWorldHandler());

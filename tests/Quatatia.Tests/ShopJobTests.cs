@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Booster;
 using GalsaNia.Quatatia.Modules.Booster.Messages;
@@ -33,21 +32,6 @@ namespace Quatatia.Tests
     /// </summary>
     public class ShopJobTests
     {
-        /// <summary>Records every popup the game asks for; Click presses a button of the last one as the player would.</summary>
-        private sealed class Popups
-        {
-            public readonly List<ShowPopupMessage> Shown = new List<ShowPopupMessage>();
-            public Popups(Game game) { game.Bus.Subscribe<ShowPopupMessage>(Shown.Add); }
-            public ShowPopupMessage Last => Shown.Last();
-
-            public void Click(int button = 0, INotification notification = null)
-            {
-                var each = Last.Buttons.ElementAt(button);
-                each.Notification = notification;
-                typeof(NotificationButton).GetMethod("OnClickHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(each, null);
-            }
-        }
-
         /// <summary>
         /// Starts the game and also waits for what arrives after the start: the player's library, the employee slots
         /// and the park's enclosure.
@@ -55,7 +39,7 @@ namespace Quatatia.Tests
         private static Game Boot(System.Action<GameServer.GameState> prepare = null)
         {
             var game = new Game();
-            prepare?.Invoke(game.Server.State);
+            if (prepare != null) game.OnServer(prepare);
             game.Started();
             Assert.True(game.RunUntil(() => game.Service<ICardManager>().GetCard(101).Count > 0
                 && game.Service<IEmployeeManager>().GetEmployeeSlots().Any()
@@ -64,13 +48,6 @@ namespace Quatatia.Tests
         }
 
         private static IBalance Balance(Game game) => game.Service<IBalanceProvider>().Balance;
-
-        private static T Widget<T>(GameObject window, string name) where T : Component
-        {
-            var each = new GameObject(name);
-            each.transform.parent = window.transform;
-            return each.AddComponent<T>();
-        }
 
         /// <summary>
         /// The ShopWindow with the widgets it reads (its scene is not written); the card list has no pages to draw into,
@@ -82,20 +59,20 @@ namespace Quatatia.Tests
             window.SetActive(false);
             var shop = window.AddComponent<ShopWindow>();
             window.AddComponent<GalsaNia.Quatatia.Modules.Tutorial.Scripts.TutorialProvider>();
-            shop.ButtonBuy = Widget<UIButton>(window, "buy");
-            shop.ButtonPlace = Widget<UIButton>(window, "place");
-            shop.ButtonSell = Widget<UIButton>(window, "sell");
-            shop.ButtonUnlock = Widget<UIButton>(window, "unlock");
-            shop.CardBoughtAnimation = Widget<UIPlayAnimation>(window, "bought");
-            shop.CardSelection = Widget<CardViewModel>(window, "selection").gameObject;
-            shop.DotPager = Widget<GalsaNia.Quatatia.Helper.SwipeListPager>(window, "dots");
-            shop.TextPager = Widget<GalsaNia.Quatatia.Helper.SwipeListPager>(window, "text");
-            shop.PreselectableTabs = Widget<UIWidget>(window, "tabs");
-            shop.ProgressBar = Widget<GalsaNia.Scripts.ViewModels.ProgressBarWithText>(window, "progress");
-            shop.ProgressBar.Bar = Widget<UIProgressBar>(window, "bar");
-            shop.ProgressBar.ProgressText = Widget<UILabel>(window, "progress text");
+            shop.ButtonBuy = Game.Widget<UIButton>("buy", window.transform);
+            shop.ButtonPlace = Game.Widget<UIButton>("place", window.transform);
+            shop.ButtonSell = Game.Widget<UIButton>("sell", window.transform);
+            shop.ButtonUnlock = Game.Widget<UIButton>("unlock", window.transform);
+            shop.CardBoughtAnimation = Game.Widget<UIPlayAnimation>("bought", window.transform);
+            shop.CardSelection = Game.Widget<CardViewModel>("selection", window.transform).gameObject;
+            shop.DotPager = Game.Widget<GalsaNia.Quatatia.Helper.SwipeListPager>("dots", window.transform);
+            shop.TextPager = Game.Widget<GalsaNia.Quatatia.Helper.SwipeListPager>("text", window.transform);
+            shop.PreselectableTabs = Game.Widget<UIWidget>("tabs", window.transform);
+            shop.ProgressBar = Game.Widget<GalsaNia.Scripts.ViewModels.ProgressBarWithText>("progress", window.transform);
+            shop.ProgressBar.Bar = Game.Widget<UIProgressBar>("bar", window.transform);
+            shop.ProgressBar.ProgressText = Game.Widget<UILabel>("progress text", window.transform);
             shop.ProgressBar.Foreground = new GameObject("foreground");
-            shop.LibraryFilters = Widget<GalsaNia.Quatatia.Modules.Cards.Scripts.CardFilterList>(window, "filters");
+            shop.LibraryFilters = Game.Widget<GalsaNia.Quatatia.Modules.Cards.Scripts.CardFilterList>("filters", window.transform);
             shop.LibraryFilters.FilterOptions = new UIToggle[0];
             var list = new GameObject("list");
             list.SetActive(false);
@@ -110,7 +87,7 @@ namespace Quatatia.Tests
         {
             using var game = Boot();
             var cards = game.Service<ICardManager>();
-            var popups = new Popups(game);
+            var popups = game.Popups();
             var lion = cards.GetCard(101);
             var keeper = cards.GetCard(701);
 
@@ -133,7 +110,7 @@ namespace Quatatia.Tests
             shop.OnBuyClicked(null);
             var amount = new GameObject("amount").AddComponent<BuyCardNotification>();
             amount.Amount = 2;
-            popups.Click(0, amount);
+            Game.Click(popups.Last(), 0, amount);
             Assert.True(game.RunUntil(() => keeper.Count == 2), string.Join("\n", game.Errors));
 
             // the library lists the owned cards, the keeper among them, all collected
@@ -154,7 +131,7 @@ namespace Quatatia.Tests
         /// <summary>The player clicks a card of the shop's list.</summary>
         private static void Select(ShopWindow shop, ICard card)
         {
-            var item = Widget<CardViewModel>(shop.gameObject, card.name);
+            var item = Game.Widget<CardViewModel>(card.name, shop.transform);
             item.Toggle = item.gameObject.AddComponent<UIToggle>();
             item.Card = card;
             shop.OnCardSelected(item.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
@@ -165,7 +142,7 @@ namespace Quatatia.Tests
         {
             using var game = Boot();
             var cards = game.Service<ICardManager>();
-            var popups = new Popups(game);
+            var popups = game.Popups();
             var tiger = cards.GetCard(801);
             var shop = OpenShop();
             var selection = shop.CardSelection.GetComponent<CardViewModel>();
@@ -178,7 +155,7 @@ namespace Quatatia.Tests
             Assert.False(shop.ButtonBuy.gameObject.activeSelf);
             var price = cards.CalcUnlockPriceForCard(tiger);
             shop.OnUnlockClicked(null);
-            popups.Click();
+            Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => tiger.ManuallyUnlocked), string.Join("\n", game.Errors));
             Assert.False(selection.Locked);
             Assert.True(shop.ButtonBuy.gameObject.activeSelf);
@@ -190,7 +167,7 @@ namespace Quatatia.Tests
             shop.OnBuyClicked(null);
             var amount = new GameObject("amount").AddComponent<BuyCardNotification>();
             amount.Amount = 1;
-            popups.Click(0, amount);
+            Game.Click(popups.Last(), 0, amount);
             Assert.True(game.RunUntil(() => tiger.Count == 1), string.Join("\n", game.Errors));
             Assert.Equal(1, game.Server.State.CountOf(801));
             Assert.Equal(50 - price.Price - 20, game.Server.State.Premium);
@@ -200,12 +177,9 @@ namespace Quatatia.Tests
         [Fact]
         public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
         {
-            using var game = Boot();
-            // the lion breeds at once and, with fodder, surely
-            var lionTemplate = game.Server.State.GetTemplate("animals", 1).Extra;
-            lionTemplate["breeding_duration"] = 0;
-            lionTemplate["breeding_prob"] = 50;
-            var popups = new Popups(game);
+            // with fodder the lion breeds surely
+            using var game = Boot(state => state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50);
+            var popups = game.Popups();
             var breeding = game.Service<IBreedingManager>();
             var service = game.Service<BreedingPaymentService>();
             var payment = game.Service<IPaymentManager>();
@@ -218,18 +192,21 @@ namespace Quatatia.Tests
             var baby = cards.GetCard(103);
             // what BreedingWindow.OnBreedClicked, OnFodderClicked and OnUpgradeClicked send
             payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, service));
-            popups.Click();
+            Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => slot.Breeding != null), string.Join("\n", game.Errors));
             Assert.Equal(enclosure.GetModule<EnclosureDataProvider>().Id, game.Server.State.BreedingSlots[0]["enclosure_instance_id"].Value<int>());
             payment.ExecuteRequest(new BuyBreedingFodderRequest(slot.Breeding, lion.GetCardInfo<BreedingCardInfo>().BreedingFodderPrice, service));
-            popups.Click();
-            Assert.True(game.RunUntil(() => slot.Breeding == null || slot.Breeding.Fodder), string.Join("\n", game.Errors));
+            Game.Click(popups.Last());
+            Assert.True(game.RunUntil(() => slot.Breeding.Fodder), string.Join("\n", game.Errors));
             var locked = breeding.GetBreedingSlots().First(each => each.Locked);
             payment.ExecuteRequest(new BuyBreedingSlotRequest(locked, service));
-            popups.Click();
+            Game.Click(popups.Last());
+            // the breeding's hour has passed, for the server and the client
+            game.OnServer(state => state.BreedingSlots[0]["_completes"] = DateTime.UtcNow);
+            slot.Breeding.CompletionDeltaTime = new DeltaTime(-1);
             Assert.True(game.RunUntil(() => !locked.Locked && finished.Count == 1), string.Join("\n", game.Errors));
 
-            Assert.True(game.RunUntil(() => popups.Shown.Any(each => each.Data is BackendNotificationData data && data.Card == baby)), "no breeding popup");
+            Assert.True(game.RunUntil(() => popups.Any(each => each.Data is BackendNotificationData data && data.Card == baby)), "no breeding popup");
             Assert.Equal(1, baby.Count);
             Assert.Equal(1, game.Server.State.CountOf(103));
             Assert.Null(slot.Breeding);
@@ -243,7 +220,7 @@ namespace Quatatia.Tests
         /// <summary>An employee slot of the EmployeeWindow's list, with the widgets its view model sets; the player clicks it.</summary>
         private static void ClickSlot(EmployeeWindow window, IEmployeeSlot slot)
         {
-            var view = Widget<EmployeeSlotViewModel>(window.gameObject, "slot " + slot.Id);
+            var view = Game.Widget<EmployeeSlotViewModel>("slot " + slot.Id, window.transform);
             view.EmptyState = new GameObject("empty");
             view.UnlockedState = new GameObject("unlocked");
             view.OccupiedState = new GameObject("occupied");
@@ -266,7 +243,7 @@ namespace Quatatia.Tests
                 Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
             }));
             Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanAdminister), "no administration");
-            var popups = new Popups(game);
+            var popups = game.Popups();
             var employees = game.Service<IEmployeeManager>();
             var changed = 0;
             game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Employees.Messages.EmployeeSlotChanged>(each => changed++);
@@ -285,11 +262,11 @@ namespace Quatatia.Tests
             employeeWindow.EmployeeSlotsConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
             employeeWindow.EmployeeSlotsConfig.ItemsPerPage = 4;
             window.SetActive(true);
-            var shown = popups.Shown.Count;
+            var shown = popups.Count;
 
             // a locked slot is bought; in a free one the player picks the keeper
             ClickSlot(employeeWindow, locked);
-            popups.Click();
+            Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => !locked.Locked), string.Join("\n", game.Errors));
             var coins = game.Server.State.Balance;
             ClickSlot(employeeWindow, free);
@@ -298,11 +275,11 @@ namespace Quatatia.Tests
             // (the popup class is internal to the game)
             var choice = selection.AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
             choice.GetType().GetProperty("SelectedEmployee").SetValue(choice, keeper);
-            popups.Click(0, (INotification)choice);
-            popups.Click();
+            Game.Click(popups.Last(), 0, (INotification)choice);
+            Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
 
-            Assert.Equal(0, popups.Shown.Take(shown).Count(each => each.Sender == employeeWindow));
+            Assert.Equal(0, popups.Take(shown).Count(each => each.Sender == employeeWindow));
             Assert.Same(keeper, free.Employee);
             // the keeper walks in the park
             Assert.NotNull(worker);
@@ -321,7 +298,7 @@ namespace Quatatia.Tests
         public void BuyingOpeningRevealingAndRedeemingABooster()
         {
             using var game = Boot();
-            var popups = new Popups(game);
+            var popups = game.Popups();
             var boosters = game.Service<IBoosterManager>();
             IEnumerable<VOBoosterPrice> prices = null;
             IBoosterGameData open = null;
@@ -341,7 +318,7 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => prices != null), string.Join("\n", game.Errors));
             var silver = prices.First(each => each.Quality == BoosterQuality.Silver);
             game.Service<IPaymentManager>().ExecuteRequest(new BuyBoosterRequest(silver, game.Service<BoosterPaymentService>(), "b_silver_n"));
-            popups.Click();
+            Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => count == 2), string.Join("\n", game.Errors));
             boosters.OpenBooster((int)BoosterQuality.Silver);
             Assert.True(game.RunUntil(() => open != null), string.Join("\n", game.Errors));
@@ -368,7 +345,7 @@ namespace Quatatia.Tests
         public void BankExchangesPremiumForCoinsButAnUnpaidRealMoneyPurchaseGrantsNothing()
         {
             using var game = Boot();
-            var popups = new Popups(game);
+            var popups = game.Popups();
             var payment = game.Service<IPaymentManager>();
 
             // the BankWindow with its widgets: the player picks 3 premium and exchanges them
@@ -385,7 +362,7 @@ namespace Quatatia.Tests
             bank.CalcMoney();
             Assert.Equal("300", bank.ExchangeLabel.text);
             bank.Exchange();
-            popups.Click();
+            Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => Balance(game).GetBalance(Currency.Premium) == 47), string.Join("\n", game.Errors));
             Assert.Equal(5300, Balance(game).GetBalance(Currency.Default));
             Assert.Equal(5300, game.Server.State.Balance);
@@ -406,7 +383,7 @@ namespace Quatatia.Tests
         public void TheServerRefusesTooLowALevelTooLittleBalanceAndAFullSlot()
         {
             using var game = Boot();
-            var popups = new Popups(game);
+            var popups = game.Popups();
             var payment = game.Service<IPaymentManager>();
             var cards = game.Service<ICardManager>();
             var failures = new List<PaymentFailure>();
@@ -421,7 +398,7 @@ namespace Quatatia.Tests
             for (int i = 0; i < 2; i++)
             {
                 payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, game.Service<BreedingPaymentService>()));
-                popups.Click();
+                Game.Click(popups.Last());
             }
             Assert.True(game.RunUntil(() => failures.Count == 1), string.Join("\n", game.Errors));
 
@@ -429,7 +406,7 @@ namespace Quatatia.Tests
             payment.ExecuteRequest(new BuyCardRequest(cards.GetCard(801), 1, game.Service<CardPaymentService>()));
             Assert.True(game.RunUntil(() => failures.Count == 2), string.Join("\n", game.Errors));
             // coins spent elsewhere: the client still shows enough, the server has 100
-            game.Server.State.Balance = 100;
+            game.OnServer(s => s.Balance = 100);
             payment.ExecuteRequest(new BuyCardRequest(cards.GetCard(102), 1, game.Service<CardPaymentService>()));
             Assert.True(game.RunUntil(() => failures.Count == 3), string.Join("\n", game.Errors));
             Assert.Equal(100, Balance(game).GetBalance(Currency.Default));

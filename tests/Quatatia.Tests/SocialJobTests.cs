@@ -21,35 +21,6 @@ namespace Quatatia.Tests
 {
     public class SocialJobTests
     {
-        /// <summary>The popup a button belongs to, as the popup manager hands it to its buttons.</summary>
-        private sealed class Popup : INotification
-        {
-            private INotificationData _data;
-            public Popup(INotificationData data) { _data = data; }
-            public int NotificationId { get; set; }
-            public int Id { get; set; }
-            public float Delay { get { return 0; } }
-            public void SetData(INotificationData data) { _data = data; }
-            public INotificationData GetData() { return _data; }
-            public void Close() { }
-            public void AddButtons(IEnumerable<NotificationButton> buttons) { }
-        }
-
-        private static List<ShowPopupMessage> Popups(Game game)
-        {
-            var popups = new List<ShowPopupMessage>();
-            game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
-            return popups;
-        }
-
-        /// <summary>Clicks the given button of a popup.</summary>
-        private static void Click(ShowPopupMessage popup, int button = 0)
-        {
-            var b = popup.Buttons.ElementAt(button);
-            b.Notification = new Popup(popup.Data);
-            b.OnUIButtonClicked(null);
-        }
-
         private static bool Shows(ShowPopupMessage popup, string text)
         {
             var data = popup.Data as StandardNotificationData;
@@ -88,7 +59,9 @@ namespace Quatatia.Tests
             Assert.Same(game.Own, instances.Current);
             Assert.True(before.Intersect(game.Own.EntityManager.GetEntities()).Count() >= game.Server.State.Park.Entities.Count);
             var server = game.Server.State.Friends.Single(f => f.Name == "Ben");
-            Assert.True(game.RunUntil(() => server.JobsDone == visit.TotalJobs));
+            Assert.True(game.RunUntil(() => game.OnServer(s => server.JobsDone) == visit.TotalJobs));
+            // today's jobs are in the friend's star log
+            Assert.Equal(visit.TotalJobs, game.OnServer(s => (int)server.JobsLog[0]["jobs_done"]));
             Assert.Equal(stars + 1, game.Server.State.Stars);
             Assert.Empty(game.Errors);
         }
@@ -120,7 +93,7 @@ namespace Quatatia.Tests
             using var game = new Game().Started();
             var manager = game.Service<IFriendsManager>();
             var state = game.Server.State;
-            var popups = Popups(game);
+            var popups = game.Popups();
             var events = new List<object>();
             game.Bus.Subscribe<FriendInvitedMessage>(events.Add);
             game.Bus.Subscribe<FriendNoteChangedMessage>(events.Add);
@@ -130,7 +103,7 @@ namespace Quatatia.Tests
             var anna = Friends(game).Single(f => f.Name == "Anna");
 
             manager.OpenFriendInvite();
-            Click(popups.Single());
+            Game.Click(popups.Single());
             Assert.True(game.RunUntil(() => popups.Count == 2));
             Assert.Equal(new[] { "Dora", "Emil" }, ((FriendSuggestionsNotificationData)popups[1].Data).FriendSuggestions.Select(f => f.Name));
 
@@ -138,10 +111,10 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => events.OfType<FriendInvitedMessage>().Any()));
             Assert.Contains(state.Invites, i => i.User.Name == "Dora" && !i.Incoming);
 
-            var invite = state.ReceiveInvite("Emil");
+            var invite = game.OnServer(s => s.ReceiveInvite("Emil"));
             Assert.True(game.RunUntil(() => popups.Any(p => p.Data is FriendInviteNotificationData)), "no invite popup");
-            Click(popups.Single(p => p.Data is FriendInviteNotificationData));
-            Assert.True(game.RunUntil(() => state.Friends.Any(f => f.Name == "Emil")));
+            Game.Click(popups.Single(p => p.Data is FriendInviteNotificationData));
+            Assert.True(game.RunUntil(() => game.OnServer(s => s.Friends.Any(f => f.Name == "Emil"))));
             Assert.DoesNotContain(invite, state.Invites);
 
             manager.UpdateNote(anna.Id, "waters the lions");
@@ -162,7 +135,7 @@ namespace Quatatia.Tests
         {
             using var game = new Game().Started();
             var manager = game.Service<IFriendsManager>();
-            var popups = Popups(game);
+            var popups = game.Popups();
             UserNameChangedMessage renamed = null;
             game.Bus.Subscribe<UserNameChangedMessage>(m => renamed = m);
 
@@ -171,10 +144,10 @@ namespace Quatatia.Tests
             ((UserManager)game.Service<IUserManager>()).ChangeUserName("Dora");
             Assert.True(game.RunUntil(() => popups.Count == 2 && renamed != null));
             Assert.Empty(game.Server.State.Invites);
-            game.Server.State.ReceiveInvite("Dora");
+            game.OnServer(s => s.ReceiveInvite("Dora"));
             Assert.True(game.RunUntil(() => popups.Count == 3));
-            Click(popups[2], 1);
-            Assert.True(game.RunUntil(() => !game.Server.State.Invites.Any()));
+            Game.Click(popups[2], 1);
+            Assert.True(game.RunUntil(() => game.OnServer(s => !s.Invites.Any())));
             Assert.DoesNotContain(game.Server.State.Friends, f => f.Name == "Dora");
             Assert.Contains(popups, p => ((StandardNotificationData)p.Data).Icon == "error");
             Assert.Equal("user_exists", renamed.Response.State);
@@ -234,7 +207,7 @@ namespace Quatatia.Tests
             var trade = game.Service<ITradeManager<ICard>>();
             var parts = game.Service<ICardPartManager>();
             var state = game.Server.State;
-            var popups = Popups(game);
+            var popups = game.Popups();
             var events = new List<object>();
             IPrice price = null;
             game.Bus.Subscribe<InsertPriceReceivedMessage>(m => price = m.Price);
@@ -255,15 +228,16 @@ namespace Quatatia.Tests
 
             trade.AcceptOffer(fromAnna, price, "public");
             Assert.True(game.RunUntil(() => popups.Count == 1));
-            Click(popups[0]);
+            Game.Click(popups[0]);
             Assert.True(game.RunUntil(() => events.OfType<TradeOfferAcceptedMessage>().Any()), string.Join("\n", game.Errors));
             Assert.Equal(1, parts.GetCard(803).Count);
             Assert.Equal(0, parts.GetCard(802).Count);
             Assert.Equal(balance - 50, state.Balance);
+            Assert.Equal(1f, game.OnServer(s => s.Statistics["trades"]));
 
             trade.Trade(parts.GetCard(803), parts.GetCard(802), price, "public", false, ben);
             Assert.True(game.RunUntil(() => popups.Count == 2));
-            Click(popups[1]);
+            Game.Click(popups[1]);
             Assert.True(game.RunUntil(() => events.OfType<TradeOfferInserted>().Any()));
             trade.RefreshTradeSlots();
             Assert.True(game.RunUntil(() => events.OfType<TradeSlotsChangedMessage>().Any()), string.Join("\n", game.Errors));
@@ -273,10 +247,10 @@ namespace Quatatia.Tests
 
             trade.CancelOffer(mine.Id);
             Assert.True(game.RunUntil(() => popups.Count == 3));
-            Click(popups[2]);
+            Game.Click(popups[2]);
             trade.DeclineOffer(market);
             Assert.True(game.RunUntil(() => popups.Count == 4));
-            Click(popups[3]);
+            Game.Click(popups[3]);
             Assert.True(game.RunUntil(() => events.OfType<TradeOfferCanceledMessage>().Any() && events.OfType<TradeOfferDeclinedMessage>().Any()));
             Assert.Equal(1, state.CardParts[803]);
             Assert.Equal(1, parts.GetCard(803).Count);
@@ -293,7 +267,7 @@ namespace Quatatia.Tests
             var parts = game.Service<ICardPartManager>();
             var cards = game.Service<ICardManager>();
             var state = game.Server.State;
-            var popups = Popups(game);
+            var popups = game.Popups();
             var redeemed = new List<CardRedeemedMessage>();
             game.Bus.Subscribe<CardRedeemedMessage>(redeemed.Add);
             var answered = 0;
@@ -302,7 +276,7 @@ namespace Quatatia.Tests
 
             parts.RedeemCard(802);
             Assert.True(game.RunUntil(() => popups.Count == 1));
-            Click(popups[0]);
+            Game.Click(popups[0]);
             Assert.True(game.RunUntil(() => answered == 1));
             Assert.Empty(redeemed);
             Assert.Equal(1, state.CardParts[802]);
@@ -311,13 +285,13 @@ namespace Quatatia.Tests
             var premium = state.Premium;
             parts.CompleteCard(parts.GetCard(802));
             Assert.True(game.RunUntil(() => popups.Count == 2));
-            Click(popups[1]);
+            Game.Click(popups[1]);
             Assert.True(game.RunUntil(() => parts.GetCard(802).Count == 3), string.Join("\n", game.Errors));
             Assert.Equal(premium - 1, state.Premium);
 
             parts.RedeemCard(802);
             Assert.True(game.RunUntil(() => popups.Count == 3));
-            Click(popups[2]);
+            Game.Click(popups[2]);
             Assert.True(game.RunUntil(() => redeemed.Count == 1));
             Assert.Equal(0, parts.GetCard(802).Count);
             Assert.Equal(tigers + 1, state.CountOf(801));
@@ -333,18 +307,17 @@ namespace Quatatia.Tests
             var cards = game.Service<ICardManager>();
             var notifications = game.Service<IBackendNotificationManager>();
             var state = game.Server.State;
-            var popups = Popups(game);
+            var popups = game.Popups();
             int benches = state.CountOf(402), zebras = state.CountOf(102);
 
-            state.ReceiveGift("Anna", 402);
-            state.OfferCardChoice(101, 102, 401);
+            game.OnServer(s => { s.ReceiveGift("Anna", 402); s.OfferCardChoice(101, 102, 401); });
             Assert.True(game.RunUntil(() => popups.Count == 2), string.Join("\n", game.Errors));
             var gift = popups.Select(p => p.Data).OfType<FriendGiftReceivedNotificationData>().Single();
             Assert.Equal("Anna", gift.Gifts.Single().Username);
             Assert.Equal(402, gift.Gifts.Single().Card.Id);
             // closing the gift popup: fetched, then its close handler
             notifications.SetNotificationFetched(gift.Id);
-            gift.OnClose(new Popup(gift));
+            gift.OnClose(new Game.Shown(gift));
             Assert.True(game.RunUntil(() => cards.GetCard(402).Count == benches + 1));
 
             // the player picks the zebra in the choice popup (OnCardSelected), which closes it
@@ -355,7 +328,7 @@ namespace Quatatia.Tests
             notifications.SetNotificationFetched(choice.Id, new Dictionary<string, object> { { "card", zebra.Id } });
             choice.OnClose(popup);
             Assert.Equal(zebras + 1, cards.GetCard(102).Count);
-            Assert.True(game.RunUntil(() => !state.Notifications.Any()));
+            Assert.True(game.RunUntil(() => game.OnServer(s => !s.Notifications.Any())));
             Assert.Equal(zebras + 1, state.CountOf(102));
             Assert.Equal(benches + 1, state.CountOf(402));
             Assert.Empty(game.Errors);

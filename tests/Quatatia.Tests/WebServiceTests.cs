@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
@@ -52,7 +51,7 @@ namespace Quatatia.Tests
         public WebServiceTests()
         {
             FrameLoop.Reset();
-            var port = FreePort();
+            var port = Game.FreePort();
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Start();
             Task.Run(Serve);
@@ -154,15 +153,6 @@ namespace Quatatia.Tests
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
             }
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }
