@@ -138,7 +138,6 @@ public class UIInput : MonoBehaviour
 
     public UILabel label;
     public OnReturnKey onReturnKey = OnReturnKey.Default;
-    public List<EventDelegate> onSubmit = new List<EventDelegate>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     private string mValue = "";
@@ -191,10 +190,8 @@ public class UIInput : MonoBehaviour
         if (label != null) label.text = string.IsNullOrEmpty(mValue) ? mDefaultText : mValue;
     }
 
-    public void Submit()
-    {
-        EventDelegate.Execute(onSubmit);
-    }
+    /// <summary>Submit handlers are set up in NGUI's editor, and none are set up here, so submitting calls nothing.</summary>
+    public void Submit() { }
 
     /// <summary>The stand-in has no keyboard focus, so there is nothing to remove.</summary>
     public void RemoveFocus() { }

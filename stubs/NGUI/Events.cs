@@ -9,9 +9,6 @@ public class EventDelegate
 
     private Callback mCallback;
 
-    /// <summary>When true, Execute removes the delegate from its list after calling it.</summary>
-    public bool oneShot;
-
     public EventDelegate(Callback call)
     {
         mCallback = call;
@@ -26,12 +23,7 @@ public class EventDelegate
     public static void Execute(List<EventDelegate> list)
     {
         if (list == null) return;
-        foreach (EventDelegate del in list.ToArray())
-        {
-            if (del == null) continue;
-            del.Execute();
-            if (del.oneShot) list.Remove(del);
-        }
+        foreach (EventDelegate del in list.ToArray()) if (del != null) del.Execute();
     }
 
     /// <summary>Adds the callback unless the list already holds it; returns the list entry.</summary>
@@ -89,8 +81,8 @@ public class UIEventListener : MonoBehaviour
 }
 
 /// <summary>
-/// Input state as NGUI's event camera exposes it. The stand-in reads no input: a test (or driver) fills currentTouch /
-/// currentTouchID and sends events with Notify, e.g. UICamera.Notify(buttonGo, "OnClick", null).
+/// Input state as NGUI's event camera exposes it. The stand-in reads no input, so there is no current touch:
+/// currentTouch stays null and currentTouchID -1.
 /// </summary>
 public class UICamera : MonoBehaviour
 {
@@ -113,11 +105,5 @@ public class UICamera : MonoBehaviour
     public static bool IsPressed(GameObject go)
     {
         return go != null && currentTouch != null && currentTouch.pressed == go;
-    }
-
-    /// <summary>Sends an event message (OnClick, OnPress, OnDrag ...) to every script on an active object.</summary>
-    public static void Notify(GameObject go, string funcName, object obj)
-    {
-        if (NGUITools.GetActive(go)) go.SendMessage(funcName, obj);
     }
 }

@@ -10,7 +10,7 @@ public class UITable : UIWidgetContainer
 {
     public delegate void OnReposition();
 
-    public enum Direction { Down, Up }
+    public enum Direction { Down }
 
     public int columns = 0;
     public Direction direction = Direction.Down;
@@ -100,7 +100,7 @@ public class UITable : UIWidgetContainer
             Vector3 size = Vector3.Scale(b.size, t.localScale);
             Vector3 pos = t.localPosition;
             pos.x = x + padding.x;
-            pos.y = direction == Direction.Down ? -(y + padding.y) : y + padding.y;
+            pos.y = -(y + padding.y);
             t.localPosition = pos;
 
             x += size.x + padding.x * 2f;
@@ -116,16 +116,10 @@ public class UITable : UIWidgetContainer
     }
 }
 
-/// <summary>Places child i at cell (i % maxPerLine, i / maxPerLine) × cell size (maxPerLine 0 = one line).</summary>
+/// <summary>Places the children in one horizontal line, child i at x = i × cellWidth.</summary>
 public class UIGrid : UIWidgetContainer
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine = 0;
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool hideInactive = false;
 
     protected bool mReposition = false;
 
@@ -141,16 +135,12 @@ public class UIGrid : UIWidgetContainer
         }
     }
 
-    /// <summary>The children in hierarchy order (only active ones with hideInactive).</summary>
+    /// <summary>The children in hierarchy order, inactive ones included.</summary>
     public List<Transform> GetChildList()
     {
         List<Transform> list = new List<Transform>();
         Transform myTrans = transform;
-        for (int i = 0; i < myTrans.childCount; ++i)
-        {
-            Transform t = myTrans.GetChild(i);
-            if (!hideInactive || NGUITools.GetActive(t.gameObject)) list.Add(t);
-        }
+        for (int i = 0; i < myTrans.childCount; ++i) list.Add(myTrans.GetChild(i));
         return list;
     }
 
@@ -172,19 +162,9 @@ public class UIGrid : UIWidgetContainer
         List<Transform> list = GetChildList();
         for (int i = 0; i < list.Count; ++i)
         {
-            int cell = maxPerLine > 0 ? i % maxPerLine : i;
-            int line = maxPerLine > 0 ? i / maxPerLine : 0;
             Vector3 pos = list[i].localPosition;
-            if (arrangement == Arrangement.Horizontal)
-            {
-                pos.x = cell * cellWidth;
-                pos.y = -line * cellHeight;
-            }
-            else
-            {
-                pos.x = line * cellWidth;
-                pos.y = -cell * cellHeight;
-            }
+            pos.x = i * cellWidth;
+            pos.y = 0f;
             list[i].localPosition = pos;
         }
     }

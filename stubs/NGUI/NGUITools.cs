@@ -89,10 +89,11 @@ public static class NGUITools
         return FindInParents<T>(trans.gameObject);
     }
 
-    /// <summary>The stand-in has no layer masks; the main camera is returned for every layer.</summary>
+    /// <summary>The first enabled camera whose culling mask includes the layer, or null when no camera sees it.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
-        return Camera.main;
+        int mask = 1 << layer;
+        return System.Array.Find(Object.FindObjectsOfType<Camera>(), c => c.enabled && (c.cullingMask & mask) != 0);
     }
 
     /// <summary>Widgets do not cache their panel in the stand-in, so there is nothing to update.</summary>

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class UIScrollView : MonoBehaviour
 {
-    public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+    public enum Movement { Horizontal, Vertical }
 
     public Movement movement = Movement.Horizontal;
     public bool restrictWithinPanel = true;
@@ -124,13 +124,19 @@ public class UIScrollView : MonoBehaviour
         if (movement == Movement.Horizontal) rel.y = 0f;
         else if (movement == Movement.Vertical) rel.x = 0f;
         rel.z = 0f;
-        mTrans.localPosition = mTrans.localPosition + rel;
-        if (mPanel != null)
-        {
-            Vector2 co = mPanel.clipOffset;
-            mPanel.clipOffset = new Vector2(co.x - rel.x, co.y - rel.y);
-        }
+        MoveContent(mTrans, mPanel, rel);
         return rel;
+    }
+
+    /// <summary>Moves t by rel and the panel's clipOffset by -rel, so the visible region stays where it is.</summary>
+    internal static void MoveContent(Transform t, UIPanel panel, Vector3 rel)
+    {
+        t.localPosition = t.localPosition + rel;
+        if (panel != null)
+        {
+            Vector2 co = panel.clipOffset;
+            panel.clipOffset = new Vector2(co.x - rel.x, co.y - rel.y);
+        }
     }
 }
 
@@ -254,7 +260,6 @@ public class UIWrapContent : MonoBehaviour
 /// <summary>Centers the scroll view on one of this object's children, springing the panel there (see SpringPanel).</summary>
 public class UICenterOnChild : MonoBehaviour
 {
-    public float springStrength = 8f;
     public SpringPanel.OnFinished onFinished;
 
     private UIFastSwiper mSwiper;
@@ -307,7 +312,7 @@ public class UICenterOnChild : MonoBehaviour
         if (sv != null && sv.movement == UIScrollView.Movement.Horizontal) offset.y = 0f;
         if (sv != null && sv.movement == UIScrollView.Movement.Vertical) offset.x = 0f;
         offset.z = 0f;
-        SpringPanel.Begin(panel.gameObject, pt.localPosition - offset, springStrength).onFinished = onFinished;
+        SpringPanel.Begin(panel.gameObject, pt.localPosition - offset).onFinished = onFinished;
     }
 }
 
@@ -316,28 +321,15 @@ public class SpringPanel : MonoBehaviour
 {
     public delegate void OnFinished();
 
-    public Vector3 target;
-    public float strength = 10f;
     public OnFinished onFinished;
 
-    public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+    public static SpringPanel Begin(GameObject go, Vector3 pos)
     {
         SpringPanel sp = go.GetComponent<SpringPanel>();
         if (sp == null) sp = go.AddComponent<SpringPanel>();
-        sp.target = pos;
-        sp.strength = strength;
         sp.onFinished = null;
         sp.enabled = true;
-
-        Transform t = go.transform;
-        Vector3 before = t.localPosition;
-        t.localPosition = pos;
-        UIPanel panel = go.GetComponent<UIPanel>();
-        if (panel != null)
-        {
-            Vector2 co = panel.clipOffset;
-            panel.clipOffset = new Vector2(co.x - (pos.x - before.x), co.y - (pos.y - before.y));
-        }
+        UIScrollView.MoveContent(go.transform, go.GetComponent<UIPanel>(), pos - go.transform.localPosition);
         return sp;
     }
 
@@ -348,18 +340,13 @@ public class SpringPanel : MonoBehaviour
     }
 }
 
-/// <summary>Moves an object to a local position; the move is immediate and the component disables itself on the next Update.</summary>
+/// <summary>Moves an object to a local position; the move is immediate (strength does not matter) and the component disables itself on the next Update.</summary>
 public class SpringPosition : MonoBehaviour
 {
-    public Vector3 target;
-    public float strength = 10f;
-
     public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
     {
         SpringPosition sp = go.GetComponent<SpringPosition>();
         if (sp == null) sp = go.AddComponent<SpringPosition>();
-        sp.target = pos;
-        sp.strength = strength;
         sp.enabled = true;
         go.transform.localPosition = pos;
         return sp;

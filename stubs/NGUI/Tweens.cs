@@ -222,17 +222,12 @@ public class TweenTransform : UITweener
     }
 }
 
-/// <summary>Plays every tween on the target object (this one by default; its children too with includeChildren).</summary>
+/// <summary>Plays every tween on its own object.</summary>
 public class UIPlayTween : MonoBehaviour
 {
-    public GameObject tweenTarget;
-    public bool includeChildren = false;
-
     public void Play(bool forward)
     {
-        GameObject go = tweenTarget != null ? tweenTarget : gameObject;
-        UITweener[] tweens = includeChildren ? go.GetComponentsInChildren<UITweener>(true) : go.GetComponents<UITweener>();
-        foreach (UITweener tw in tweens) tw.Play(forward);
+        foreach (UITweener tw in GetComponents<UITweener>()) tw.Play(forward);
     }
 }
 

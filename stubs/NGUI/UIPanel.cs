@@ -19,9 +19,6 @@ public class UIPanel : UIRect
 
     public UIDrawCall.Clipping clipping { get; set; } = UIDrawCall.Clipping.None;
 
-    /// <summary>Clip rectangle as center x, y and size z, w; a zero size means the screen size.</summary>
-    public Vector4 baseClipRegion { get; set; }
-
     public Vector2 clipOffset
     {
         get { return mClipOffset; }
@@ -33,25 +30,24 @@ public class UIPanel : UIRect
         }
     }
 
+    /// <summary>The panel has no clip rectangle of its own, so it views the whole screen.</summary>
     public Vector2 GetViewSize()
     {
-        Vector4 r = baseClipRegion;
-        if (clipping != UIDrawCall.Clipping.None && r.z > 0f && r.w > 0f) return new Vector2(r.z, r.w);
         return new Vector2(Screen.width, Screen.height);
     }
 
+    /// <summary>The visible region as center x, y and size z, w: the screen, moved by clipOffset.</summary>
     public Vector4 finalClipRegion
     {
         get
         {
             Vector2 size = GetViewSize();
-            Vector4 r = baseClipRegion;
-            return new Vector4(r.x + mClipOffset.x, r.y + mClipOffset.y, size.x, size.y);
+            return new Vector4(mClipOffset.x, mClipOffset.y, size.x, size.y);
         }
     }
 
     /// <summary>Corners of the visible region in local space: bottom-left, top-left, top-right, bottom-right.</summary>
-    public Vector3[] localCorners
+    public override Vector3[] localCorners
     {
         get
         {
@@ -59,17 +55,6 @@ public class UIPanel : UIRect
             float x0 = r.x - r.z * 0.5f, y0 = r.y - r.w * 0.5f;
             float x1 = x0 + r.z, y1 = y0 + r.w;
             return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
-        }
-    }
-
-    public Vector3[] worldCorners
-    {
-        get
-        {
-            Vector3[] c = localCorners;
-            Transform t = transform;
-            for (int i = 0; i < 4; ++i) c[i] = t.TransformPoint(c[i]);
-            return c;
         }
     }
 
@@ -82,7 +67,7 @@ public class UIPanel : UIRect
 
 public class UIDrawCall : MonoBehaviour
 {
-    public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
+    public enum Clipping { None, ConstrainButDontClip }
 }
 
 public class UIRoot : MonoBehaviour

@@ -1,22 +1,33 @@
 // Stand-in for NGUI widgets (UIRect, UIWidget, sprites, textures, labels, NGUIText): they keep their state, nothing is drawn.
 using UnityEngine;
 
-/// <summary>Base of widgets and panels: anchors (kept, not evaluated) and alpha.</summary>
+/// <summary>Base of widgets and panels: anchors (kept, not evaluated), alpha and corners.</summary>
 public abstract class UIRect : MonoBehaviour
 {
     public class AnchorPoint
     {
         public Transform target;
-        public float relative;
-        public int absolute;
     }
 
-    public AnchorPoint leftAnchor = new AnchorPoint();
     public AnchorPoint rightAnchor = new AnchorPoint();
-    public AnchorPoint bottomAnchor = new AnchorPoint();
     public AnchorPoint topAnchor = new AnchorPoint();
 
     public abstract float alpha { get; set; }
+
+    /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
+    public abstract Vector3[] localCorners { get; }
+
+    /// <summary>The local corners through this transform.</summary>
+    public Vector3[] worldCorners
+    {
+        get
+        {
+            Vector3[] c = localCorners;
+            Matrix4x4 m = transform.localToWorldMatrix;
+            for (int i = 0; i < 4; ++i) c[i] = m.MultiplyPoint3x4(c[i]);
+            return c;
+        }
+    }
 
     /// <summary>Anchors are not evaluated by the stand-in, so an update changes nothing.</summary>
     public void Update() { UpdateAnchors(); }
@@ -31,7 +42,7 @@ public class UIWidget : UIRect
 {
     public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
 
-    public enum AspectRatioSource { Free, BasedOnWidth, BasedOnHeight }
+    public enum AspectRatioSource { Free, BasedOnHeight }
 
     public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
     public float aspectRatio = 1f;
@@ -54,11 +65,7 @@ public class UIWidget : UIRect
     public int width
     {
         get { return mWidth; }
-        set
-        {
-            mWidth = value;
-            if (keepAspectRatio == AspectRatioSource.BasedOnWidth) mHeight = Mathf.RoundToInt(value / aspectRatio);
-        }
+        set { mWidth = value; }
     }
 
     public int height
@@ -76,11 +83,9 @@ public class UIWidget : UIRect
         mWidth = w;
         mHeight = h;
         if (keepAspectRatio == AspectRatioSource.BasedOnHeight) mWidth = Mathf.RoundToInt(h * aspectRatio);
-        else if (keepAspectRatio == AspectRatioSource.BasedOnWidth) mHeight = Mathf.RoundToInt(w / aspectRatio);
     }
 
-    /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
-    public Vector3[] localCorners
+    public override Vector3[] localCorners
     {
         get
         {
@@ -90,17 +95,6 @@ public class UIWidget : UIRect
             float x1 = x0 + mWidth;
             float y1 = y0 + mHeight;
             return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
-        }
-    }
-
-    public Vector3[] worldCorners
-    {
-        get
-        {
-            Vector3[] c = localCorners;
-            Transform t = transform;
-            for (int i = 0; i < 4; ++i) c[i] = t.TransformPoint(c[i]);
-            return c;
         }
     }
 
@@ -133,17 +127,15 @@ public class UISprite : UIBasicSprite
     /// <summary>Without an atlas there is no native size, so the dimensions stay as they are.</summary>
     public void MakePixelPerfect() { }
 
-    /// <summary>Sprite data sized like the widget, or null when no sprite name is set.</summary>
+    /// <summary>The sprite's data in the atlas: null, as there is no atlas to hold the sprite.</summary>
     public UISpriteData GetAtlasSprite()
     {
-        if (string.IsNullOrEmpty(spriteName)) return null;
-        return new UISpriteData { name = spriteName, width = mWidth, height = mHeight };
+        return null;
     }
 }
 
 public class UISpriteData
 {
-    public string name;
     public int width;
     public int height;
     public int paddingLeft;

@@ -1,11 +1,9 @@
-// Stand-in for the Unibill in-app billing plugin: there is no store here, so nothing is ever paid for.
-using System.Collections.Generic;
+// Stand-in for the Unibill in-app billing plugin: there is no store here, so billing answers that
+// nothing is paid for, and nothing can make a purchase succeed.
 using UnityEngine;
 
 public static class Unibiller
 {
-    private static readonly HashSet<string> paidForTest = new HashSet<string>();
-
     /// <summary>
     /// The store's catalogue: empty, as no store answers.
     /// </summary>
@@ -23,18 +21,10 @@ public static class Unibiller
     }
 
     /// <summary>
-    /// How often the item was paid for: 0 unless a test marked it with TestMarkPaid.
+    /// How often the item was paid for: always 0, as nothing is ever paid for.
     /// </summary>
     public static int GetPurchaseCount(string itemId)
     {
-        return paidForTest.Contains(itemId) ? 1 : 0;
-    }
-
-    /// <summary>
-    /// Test hook only; the program never calls it.
-    /// </summary>
-    public static void TestMarkPaid(string itemId)
-    {
-        paidForTest.Add(itemId);
+        return 0;
     }
 }

@@ -4,15 +4,11 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor,
-        IPhonePlayer, PS3, XBOX360, Android, LinuxPlayer, FlashPlayer, WP8Player, MetroPlayerX86, BlackBerryPlayer
-    }
+    public enum RuntimePlatform { IPhonePlayer, PS3, XBOX360, Android }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
-    public enum SystemLanguage { English, German, French, Spanish, Italian, Unknown }
+    public enum SystemLanguage { English }
 
     public static class Application
     {

@@ -15,14 +15,12 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
+        // Layers the camera sees, one bit per layer: every layer unless set.
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = Color.black;
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public Rect pixelRect { get { return new Rect(0f, 0f, pixelWidth, pixelHeight); } }
         public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 
         private Vector3 Position { get { return transform != null ? transform.position : Vector3.zero; } }
@@ -58,14 +56,7 @@ namespace UnityEngine
             return new Vector3(position.x / Math.Max(1, pixelWidth), position.y / Math.Max(1, pixelHeight), position.z);
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-        }
-
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-        public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 
         // Starts on the near plane; orthographic rays all point along the camera's forward axis.
         public Ray ViewportPointToRay(Vector3 position)

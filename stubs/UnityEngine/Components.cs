@@ -74,25 +74,14 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        private List<AnimationState> _stateList = new List<AnimationState>();
+        private List<AnimationState> _states = new List<AnimationState>();
         private Queue<AnimationState> _queue = new Queue<AnimationState>();
-        private int _stateOwner; // instance id; Instantiate gives the copy a new one
 
-        public Animation() { _stateOwner = GetInstanceID(); }
-
-        // Instantiate copies fields one by one; a copy makes its own states on first use.
-        private List<AnimationState> _states
+        // A copy made by Instantiate gets its own states, none of them playing.
+        internal override void OnCloned()
         {
-            get
-            {
-                if (_stateOwner != GetInstanceID())
-                {
-                    _stateList = _stateList.ConvertAll(s => new AnimationState { name = s.name, clip = s.clip });
-                    _queue = new Queue<AnimationState>();
-                    _stateOwner = GetInstanceID();
-                }
-                return _stateList;
-            }
+            _states = _states.ConvertAll(s => new AnimationState { name = s.name, clip = s.clip });
+            _queue = new Queue<AnimationState>();
         }
 
         // The default clip; it is also reachable under its own name.
@@ -105,12 +94,6 @@ namespace UnityEngine
             var state = Find(newName);
             if (state == null) _states.Add(state = new AnimationState { name = newName });
             state.clip = clip;
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            var state = Find(name);
-            return state != null ? state.clip : null;
         }
 
         public bool isPlaying

@@ -13,15 +13,15 @@ namespace UnityEngine
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<InvokeTimer> invokes = new List<InvokeTimer>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> methods = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static bool inEndOfFrame;
 
         private class InvokeTimer
         {
             public MonoBehaviour owner;
             public string method;
-            public float time, repeat;
-            public bool cancelled;
+            public float time;
+            public bool done;
         }
 
         // Called by Application.LoadLevel*(name): lets the runner build the objects of a level.
@@ -50,14 +50,11 @@ namespace UnityEngine
             ResumeCoroutines(true);
             inEndOfFrame = false;
             ProcessDestroy();
-            Input.EndFrame();
         }
-
-        public static void ApplicationPause(bool paused) { SendToActive("OnApplicationPause", paused); }
 
         public static void ApplicationFocus(bool focused) { SendToActive("OnApplicationFocus", focused); }
 
-        // Destroys all objects and clears coroutines, timers, Time, PlayerPrefs, Input/Screen state and the log callback.
+        // Destroys all objects and clears coroutines, timers, Time, PlayerPrefs and the log callback.
         public static void Reset()
         {
             foreach (var go in gameObjects.ToArray())
@@ -70,8 +67,6 @@ namespace UnityEngine
             LevelLoader = null;
             Time.Reset();
             PlayerPrefs.DeleteAll();
-            Input.Reset();
-            Screen.Reset();
             Application.Reset();
         }
 
@@ -85,7 +80,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int argc)
         {
-            var key = Tuple.Create(type, name, argc);
+            var key = (type, name, argc);
             MethodInfo found;
             if (methods.TryGetValue(key, out found)) return found;
             for (var t = type; t != null && found == null; t = t.BaseType)
@@ -125,7 +120,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, methodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -185,27 +180,21 @@ namespace UnityEngine
 
         // ---- Invoke timers ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new InvokeTimer { owner = owner, method = method, time = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            foreach (var t in invokes)
-                if (ReferenceEquals(t.owner, owner) && (method == null || t.method == method)) t.cancelled = true;
+            invokes.Add(new InvokeTimer { owner = owner, method = method, time = Time.time + time });
         }
 
         private static void RunInvokes()
         {
             foreach (var t in invokes.ToArray())
             {
-                if (t.cancelled || t.owner._destroyed) { t.cancelled = true; continue; }
+                if (t.owner._destroyed) { t.done = true; continue; }
                 if (Time.time < t.time) continue;
-                if (t.repeat > 0f) t.time += t.repeat; else t.cancelled = true;
+                t.done = true;
                 Send(t.owner, t.method);
             }
-            invokes.RemoveAll(t => t.cancelled);
+            invokes.RemoveAll(t => t.done);
         }
 
         // ---- destruction ----

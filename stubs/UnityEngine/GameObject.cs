@@ -143,16 +143,6 @@ namespace UnityEngine
                 CollectInChildren(child.gameObject, type, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t._parent)
-            {
-                var c = t.gameObject.GetComponent(typeof(T));
-                if (c != null) return (T)(object)c;
-            }
-            return default(T);
-        }
-
         public static GameObject Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
@@ -183,14 +173,6 @@ namespace UnityEngine
         public void SendMessageUpwards(string methodName, object value)
         {
             for (var t = transform; t != null; t = t._parent) t.gameObject.SendMessage(methodName, value);
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null); }
-
-        public void BroadcastMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value);
-            foreach (var child in transform._children.ToArray()) child.gameObject.BroadcastMessage(methodName, value);
         }
     }
 }

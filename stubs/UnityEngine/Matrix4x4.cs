@@ -119,20 +119,6 @@ namespace UnityEngine
                 m20 * v.x + m21 * v.y + m22 * v.z + m23);
         }
 
-        public Vector3 MultiplyPoint(Vector3 v)
-        {
-            float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-            return MultiplyPoint3x4(v) / (w == 0f ? 1f : w);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
             Matrix4x4 r = new Matrix4x4();

@@ -55,8 +55,6 @@ namespace UnityEngine
             FrameLoop.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
         public static Object FindObjectOfType(Type type)
@@ -106,6 +104,7 @@ namespace UnityEngine
                 var copy = (Component)c.MemberwiseClone();
                 copy._instanceId = Interlocked.Increment(ref s_nextId);
                 copy.gameObject = dst;
+                copy.OnCloned();
                 var b = copy as Behaviour;
                 if (b != null) { b._awoken = false; b._live = false; b._started = false; }
                 map[c] = copy;

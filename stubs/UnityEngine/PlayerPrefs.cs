@@ -10,18 +10,14 @@ namespace UnityEngine
         public static bool HasKey(string key) { return s_values.ContainsKey(key); }
         public static void DeleteKey(string key) { s_values.Remove(key); }
         public static void DeleteAll() { s_values.Clear(); }
-        public static void Save() { }
 
         public static void SetInt(string key, int value) { s_values[key] = value; }
         public static void SetFloat(string key, float value) { s_values[key] = value; }
         public static void SetString(string key, string value) { s_values[key] = value; }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
+        public static int GetInt(string key) { return Get(key, 0); }
+        public static float GetFloat(string key) { return Get(key, 0f); }
+        public static string GetString(string key) { return Get(key, ""); }
 
         private static T Get<T>(string key, T defaultValue)
         {

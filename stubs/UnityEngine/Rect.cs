@@ -9,11 +9,6 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { _x = x; _y = y; _width = width; _height = height; }
 
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
         public void Set(float x, float y, float width, float height) { _x = x; _y = y; _width = width; _height = height; }
 
         public float x { get { return _x; } set { _x = value; } }

@@ -7,8 +7,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material(Shader shader) { this.shader = shader ?? new Shader(); }
-
         // Unity 4 compiled shader source text; only kept as a new Shader object here.
         public Material(string contents) { shader = new Shader(); }
 
@@ -71,7 +69,6 @@ namespace UnityEngine
             normals = n;
         }
 
-        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component
@@ -87,17 +84,16 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        private int _materialOwner; // instance id of the renderer whose own copy _sharedMaterial is (not a clone's)
+        private bool _ownsMaterial; // _sharedMaterial is this renderer's own copy
         private Material _sharedMaterial;
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         public Material sharedMaterial
         {
             get { return _sharedMaterial; }
-            set { _sharedMaterial = value; _materialOwner = 0; }
+            set { _sharedMaterial = value; _ownsMaterial = false; }
         }
 
         // Like Unity: reading gives this renderer its own copy of the shared material.
@@ -105,15 +101,18 @@ namespace UnityEngine
         {
             get
             {
-                if (_materialOwner != GetInstanceID() && _sharedMaterial != null)
+                if (!_ownsMaterial && _sharedMaterial != null)
                 {
                     _sharedMaterial = new Material(_sharedMaterial);
-                    _materialOwner = GetInstanceID();
+                    _ownsMaterial = true;
                 }
                 return _sharedMaterial;
             }
-            set { _sharedMaterial = value; _materialOwner = GetInstanceID(); }
+            set { _sharedMaterial = value; _ownsMaterial = true; }
         }
+
+        // A copy made by Instantiate shares the original's material until it reads its own.
+        internal override void OnCloned() { _ownsMaterial = false; }
 
         // Nothing is culled: visible while enabled on an active object.
         public bool isVisible

@@ -47,12 +47,7 @@ namespace UnityEngine
 
         public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-        public Vector3 TransformPoint(Vector3 position)
-        {
-            for (var t = this; t != null; t = t._parent)
-                position = t.localRotation * Vector3.Scale(t.localScale, position) + t.localPosition;
-            return position;
-        }
+        public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
 
         public Vector3 InverseTransformPoint(Vector3 position)
         {

@@ -1,17 +1,15 @@
 // Stand-in for the iTween tweening library: no animation; each call sets the end values at once and then fires "oncomplete".
-using System;
 using System.Collections;
 using UnityEngine;
 
 public class iTween
 {
     /// <summary>
-    /// Builds the argument table from name/value pairs; names are matched ignoring case
-    /// ("easeType" and "easetype" alike).
+    /// Builds the argument table from name/value pairs.
     /// </summary>
     public static Hashtable Hash(params object[] args)
     {
-        var h = new Hashtable(StringComparer.OrdinalIgnoreCase);
+        var h = new Hashtable();
         for (int i = 0; i + 1 < args.Length; i += 2)
             h[args[i]] = args[i + 1];
         return h;
@@ -38,12 +36,12 @@ public class iTween
     }
 
     /// <summary>
-    /// Moves to "position", or to the last point of "path".
+    /// Moves to the last point of "path".
     /// </summary>
     public static void MoveTo(GameObject target, Hashtable args)
     {
-        var path = args["path"] as Vector3[];
-        target.transform.position = path != null ? path[path.Length - 1] : (Vector3)args["position"];
+        var path = (Vector3[])args["path"];
+        target.transform.position = path[path.Length - 1];
         Complete(target, args);
     }
 
@@ -57,12 +55,7 @@ public class iTween
     private static void Complete(GameObject target, Hashtable args)
     {
         var method = args["oncomplete"] as string;
-        if (method == null)
-            return;
-        var receiver = args["oncompletetarget"] as GameObject ?? target;
-        if (args.ContainsKey("oncompleteparams"))
-            receiver.SendMessage(method, args["oncompleteparams"]);
-        else
-            receiver.SendMessage(method);
+        if (method != null)
+            target.SendMessage(method);
     }
 }
