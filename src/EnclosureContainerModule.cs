@@ -651,9 +651,9 @@ public class EnclosureContainerModule : IDisposable, IGameEntityModule, ICanCanc
 	{
 		if (charge.IsChargable)
 		{
-			// The card is consumed (RechargeByCard lowers its count) only when the charge actually
-			// happened; a full object gets a notice instead.
 			charge.RechargeByCard(rechargeCard);
+			// The card is consumed only when the charge actually happened; a full object gets a
+			// notice instead.
 		}
 		else
 		{

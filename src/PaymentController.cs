@@ -145,8 +145,9 @@ public class PaymentController : IUpdatable
             return;
         }
 
+        int before = Unibiller.GetPurchaseCount(itemId);
         Unibiller.initiatePurchase(itemId);
-        if (Unibiller.GetPurchaseCount(itemId) == 0)
+        if (Unibiller.GetPurchaseCount(itemId) == before)
         {
             if (DebugMode)
             {

@@ -52,11 +52,7 @@ namespace GalsaNia.Core
         /// </summary>
         public void Play(string name, bool loop, int startFrame)
         {
-            Animation animation = null;
-            if (animations != null)
-            {
-                animation = Array.Find(animations, each => each != null && each.name == name);
-            }
+            var animation = Array.Find(animations, each => each.name == name);
             if (animation == null)
             {
                 Logger.Log("[Animation] Animation not found: " + name, LogLevel.Warning);
@@ -102,7 +98,7 @@ namespace GalsaNia.Core
 
         private int FrameCount
         {
-            get { return _current == null || _current.frames == null ? 0 : _current.frames.Length; }
+            get { return _current == null ? 0 : _current.frames.Length; }
         }
 
         private void ShowFrame()
@@ -115,10 +111,7 @@ namespace GalsaNia.Core
             {
                 _renderer = GetComponent<SpriteRenderer>();
             }
-            if (_renderer != null)
-            {
-                _renderer.sprite = _current.frames[_frame];
-            }
+            _renderer.sprite = _current.frames[_frame];
         }
     }
 }

@@ -45,11 +45,6 @@ namespace GalsaNia.Core.Application
 
         public void RegisterInitializable(IInitializable initializable, int order)
         {
-            if (initializable == null || _entries.Any(each => each.Item == initializable))
-            {
-                return;
-            }
-
             _entries.Add(new Entry { Item = initializable, Order = order, Index = _entries.Count });
             var service = initializable as InitializableService;
             if (service != null)

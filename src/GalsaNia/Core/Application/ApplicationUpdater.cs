@@ -12,10 +12,7 @@ namespace GalsaNia.Core.Application
 
         public void AddUpdatable(IUpdatable updatable)
         {
-            if (updatable != null && !_updatables.Contains(updatable))
-            {
-                _updatables.Add(updatable);
-            }
+            _updatables.Add(updatable);
         }
 
         public void Update(float dtime)

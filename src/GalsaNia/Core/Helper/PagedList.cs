@@ -19,12 +19,8 @@ namespace GalsaNia.Core.Helper
 
         public PagedList(int itemsPerPage, IEnumerable<T> data)
         {
-            if (itemsPerPage <= 0)
-            {
-                throw new ArgumentOutOfRangeException("itemsPerPage");
-            }
             ItemsPerPage = itemsPerPage;
-            _items = data == null ? new List<T>() : data.ToList();
+            _items = data.ToList();
         }
 
         public event EventHandler OnSubsetChanged;

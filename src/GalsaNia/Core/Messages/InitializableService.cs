@@ -17,7 +17,6 @@ namespace GalsaNia.Core.Messages
 
         private readonly List<MessageSubscriptionToken> _subscriptions = new List<MessageSubscriptionToken>();
         private bool _isInitializedSelf;
-        private bool _started;
 
         protected InitializableService(IMessageBus bus)
         {
@@ -77,22 +76,13 @@ namespace GalsaNia.Core.Messages
         {
         }
 
-        /// <summary>
-        /// Starts the service once; again only after DeInitialize.
-        /// </summary>
         public void Initialize()
         {
-            if (_started)
-            {
-                return;
-            }
-            _started = true;
             InitializeSelf();
         }
 
         public void DeInitialize()
         {
-            _started = false;
             DeInitializeSelf();
             foreach (var token in _subscriptions)
             {

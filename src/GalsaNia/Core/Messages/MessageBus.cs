@@ -13,11 +13,6 @@ namespace GalsaNia.Core.Messages
 
         public MessageSubscriptionToken Subscribe<T>(Action<T> handler)
         {
-            if (handler == null)
-            {
-                throw new ArgumentNullException("handler");
-            }
-
             var token = new MessageSubscriptionToken(this, typeof(T), handler);
             List<MessageSubscriptionToken> list;
             if (!_subscriptions.TryGetValue(typeof(T), out list))
@@ -31,12 +26,8 @@ namespace GalsaNia.Core.Messages
 
         public void Unsubscribe(MessageSubscriptionToken token)
         {
-            List<MessageSubscriptionToken> list;
-            if (token != null && _subscriptions.TryGetValue(token.MessageType, out list))
-            {
-                token.Removed = true;
-                list.Remove(token);
-            }
+            token.Removed = true;
+            _subscriptions[token.MessageType].Remove(token);
         }
 
         public void Publish<T>(T message)

@@ -47,13 +47,12 @@ namespace GalsaNia.Core.Resources
         }
 
         /// <summary>
-        /// data is the manifest as a TextAsset, bytes (UTF-8) or a string.
+        /// data is the manifest as a TextAsset or bytes (UTF-8).
         /// </summary>
         public IEnumerator Handle(ResourceDefinition def, object data)
         {
             var asset = data as TextAsset;
-            var bytes = data as byte[];
-            LoadManifest(asset != null ? asset.text : bytes != null ? Encoding.UTF8.GetString(bytes) : (string)data);
+            LoadManifest(asset != null ? asset.text : Encoding.UTF8.GetString((byte[])data));
             yield return null;
         }
     }

@@ -35,9 +35,6 @@ namespace GalsaNia.Core.Resources
             return def;
         }
 
-        /// <summary>
-        /// Does nothing for a resource that is loading or loaded.
-        /// </summary>
         public void LoadResource(string name)
         {
             var def = GetResourceDefinition(name);
@@ -81,10 +78,6 @@ namespace GalsaNia.Core.Resources
 
         private void Load(ResourceDefinition def)
         {
-            if (def.state != ResourceState.NotLoaded)
-            {
-                return;
-            }
             IResourceLoader loader;
             IResourceTypeHandler handler;
             if (!_loaders.TryGetValue(def.loader, out loader) || !_handlers.TryGetValue(def.type, out handler))

@@ -7,7 +7,7 @@ namespace GalsaNia.Core.Service
 {
     /// <summary>
     /// Dependency container. Services are registered by type and created on first request through
-    /// their public constructor, whose parameters are resolved from the container as well.
+    /// their longest public constructor, whose parameters are resolved from the container as well.
     /// Activated is raised once for every object the container creates, after it is stored, so
     /// handlers may already resolve it (and other services) again.
     /// </summary>
@@ -25,7 +25,6 @@ namespace GalsaNia.Core.Service
         private readonly Dictionary<Type, Registration> _registrations = new Dictionary<Type, Registration>();
         // Singletons are shared per implementation type, whatever service type they were asked for.
         private readonly Dictionary<Type, object> _singletons = new Dictionary<Type, object>();
-        private readonly List<Type> _resolving = new List<Type>();
 
         public event Action<object> Activated;
 
@@ -93,51 +92,15 @@ namespace GalsaNia.Core.Service
 
         private void Register(Type service, Type implementation, bool singleton)
         {
-            if (!service.IsAssignableFrom(implementation))
-            {
-                throw new ArgumentException(implementation.FullName + " does not implement " + service.FullName);
-            }
             _registrations[service] = new Registration { Implementation = implementation, Singleton = singleton };
-        }
-
-        private bool CanResolve(Type type)
-        {
-            return _registrations.ContainsKey(type);
         }
 
         private object Create(Type implementation, bool singleton)
         {
-            if (_resolving.Contains(implementation))
-            {
-                throw new InvalidOperationException("Circular dependency: " +
-                    string.Join(" -> ", _resolving.Concat(new[] { implementation }).Select(t => t.Name).ToArray()));
-            }
-
-            // The longest public constructor whose parameters are all registered; otherwise the
-            // longest one, which then fails on the missing parameter.
-            var constructors = implementation.GetConstructors(BindingFlags.Public | BindingFlags.Instance)
-                .OrderByDescending(c => c.GetParameters().Length).ToArray();
-            if (constructors.Length == 0)
-            {
-                throw new InvalidOperationException(implementation.FullName + " has no public constructor");
-            }
-            var constructor = constructors.FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p.ParameterType))) ?? constructors[0];
-
-            object instance;
-            _resolving.Add(implementation);
-            try
-            {
-                var arguments = constructor.GetParameters().Select(p => GetService(p.ParameterType)).ToArray();
-                instance = constructor.Invoke(arguments);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw new InvalidOperationException("Creating " + implementation.FullName + " failed: " + e.InnerException.Message, e.InnerException);
-            }
-            finally
-            {
-                _resolving.Remove(implementation);
-            }
+            var constructor = implementation.GetConstructors(BindingFlags.Public | BindingFlags.Instance)
+                .OrderByDescending(c => c.GetParameters().Length).First();
+            var arguments = constructor.GetParameters().Select(p => GetService(p.ParameterType)).ToArray();
+            var instance = constructor.Invoke(arguments);
 
             if (singleton)
             {

@@ -238,7 +238,7 @@ namespace GalsaNia.Quatatia.Park {
 		/// </summary>
 		public void Initialize()
 		{
-			_own.ParkManager.Initialize(null);
+			_own.ParkManager.Initialize();
 		}
 
 		/// <summary>

@@ -148,7 +148,7 @@ namespace GalsaNia.Quatatia.WebServices
                     {
                         ServiceLocator.Instance.
                             GetService<Core.Messages.IMessageBus>()
-                            .Publish(
+                            .Publish<ShowPopupMessage>(
                                 new ShowErrorMessage(
                                     this,
                                     Loca.Get("error_main_global_error_text") + ":\n" +

@@ -32,7 +32,7 @@ namespace GalsaNia.Core.Game.Entities
         public GameEntityState CurrentState { get; set; }
 
         /// <summary>
-        /// The manager holding the entity, null while it is in none. Set by the manager; modules that
+        /// The manager holding the entity, Detached while it is in none. Set by the manager; modules that
         /// are IGameEntityManagerListener hear of every change.
         /// </summary>
         public IEntityManager EntityManager

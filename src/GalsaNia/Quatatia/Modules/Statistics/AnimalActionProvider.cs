@@ -28,13 +28,13 @@ namespace GalsaNia.Quatatia.Modules.Statistics
 
         public bool ProvidesAction(String action)
         {
-            return action != null && _amounts.ContainsKey(action);
+            return _amounts.ContainsKey(action);
         }
 
         public int GetActionAmount(String action, int animalId)
         {
             int amount;
-            return ProvidesAction(action) && _amounts[action].TryGetValue(animalId, out amount) ? amount : 0;
+            return _amounts[action].TryGetValue(animalId, out amount) ? amount : 0;
         }
 
         /// <summary>
@@ -42,18 +42,12 @@ namespace GalsaNia.Quatatia.Modules.Statistics
         /// </summary>
         public int GetActionSetAmount(String action)
         {
-            return ProvidesAction(action) ? _amounts[action].Count(each => each.Value > 0) : 0;
+            return _amounts[action].Count(each => each.Value > 0);
         }
 
         public void ProgressAction(String action, object data, int progress)
         {
-            var card = data as ICard;
-            if (!ProvidesAction(action) || card == null)
-            {
-                return;
-            }
-
-            var template = ServiceLocator.Instance.GetService<IFactoryManager>().GetFactory<AnimalFactory>().GetTemplateByCardID(card.Id);
+            var template = ServiceLocator.Instance.GetService<IFactoryManager>().GetFactory<AnimalFactory>().GetTemplateByCardID(((ICard)data).Id);
             if (template == null)
             {
                 return;

@@ -27,20 +27,16 @@ namespace GalsaNia.Core.Game.Entities.Modules
         }
 
         /// <summary>
-        /// The footprint as fence tiles; null without an owner.
+        /// The footprint as fence tiles.
         /// </summary>
         public TileChunk GetChunk()
         {
-            return Owner == null || Owner.Spatial == null ? null : new TileChunk(Owner.Spatial.LocalCells);
+            return new TileChunk(Owner.Spatial.LocalCells);
         }
 
         private CellSet Select(bool inner)
         {
             var result = new CellSet(0, 0, 0, 0);
-            if (Owner == null || Owner.Spatial == null)
-            {
-                return result;
-            }
             var cells = Owner.Spatial.LocalCells;
             foreach (var each in cells)
             {

@@ -67,7 +67,7 @@ namespace GalsaNia.Core.Game.Entities.Modules
         {
             var old = OccupiedCells;
             Init(x, y, localCells);
-            foreach (var each in _entity == null || _entity.EntityManager == GameEntity.Detached ? Enumerable.Empty<ISpatialStateListener>() : Listeners())
+            foreach (var each in _entity.EntityManager == GameEntity.Detached ? Enumerable.Empty<ISpatialStateListener>() : Listeners())
             {
                 each.OnDeformed(old);
             }
@@ -143,7 +143,7 @@ namespace GalsaNia.Core.Game.Entities.Modules
 
         private IEnumerable<ISpatialStateListener> Listeners()
         {
-            return _entity == null ? Enumerable.Empty<ISpatialStateListener>() : _entity.GetModules<ISpatialStateListener>();
+            return _entity.GetModules<ISpatialStateListener>();
         }
     }
 }

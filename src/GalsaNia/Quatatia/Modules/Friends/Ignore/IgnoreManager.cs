@@ -100,7 +100,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Ignore
             }
             else
             {
-                _bus.Publish(new ShowErrorMessage(this, Loca.Get("general_error") + "\r\n" + response.reason));
+                _bus.Publish<ShowPopupMessage>(new ShowErrorMessage(this, Loca.Get("general_error") + "\r\n" + response.reason));
             }
         }
 
@@ -128,7 +128,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Ignore
             }
             else
             {
-                _bus.Publish(new ShowErrorMessage(this, Loca.Get("general_error")));
+                _bus.Publish<ShowPopupMessage>(new ShowErrorMessage(this, Loca.Get("general_error")));
             }
         }
 

@@ -181,7 +181,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 			}
 			else
 			{
-				_bus.Publish(new ShowErrorMessage(this, Services.Loca.Get("general_error")));
+				_bus.Publish<ShowPopupMessage>(new ShowErrorMessage(this, Services.Loca.Get("general_error")));
 			}
 		}
 
@@ -218,7 +218,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 			}
 			else
 			{
-				_bus.Publish(new ShowErrorMessage(this, Services.Loca.Get("general_error")));
+				_bus.Publish<ShowPopupMessage>(new ShowErrorMessage(this, Services.Loca.Get("general_error")));
 			}
 		}
 	}
