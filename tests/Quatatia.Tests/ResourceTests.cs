@@ -19,7 +19,7 @@ namespace Quatatia.Tests
             public void LoadResource(ResourceDefinition def)
             {
                 def.state = ResourceState.Loading;
-                var steps = def.typeHandler.Handle(def, Files[def.location]);
+                var steps = def.typeHandler.Handle(def, System.Text.Encoding.UTF8.GetBytes(Files[def.location]));
                 while (steps.MoveNext()) { }
                 def.state = ResourceState.Loaded;
             }
