@@ -52,6 +52,8 @@ namespace UnityEngine
             ProcessDestroy();
         }
 
+        public static void ApplicationPause(bool paused) { SendToActive("OnApplicationPause", paused); }
+
         public static void ApplicationFocus(bool focused) { SendToActive("OnApplicationFocus", focused); }
 
         // Destroys all objects and clears coroutines, timers, Time, PlayerPrefs and the log callback.
