@@ -33,6 +33,9 @@ namespace UnityEngine
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
         public void SendMessageUpwards(string methodName) { gameObject.SendMessageUpwards(methodName); }
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
+        public void BroadcastMessage(string methodName) { gameObject.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object value) { gameObject.BroadcastMessage(methodName, value); }
         public void SendMessageUpwards(string methodName, object value) { gameObject.SendMessageUpwards(methodName, value); }
     }
 }

@@ -8,6 +8,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal string methodName;
+        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal int resumeFrame;

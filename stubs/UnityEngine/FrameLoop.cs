@@ -20,7 +20,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string method;
-            public float time;
+            public float time, repeat;
             public bool done;
         }
 
@@ -122,7 +122,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -182,18 +182,24 @@ namespace UnityEngine
 
         // ---- Invoke timers ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
         {
-            invokes.Add(new InvokeTimer { owner = owner, method = method, time = Time.time + time });
+            invokes.Add(new InvokeTimer { owner = owner, method = method, time = Time.time + time, repeat = repeat });
+        }
+
+        internal static void CancelInvokes(MonoBehaviour owner, string method)
+        {
+            foreach (var t in invokes)
+                if (ReferenceEquals(t.owner, owner) && (method == null || t.method == method)) t.done = true;
         }
 
         private static void RunInvokes()
         {
             foreach (var t in invokes.ToArray())
             {
-                if (t.owner._destroyed) { t.done = true; continue; }
+                if (t.done || t.owner._destroyed) { t.done = true; continue; }
                 if (Time.time < t.time) continue;
-                t.done = true;
+                if (t.repeat > 0f) t.time += t.repeat; else t.done = true;
                 Send(t.owner, t.method);
             }
             invokes.RemoveAll(t => t.done);

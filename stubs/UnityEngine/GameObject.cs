@@ -125,6 +125,16 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t._parent)
+            {
+                var c = t.gameObject.GetComponent(typeof(T));
+                if (c != null) return (T)(object)c;
+            }
+            return default(T);
+        }
+
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -166,6 +176,14 @@ namespace UnityEngine
         {
             foreach (var c in _components.ToArray())
                 if (c is MonoBehaviour && !c._destroyed) FrameLoop.Send(c, methodName, value);
+        }
+
+        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null); }
+
+        public void BroadcastMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value);
+            foreach (var child in transform._children.ToArray()) child.gameObject.BroadcastMessage(methodName, value);
         }
 
         public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null); }

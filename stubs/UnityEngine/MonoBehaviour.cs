@@ -18,8 +18,13 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { FrameLoop.StopCoroutines(this, c => c.methodName == methodName); }
+        public void StopCoroutine(IEnumerator routine) { FrameLoop.StopCoroutines(this, c => c.routine == routine); }
+        public void StopCoroutine(Coroutine routine) { FrameLoop.StopCoroutines(this, c => c == routine); }
         public void StopAllCoroutines() { FrameLoop.StopCoroutines(this, null); }
 
-        public void Invoke(string methodName, float time) { FrameLoop.AddInvoke(this, methodName, time); }
+        public void Invoke(string methodName, float time) { FrameLoop.AddInvoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { FrameLoop.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { FrameLoop.CancelInvokes(this, null); }
+        public void CancelInvoke(string methodName) { FrameLoop.CancelInvokes(this, methodName); }
     }
 }
