@@ -242,13 +242,17 @@ namespace Quatatia.Tests
         {
             using var game = new Game().Started();
             var popups = Popups(typeof(NewsPopup));
-            var id = game.OnServer(s => GameServer.Notices.News(s, "Zoo fair", "Tigers are here", closable: true));
+            var preview = popups.GetComponentsInChildren<NewsPopup>(true)[0].PreviewGameObject;
+            preview.AddComponent<SpriteRenderer>();
+            preview.AddComponent<GameEntityPreview>();
+            var id = game.OnServer(s => GameServer.Notices.News(s, "Zoo fair", "Lions are here", closable: true, cardId: 101));
 
             game.Service<IBackendNotificationManager>().RefreshNotifications();
             Assert.True(game.RunUntil(() => Shown<NewsPopup>(popups) != null && Shown<NewsPopup>(popups).Background.activeSelf), "news not shown");
             var news = Shown<NewsPopup>(popups);
             Assert.Equal("[000000]Zoo fair[-]", news.HeadlineText.text);
             Assert.True(news.CloseButton.activeSelf);
+            Assert.True(preview.activeSelf);
 
             news.OnOkay();
             Assert.False(news.gameObject.activeSelf);
