@@ -11,6 +11,7 @@ using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
 using GalsaNia.Quatatia.Modules.SystemLog;
 using GalsaNia.Quatatia.Modules.SystemLog.Scripts;
+using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tips;
 using GalsaNia.Quatatia.Modules.Tips.Scripts;
 using GalsaNia.Quatatia.Modules.Tutorial;
@@ -114,7 +115,8 @@ namespace Quatatia.Tests
             state.Tutorials.Add(new JObject { ["type"] = "main", ["fullfilled"] = false, ["progress"] = new JArray() });
             game.Started();
             var tutorials = game.Service<ITutorialManager>();
-            Assert.True(game.RunUntil(() => tutorials.TutorialsInitialized));
+            var miniTasks = game.Service<IMiniTaskManager>();   // as the HUD's task bar resolves it
+            Assert.True(game.RunUntil(() => tutorials.TutorialsInitialized && miniTasks.GetUserTasks() != null));
             var main = tutorials.GetTutorial(TutorialType.Main);
             Assert.Equal("welcome", main.CurrentStep.StepID);
             Assert.True(tutorials.InTutorial);
@@ -130,6 +132,7 @@ namespace Quatatia.Tests
             Assert.False(tutorials.InTutorial);
             Assert.True(game.RunUntil(() => game.OnServer(s => (bool)s.Tutorials[0]["fullfilled"])), "tutorial not finished on the server");
             game.OnServer(s => Assert.All((JArray)s.Tutorials[0]["progress"], step => Assert.True((bool)step["fullfilled"])));
+            Assert.True(game.RunUntil(() => miniTasks.GetUserTasks().Count() == 2), "no mini task generated");
             Assert.Empty(game.Errors);
         }
 
