@@ -85,7 +85,8 @@ namespace GameServer
                     if (e.Extra[need] != null && e.Extra[need].Type == JTokenType.Float) e.Extra[need] = Math.Max(0f, (float)e.Extra[need] - 2f);
                 }
             }
-            s.Count("visitors", visitors);
+            int arrived = visitors / 3;
+            s.Count("visitors", arrived);   // the new visitors the answer tells the client, which counts them too
             int food = HasBuilding(s, "food") ? 100 : 20, toilet = HasBuilding(s, "toilet") ? 100 : 30;
             int veryHappy = visitors / 4, happy = visitors / 3, sad = visitors / 10, angry = visitors / 20;
             return new JObject
@@ -93,7 +94,7 @@ namespace GameServer
                 ["visitors"] = visitors, ["unhappy_visitors_food"] = food < 50 ? visitors / 5 : 0, ["unhappy_visitors_trash"] = (int)(park.Waste / 10),
                 ["unhappy_visitors_toilet"] = toilet < 50 ? visitors / 5 : 0, ["unhappy_visitors_souvenir"] = 0, ["unhappy_visitors_decoration"] = 0,
                 ["unhappy_visitors_animal"] = 0, ["alltime_max_visitors"] = visitors + 20, ["total_visitors"] = (int)s.Statistics["visitors"],
-                ["new_visitors"] = visitors / 3,
+                ["new_visitors"] = arrived,
                 ["coverage_food"] = food, ["coverage_trash"] = 60, ["coverage_toilet"] = toilet, ["coverage_souvenir"] = 0,
                 ["coverage_decoration"] = 50, ["coverage_animal"] = 80, ["coverage_administration"] = HasBuilding(s, "administration") ? 100 : 0,
                 ["coverage_transport"] = HasBuilding(s, "transport") ? 100 : 0, ["coverage_breeding"] = HasBuilding(s, "breeding") ? 100 : 0,

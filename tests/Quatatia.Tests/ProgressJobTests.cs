@@ -188,6 +188,7 @@ namespace Quatatia.Tests
             game.OnServer(s => s.Statistics["zoo_extensions"] = 1);
             statistics.RefreshStat("zoo_extensions");
             Assert.True(game.RunUntil(() => statistics.GetStatValue("visitors") > before && statistics.GetStatValue("zoo_extensions") == 1));
+            Assert.Equal(game.OnServer(s => s.Statistics["visitors"]), statistics.GetStatValue("visitors"));   // tasks are judged on the shown figure
             go.SetActive(false);
             go.SetActive(true);
             Assert.EndsWith(": " + statistics.GetStatValue("visitors"), window.ValueLabels[0].text);
