@@ -46,6 +46,7 @@ namespace GameServer
                 {
                     s.AddCards(id, -amount);
                     s.Count("releases", amount);
+                    s.CountAnimal("released", id, amount);
                     o["granted_xp"] = Formats.GrantXp(s, amount * ((int)Math.Floor(Formats.SellPrice(card) * 0.02) / Formats.StackSize));
                 }
                 o["card"] = Formats.CardCount(s, id);
@@ -109,6 +110,7 @@ namespace GameServer
                 {
                     var baby = s.Cards.First(c => c.Type == "baby");
                     s.AddCards(baby.Id, 1);
+                    s.CountAnimal("breed", baby.Id, 1);
                     o["granted_card"] = Formats.CardCount(s, baby.Id);
                     o["granted_xp"] = Formats.GrantXp(s, 30);
                 }

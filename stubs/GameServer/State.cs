@@ -127,6 +127,8 @@ namespace GameServer
         public Dictionary<string, object> Constants;
         public Dictionary<string, string> Loca;
         public Dictionary<string, float> Statistics = new Dictionary<string, float>();
+        /// <summary>Per action ("breed", "released") and animal template id: how often the player did it (user.getAnimalActions).</summary>
+        public Dictionary<(string Action, int AnimalId), int> AnimalActions = new Dictionary<(string Action, int AnimalId), int>();
         public List<JObject> Notifications = new List<JObject>();
         public List<JObject> SystemLog = new List<JObject>();
         public List<JObject> Tutorials = new List<JObject>();
@@ -185,6 +187,16 @@ namespace GameServer
             float total;
             Statistics.TryGetValue(statistic, out total);
             Statistics[statistic] = total + amount;
+        }
+
+        /// <summary>Adds to the count of an action for the animal template of a card (cards of no animal count nothing).</summary>
+        public void CountAnimal(string action, int cardId, int amount)
+        {
+            var template = TemplateOfCard(cardId);
+            if (template == null || template.Kind != "animals") return;
+            int total;
+            AnimalActions.TryGetValue((action, template.Id), out total);
+            AnimalActions[(action, template.Id)] = total + amount;
         }
 
         /// <summary>An invite from another known player, announced by backend notification 100.</summary>

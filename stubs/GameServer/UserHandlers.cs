@@ -105,7 +105,7 @@ namespace GameServer
                 s.Statistics.TryGetValue(field, out v);
                 return new JObject { ["field"] = field, ["value"] = v };
             });
-            r.Add("user", "getAnimalActions", p => new JArray());
+            r.Add("user", "getAnimalActions", p => new JArray(s.AnimalActions.Select(a => new JObject { ["action"] = a.Key.Action, ["animal_id"] = a.Key.AnimalId, ["amount"] = a.Value })));
             r.Add("user", "changeUserName", p =>
             {
                 var name = (P.Str(p, 0) ?? "").Trim();

@@ -219,7 +219,7 @@ namespace Quatatia.Tests
         [Fact]
         public void CardsAreSoldForTheSellPriceAndAnimalsReleasedForXp()
         {
-            using var game = Boot();
+            using var game = Boot(s => s.AnimalActions[("released", 1)] = 2);   // two lions released in earlier sessions
             var state = game.Server.State;
             var cards = game.Service<ICardManager>();
             var flowers = cards.GetCard(401);
@@ -242,6 +242,8 @@ namespace Quatatia.Tests
             Assert.Equal(xp + lion.ReleaseXp, state.Xp);
             Assert.Equal(1, game.Service<IStatistics>().GetStatValue("releases"));
             Assert.Equal(1f, game.OnServer(s => s.Statistics["releases"]));
+            Assert.Equal(3, game.Service<IStatistics>().GetActionAmount("released", 1));   // what a "release" lion task counts
+            Assert.Equal(3, state.AnimalActions[("released", 1)]);
             Assert.Empty(game.Errors);
         }
 

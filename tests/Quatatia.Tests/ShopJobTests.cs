@@ -15,6 +15,7 @@ using GalsaNia.Quatatia.Modules.Employees.Payment;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Park;
@@ -177,8 +178,8 @@ namespace Quatatia.Tests
         [Fact]
         public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
         {
-            // with fodder the lion breeds surely
-            using var game = Boot(state => state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50);
+            // with fodder the lion breeds surely; two lion babies were bred in earlier sessions
+            using var game = Boot(state => { state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50; state.AnimalActions[("breed", 3)] = 2; });
             var popups = game.Popups();
             var breeding = game.Service<IBreedingManager>();
             var service = game.Service<BreedingPaymentService>();
@@ -209,6 +210,8 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => popups.Any(each => each.Data is BackendNotificationData data && data.Card == baby)), "no breeding popup");
             Assert.Equal(1, baby.Count);
             Assert.Equal(1, game.Server.State.CountOf(103));
+            Assert.Equal(3, game.Service<IStatistics>().GetActionAmount("breed", 3));   // what a "breed" task counts
+            Assert.Equal(3, game.Server.State.AnimalActions[("breed", 3)]);
             Assert.Null(slot.Breeding);
             Assert.False((bool)game.Server.State.BreedingSlots[1]["locked"]);
             Assert.Equal(5000 - 200, game.Server.State.Balance);

@@ -3,15 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
+using GalsaNia.Quatatia.User;
 
 namespace GalsaNia.Quatatia.Modules.Statistics
 {
     /// <summary>
-    /// Counts the "breed" and "released" stat actions per animal template id. The action data is
-    /// the animal's card (UpdateStatActionMessage from BreedingManager and CardManager); the counts
-    /// feed the breed, breedrace and release tasks.
+    /// Counts the "breed" and "released" stat actions per animal template id, from the server's
+    /// counts of earlier sessions (user.getAnimalActions) on. The action data is the animal's card
+    /// (UpdateStatActionMessage from BreedingManager and CardManager); the counts feed the breed,
+    /// breedrace and release tasks.
     /// </summary>
     public class AnimalActionProvider : IStatActionProvider
     {
@@ -21,9 +24,19 @@ namespace GalsaNia.Quatatia.Modules.Statistics
             { "released", new Dictionary<int, int>() }
         };
 
-        public AnimalActionProvider(IStatistics statistics)
+        public AnimalActionProvider(IStatistics statistics, UserService userService)
         {
             statistics.AddActionProvider(this);
+            userService.getAnimalActions.OnComplete += getAnimalActions_OnComplete;
+            userService.GetAnimalActions();
+        }
+
+        private void getAnimalActions_OnComplete(List<AnimalAction> response)
+        {
+            foreach (var each in response)
+            {
+                _amounts[each.Action][each.AnimalId] = each.Amount;
+            }
         }
 
         public bool ProvidesAction(String action)
