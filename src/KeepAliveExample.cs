@@ -5,6 +5,9 @@ using HTTP;
 
 public class KeepAliveExample : MonoBehaviour {
 
+	// The address requested.
+	public string Url = "http://google.com/";
+
 	// Use this for initialization
 	void Start () {
 		StartCoroutine(TestKeepAlive());
@@ -22,7 +25,7 @@ public class KeepAliveExample : MonoBehaviour {
 	IEnumerator TestKeepAlive() {
 		// Sends three requests, one second apart.
 		for (int i = 0; i < 3; ++i) {
-			Request r = new Request("GET", "http://google.com/");
+			Request r = new Request("GET", Url);
 			yield return r.Send();
 
 			if (r.exception == null)

@@ -116,8 +116,8 @@ namespace GameServer
             s.BuyOptions.Add(Option(10, "trade_slot", 100, "default"));
 
             // tasks, story tasks, achievements
-            s.MiniTasks.Add(new JObject { ["id"] = 1, ["task"] = "build:animal:101:1", ["category"] = "build", ["xp"] = 20, ["importance"] = 1, ["condition"] = "", ["name"] = "task_build_lion", ["image"] = "animal" });
-            s.MiniTasks.Add(new JObject { ["id"] = 2, ["task"] = "removetrash:5", ["category"] = "care", ["xp"] = 10, ["importance"] = 2, ["condition"] = "", ["name"] = "task_remove_trash", ["image"] = "care" });
+            s.MiniTasks.Add(new JObject { ["id"] = 1, ["task"] = "build:animal:101:1", ["category"] = "build", ["xp"] = 20, ["importance"] = 1, ["condition"] = "", ["name"] = "build_lion", ["image"] = "animal" });
+            s.MiniTasks.Add(new JObject { ["id"] = 2, ["task"] = "removetrash:5", ["category"] = "care", ["xp"] = 10, ["importance"] = 2, ["condition"] = "", ["name"] = "remove_trash", ["image"] = "care" });
             s.UserTasks.Add(new JObject { ["id"] = 11, ["count"] = 0, ["progress"] = 0, ["task_id"] = 1 });
             s.StoryTasks.Add(new JObject { ["id"] = 1, ["name"] = "story_first_steps", ["xp"] = 50, ["level"] = 1, ["reward"] = "money:500", ["character"] = "advisor" });
             s.StorySubTasks.Add(new JObject { ["id"] = 1, ["story_task_id"] = 1, ["task"] = "build:decoration:401:1", ["name"] = "story_build_flowers", ["progress_dependent"] = false });

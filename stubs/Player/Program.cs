@@ -5,12 +5,17 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Games.Stonies;
+using GalsaNia.Quatatia.Modules.Tasks.Messages;
+using GalsaNia.Quatatia.Modules.Tasks.Scripts;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
+using HTTP.Server;
 using UnityEngine;
 
 namespace Player
@@ -42,6 +47,8 @@ namespace Player
             var bus = ServiceLocator.Instance.GetService<IMessageBus>();
             bus.Subscribe<AllInitializedMessage>(m => Console.WriteLine("[Player] AllInitializedMessage"));
             bus.Subscribe<SimTickMessage>(m => Console.WriteLine("[Player] SimTickMessage, own park entities: " + OwnEntities()));
+            bus.Subscribe<MiniTasksReceivedMessage>(m => Console.WriteLine("[Player] mini task bar, " + Scene.TaskBarLabels().Length + " tasks: " + string.Join(" | ", Scene.TaskBarLabels())));
+            bus.Subscribe<UpdateMiniTaskMessage>(m => Console.WriteLine("[Player] mini task counted: " + string.Join(" | ", Scene.TaskBarLabels())));
 
             var stop = false;
             Console.CancelKeyPress += (sender, e) =>
@@ -111,6 +118,34 @@ namespace Player
             widget.StartPackage = new GameObject("StartPackage").transform;
             widget.Rabbit.parent = widget.StartPackage.parent = firstPremium.transform;
 
+            // The HUD's mini task bar: five slots from a prefab with the task label, its info panel and the
+            // description button. Its view model resolves IMiniTaskManager, which starts the mini tasks.
+            var prefab = new GameObject("MiniTask");
+            var slot = prefab.AddComponent<MiniTaskViewModel>();
+            slot.TaskInfo = new GameObject("Info");
+            slot.TaskInfo.transform.parent = prefab.transform;
+            slot.TaskLabel = new GameObject("Label").AddComponent<UILabel>();
+            slot.TaskLabel.transform.parent = prefab.transform;
+            var description = new GameObject("Description");
+            description.transform.parent = prefab.transform;
+            description.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            var taskBar = new GameObject("MiniTaskBar");
+            taskBar.SetActive(false);
+            var bar = taskBar.AddComponent<MiniTaskBarViewModel>();
+            bar.Prefab = prefab;
+            bar.Table = new GameObject("Table").AddComponent<UIGrid>();
+            bar.Table.transform.parent = taskBar.transform;
+
+            // The HTTP library's examples: its server stand-in on a free port of 127.0.0.1 hosts the two handlers,
+            // and KeepAliveExample requests the hello handler three times.
+            var port = FreePort();
+            var http = new GameObject("HttpServer").AddComponent<HttpServerHost>();
+            http.Server = new HttpServer(port);
+            http.Server.Register("/hello", new HelloWorldHandler());
+            http.Server.Register("/json", new AnotherHelloWorldHandler());
+            http.Server.Start();
+            new GameObject("KeepAliveExample").AddComponent<KeepAliveExample>().Url = "http://127.0.0.1:" + port + "/hello";
+
             // Built inactive so the inspector field is set before Awake runs, as when Unity loads a scene.
             var main = new GameObject("Bootstrap");
             main.SetActive(false);
@@ -122,10 +157,39 @@ namespace Player
             bootstrap.SoundEffectSource = soundEffectSource;
             main.SetActive(true);
             firstPremium.SetActive(true);
+            taskBar.SetActive(true);
 
             // The analytics sample beside the game: a Flurry session from start to end, an event every 300 frames.
             new GameObject("main").AddComponent<main>();
             return bootstrap;
+        }
+
+        /// <summary>The texts of the task bar's shown slots.</summary>
+        public static string[] TaskBarLabels()
+        {
+            var bar = GameObject.Find("MiniTaskBar").GetComponent<MiniTaskBarViewModel>();
+            return bar.Table.GetComponentsInChildren<MiniTaskViewModel>(true).Where(each => each.gameObject.activeSelf).Select(each => each.TaskLabel.text).ToArray();
+        }
+
+        /// <summary>A port of 127.0.0.1 nobody listens on.</summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>The scene object that hosts the HTTP server stand-in; the server stops when the scene ends.</summary>
+    public class HttpServerHost : MonoBehaviour
+    {
+        public HttpServer Server;
+
+        private void OnDestroy()
+        {
+            Server.Stop();
         }
     }
 }

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
@@ -23,7 +21,7 @@ namespace Quatatia.Tests
 
         public Game(bool stonies = false)
         {
-            var port = FreePort();
+            var port = Player.Scene.FreePort();
 
             _resources = Path.Combine(Path.GetTempPath(), "quatatia-tests-" + port);
             var source = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
@@ -101,16 +99,6 @@ namespace Quatatia.Tests
             var go = new GameObject(name);
             if (parent != null) go.transform.parent = parent;
             return go.AddComponent<T>();
-        }
-
-        /// <summary>A port of 127.0.0.1 nobody listens on.</summary>
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         /// <summary>Errors and exceptions logged so far (each one ends the game outside the editor).</summary>

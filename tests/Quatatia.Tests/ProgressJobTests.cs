@@ -46,7 +46,7 @@ namespace Quatatia.Tests
 
         private static void AddMiniTask(GameServer.GameState s, string task, int xp, int count)
         {
-            s.MiniTasks.Add(new JObject { ["id"] = 3, ["task"] = task, ["category"] = "care", ["xp"] = xp, ["importance"] = 1, ["condition"] = "", ["name"] = "task_visitors", ["image"] = "care" });
+            s.MiniTasks.Add(new JObject { ["id"] = 3, ["task"] = task, ["category"] = "care", ["xp"] = xp, ["importance"] = 1, ["condition"] = "", ["name"] = "visitors", ["image"] = "care" });
             s.UserTasks.Add(new JObject { ["id"] = 12, ["count"] = count, ["progress"] = 0, ["task_id"] = 3 });
         }
 
@@ -54,27 +54,6 @@ namespace Quatatia.Tests
         {
             var tasks = game.Service<IMiniTaskManager>().GetUserTasks();
             return tasks == null ? null : tasks.FirstOrDefault(t => t.Id == id);
-        }
-
-        /// <summary>The main scene's task bar: five slots from a prefab with the task label, its info panel and the description button.</summary>
-        private static MiniTaskBarViewModel TaskBar()
-        {
-            var prefab = new GameObject("MiniTask");
-            var slot = prefab.AddComponent<MiniTaskViewModel>();
-            slot.TaskInfo = new GameObject("Info");
-            slot.TaskInfo.transform.parent = prefab.transform;
-            slot.TaskLabel = new GameObject("Label").AddComponent<UILabel>();
-            slot.TaskLabel.transform.parent = prefab.transform;
-            var description = new GameObject("Description");
-            description.transform.parent = prefab.transform;
-            description.AddComponent<GalsaNia.Core.DataBinding.Binder>();
-            var go = new GameObject("MiniTaskBar");
-            go.SetActive(false);
-            var bar = go.AddComponent<MiniTaskBarViewModel>();
-            bar.Prefab = prefab;
-            bar.Table = new GameObject("Table").AddComponent<UIGrid>();
-            go.SetActive(true);
-            return bar;
         }
 
         private static MiniTaskViewModel[] Slots(MiniTaskBarViewModel bar)
@@ -85,8 +64,9 @@ namespace Quatatia.Tests
         [Fact]
         public void MiniTask_CountedVisitorsFinishTheTaskGrantXpAndBringANewTask()
         {
-            MiniTaskBarViewModel bar = null;
-            using var game = Boot(s => { AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); bar = TaskBar(); });
+            using var game = Boot(s => { AddMiniTask(s, "visitorstotal:5", 20, 120); s.UserAchievements.Clear(); });
+            // the task bar of the player's scene
+            var bar = GameObject.Find("MiniTaskBar").GetComponent<MiniTaskBarViewModel>();
             Assert.True(game.RunUntil(() => Slots(bar).Length == 2));
             Assert.EndsWith(" 0/5", Slots(bar)[1].TaskLabel.text);
             var popups = game.Popups();

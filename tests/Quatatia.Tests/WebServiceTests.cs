@@ -51,7 +51,7 @@ namespace Quatatia.Tests
         public WebServiceTests()
         {
             FrameLoop.Reset();
-            var port = Game.FreePort();
+            var port = Player.Scene.FreePort();
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Start();
             Task.Run(Serve);
