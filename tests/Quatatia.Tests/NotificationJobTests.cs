@@ -115,7 +115,7 @@ namespace Quatatia.Tests
             state.Tutorials.Add(new JObject { ["type"] = "main", ["fullfilled"] = false, ["progress"] = new JArray() });
             game.Started();
             var tutorials = game.Service<ITutorialManager>();
-            var miniTasks = game.Service<IMiniTaskManager>();   // as the HUD's task bar resolves it
+            var miniTasks = game.Service<IMiniTaskManager>();   // started by the scene's task bar
             Assert.True(game.RunUntil(() => tutorials.TutorialsInitialized && miniTasks.GetUserTasks() != null));
             var main = tutorials.GetTutorial(TutorialType.Main);
             Assert.Equal("welcome", main.CurrentStep.StepID);
