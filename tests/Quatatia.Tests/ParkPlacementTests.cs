@@ -305,6 +305,29 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
+        // Rule: an enclosure whose breeding runs (since before login) cannot be removed: its remove button is off.
+        [Fact]
+        public void RemovingAnEnclosure_IsRefusedWhileItBreeds()
+        {
+            using var game = Boot(state =>
+            {
+                var slot = state.BreedingSlots[0];
+                slot["breeding_id"] = 900; slot["card_id"] = 101; slot["fodder"] = false; slot["finished"] = false; slot["breeding_prob"] = 30;
+                slot["enclosure_instance_id"] = state.Park.Entities.First(each => each.Kind == "enclosures").Id;
+                slot["_completes"] = System.DateTime.UtcNow.AddHours(1);
+            });
+            var entities = game.OnServer(s => s.Park.Entities.Count);
+            var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>());
+            var menu = ContextMenu();
+
+            Click(menu, enclosure, 0);
+            game.RunUntil(() => false, 0.5);
+            Assert.False(menu.Buttons[0].Button.isEnabled);
+            Assert.Equal(entities, game.OnServer(s => s.Park.Entities.Count));
+            Assert.Contains(enclosure, game.Own.EntityManager.GetEntities());
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
         // Rule: the premium refill of an empty feeder (its context menu button, RechargeEnclosureObjectRequest) is
         // paid only when the balance covers the fee; otherwise it is refused before any server call.
         [Theory]

@@ -194,6 +194,9 @@ namespace GalsaNia.Quatatia.Modules.Breeding
             AddSubscribtionForCleanup(_bus.Subscribe<GameEntityRemovingMessage>(OnEntityChanged));
 
             AddSubscribtionForCleanup(_bus.Subscribe<GameTickMessage>(OnGameTick));
+            // The slots can arrive before the park's entities exist, so the running breedings join
+            // their enclosures again once the park is loaded.
+            AddSubscribtionForCleanup(_bus.Subscribe<ParkMessage>(each => { if (IsInitialized) CheckBreedings(); }));
 
             // Initialization completes asynchronously: IsInitializedSelf is set only in
             // OnGetBreedingSlotsComplete, and the tick handler does nothing until then.
