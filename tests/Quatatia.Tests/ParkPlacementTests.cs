@@ -81,8 +81,12 @@ namespace Quatatia.Tests
             var paths = game.Own.PathManager;
             var sand = Card(game, 601);
 
+            // the mode CardBar starts for a path card; its confirm button is off over the snack bar
             input.StartInputMode(new PathPlacementInputMode(sand));
+            input.InjectCurrentCell(Cell.GetCell(80, 80));
+            Assert.True(buttons.gameObject.activeSelf && !buttons.ConfirmEnabled);
             input.InjectCurrentCell(Cell.GetCell(70, 66));
+            Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => sand.Count == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(1, game.OnServer(s => s.Park.Paths[(35, 33)]));
@@ -90,6 +94,7 @@ namespace Quatatia.Tests
 
             input.StartInputMode(new PathPlacementInputMode(Card(game, 603)));
             input.InjectCurrentCell(Cell.GetCell(74, 60));
+            Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => game.OnServer(s => !s.Park.Paths.ContainsKey((37, 30))), 10), string.Join("\n", game.Errors));
             Assert.Equal(0, paths.GetPathCardId(Cell.GetCell(74, 60)));

@@ -23,7 +23,7 @@ namespace Assets.Scripts.ViewModels
 	/// Input mode that places paths in 2x2 blocks, previews them before commit, and sends the
 	/// staged cells to the server on Confirm.
 	/// </summary>
-	public class PathPlacementInputMode : InputMode, IPlacementInputMode
+	public class PathPlacementInputMode : InputMode, ICommittableInputMode, IPlacementInputMode
 	{
 		private const string SuffixNone = "NONE";
 		private bool _drag = true;
