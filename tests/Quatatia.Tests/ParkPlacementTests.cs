@@ -191,7 +191,8 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
-        // Job 7: an enclosure attachment card grows the enclosure by a 4x4 block (EnclosureExtensionPlacementInputMode).
+        // Job 7: "extend" in the enclosure's context menu opens the shop on the attachment card; placed, it grows the
+        // enclosure by a 4x4 block (EnclosureDataProvider.OnExpand, ShopWindow.OnPlaceClicked, EnclosureExtensionPlacementInputMode).
         [Fact]
         public void ExtendingAnEnclosure_GrowsItOnTheServerAndInThePark()
         {
@@ -202,7 +203,15 @@ namespace Quatatia.Tests
             var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>() && each.Spatial.Cell == Cell.GetCell(58, 58));
             var onServer = game.OnServer(s => s.Park.Entities.First(each => each.Kind == "enclosures" && each.X == 58));
 
-            input.StartInputMode(new EnclosureExtensionPlacementInputMode(card, true));
+            Navigate navigate = null;
+            game.Bus.Subscribe<Navigate>(each => navigate = each);
+            var menu = ContextMenu();
+            menu.Show(enclosure, enclosure.Spatial.Cell);
+            menu.Buttons.First(each => each.Config != null && each.Config.Icon == "b_enclosures_upgrade_n").Clicked();
+            var shop = ShopJobTests.OpenShop((ShopWindowAction)navigate.WindowAction);
+            Assert.True(game.RunUntil(() => shop.CardSelection.GetComponent<CardViewModel>().Card == card, 10), string.Join("\n", game.Errors));
+            shop.OnPlaceClicked(null);
+            Assert.IsType<EnclosureExtensionPlacementInputMode>(input.GetCurrentInputMode());
             input.InjectCurrentCell(Cell.GetCell(62, 58));
             Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();

@@ -53,7 +53,7 @@ namespace Quatatia.Tests
         /// The ShopWindow with the widgets it reads (its scene is not written); the card list has no pages to draw into,
         /// so the window selects the first card of a list itself.
         /// </summary>
-        private static ShopWindow OpenShop()
+        internal static ShopWindow OpenShop(ShopWindowAction action = null)
         {
             var window = new GameObject("shop");
             window.SetActive(false);
@@ -78,6 +78,8 @@ namespace Quatatia.Tests
             list.SetActive(false);
             shop.SwipeListConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
             shop.SwipeListConfig.ItemsPerPage = 6;
+            // as Navigator hands the window the action of its Navigate message
+            shop.SetWindowAction(action);
             window.SetActive(true);
             return shop;
         }

@@ -318,7 +318,7 @@ namespace GalsaNia.Quatatia.Park
 			_bus.Publish(new Navigate(this, typeof(ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable,
 				new ShopWindowAction
 				{
-					Filter = new CardFilter(CardType.Enclosure | CardType.Enclosure_Object, enclosureCard.category),
+					Filter = new CardFilter(CardType.Enclosure | CardType.Enclosure_Attachment, enclosureCard.category),
 					CardId = attachmentTemplate != null ? attachmentTemplate.card_id : 0,
 				})); 
 		}
