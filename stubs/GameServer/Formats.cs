@@ -74,6 +74,7 @@ namespace GameServer
             if (e.Kind == "animals" || e.Kind == "enclosureObjects") o["enclosure_instance_id"] = e.EnclosureId ?? 0;
             CopyPublic(e.Extra, o);
             if (e.Extra["_done"] != null) o["completion_delta_time"] = Remaining(e);
+            if (e.Extra["_next_acc"] != null) o["next_acc_delta_time"] = Remaining(e, "_next_acc");
             if (e.Kind == "npcs") o["cooldown_expires_delta"] = Remaining(e, "_cooldown");
             return o;
         }

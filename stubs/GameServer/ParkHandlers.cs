@@ -260,8 +260,11 @@ namespace GameServer
                 {
                     var e = Find(park, "buildings", (int?)a["id"]);
                     if (e == null) return false;
+                    // one acceleration per cool-down of 600 s: an early one is refused, the entity sent back as it is
+                    result["data"] = Formats.Entity(e);
+                    if (Formats.Remaining(e, "_next_acc") > 0) return false;
                     if (e.Extra["_done"] != null) e.Extra["_done"] = ((DateTime)e.Extra["_done"]).AddSeconds(-600);
-                    e.Extra["next_acc_delta_time"] = 600;
+                    e.Extra["_next_acc"] = DateTime.UtcNow.AddSeconds(600);
                     result["data"] = Formats.Entity(e);
                     return true;
                 }

@@ -132,7 +132,7 @@ namespace Quatatia.Tests
 
             site.GetModule<PinModule>().PinClicked("build");
             Assert.InRange(building.Data.CompletionTime.GetRemainingSeconds(), remaining - 610, remaining - 590);
-            Assert.True(game.RunUntil(() => game.OnServer(s => (int?)server.Extra["next_acc_delta_time"]) == 600), "acceleration not sent");
+            Assert.True(game.RunUntil(() => game.OnServer(s => GameServer.Formats.Remaining(server, "_next_acc")) > 590), "acceleration not sent");
             Assert.InRange(GameServer.Formats.Remaining(server), remaining - 610, remaining - 590);
 
             int premium = state.Premium;
@@ -145,6 +145,18 @@ namespace Quatatia.Tests
             Assert.Equal(premium - 2, state.Premium);
             Assert.Equal(premium - 2, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
             Assert.Equal(0, GameServer.Formats.Remaining(server));
+            Assert.Empty(game.Errors);
+        }
+
+        // The server keeps an acceleration's cool-down of 600 s: at a login 500 s after one, "accelerate" is off for the
+        // 100 s left.
+        [Fact]
+        public void AccelerationCoolDown_GoesOnAfterALogin()
+        {
+            using var game = Boot(s => { AddConstruction(s); s.Park.Entities.Last().Extra["_next_acc"] = DateTime.UtcNow.AddSeconds(100); });
+            var site = Administration(game);
+            Assert.False(site.GetModule<ConstructionModule>().GetButtonConfig().Single(c => c.Icon == "beschleunigen_n").Enabled);
+            Assert.InRange(site.GetModule<BuildingDataProvider>().Data.AccelerationTime.GetRemainingSeconds(), 90, 101);
             Assert.Empty(game.Errors);
         }
 
