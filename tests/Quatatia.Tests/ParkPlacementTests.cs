@@ -81,8 +81,12 @@ namespace Quatatia.Tests
             var paths = game.Own.PathManager;
             var sand = Card(game, 601);
 
+            // the mode CardBar starts for a path card; its confirm button is off over the snack bar
             input.StartInputMode(new PathPlacementInputMode(sand));
+            input.InjectCurrentCell(Cell.GetCell(80, 80));
+            Assert.True(buttons.gameObject.activeSelf && !buttons.ConfirmEnabled);
             input.InjectCurrentCell(Cell.GetCell(70, 66));
+            Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => sand.Count == 1, 10), string.Join("\n", game.Errors));
             Assert.Equal(1, game.OnServer(s => s.Park.Paths[(35, 33)]));
@@ -90,6 +94,7 @@ namespace Quatatia.Tests
 
             input.StartInputMode(new PathPlacementInputMode(Card(game, 603)));
             input.InjectCurrentCell(Cell.GetCell(74, 60));
+            Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
             Assert.True(game.RunUntil(() => game.OnServer(s => !s.Park.Paths.ContainsKey((37, 30))), 10), string.Join("\n", game.Errors));
             Assert.Equal(0, paths.GetPathCardId(Cell.GetCell(74, 60)));
@@ -186,7 +191,8 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
-        // Job 7: an enclosure attachment card grows the enclosure by a 4x4 block (EnclosureExtensionPlacementInputMode).
+        // Job 7: "extend" in the enclosure's context menu opens the shop on the attachment card; placed, it grows the
+        // enclosure by a 4x4 block (EnclosureDataProvider.OnExpand, ShopWindow.OnPlaceClicked, EnclosureExtensionPlacementInputMode).
         [Fact]
         public void ExtendingAnEnclosure_GrowsItOnTheServerAndInThePark()
         {
@@ -197,7 +203,15 @@ namespace Quatatia.Tests
             var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>() && each.Spatial.Cell == Cell.GetCell(58, 58));
             var onServer = game.OnServer(s => s.Park.Entities.First(each => each.Kind == "enclosures" && each.X == 58));
 
-            input.StartInputMode(new EnclosureExtensionPlacementInputMode(card, true));
+            Navigate navigate = null;
+            game.Bus.Subscribe<Navigate>(each => navigate = each);
+            var menu = ContextMenu();
+            menu.Show(enclosure, enclosure.Spatial.Cell);
+            menu.Buttons.First(each => each.Config != null && each.Config.Icon == "b_enclosures_upgrade_n").Clicked();
+            var shop = ShopJobTests.OpenShop((ShopWindowAction)navigate.WindowAction);
+            Assert.True(game.RunUntil(() => shop.CardSelection.GetComponent<CardViewModel>().Card == card, 10), string.Join("\n", game.Errors));
+            shop.OnPlaceClicked(null);
+            Assert.IsType<EnclosureExtensionPlacementInputMode>(input.GetCurrentInputMode());
             input.InjectCurrentCell(Cell.GetCell(62, 58));
             Assert.True(buttons.ConfirmEnabled);
             buttons.ConfirmInputMode();
@@ -302,6 +316,29 @@ namespace Quatatia.Tests
             Assert.All(new[] { 201, 101, 301 }, id => Assert.Equal(3, ServerCount(game, id)));
             Assert.DoesNotContain(game.OnServer(s => s.Park.Entities.ToList()), each => each.Kind == "enclosures" || each.Kind == "animals" || each.Kind == "enclosureObjects");
             Assert.DoesNotContain(game.Own.EntityManager.GetEntities(), each => each == enclosure || contents.Contains(each));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // Rule: an enclosure whose breeding runs (since before login) cannot be removed: its remove button is off.
+        [Fact]
+        public void RemovingAnEnclosure_IsRefusedWhileItBreeds()
+        {
+            using var game = Boot(state =>
+            {
+                var slot = state.BreedingSlots[0];
+                slot["breeding_id"] = 900; slot["card_id"] = 101; slot["fodder"] = false; slot["finished"] = false; slot["breeding_prob"] = 30;
+                slot["enclosure_instance_id"] = state.Park.Entities.First(each => each.Kind == "enclosures").Id;
+                slot["_completes"] = System.DateTime.UtcNow.AddHours(1);
+            });
+            var entities = game.OnServer(s => s.Park.Entities.Count);
+            var enclosure = game.Own.EntityManager.GetEntities().First(each => each.HasModule<EnclosureDataProvider>());
+            var menu = ContextMenu();
+
+            Click(menu, enclosure, 0);
+            game.RunUntil(() => false, 0.5);
+            Assert.False(menu.Buttons[0].Button.isEnabled);
+            Assert.Equal(entities, game.OnServer(s => s.Park.Entities.Count));
+            Assert.Contains(enclosure, game.Own.EntityManager.GetEntities());
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
