@@ -189,7 +189,8 @@ namespace GameServer
             {
                 int offer = P.Int(p, 0), request = P.Int(p, 1);
                 bool random = P.Bool(p, 3);
-                var slot = s.TradeSlots.FirstOrDefault(x => (string)x["type"] == P.Str(p, 2, "") && x["_offer"] == null);
+                // the slot as TradeWindow names it: the chosen slot's identifier
+                var slot = s.TradeSlots.FirstOrDefault(x => (string)x["identifier"] == P.Str(p, 2, "") && x["_offer"] == null);
                 var friend = s.Friends.FirstOrDefault(f => f.Id == P.Int(p, 4) || f.UserId == P.Int(p, 4));
                 if (slot == null || ModuleHandlers.PartCount(s, offer) < 1 || (!random && s.GetCard(request) == null) || (P.Int(p, 4) > 0 && friend == null))
                     return Formats.Payment(s, Invalid, detail: "offer not possible");

@@ -33,14 +33,15 @@ namespace GameServer
             Card(s, 502, "toilet", "building", 600, 1, "common", null);
             Card(s, 503, "administration", "building", 3000, 5, "rare", null).Unique = true;
             Card(s, 504, "breeding_station", "building", 2500, 4, "rare", null).Unique = true;
+            Card(s, 505, "exchange_office", "building", 2000, 3, "rare", null).Unique = true;
             Card(s, 601, "ground_path_sand", "decoration", 10, 1, "common", null).PlacementXp = 0;
             Card(s, 602, "ground_path_brick", "decoration", 20, 4, "common", null).PlacementXp = 0;
             // the path card whose name ends in "none" clears paths (PathPlacementInputMode)
             Card(s, 603, "ground_path_none", "decoration", 0, 1, "common", null).PlacementXp = 0;
             Card(s, 701, "employee_keeper", "employee", 5, 1, "common", new JObject { ["employee_id"] = 1 }).Currency = "premium";
             Card(s, 801, "tiger", "animal", 20, 8, "rare", null).Currency = "premium";
-            // a card part: "parts" of it redeem one card redeem_card_id
-            Card(s, 802, "tiger_part", "part", 5, 1, "rare", new JObject { ["parts"] = 3, ["redeem_card_id"] = 801, ["completable"] = 1 });
+            // a card part: "parts" of it redeem one card redeem_card_id; holding min_parts the rest can be bought (Complete)
+            Card(s, 802, "tiger_part", "part", 5, 1, "rare", new JObject { ["parts"] = 3, ["min_parts"] = 1, ["redeem_card_id"] = 801, ["completable"] = 1 });
 
             // an NPC (a clown walking the paths; tapped, it rewards xp and coins, then rests for its cooldown)
             Card(s, 901, "clown", "npc", 300, 1, "rare", null);
@@ -54,7 +55,7 @@ namespace GameServer
             s.Library[901] = 1;
             s.CardParts[802] = 1;
             // a second part of the same rarity, which friends and the market offer for trade
-            Card(s, 803, "zebra_part", "part", 4, 1, "rare", new JObject { ["parts"] = 2, ["redeem_card_id"] = 102, ["completable"] = 1 });
+            Card(s, 803, "zebra_part", "part", 4, 1, "rare", new JObject { ["parts"] = 2, ["min_parts"] = 1, ["redeem_card_id"] = 102, ["completable"] = 1 });
             s.CardParts[803] = 0;
 
             // prototypes (templates)
@@ -71,6 +72,8 @@ namespace GameServer
             Tmpl(s, "buildings", 2, 502, "toilet", new JObject { ["build_duration"] = 30, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "toilet", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 3, 503, "special_admin", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "administration", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "buildings", 4, 504, "special_breeding", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "breeding", ["allowed_enclosure_building_types"] = 0 });
+            // the exchange (TradeWindow's special_exchange); built, it gives the park the "transport" feature that allows trading
+            Tmpl(s, "buildings", 5, 505, "special_exchange", new JObject { ["build_duration"] = 300, ["income"] = "0", ["max_income"] = 0, ["building_type"] = "transport", ["allowed_enclosure_building_types"] = 0 });
             Tmpl(s, "npcs", 1, 901, "clown", new JObject { ["reward_xp"] = 10, ["reward_money"] = 50, ["cooldown"] = 3600 });
             Tmpl(s, "attachments", 1, 601, "ground_path_sand", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });
             Tmpl(s, "attachments", 2, 602, "ground_path_brick", new JObject { ["type_flags"] = 1, ["width"] = 2, ["height"] = 2, ["attachment_type"] = "path" });

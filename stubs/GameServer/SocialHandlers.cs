@@ -149,7 +149,7 @@ namespace GameServer
                 s.Invites.Remove(invite);
                 s.Users.Remove(invite.User);
                 invite.User.Id = s.NextId();
-                invite.User.JobsOpen = 3;
+                invite.User.JobsOpen = 10;
                 s.Friends.Add(invite.User);
                 return new JObject { ["success"] = true, ["reason"] = 4 };
             });
@@ -308,6 +308,8 @@ namespace GameServer
         private static JObject Messages(GameState s, JArray p, int box)
         {
             int count = P.Int(p, 0, 20), offset = P.Int(p, 1);
+            // a count of 0 (FriendsManager.GetInboxMessages) asks for a page of the client's size (4 messages)
+            if (count == 0) count = 4;
             var list = Box(s, box).OrderByDescending(m => m.Id).ToList();
             var o = new JObject { ["offset"] = offset, ["total"] = list.Count, ["data"] = new JArray(list.Skip(offset).Take(count).Select(Message)) };
             if (box == 0) o["inboxEnabled"] = true;

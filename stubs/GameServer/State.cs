@@ -64,7 +64,7 @@ namespace GameServer
         public int Level;
         public int AvatarId;
         public int JobsDone;
-        public int JobsOpen = 3;
+        public int JobsOpen = 10;       // the client counts 10 jobs a friend (the star at 10)
         public string Note = "";
         public Park Park;
         /// <summary>The star log of the jobs done in this friend's park, newest first (friends.getFriendJobsLog).</summary>
