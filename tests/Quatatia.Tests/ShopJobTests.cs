@@ -6,6 +6,7 @@ using GalsaNia.Quatatia.Modules.Booster.Messages;
 using GalsaNia.Quatatia.Modules.Booster.Payment;
 using GalsaNia.Quatatia.Modules.Breeding;
 using GalsaNia.Quatatia.Modules.Breeding.Payment;
+using GalsaNia.Quatatia.Modules.Breeding.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Cards.Payment;
@@ -174,32 +175,97 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        /// <summary>
+        /// The BreedingWindow with the widgets it reads: the slot list, and the animal list as one page of a wrapping
+        /// list; it opens as Navigator opens it, with the action of the Navigate the player's click sent.
+        /// </summary>
+        private static BreedingWindow OpenBreeding(Game game, Navigate navigate)
+        {
+            var window = new GameObject("breeding");
+            window.SetActive(false);
+            var breeding = window.AddComponent<BreedingWindow>();
+            breeding.BreedingOverview = Game.Widget<UIWidget>("overview", window.transform);
+            breeding.BreedingSelection = Game.Widget<UIWidget>("selection", window.transform);
+            breeding.SelectedOverviewSlot = Game.Widget<BreedingSelection>("selected slot", window.transform);
+            breeding.SelectedAnimal = Game.Widget<CardViewModel>("selected animal", window.transform);
+            breeding.BreedButton = Game.Widget<UIButton>("breed", window.transform);
+            breeding.SlotsList = Game.Widget<UIGrid>("slots", window.transform);
+            var slot = Game.Widget<BreedingSlotViewModel>("slot");
+            slot.Empty = Game.Widget<UIWidget>("empty", slot.transform);
+            slot.Locked = Game.Widget<UIWidget>("locked", slot.transform);
+            slot.Occupied = Game.Widget<UIWidget>("occupied", slot.transform);
+            slot.Toggle = slot.gameObject.AddComponent<UIToggle>();
+            slot.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            breeding.SlotPrefab = slot.gameObject;
+            var list = new GameObject("animals");
+            list.AddComponent<UIPanel>();
+            list.AddComponent<UIScrollView>();
+            var pages = Game.Widget<UICenterOnChild>("pages", list.transform).gameObject;
+            Game.Widget<UITable>("page", pages.transform);
+            var wrap = pages.AddComponent<GalsaNia.Quatatia.Helper.UpdatableWrapContent>();
+            breeding.SwipeListConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
+            breeding.SwipeListConfig.ItemsPerPage = 6;
+            breeding.SwipeListConfig.ContentWrapper = wrap;
+            var animal = Game.Widget<BreedingSelectionSlotViewModel>("animal");
+            animal.Toggle = animal.gameObject.AddComponent<UIToggle>();
+            breeding.SwipeListConfig.Prefab = animal.gameObject;
+            Assert.True(game.RunUntil(() => wrap.CenterOnChild != null), "the list did not start");
+            breeding.SetWindowAction(navigate.WindowAction);
+            window.SetActive(true);
+            return breeding;
+        }
+
         [Fact]
         public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
         {
-            // with fodder the lion breeds surely
-            using var game = Boot(state => state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50);
+            // a lioness joins the lion and the park has a breeding station; with fodder the lion breeds surely (and no
+            // visitors' achievement pays coins meanwhile)
+            using var game = Boot(state =>
+            {
+                state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50;
+                state.UserAchievements.Clear();
+                var leo = state.Park.Entities.First(each => each.Kind == "animals");
+                var lea = (JObject)leo.Extra.DeepClone();
+                lea["gender"] = "female";
+                lea["name"] = "Lea";
+                state.Park.Entities.Add(new GameServer.Entity { Id = state.NextId(), Kind = "animals", TemplateId = 1, X = leo.X, Y = leo.Y + 1, EnclosureId = leo.EnclosureId, Extra = lea });
+                state.Park.Entities.Add(new GameServer.Entity
+                {
+                    Id = state.NextId(), Kind = "buildings", TemplateId = 4, X = 70, Y = 80,
+                    Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
+                });
+            });
             var popups = game.Popups();
             var breeding = game.Service<IBreedingManager>();
-            var service = game.Service<BreedingPaymentService>();
-            var payment = game.Service<IPaymentManager>();
             var cards = game.Service<ICardManager>();
             var finished = new List<BreedingFinishedMessage>();
             game.Bus.Subscribe<BreedingFinishedMessage>(finished.Add);
+            Navigate navigate = null;
+            game.Bus.Subscribe<Navigate>(each => navigate = each);
             var slot = breeding.GetBreedingSlots().First(each => each.Id == 1);
             var enclosure = game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).First();
+            Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanBreed && enclosure.GetModule<EnclosureBreedingModule>().IsBreedingPossible() == BreedingState.Possible), "no couple");
             var lion = cards.GetCard(101);
             var baby = cards.GetCard(103);
-            // what BreedingWindow.OnBreedClicked, OnFodderClicked and OnUpgradeClicked send
-            payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, service));
+
+            // the enclosure's breed button opens the window on the couple, selected; breed
+            enclosure.GetModule<EnclosureBreedingModule>().GetSpecialButton().ClickDelegate(null);
+            var window = OpenBreeding(game, navigate);
+            Assert.Same(lion, window.SelectedAnimal.Card);
+            Assert.True(window.BreedButton.gameObject.activeSelf);
+            window.OnBreedClicked();
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => slot.Breeding != null), string.Join("\n", game.Errors));
             Assert.Equal(enclosure.GetModule<EnclosureDataProvider>().Id, game.Server.State.BreedingSlots[0]["enclosure_instance_id"].Value<int>());
-            payment.ExecuteRequest(new BuyBreedingFodderRequest(slot.Breeding, lion.GetCardInfo<BreedingCardInfo>().BreedingFodderPrice, service));
+            // opened again, the window shows the enclosure's breeding: fodder, and a second slot
+            window.gameObject.SetActive(false);
+            window.gameObject.SetActive(true);
+            Assert.Same(slot, window.SelectedOverviewSlot.Selection.Slot);
+            window.OnFodderClicked();
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => slot.Breeding.Fodder), string.Join("\n", game.Errors));
             var locked = breeding.GetBreedingSlots().First(each => each.Locked);
-            payment.ExecuteRequest(new BuyBreedingSlotRequest(locked, service));
+            window.OnUpgradeClicked();
             Game.Click(popups.Last());
             // the breeding's hour has passed, for the server and the client
             game.OnServer(state => state.BreedingSlots[0]["_completes"] = DateTime.UtcNow);

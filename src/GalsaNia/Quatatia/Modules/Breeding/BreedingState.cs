@@ -6,7 +6,8 @@ namespace GalsaNia.Quatatia.Modules.Breeding
     public enum BreedingState
     {
         Ok,
-        Possible,
+        // the module answers Possible and the window checks Ok: one state under both names
+        Possible = Ok,
         InProgress,
         NoAnimals,
         NotEnoughAnimals,
