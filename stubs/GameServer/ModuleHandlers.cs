@@ -61,8 +61,9 @@ namespace GameServer
                 if (s.OpenBooster != null || !s.Boosters.TryGetValue(quality, out n) || n <= 0) return new JObject { ["success"] = false };
                 s.Boosters[quality] = n - 1;
                 var pool = s.Cards.Where(c => c.Type == "animal" || c.Type == "decoration" || c.Type == "enclosure_object").ToList();
+                // as many cards as BoosterWindow shows (CARD_AMOUNT), in the window's slot order (by card id)
                 var cards = new JArray();
-                for (int i = 0; i < 5; i++) cards.Add(new JObject { ["card_id"] = pool[s.Rng.Next(pool.Count)].Id, ["revealed"] = false });
+                foreach (var id in Enumerable.Range(0, 8).Select(i => pool[s.Rng.Next(pool.Count)].Id).OrderBy(id => id)) cards.Add(new JObject { ["card_id"] = id, ["revealed"] = false });
                 s.OpenBooster = new JObject { ["id"] = s.NextId(), ["quality"] = quality, ["reveals_left"] = 2 + quality, ["slots"] = cards };
                 return new JObject { ["success"] = true };
             });
@@ -225,7 +226,8 @@ namespace GameServer
                 ["available"] = s.OpenBooster != null, ["reveals_left"] = 0, ["cards_left"] = 0,
                 ["price"] = BoosterTryPrice(),
                 ["cards"] = new JArray(), ["names"] = new JArray(),
-                ["boosters"] = new JArray(s.Boosters.Keys.OrderBy(k => k).Select(q => BoosterEntry(s, q))),
+                // the packs the player has: BoosterWindow opens a listed quality, and buys one that is not listed
+                ["boosters"] = new JArray(s.Boosters.Keys.OrderBy(k => k).Where(q => s.Boosters[q] > 0).Select(q => BoosterEntry(s, q))),
                 ["booster_prices"] = prices, ["boosterId"] = 0,
             };
             if (s.OpenBooster != null)
@@ -234,7 +236,8 @@ namespace GameServer
                 var slots = (JArray)s.OpenBooster["slots"];
                 o2["reveals_left"] = s.OpenBooster["reveals_left"];
                 o2["cards_left"] = slots.Count(x => !(bool)x["revealed"]);
-                o2["cards"] = new JArray(slots.Where(x => (bool)x["revealed"]).Select(x => BoosterCard(s, (JObject)x, id)));
+                // every card of the pack, hidden ones too: the window fills its slots from them, BoosterManager takes the pack's id from the first
+                o2["cards"] = new JArray(slots.Select(x => BoosterCard(s, (JObject)x, id)));
                 o2["names"] = new JArray(slots.Select(x => new JObject { ["id"] = x["card_id"], ["revealed"] = x["revealed"] }));
                 o2["boosterId"] = id;
             }

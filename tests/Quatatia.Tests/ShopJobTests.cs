@@ -4,6 +4,7 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Booster;
 using GalsaNia.Quatatia.Modules.Booster.Messages;
 using GalsaNia.Quatatia.Modules.Booster.Payment;
+using GalsaNia.Quatatia.Modules.Booster.Scripts;
 using GalsaNia.Quatatia.Modules.Breeding;
 using GalsaNia.Quatatia.Modules.Breeding.Payment;
 using GalsaNia.Quatatia.Modules.Breeding.Scripts;
@@ -360,50 +361,80 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        /// <summary>The BoosterWindow with the widgets it reads: the selection, and the game with its card list and card slots.</summary>
+        private static BoosterWindow OpenBoosters()
+        {
+            var window = new GameObject("boosters");
+            window.SetActive(false);
+            var boosters = window.AddComponent<BoosterWindow>();
+            boosters.BoosterSelection = Game.Widget<UIWidget>("selection", window.transform).gameObject;
+            boosters.BoosterGame = Game.Widget<UIWidget>("game", window.transform).gameObject;
+            boosters.BronzeLabel = Game.Widget<UILabel>("bronze", window.transform);
+            boosters.SilverLabel = Game.Widget<UILabel>("silver", window.transform);
+            boosters.GoldLabel = Game.Widget<UILabel>("gold", window.transform);
+            boosters.AdvisorTitle = Game.Widget<UILabel>("advisor", window.transform);
+            boosters.AdvisorText = Game.Widget<UILabel>("advice", window.transform);
+            boosters.CardList = Game.Widget<UITable>("list", window.transform);
+            boosters.Cards = Game.Widget<UITable>("cards", window.transform);
+            boosters.CardListPrefab = Game.Widget<BoosterListEntryViewModel>("entry").gameObject;
+            var card = Game.Widget<BoosterCardViewModel>("card");
+            card.UnrevealedState = Game.Widget<UIWidget>("back", card.transform);
+            card.UnrevealedState.gameObject.AddComponent<TweenRotation>();
+            card.RevealedState = Game.Widget<UIWidget>("front", card.transform);
+            card.RevealedState.gameObject.AddComponent<TweenRotation>();
+            card.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            boosters.CardPrefab = card.gameObject;
+            boosters.RevealRandom = Game.Widget<UIButton>("random", window.transform);
+            boosters.RedeemCards = Game.Widget<UIButton>("redeem", window.transform);
+            boosters.BuyAnotherTry = Game.Widget<UIButton>("try", window.transform);
+            Game.Widget<UILabel>("try label", boosters.BuyAnotherTry.transform);
+            window.SetActive(true);
+            return boosters;
+        }
+
         [Fact]
         public void BuyingOpeningRevealingAndRedeemingABooster()
         {
             using var game = Boot();
             var popups = game.Popups();
-            var boosters = game.Service<IBoosterManager>();
-            IEnumerable<VOBoosterPrice> prices = null;
             IBoosterGameData open = null;
-            int count = -1;
             var revealed = new List<CardRevealedMessage>();
             BoosterClosedMessage closed = null;
-            game.Bus.Subscribe<BoostersReceivedMessage>(each => prices = each.Prices);
             game.Bus.Subscribe<BoosterOpenedMessage>(each => open = each.BoosterGameData);
-            game.Bus.Subscribe<BoosterCountChangedMessage>(each => count = each.NewCount);
             game.Bus.Subscribe<CardRevealedMessage>(revealed.Add);
             game.Bus.Subscribe<BoosterClosedMessage>(each => closed = each);
             VOBooster bought = null;
             game.Bus.Subscribe<PaymentSuccessMessage<BuyBoosterResponse>>(each => bought = each.Response.Data.Booster);
 
-            // the BoosterWindow: the list with prices, SilverClicked buys, the booster opens, a card and then the rest are revealed, redeem
-            boosters.CheckForOpenBooster();
-            Assert.True(game.RunUntil(() => prices != null), string.Join("\n", game.Errors));
-            var silver = prices.First(each => each.Quality == BoosterQuality.Silver);
-            game.Service<IPaymentManager>().ExecuteRequest(new BuyBoosterRequest(silver, game.Service<BoosterPaymentService>(), "b_silver_n"));
+            // the BoosterWindow lists the packs with prices; no gold pack is owned, so the gold button buys one
+            var window = OpenBoosters();
+            Assert.True(game.RunUntil(() => window.BoosterSelection.activeSelf), string.Join("\n", game.Errors));
+            window.GoldClicked();
             Game.Click(popups.Last());
-            Assert.True(game.RunUntil(() => count == 2), string.Join("\n", game.Errors));
-            boosters.OpenBooster((int)BoosterQuality.Silver);
-            Assert.True(game.RunUntil(() => open != null), string.Join("\n", game.Errors));
-            boosters.RevealCard(0);
+            Assert.True(game.RunUntil(() => bought != null), string.Join("\n", game.Errors));
+            // then it opens it: the eight cards lie face down; one is turned, then the rest of the reveals, redeem
+            window.GoldClicked();
+            Assert.True(game.RunUntil(() => window.BoosterGame.activeSelf), string.Join("\n", game.Errors));
+            var cards = window.Cards.GetComponentsInChildren<BoosterCardViewModel>();
+            Assert.Equal(8, cards.Count(each => each.BoosterCard != null && !each.BoosterCard.Revealed));
+            window.BoosterCardClicked(cards[0].gameObject);
             Assert.True(game.RunUntil(() => revealed.Count == 1), string.Join("\n", game.Errors));
-            boosters.RevealRandomCards(open.BoosterId);
-            Assert.True(game.RunUntil(() => revealed.Count == 4), string.Join("\n", game.Errors));
-            boosters.RedeemCards(open.BoosterId);
+            Assert.True(cards[0].BoosterCard.Revealed);
+            window.RevealRandomCards();
+            Assert.True(game.RunUntil(() => revealed.Count == 5), string.Join("\n", game.Errors));
+            window.RedeemBoosterCards();
             Assert.True(game.RunUntil(() => closed != null), string.Join("\n", game.Errors));
 
-            Assert.Equal(BoosterQuality.Silver, bought.Quality);
+            Assert.Equal(BoosterQuality.Gold, bought.Quality);
             Assert.Equal(1, bought.Count);
             Assert.Equal(0, open.RevealsLeft);
-            Assert.Equal(1, open.CardsLeft);
-            Assert.Equal(4, closed.Cards.Count);
+            Assert.Equal(3, open.CardsLeft);
+            Assert.Equal(5, closed.Cards.Count);
             Assert.All(closed.Cards, each => Assert.Equal(game.Server.State.CountOf(each.Id), each.Count));
             Assert.Null(game.Server.State.OpenBooster);
-            Assert.Equal(45, game.Server.State.Premium);
-            Assert.Equal(45, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(0, game.Server.State.Boosters[3]);
+            Assert.Equal(35, game.Server.State.Premium);
+            Assert.Equal(35, Balance(game).GetBalance(Currency.Premium));
             Assert.Empty(game.Errors);
         }
 
