@@ -144,8 +144,11 @@ namespace GameServer
                 var slot = s.EmployeeSlots.FirstOrDefault(x => (int)x["id"] == P.Int(p, 0));
                 var employee = s.Employees.FirstOrDefault(x => (int)x["id"] == P.Int(p, 1));
                 if (slot == null || employee == null || (bool)slot["locked"]) return Formats.Payment(s, Invalid);
-                int fail = Pay(s, (int)employee["price"], (string)employee["currency"], (int)employee["level"]);
+                // a card of this employee hires for free and is used up (BuyEmployeeRequest, IsForFree)
+                var card = s.Cards.FirstOrDefault(c => c.Type == "employee" && (int?)c.Info["employee_id"] == (int)employee["id"] && s.CountOf(c.Id) > 0);
+                int fail = Pay(s, card != null ? 0 : (int)employee["price"], (string)employee["currency"], (int)employee["level"]);
                 if (fail != None) return Formats.Payment(s, fail);
+                if (card != null) s.AddCards(card.Id, -1);
                 slot["employee_id"] = employee["id"];
                 slot["_expires"] = DateTime.UtcNow.AddDays((double)employee["duration"]);
                 return Formats.Payment(s, None, "data", ModuleHandlers.EmployeeSlot(slot));

@@ -300,15 +300,50 @@ namespace Quatatia.Tests
             window.OnEmployeeSlotSelected(view.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
         }
 
-        [Fact]
-        public void UnlockingAnEmployeeSlotAndHiringAKeeper()
+        /// <summary>
+        /// The EmployeeSelectionNotification a free slot's popup shows, with its rows of employees; it gets the popup's data
+        /// as the popup manager hands it over, which selects the first employee and marks those the player holds a card of free.
+        /// </summary>
+        private static INotification Choice(ShowPopupMessage popup)
         {
-            // the park has an administration building, which employees need
-            using var game = Boot(state => state.Park.Entities.Add(new GameServer.Entity
+            var row = Game.Widget<EmployeeViewModel>("employee");
+            row.Name = Game.Widget<UILabel>("name", row.transform);
+            row.Duration = Game.Widget<UILabel>("duration", row.transform);
+            row.ForFree = Game.Widget<UILabel>("free", row.transform);
+            row.Back = Game.Widget<UISprite>("back", row.transform);
+            row.ButtonNext = Game.Widget<UIButton>("next", row.transform);
+            row.ButtonPrev = Game.Widget<UIButton>("prev", row.transform);
+            row.SelectedToggle = Game.Widget<UIToggle>("selected", row.transform);
+            row.ToolTip = row.gameObject.AddComponent<GalsaNia.Quatatia.Modules.ToolTips.ToolTip>();
+            row.CurrencyLabel = Game.Widget<GalsaNia.Quatatia.Payment.Scripts.CurrencyLabel>("price", row.transform);
+            row.CurrencyLabel.Value = Game.Widget<UILabel>("value", row.transform);
+            row.CurrencyLabel.Layout = Game.Widget<GalsaNia.Scripts.Layout.LayoutGroup>("layout", row.transform);
+            row.Image = Game.Widget<EmployeeImage>("image", row.transform);
+            row.Image.EmployeeSingle = Game.Widget<UISprite>("single", row.transform);
+            row.Image.EmployeeTeam = new GameObject("team");
+            // (the popup class is internal to the game)
+            var choice = new GameObject("selection").AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
+            choice.GetType().GetField("Prefab").SetValue(choice, row.gameObject);
+            choice.GetType().GetField("Table").SetValue(choice, Game.Widget<UITable>("rows", choice.transform));
+            ((INotification)choice).SetData(popup.Data);
+            return (INotification)choice;
+        }
+
+        [Fact]
+        public void UnlockingAnEmployeeSlotAndHiringAKeeperForFreeWithHisCardThenForCoins()
+        {
+            // the park has an administration building, which employees need; the player holds a keeper's card (and no
+            // visitors' achievement pays coins meanwhile)
+            using var game = Boot(state =>
             {
-                Id = state.NextId(), Kind = "buildings", TemplateId = 3, X = 70, Y = 80,
-                Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
-            }));
+                state.Library[701] = 1;
+                state.UserAchievements.Clear();
+                state.Park.Entities.Add(new GameServer.Entity
+                {
+                    Id = state.NextId(), Kind = "buildings", TemplateId = 3, X = 70, Y = 80,
+                    Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
+                });
+            });
             Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanAdminister), "no administration");
             var popups = game.Popups();
             var employees = game.Service<IEmployeeManager>();
@@ -319,6 +354,7 @@ namespace Quatatia.Tests
             var locked = employees.GetEmployeeSlots().First(each => each.Locked);
             var free = employees.GetEmployeeSlots().First(each => !each.Locked);
             var keeper = employees.GetEmployees().First(each => each.Id == 1);
+            var card = game.Service<ICardManager>().GetCard(701);
 
             // the EmployeeWindow with its slot list
             var window = new GameObject("employees");
@@ -331,29 +367,36 @@ namespace Quatatia.Tests
             window.SetActive(true);
             var shown = popups.Count;
 
-            // a locked slot is bought; in a free one the player picks the keeper
+            // a locked slot is bought; in a free one the player picks the keeper, free with his card
             ClickSlot(employeeWindow, locked);
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => !locked.Locked), string.Join("\n", game.Errors));
             var coins = game.Server.State.Balance;
             ClickSlot(employeeWindow, free);
-            var selection = new GameObject("selection");
-            selection.SetActive(false);
-            // (the popup class is internal to the game)
-            var choice = selection.AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
-            choice.GetType().GetProperty("SelectedEmployee").SetValue(choice, keeper);
-            Game.Click(popups.Last(), 0, (INotification)choice);
+            Game.Click(popups.Last(), 0, Choice(popups.Last()));
+            Assert.True(keeper.IsForFree);
+            Assert.Equal(0, ((StandardNotificationData)popups.Last().Data).Price.Price);
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
+            Assert.Equal(coins, game.Server.State.Balance);
+            Assert.Equal(0, card.Count);
+            Assert.Equal(0, game.Server.State.CountOf(701));
+            // the card is used up: the next keeper costs coins
+            ClickSlot(employeeWindow, locked);
+            Game.Click(popups.Last(), 0, Choice(popups.Last()));
+            Assert.False(keeper.IsForFree);
+            Game.Click(popups.Last());
+            Assert.True(game.RunUntil(() => locked.Employee != null), string.Join("\n", game.Errors));
 
             Assert.Equal(0, popups.Take(shown).Count(each => each.Sender == employeeWindow));
             Assert.Same(keeper, free.Employee);
             // the keeper walks in the park
             Assert.NotNull(worker);
             Assert.Contains(worker, game.Own.EntityManager.GetEntities());
-            Assert.Equal(2, changed);
+            Assert.Equal(3, changed);
             Assert.False((bool)game.Server.State.EmployeeSlots[1]["locked"]);
             Assert.Equal(1, game.Server.State.EmployeeSlots[0]["employee_id"].Value<int>());
+            Assert.Equal(1, game.Server.State.EmployeeSlots[1]["employee_id"].Value<int>());
             Assert.Equal(coins - 300, game.Server.State.Balance);
             Assert.Equal(coins - 300, Balance(game).GetBalance(Currency.Default));
             Assert.Equal(50 - 5, Balance(game).GetBalance(Currency.Premium));

@@ -16,7 +16,8 @@ namespace GalsaNia.Quatatia.Modules.Employees.Payment {
         private IEmployee _employee;
         private ICardManager _cards;
 
-        public BuyEmployeeRequest(IEmployeeSlot slot, IEmployee employee, EmployeePaymentService paymentService, ICardManager cards) : base(employee.Price, 1, paymentService) {
+        // a free hire (the player holds the employee's card) costs nothing
+        public BuyEmployeeRequest(IEmployeeSlot slot, IEmployee employee, EmployeePaymentService paymentService, ICardManager cards) : base(employee.IsForFree ? employee.Price.Clone().SetPrice(0) : employee.Price, 1, paymentService) {
             _slot = slot; _employee = employee; _cards = cards;
         }
 
