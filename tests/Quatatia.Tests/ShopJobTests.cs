@@ -17,6 +17,7 @@ using GalsaNia.Quatatia.Modules.Employees.Payment;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Park;
@@ -220,11 +221,12 @@ namespace Quatatia.Tests
         public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
         {
             // a lioness joins the lion and the park has a breeding station; with fodder the lion breeds surely (and no
-            // visitors' achievement pays coins meanwhile)
+            // visitors' achievement pays coins meanwhile); two lion babies were bred in earlier sessions
             using var game = Boot(state =>
             {
                 state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50;
                 state.UserAchievements.Clear();
+                state.AnimalActions[("breed", 3)] = 2;
                 var leo = state.Park.Entities.First(each => each.Kind == "animals");
                 var lea = (JObject)leo.Extra.DeepClone();
                 lea["gender"] = "female";
@@ -276,6 +278,8 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => popups.Any(each => each.Data is BackendNotificationData data && data.Card == baby)), "no breeding popup");
             Assert.Equal(1, baby.Count);
             Assert.Equal(1, game.Server.State.CountOf(103));
+            Assert.Equal(3, game.Service<IStatistics>().GetActionAmount("breed", 3));   // what a "breed" task counts
+            Assert.Equal(3, game.Server.State.AnimalActions[("breed", 3)]);
             Assert.Null(slot.Breeding);
             Assert.False((bool)game.Server.State.BreedingSlots[1]["locked"]);
             Assert.Equal(5000 - 200, game.Server.State.Balance);
