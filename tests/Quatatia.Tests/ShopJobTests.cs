@@ -512,11 +512,40 @@ namespace Quatatia.Tests
             Assert.Equal(5300, game.Server.State.Balance);
             Assert.Equal(47, game.Server.State.Premium);
 
-            // PaymentItem.OnPurchase: the store answers unpaid, so nothing goes to the payment server
+            // buying premium opens the payment window (the scene's, hidden) on the store's packages; the player taps the
+            // best price: the store answers unpaid, so nothing goes to the payment server
+            var gui = new GameObject("payment");
+            gui.SetActive(false);
+            var premium = gui.AddComponent<PaymentGUI>();
+            premium.BestPriceLabel = Game.Widget<UILabel>("best price", gui.transform);
+            premium.BubbleText = Game.Widget<UILabel>("bubble", gui.transform);
+            premium.Headline = Game.Widget<UILabel>("headline", gui.transform);
+            premium.SalesTax = Game.Widget<UILabel>("tax", gui.transform);
+            premium.RabbitTransform = new GameObject("rabbit").transform;
+            premium.DiamontTransform = new GameObject("diamond").transform;
+            premium.PaymentItems = new[] { "small", "large" }.Select(name =>
+            {
+                var item = Game.Widget<PaymentItem>(name, gui.transform);
+                item.Headline1 = Game.Widget<UILabel>("headline", item.transform);
+                item.Headline2 = Game.Widget<UILabel>("headline 2", item.transform);
+                item.Price = Game.Widget<UILabel>("price", item.transform);
+                item.BonusTransform = new GameObject("bonus").transform;
+                item.BonuslLabel = Game.Widget<UILabel>("bonus", item.transform);
+                item.CardImage = Game.Widget<UI2DSprite>("card", item.transform);
+                return item;
+            }).ToArray();
+            PaymentController.Instance.Window = premium;
             var succeeded = 0;
             game.Bus.Subscribe<PremiumPaymentSucceededMessage>(each => succeeded++);
-            PaymentController.Instance.Purchase(PaymentController.Instance.PaymentConfig.Keys.First());
+            bank.BuyPremium();
+            Assert.True(gui.activeSelf);
+            Assert.Equal("0.99 EUR*", premium.PaymentItems[0].Price.text);
+            Assert.Equal("3.99 EUR*", premium.PaymentItems[1].Price.text);
+            Assert.Equal("25%", premium.PaymentItems[1].BonuslLabel.text);
+            premium.PaymentItems[1].OnPurchase();
+            PaymentController.Instance.Window = null;
             game.RunUntil(() => false, 1);
+            Assert.False(gui.activeSelf);
             Assert.Equal(0, succeeded);
             Assert.Equal(47, Balance(game).GetBalance(Currency.Premium));
             Assert.Equal(47, game.Server.State.Premium);
