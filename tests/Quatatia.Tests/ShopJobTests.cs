@@ -4,8 +4,10 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Booster;
 using GalsaNia.Quatatia.Modules.Booster.Messages;
 using GalsaNia.Quatatia.Modules.Booster.Payment;
+using GalsaNia.Quatatia.Modules.Booster.Scripts;
 using GalsaNia.Quatatia.Modules.Breeding;
 using GalsaNia.Quatatia.Modules.Breeding.Payment;
+using GalsaNia.Quatatia.Modules.Breeding.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Cards.Payment;
@@ -177,32 +179,98 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        /// <summary>
+        /// The BreedingWindow with the widgets it reads: the slot list, and the animal list as one page of a wrapping
+        /// list; it opens as Navigator opens it, with the action of the Navigate the player's click sent.
+        /// </summary>
+        private static BreedingWindow OpenBreeding(Game game, Navigate navigate)
+        {
+            var window = new GameObject("breeding");
+            window.SetActive(false);
+            var breeding = window.AddComponent<BreedingWindow>();
+            breeding.BreedingOverview = Game.Widget<UIWidget>("overview", window.transform);
+            breeding.BreedingSelection = Game.Widget<UIWidget>("selection", window.transform);
+            breeding.SelectedOverviewSlot = Game.Widget<BreedingSelection>("selected slot", window.transform);
+            breeding.SelectedAnimal = Game.Widget<CardViewModel>("selected animal", window.transform);
+            breeding.BreedButton = Game.Widget<UIButton>("breed", window.transform);
+            breeding.SlotsList = Game.Widget<UIGrid>("slots", window.transform);
+            var slot = Game.Widget<BreedingSlotViewModel>("slot");
+            slot.Empty = Game.Widget<UIWidget>("empty", slot.transform);
+            slot.Locked = Game.Widget<UIWidget>("locked", slot.transform);
+            slot.Occupied = Game.Widget<UIWidget>("occupied", slot.transform);
+            slot.Toggle = slot.gameObject.AddComponent<UIToggle>();
+            slot.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            breeding.SlotPrefab = slot.gameObject;
+            var list = new GameObject("animals");
+            list.AddComponent<UIPanel>();
+            list.AddComponent<UIScrollView>();
+            var pages = Game.Widget<UICenterOnChild>("pages", list.transform).gameObject;
+            Game.Widget<UITable>("page", pages.transform);
+            var wrap = pages.AddComponent<GalsaNia.Quatatia.Helper.UpdatableWrapContent>();
+            breeding.SwipeListConfig = list.AddComponent<GalsaNia.Quatatia.Helper.SwipeListConfig>();
+            breeding.SwipeListConfig.ItemsPerPage = 6;
+            breeding.SwipeListConfig.ContentWrapper = wrap;
+            var animal = Game.Widget<BreedingSelectionSlotViewModel>("animal");
+            animal.Toggle = animal.gameObject.AddComponent<UIToggle>();
+            breeding.SwipeListConfig.Prefab = animal.gameObject;
+            Assert.True(game.RunUntil(() => wrap.CenterOnChild != null), "the list did not start");
+            breeding.SetWindowAction(navigate.WindowAction);
+            window.SetActive(true);
+            return breeding;
+        }
+
         [Fact]
         public void BreedingStartsTakesFodderUnlocksASlotAndEndsWithABaby()
         {
-            // with fodder the lion breeds surely; two lion babies were bred in earlier sessions
-            using var game = Boot(state => { state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50; state.AnimalActions[("breed", 3)] = 2; });
+            // a lioness joins the lion and the park has a breeding station; with fodder the lion breeds surely (and no
+            // visitors' achievement pays coins meanwhile); two lion babies were bred in earlier sessions
+            using var game = Boot(state =>
+            {
+                state.GetTemplate("animals", 1).Extra["breeding_prob"] = 50;
+                state.UserAchievements.Clear();
+                state.AnimalActions[("breed", 3)] = 2;
+                var leo = state.Park.Entities.First(each => each.Kind == "animals");
+                var lea = (JObject)leo.Extra.DeepClone();
+                lea["gender"] = "female";
+                lea["name"] = "Lea";
+                state.Park.Entities.Add(new GameServer.Entity { Id = state.NextId(), Kind = "animals", TemplateId = 1, X = leo.X, Y = leo.Y + 1, EnclosureId = leo.EnclosureId, Extra = lea });
+                state.Park.Entities.Add(new GameServer.Entity
+                {
+                    Id = state.NextId(), Kind = "buildings", TemplateId = 4, X = 70, Y = 80,
+                    Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
+                });
+            });
             var popups = game.Popups();
             var breeding = game.Service<IBreedingManager>();
-            var service = game.Service<BreedingPaymentService>();
-            var payment = game.Service<IPaymentManager>();
             var cards = game.Service<ICardManager>();
             var finished = new List<BreedingFinishedMessage>();
             game.Bus.Subscribe<BreedingFinishedMessage>(finished.Add);
+            Navigate navigate = null;
+            game.Bus.Subscribe<Navigate>(each => navigate = each);
             var slot = breeding.GetBreedingSlots().First(each => each.Id == 1);
             var enclosure = game.Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).First();
+            Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanBreed && enclosure.GetModule<EnclosureBreedingModule>().IsBreedingPossible() == BreedingState.Possible), "no couple");
             var lion = cards.GetCard(101);
             var baby = cards.GetCard(103);
-            // what BreedingWindow.OnBreedClicked, OnFodderClicked and OnUpgradeClicked send
-            payment.ExecuteRequest(new StartBreedingRequest(slot, lion, enclosure, lion.GetCardInfo<BreedingCardInfo>().BreedingPrice, service));
+
+            // the enclosure's breed button opens the window on the couple, selected; breed
+            enclosure.GetModule<EnclosureBreedingModule>().GetSpecialButton().ClickDelegate(null);
+            var window = OpenBreeding(game, navigate);
+            Assert.Same(lion, window.SelectedAnimal.Card);
+            Assert.True(window.BreedButton.gameObject.activeSelf);
+            window.OnBreedClicked();
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => slot.Breeding != null), string.Join("\n", game.Errors));
             Assert.Equal(enclosure.GetModule<EnclosureDataProvider>().Id, game.Server.State.BreedingSlots[0]["enclosure_instance_id"].Value<int>());
-            payment.ExecuteRequest(new BuyBreedingFodderRequest(slot.Breeding, lion.GetCardInfo<BreedingCardInfo>().BreedingFodderPrice, service));
+            // opened again, the window shows the enclosure's breeding: fodder, and a second slot
+            window.gameObject.SetActive(false);
+            window.gameObject.SetActive(true);
+            Assert.Same(slot, window.SelectedOverviewSlot.Selection.Slot);
+            window.OnFodderClicked();
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => slot.Breeding.Fodder), string.Join("\n", game.Errors));
             var locked = breeding.GetBreedingSlots().First(each => each.Locked);
-            payment.ExecuteRequest(new BuyBreedingSlotRequest(locked, service));
+            window.OnUpgradeClicked();
             Game.Click(popups.Last());
             // the breeding's hour has passed, for the server and the client
             game.OnServer(state => state.BreedingSlots[0]["_completes"] = DateTime.UtcNow);
@@ -238,15 +306,50 @@ namespace Quatatia.Tests
             window.OnEmployeeSlotSelected(view.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject);
         }
 
-        [Fact]
-        public void UnlockingAnEmployeeSlotAndHiringAKeeper()
+        /// <summary>
+        /// The EmployeeSelectionNotification a free slot's popup shows, with its rows of employees; it gets the popup's data
+        /// as the popup manager hands it over, which selects the first employee and marks those the player holds a card of free.
+        /// </summary>
+        private static INotification Choice(ShowPopupMessage popup)
         {
-            // the park has an administration building, which employees need
-            using var game = Boot(state => state.Park.Entities.Add(new GameServer.Entity
+            var row = Game.Widget<EmployeeViewModel>("employee");
+            row.Name = Game.Widget<UILabel>("name", row.transform);
+            row.Duration = Game.Widget<UILabel>("duration", row.transform);
+            row.ForFree = Game.Widget<UILabel>("free", row.transform);
+            row.Back = Game.Widget<UISprite>("back", row.transform);
+            row.ButtonNext = Game.Widget<UIButton>("next", row.transform);
+            row.ButtonPrev = Game.Widget<UIButton>("prev", row.transform);
+            row.SelectedToggle = Game.Widget<UIToggle>("selected", row.transform);
+            row.ToolTip = row.gameObject.AddComponent<GalsaNia.Quatatia.Modules.ToolTips.ToolTip>();
+            row.CurrencyLabel = Game.Widget<GalsaNia.Quatatia.Payment.Scripts.CurrencyLabel>("price", row.transform);
+            row.CurrencyLabel.Value = Game.Widget<UILabel>("value", row.transform);
+            row.CurrencyLabel.Layout = Game.Widget<GalsaNia.Scripts.Layout.LayoutGroup>("layout", row.transform);
+            row.Image = Game.Widget<EmployeeImage>("image", row.transform);
+            row.Image.EmployeeSingle = Game.Widget<UISprite>("single", row.transform);
+            row.Image.EmployeeTeam = new GameObject("team");
+            // (the popup class is internal to the game)
+            var choice = new GameObject("selection").AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
+            choice.GetType().GetField("Prefab").SetValue(choice, row.gameObject);
+            choice.GetType().GetField("Table").SetValue(choice, Game.Widget<UITable>("rows", choice.transform));
+            ((INotification)choice).SetData(popup.Data);
+            return (INotification)choice;
+        }
+
+        [Fact]
+        public void UnlockingAnEmployeeSlotAndHiringAKeeperForFreeWithHisCardThenForCoins()
+        {
+            // the park has an administration building, which employees need; the player holds a keeper's card (and no
+            // visitors' achievement pays coins meanwhile)
+            using var game = Boot(state =>
             {
-                Id = state.NextId(), Kind = "buildings", TemplateId = 3, X = 70, Y = 80,
-                Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
-            }));
+                state.Library[701] = 1;
+                state.UserAchievements.Clear();
+                state.Park.Entities.Add(new GameServer.Entity
+                {
+                    Id = state.NextId(), Kind = "buildings", TemplateId = 3, X = 70, Y = 80,
+                    Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 0f },
+                });
+            });
             Assert.True(game.RunUntil(() => game.Own.ParkManager.ParkData.CanAdminister), "no administration");
             var popups = game.Popups();
             var employees = game.Service<IEmployeeManager>();
@@ -257,6 +360,7 @@ namespace Quatatia.Tests
             var locked = employees.GetEmployeeSlots().First(each => each.Locked);
             var free = employees.GetEmployeeSlots().First(each => !each.Locked);
             var keeper = employees.GetEmployees().First(each => each.Id == 1);
+            var card = game.Service<ICardManager>().GetCard(701);
 
             // the EmployeeWindow with its slot list
             var window = new GameObject("employees");
@@ -269,29 +373,36 @@ namespace Quatatia.Tests
             window.SetActive(true);
             var shown = popups.Count;
 
-            // a locked slot is bought; in a free one the player picks the keeper
+            // a locked slot is bought; in a free one the player picks the keeper, free with his card
             ClickSlot(employeeWindow, locked);
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => !locked.Locked), string.Join("\n", game.Errors));
             var coins = game.Server.State.Balance;
             ClickSlot(employeeWindow, free);
-            var selection = new GameObject("selection");
-            selection.SetActive(false);
-            // (the popup class is internal to the game)
-            var choice = selection.AddComponent(typeof(EmployeeWindow).Assembly.GetType(typeof(EmployeeWindow).Namespace + ".EmployeeSelectionNotification"));
-            choice.GetType().GetProperty("SelectedEmployee").SetValue(choice, keeper);
-            Game.Click(popups.Last(), 0, (INotification)choice);
+            Game.Click(popups.Last(), 0, Choice(popups.Last()));
+            Assert.True(keeper.IsForFree);
+            Assert.Equal(0, ((StandardNotificationData)popups.Last().Data).Price.Price);
             Game.Click(popups.Last());
             Assert.True(game.RunUntil(() => free.Employee != null), string.Join("\n", game.Errors));
+            Assert.Equal(coins, game.Server.State.Balance);
+            Assert.Equal(0, card.Count);
+            Assert.Equal(0, game.Server.State.CountOf(701));
+            // the card is used up: the next keeper costs coins
+            ClickSlot(employeeWindow, locked);
+            Game.Click(popups.Last(), 0, Choice(popups.Last()));
+            Assert.False(keeper.IsForFree);
+            Game.Click(popups.Last());
+            Assert.True(game.RunUntil(() => locked.Employee != null), string.Join("\n", game.Errors));
 
             Assert.Equal(0, popups.Take(shown).Count(each => each.Sender == employeeWindow));
             Assert.Same(keeper, free.Employee);
             // the keeper walks in the park
             Assert.NotNull(worker);
             Assert.Contains(worker, game.Own.EntityManager.GetEntities());
-            Assert.Equal(2, changed);
+            Assert.Equal(3, changed);
             Assert.False((bool)game.Server.State.EmployeeSlots[1]["locked"]);
             Assert.Equal(1, game.Server.State.EmployeeSlots[0]["employee_id"].Value<int>());
+            Assert.Equal(1, game.Server.State.EmployeeSlots[1]["employee_id"].Value<int>());
             Assert.Equal(coins - 300, game.Server.State.Balance);
             Assert.Equal(coins - 300, Balance(game).GetBalance(Currency.Default));
             Assert.Equal(50 - 5, Balance(game).GetBalance(Currency.Premium));
@@ -299,50 +410,80 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        /// <summary>The BoosterWindow with the widgets it reads: the selection, and the game with its card list and card slots.</summary>
+        private static BoosterWindow OpenBoosters()
+        {
+            var window = new GameObject("boosters");
+            window.SetActive(false);
+            var boosters = window.AddComponent<BoosterWindow>();
+            boosters.BoosterSelection = Game.Widget<UIWidget>("selection", window.transform).gameObject;
+            boosters.BoosterGame = Game.Widget<UIWidget>("game", window.transform).gameObject;
+            boosters.BronzeLabel = Game.Widget<UILabel>("bronze", window.transform);
+            boosters.SilverLabel = Game.Widget<UILabel>("silver", window.transform);
+            boosters.GoldLabel = Game.Widget<UILabel>("gold", window.transform);
+            boosters.AdvisorTitle = Game.Widget<UILabel>("advisor", window.transform);
+            boosters.AdvisorText = Game.Widget<UILabel>("advice", window.transform);
+            boosters.CardList = Game.Widget<UITable>("list", window.transform);
+            boosters.Cards = Game.Widget<UITable>("cards", window.transform);
+            boosters.CardListPrefab = Game.Widget<BoosterListEntryViewModel>("entry").gameObject;
+            var card = Game.Widget<BoosterCardViewModel>("card");
+            card.UnrevealedState = Game.Widget<UIWidget>("back", card.transform);
+            card.UnrevealedState.gameObject.AddComponent<TweenRotation>();
+            card.RevealedState = Game.Widget<UIWidget>("front", card.transform);
+            card.RevealedState.gameObject.AddComponent<TweenRotation>();
+            card.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            boosters.CardPrefab = card.gameObject;
+            boosters.RevealRandom = Game.Widget<UIButton>("random", window.transform);
+            boosters.RedeemCards = Game.Widget<UIButton>("redeem", window.transform);
+            boosters.BuyAnotherTry = Game.Widget<UIButton>("try", window.transform);
+            Game.Widget<UILabel>("try label", boosters.BuyAnotherTry.transform);
+            window.SetActive(true);
+            return boosters;
+        }
+
         [Fact]
         public void BuyingOpeningRevealingAndRedeemingABooster()
         {
             using var game = Boot();
             var popups = game.Popups();
-            var boosters = game.Service<IBoosterManager>();
-            IEnumerable<VOBoosterPrice> prices = null;
             IBoosterGameData open = null;
-            int count = -1;
             var revealed = new List<CardRevealedMessage>();
             BoosterClosedMessage closed = null;
-            game.Bus.Subscribe<BoostersReceivedMessage>(each => prices = each.Prices);
             game.Bus.Subscribe<BoosterOpenedMessage>(each => open = each.BoosterGameData);
-            game.Bus.Subscribe<BoosterCountChangedMessage>(each => count = each.NewCount);
             game.Bus.Subscribe<CardRevealedMessage>(revealed.Add);
             game.Bus.Subscribe<BoosterClosedMessage>(each => closed = each);
             VOBooster bought = null;
             game.Bus.Subscribe<PaymentSuccessMessage<BuyBoosterResponse>>(each => bought = each.Response.Data.Booster);
 
-            // the BoosterWindow: the list with prices, SilverClicked buys, the booster opens, a card and then the rest are revealed, redeem
-            boosters.CheckForOpenBooster();
-            Assert.True(game.RunUntil(() => prices != null), string.Join("\n", game.Errors));
-            var silver = prices.First(each => each.Quality == BoosterQuality.Silver);
-            game.Service<IPaymentManager>().ExecuteRequest(new BuyBoosterRequest(silver, game.Service<BoosterPaymentService>(), "b_silver_n"));
+            // the BoosterWindow lists the packs with prices; no gold pack is owned, so the gold button buys one
+            var window = OpenBoosters();
+            Assert.True(game.RunUntil(() => window.BoosterSelection.activeSelf), string.Join("\n", game.Errors));
+            window.GoldClicked();
             Game.Click(popups.Last());
-            Assert.True(game.RunUntil(() => count == 2), string.Join("\n", game.Errors));
-            boosters.OpenBooster((int)BoosterQuality.Silver);
-            Assert.True(game.RunUntil(() => open != null), string.Join("\n", game.Errors));
-            boosters.RevealCard(0);
+            Assert.True(game.RunUntil(() => bought != null), string.Join("\n", game.Errors));
+            // then it opens it: the eight cards lie face down; one is turned, then the rest of the reveals, redeem
+            window.GoldClicked();
+            Assert.True(game.RunUntil(() => window.BoosterGame.activeSelf), string.Join("\n", game.Errors));
+            var cards = window.Cards.GetComponentsInChildren<BoosterCardViewModel>();
+            Assert.Equal(8, cards.Count(each => each.BoosterCard != null && !each.BoosterCard.Revealed));
+            window.BoosterCardClicked(cards[0].gameObject);
             Assert.True(game.RunUntil(() => revealed.Count == 1), string.Join("\n", game.Errors));
-            boosters.RevealRandomCards(open.BoosterId);
-            Assert.True(game.RunUntil(() => revealed.Count == 4), string.Join("\n", game.Errors));
-            boosters.RedeemCards(open.BoosterId);
+            Assert.True(cards[0].BoosterCard.Revealed);
+            window.RevealRandomCards();
+            Assert.True(game.RunUntil(() => revealed.Count == 5), string.Join("\n", game.Errors));
+            window.RedeemBoosterCards();
             Assert.True(game.RunUntil(() => closed != null), string.Join("\n", game.Errors));
 
-            Assert.Equal(BoosterQuality.Silver, bought.Quality);
+            Assert.Equal(BoosterQuality.Gold, bought.Quality);
             Assert.Equal(1, bought.Count);
             Assert.Equal(0, open.RevealsLeft);
-            Assert.Equal(1, open.CardsLeft);
-            Assert.Equal(4, closed.Cards.Count);
+            Assert.Equal(3, open.CardsLeft);
+            Assert.Equal(5, closed.Cards.Count);
             Assert.All(closed.Cards, each => Assert.Equal(game.Server.State.CountOf(each.Id), each.Count));
             Assert.Null(game.Server.State.OpenBooster);
-            Assert.Equal(45, game.Server.State.Premium);
-            Assert.Equal(45, Balance(game).GetBalance(Currency.Premium));
+            Assert.Equal(0, game.Server.State.Boosters[3]);
+            Assert.Equal(35, game.Server.State.Premium);
+            Assert.Equal(35, Balance(game).GetBalance(Currency.Premium));
             Assert.Empty(game.Errors);
         }
 
@@ -373,11 +514,40 @@ namespace Quatatia.Tests
             Assert.Equal(5300, game.Server.State.Balance);
             Assert.Equal(47, game.Server.State.Premium);
 
-            // PaymentItem.OnPurchase: the store answers unpaid, so nothing goes to the payment server
+            // buying premium opens the payment window (the scene's, hidden) on the store's packages; the player taps the
+            // best price: the store answers unpaid, so nothing goes to the payment server
+            var gui = new GameObject("payment");
+            gui.SetActive(false);
+            var premium = gui.AddComponent<PaymentGUI>();
+            premium.BestPriceLabel = Game.Widget<UILabel>("best price", gui.transform);
+            premium.BubbleText = Game.Widget<UILabel>("bubble", gui.transform);
+            premium.Headline = Game.Widget<UILabel>("headline", gui.transform);
+            premium.SalesTax = Game.Widget<UILabel>("tax", gui.transform);
+            premium.RabbitTransform = new GameObject("rabbit").transform;
+            premium.DiamontTransform = new GameObject("diamond").transform;
+            premium.PaymentItems = new[] { "small", "large" }.Select(name =>
+            {
+                var item = Game.Widget<PaymentItem>(name, gui.transform);
+                item.Headline1 = Game.Widget<UILabel>("headline", item.transform);
+                item.Headline2 = Game.Widget<UILabel>("headline 2", item.transform);
+                item.Price = Game.Widget<UILabel>("price", item.transform);
+                item.BonusTransform = new GameObject("bonus").transform;
+                item.BonuslLabel = Game.Widget<UILabel>("bonus", item.transform);
+                item.CardImage = Game.Widget<UI2DSprite>("card", item.transform);
+                return item;
+            }).ToArray();
+            PaymentController.Instance.Window = premium;
             var succeeded = 0;
             game.Bus.Subscribe<PremiumPaymentSucceededMessage>(each => succeeded++);
-            PaymentController.Instance.Purchase(PaymentController.Instance.PaymentConfig.Keys.First());
+            bank.BuyPremium();
+            Assert.True(gui.activeSelf);
+            Assert.Equal("0.99 EUR*", premium.PaymentItems[0].Price.text);
+            Assert.Equal("3.99 EUR*", premium.PaymentItems[1].Price.text);
+            Assert.Equal("25%", premium.PaymentItems[1].BonuslLabel.text);
+            premium.PaymentItems[1].OnPurchase();
+            PaymentController.Instance.Window = null;
             game.RunUntil(() => false, 1);
+            Assert.False(gui.activeSelf);
             Assert.Equal(0, succeeded);
             Assert.Equal(47, Balance(game).GetBalance(Currency.Premium));
             Assert.Equal(47, game.Server.State.Premium);
