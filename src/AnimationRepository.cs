@@ -70,7 +70,11 @@ public class AnimationRepository : IResourceTypeHandler, IGraphLoader
 	{
 		foreach (var item in _animationSets[name].Animations.SelectMany(each => each.Frames))
 		{
-			var value = _frames[item.Name];
+			SetAnimationFrame value;
+			if (!_frames.TryGetValue(item.Name, out value) || !ReferenceEquals(value, item))
+			{
+				continue;
+			}
 			if (value.Sprite != null)
 			{
 				UnityEngine.Object.Destroy(value.Sprite);
