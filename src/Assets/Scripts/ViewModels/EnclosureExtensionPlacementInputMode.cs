@@ -176,8 +176,12 @@ namespace Assets.Scripts.ViewModels
             _started = false;
             ClearArrows();
 
-            // Reads _expansionBounds, which is null if no cell was ever set.
-            ServiceLocator.Instance.GetService<IMessageBus>().Publish(new PlacementFinishedMessage(this, Cell.GetCell(_expansionBounds.X + _expansionBounds.Width, _expansionBounds.Y)));
+            // Without a cell ever set there is no focus cell, and nothing to announce.
+            Cell focus = null;
+            if (_expansionBounds != null)
+                focus = Cell.GetCell(_expansionBounds.X + _expansionBounds.Width, _expansionBounds.Y);
+            if (focus != null)
+                ServiceLocator.Instance.GetService<IMessageBus>().Publish(new PlacementFinishedMessage(this, focus));
         }
 
         public override void Cancel()
