@@ -15,13 +15,21 @@ public class BalanceWidget : MonoBehaviour {
     public LayoutGroup CurrencyContainer;
     public UIWidget Background;
     private IMessageBus _eventBus;
+    private MessageSubscriptionToken _balanceToken;
 
     private void Awake()
     {
         IServiceLocator locator = ServiceLocator.Instance;
         _eventBus = locator.GetService<IMessageBus>();
-        _eventBus.Subscribe<BalanceChanged>(OnBalanceChanged);
+        _balanceToken = _eventBus.Subscribe<BalanceChanged>(OnBalanceChanged);
         CurrencyContainer.onReposition += OnCurrencyContainerResized;
+    }
+
+    private void OnDestroy()
+    {
+        if (_balanceToken != null) {
+            _balanceToken.Dispose();
+        }
     }
 
     private void OnBalanceChanged(BalanceChanged changedBalance) {
