@@ -920,6 +920,8 @@ public class CardBar : ViewModelBehavior
 			yield break;
 		}
 
+		var startMode = _inputManager.GetCurrentInputMode();
+
 		var t = UIToggle.GetActiveToggle(CardToggleGroup);
 		if (t != null)
 		{
@@ -932,7 +934,7 @@ public class CardBar : ViewModelBehavior
 
 		// The list is rebuilt one frame later, and then the coroutine polls every frame until the
 		// card appears on the visible page. If the card never appears on that page, this loop
-		// keeps running.
+		// keeps running until the input mode changes.
 		yield return new WaitForEndOfFrame();
 
 		ShowFilteredCards(); // hide unselected cards, etc. not listening to input manager input mode change
@@ -940,6 +942,11 @@ public class CardBar : ViewModelBehavior
 		while (true)
 		{
 			yield return new WaitForEndOfFrame();
+
+			if (_inputManager.GetCurrentInputMode() != startMode)
+			{
+				yield break;
+			}
 
 			var viewModels = CardScrollViewConfig.GetCurrentVisiblePage().GetComponentsInChildren<CardViewModel>();
 			foreach (var viewModel in viewModels)
