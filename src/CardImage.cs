@@ -143,6 +143,10 @@ public class CardImage : GalsaNia.Quatatia.Helper.ShrinkSpriteIntoContainer
 
 	private void InitSprite(Sprite sprite, string name)
 	{
+		var wantedName = Card != null ? Card.name : ImageName;
+		if (wantedName != name) {
+			return;
+		}
 		if (sprite != null)
 		{
 			// A new sprite with a bottom-left pivot and 45 pixels per unit is built from the
