@@ -252,7 +252,8 @@ public class DragDropManager
 		{
 			if (!down)
 			{
-				// Announces the last hovered cell, not the cell passed in here.
+				// Announces the cell passed in here, the cell under the release.
+				_currentCell = cell;
 				_messageBus.Publish(new DragDropMessage(this, _draggedObject, _currentCell));
 				_manager._inputManager.StopInputMode(InputModeStop.Commit);
 				// Clears the cursor and arrows itself, whether or not stopping the mode calls
