@@ -304,7 +304,7 @@ public class EnclosureContainerModule : IDisposable, IGameEntityModule, ICanCanc
 
 		// MaxRoommates of the incoming animal counts the others, so a value of 2 allows at most
 		// three animals in total.
-		if (otherAnimals.Count() >= animalDataProvider.MaxRoommates)
+		if (otherAnimals.Count() > animalDataProvider.MaxRoommates)
 		{
 			reasonsList.Add(NotPlacableReason.TooManyRoomMates);
 			cellList.AddRange(entity.Spatial.OccupiedCells);
@@ -356,7 +356,7 @@ public class EnclosureContainerModule : IDisposable, IGameEntityModule, ICanCanc
 			isValid = false;
 		}
 
-		if (otherAnimals.Count() >= animalDataProvider.MaxRoommates)
+		if (otherAnimals.Count() > animalDataProvider.MaxRoommates)
 		{
 			isValid = false;
 		}
