@@ -35,13 +35,20 @@ public class EntityHighlightRenderComponent : MonoBehaviour
 
     float _yVelocity = YStartVelocity;
 
+    private MessageSubscriptionToken _showToken;
+
     public EntityHighlightRenderComponent()
     {
     }
 
     public void Awake()
     {
-        ServiceLocator.Instance.GetService<IMessageBus>().Subscribe<ShowEntityHighlightArrowsMessage>(OnShowMessage);
+        _showToken = ServiceLocator.Instance.GetService<IMessageBus>().Subscribe<ShowEntityHighlightArrowsMessage>(OnShowMessage);
+    }
+
+    private void OnDestroy()
+    {
+        _showToken.Dispose();
     }
 
     private void OnShowMessage(ShowEntityHighlightArrowsMessage m)
