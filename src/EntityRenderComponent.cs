@@ -456,7 +456,10 @@ internal class EntityRenderComponent : MonoBehaviour, IUpdatable
 			// This searches the whole render root and takes the first pin found, not necessarily
 			// this entity's pin. It returns null when no pin exists.
 			var pin = GetComponentInChildren<GameEntityPinComponent>();
-			pin.Sprites = PinSprites;
+			if (pin != null)
+			{
+				pin.Sprites = PinSprites;
+			}
 		}
 	}
 
@@ -672,6 +675,11 @@ internal class EntityRenderComponent : MonoBehaviour, IUpdatable
 
 	protected void ApplyPrefab(GameObject gameObject, GameObject prefab)
 	{
+		if (!gameObject)
+		{
+			return;
+		}
+
 		var newGo = (GameObject) Instantiate(prefab);
 		newGo.transform.parent = gameObject.transform;
 		newGo.transform.localPosition = Vector3.zero;
