@@ -151,6 +151,7 @@ namespace GalsaNia.Quatatia.Helper
 
 			// Create new component
 			_pages = new Dictionary<GameObject, Comp[]>();
+			_currentPages = new Dictionary<GameObject, int>();
 		}
 		
 		/// <summary>
