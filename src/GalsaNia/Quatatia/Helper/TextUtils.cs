@@ -68,6 +68,10 @@ namespace GalsaNia.Quatatia.Helper
                 {
                     text = ReplaceFirst(text, subStringHyphen + "-", subStringHyphen + "-" + "\r\n");                    
                 }
+                else if (subString.Length < text.Length)
+                {
+                    text = ReplaceFirst(text, subString + " ", subString + "\r\n");
+                }
             }
 
             // Splits only at the first break so the remainder can be wrapped again by recursion;
