@@ -226,7 +226,7 @@ namespace GalsaNia.Quatatia.Helper
           _dataProvider.PreviousPage();
           CheckAllItems();
         }
-        else if(!heigherOnVerticalList && _dataProvider.CurrentPageIndex < _dataProvider.PageCount)
+        else if(!heigherOnVerticalList && _dataProvider.CurrentPageIndex < _dataProvider.PageCount - 1)
         {
           _dataProvider.NextPage();
           CheckAllItems();
@@ -585,9 +585,9 @@ namespace GalsaNia.Quatatia.Helper
 
           var mCurrentCenterTable = _currentCenter.GetComponentInChildren<UITable>();
 
-          // Throws if the centred child holds no UITable; int.MaxValue from the provider falls
-          // back to the current page.
-          var index = _dataProvider.GetIndexFor(mCurrentCenterTable.gameObject);
+          // A centred child without a UITable, or int.MaxValue from the provider, falls back to
+          // the current page.
+          var index = mCurrentCenterTable != null ? _dataProvider.GetIndexFor(mCurrentCenterTable.gameObject) : int.MaxValue;
 
           if(index == int.MaxValue)
           {
