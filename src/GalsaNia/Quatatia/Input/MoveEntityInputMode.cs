@@ -501,6 +501,11 @@ namespace GalsaNia.Quatatia.Input
 
 		private void ShowMessages(Cell cell, NotPlacableReason[] filter = null)
 		{
+			if(_invalidReasons == null)
+			{
+				return;
+			}
+
 			// A null filter shows every reason; otherwise only the reasons listed in the filter.
 			var pop = from item in _invalidReasons where (filter == null || Array.IndexOf(filter, item) > -1) select new ShowScrollingMessageMessage(this, item.Display, Color.white, cell, new Vector2());
 
