@@ -314,13 +314,11 @@ namespace Galsania.Quatatia.Input.Scripts {
                 card = _cardManager.GetCard(dataProvider.CardId);
             }
 
-            if (nameProvider != null) {
-                if (NameLabel != null) {
-                    NameLabel.text = nameProvider.GetName();
-                    NameLabel.gameObject.SetActive(true);
-                } else if (NameLabel != null) {
-                    NameLabel.gameObject.SetActive(false);
-                }
+            if (nameProvider != null && NameLabel != null) {
+                NameLabel.text = nameProvider.GetName();
+                NameLabel.gameObject.SetActive(true);
+            } else if (NameLabel != null) {
+                NameLabel.gameObject.SetActive(false);
             }
 
             // Only one of the two images is shown. The other is always cleared so it cannot show a
@@ -414,13 +412,16 @@ namespace Galsania.Quatatia.Input.Scripts {
 
             if (@checked) {
                 IEnumerable<EntityRemovalCancelResult> cancelResults = entity.GetModules<ICanCancelEntityRemoval>().Select(
-                    each => each.GetCancelResult()).Where(each => !each.CanEntityBeRemoved);
+                    each => each.GetCancelResult()).Where(each => !each.CanEntityBeRemoved).ToList();
                 IEnumerable<ShowScrollingMessageMessage> cancelScrollingMessages = cancelResults.Select(
                     each => new ShowScrollingMessageMessage(typeof(ContextMenuBase),
                         each.ReasonDisplay, Color.white, entity.Spatial.Cell,
                         new Vector2()));
                 foreach (ShowScrollingMessageMessage message in cancelScrollingMessages) {
                     _bus.Publish(message);
+                }
+                if (cancelResults.Any()) {
+                    return;
                 }
             }
 
