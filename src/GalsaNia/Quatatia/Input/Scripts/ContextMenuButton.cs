@@ -57,7 +57,7 @@ namespace GalsaNia.Quatatia.Input.Scripts {
             if (pressed) {
                 _disabledClickArmed = true;
             } else {
-                if (!ToolTip.Showing && _disabledClickArmed && !pressed && !Button.isEnabled && Config.ClickWhileDisabledDelegate != null) {
+                if ((ToolTip == null || !ToolTip.Showing) && _disabledClickArmed && !pressed && !Button.isEnabled && Config.ClickWhileDisabledDelegate != null) {
                     Config.ClickWhileDisabledDelegate(this);
                 }
             }
