@@ -11,8 +11,14 @@ namespace GalsaNia.Quatatia.Input.Scripts {
         public GameObject WaitingIconPrefab;
         public Camera GameCam, UICam;
 
+        private Core.Messages.MessageSubscriptionToken _waitingToken;
+
         private void Awake() {
-            ServiceLocator.Instance.GetService<Core.Messages.IMessageBus>().Subscribe<WaitingForServerConfirmationMessage>(OnWaitingMessage);
+            _waitingToken = ServiceLocator.Instance.GetService<Core.Messages.IMessageBus>().Subscribe<WaitingForServerConfirmationMessage>(OnWaitingMessage);
+        }
+
+        private void OnDestroy() {
+            _waitingToken.Dispose();
         }
 
         private void OnWaitingMessage(WaitingForServerConfirmationMessage message) {
