@@ -11,13 +11,18 @@ namespace GalsaNia.Quatatia.Input.Scripts {
         public Vector2 Direction;
 
         private GalsaNia.Core.Messages.IMessageBus _bus;
+        private GalsaNia.Core.Messages.MessageSubscriptionToken _hitTestToken;
 
         // Use this for initialization
         private void Awake() {
 
             _bus = ServiceLocator.Instance.GetService<GalsaNia.Core.Messages.IMessageBus>();
 
-            _bus.Subscribe<HitTestMessage>(OnHitTest);
+            _hitTestToken = _bus.Subscribe<HitTestMessage>(OnHitTest);
+        }
+
+        private void OnDestroy() {
+            _hitTestToken.Dispose();
         }
 
         private void OnHitTest(HitTestMessage message) {
