@@ -53,9 +53,17 @@ namespace GalsaNia.Quatatia.Input.Scripts
             // The cast to the concrete InputManager fails if the registered IInputManager is
             // another implementation.
             _input = (InputManager) locator.GetService<IInputManager>();
-            // Subscribed for the lifetime of this object; no matching unsubscribe appears here.
+            // Subscribed for the lifetime of this object; removed again in OnDestroy.
             _input.OnInputModeChanged += OnInputModeChanged;
             _children = GetComponentsInChildren<UIWidget>(true);
+        }
+
+        private void OnDestroy()
+        {
+            if (_input != null)
+            {
+                _input.OnInputModeChanged -= OnInputModeChanged;
+            }
         }
 
         private void Update()
