@@ -60,7 +60,7 @@ namespace GalsaNia.Quatatia.Modules.Achievements.Scripts
             base.Init();
 
             // Holds the manager's list, which is null until the manager has finished loading.
-            _userAchievements = _manager.GetUserAchievements();
+            _userAchievements = _manager.GetUserAchievements() ?? Enumerable.Empty<IUserAchievement>();
 
             ShowIncompleted();
             // Marks the matching toggle so the UI agrees with the list ShowIncompleted just
