@@ -24,6 +24,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
 		private List<BoosterEffectCardViewModel> _cards;
 		private ICardManager _cardManager;
 		private List<ICard> _icards;
+		private Coroutine _effectRoutine;
 		
 		private void Awake()
 		{
@@ -38,6 +39,8 @@ namespace GalsaNia.Quatatia.Modules.Booster
 			_icards = message.ICards;
             
 			// A new effect destroys copies still alive from a previous one.
+			if (_effectRoutine != null)
+				StopCoroutine(_effectRoutine);
 			if (_cards != null)
 			{
 				RemovedCards();
@@ -59,7 +62,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
 				}
 			}
 			
-			StartCoroutine(PlayEffect());
+			_effectRoutine = StartCoroutine(PlayEffect());
 		}
 
 		private IEnumerator PlayEffect()
