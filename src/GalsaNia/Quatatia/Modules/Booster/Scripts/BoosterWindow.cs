@@ -115,7 +115,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
     {
       // An owned pack of this quality is opened directly; otherwise a purchase of one pack is
       // started instead.
-      if (_qualityAvailable.ContainsKey(quality))
+      if (_qualityAvailable.ContainsKey(quality) && _qualityAvailable[quality] != 0)
       {
         _manager.OpenBooster((int) quality);
       }
@@ -478,7 +478,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
 
       // Marks only the first list row for this card that is not yet revealed, so duplicate cards
       // in a pack tick off one row each.
-      var cardList = _listViewModels.First(e => e.Entry.CardId == msg.Card.Id && !e.Entry.Revealed);
+      var cardList = msg.Card == null ? null : _listViewModels.FirstOrDefault(e => e != null && e.Entry != null && e.Entry.CardId == msg.Card.Id && !e.Entry.Revealed);
       if (cardList != null)
       {
         cardList.Entry.Revealed = true;
