@@ -514,7 +514,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding
             // built, updated or removing entities are ignored.
             EnclosureObjectDataProvider dataProvider = message.GameEntity.GetModule<EnclosureObjectDataProvider>();
 
-            if (dataProvider != null)
+            if (dataProvider != null && _breedingSlots != null)
             {
                 int enclosureId = dataProvider.EnclosureEntity.GetModule<EnclosureDataProvider>().Id;
                 RefreshEnclosureObjectBoni(enclosureId);
