@@ -62,7 +62,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 			if (!_data.ContainsKey(identifier)) {
 				//file exists?
 				if (_existingFiles.ContainsKey(identifier)) {
-					return _existingFiles[identifier] && TestFile(identifier);
+					return _existingFiles[identifier];
 				} else {
 					if (!File.Exists(GetFileName(identifier))) {
 						Logger.Log("[Cache]File does not exist: " + GetFileName(identifier));
@@ -74,7 +74,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 					}
 				}
 			}
-			return TestFile("identifier");
+			return _data.ContainsKey(identifier) || TestFile(identifier);
 		}
 
 		private bool TestFile(string identifier)
