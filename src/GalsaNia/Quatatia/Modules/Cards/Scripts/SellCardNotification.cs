@@ -47,7 +47,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
         {
             this.Card 				= data.Card;
             this.SellAmount         = 1;
-            // One slider step per card. With Count 1, UpdateSlider divides by zero.
+            // One slider step per card. With Count 1, UpdateSlider keeps the slider at 0.
             this.Slider.numberOfSteps = this.Card.Count;
             this.Slider.value       = 1f;
             this.SellAmountLabel.text = this.Card.Count.ToString();
@@ -192,7 +192,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
         private void UpdateSlider()
         {
             // Maps amount 1..Count onto 0..1. Example: Count 5 puts amount 3 at 0.5.
-            var steps = 1 / ((float)Slider.numberOfSteps - 1);
+            var steps = Slider.numberOfSteps > 1 ? 1 / ((float)Slider.numberOfSteps - 1) : 0f;
             Slider.value = (float)steps * (SellAmount-1);
             SliderMinLabel.text = string.Concat(1, string.Empty);
             SliderMaxLabel.text = string.Concat(Card.Count, string.Empty);
