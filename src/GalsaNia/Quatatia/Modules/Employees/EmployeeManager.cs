@@ -289,6 +289,7 @@ namespace GalsaNia.Quatatia.Modules.Employees {
 			RefreshEmployeeCounter();
 			// The entity can be null when the park is not ready or no path cell exists; the effect
 			// message then gets null.
+			_slotsWithEntities.Remove(slot.Id);
 			GameEntity entity = EnsureEntity(slot);
 			_bus.Publish(new EmployeeSlotChanged(this, slot));
 
