@@ -1168,6 +1168,8 @@ namespace GalsaNia.Quatatia.Modules.Friends
 			if (taskType == "friendstar" || taskType == "friendinvite") {	
 				action = new Navigate (this, typeof(FriendsWindow), NavigateAction.Show, WindowMode.RessourcesUsable, null, true);
 			}
+			if (action != null)
+				baseAction = new NavigateTaskAction (action, _bus);
 			return baseAction;
 		}
 
