@@ -14,10 +14,6 @@ namespace GalsaNia.Quatatia.Modules.Friends.Ignore
     {
         public IgnoreManager(IMessageBus bus, IgnoreService ignoreService) : base(bus) { _ignoreService = ignoreService; }
 
-        /// <summary>
-        /// Raising these invokes the delegate directly, so a reply that arrives while nobody is
-        /// subscribed throws.
-        /// </summary>
         public event EventHandler<IgnoreEventArgs> OnGetIgnoresComplete
         {
             add { _onGetIgnoresComplete += value; }
@@ -69,7 +65,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Ignore
 
         void onGetIgnoresResult(GetIgnoredUsersResult response)
         {
-            _onGetIgnoresComplete.Invoke(this, new IgnoreEventArgs(response));
+            _onGetIgnoresComplete?.Invoke(this, new IgnoreEventArgs(response));
         }
 
         /// <summary>
@@ -92,7 +88,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Ignore
             // server's reason appended after the generic error text.
             if (response.success)
             {
-                _onIgnoreUserComplete.Invoke(this, new IgnoreEventArgs()
+                _onIgnoreUserComplete?.Invoke(this, new IgnoreEventArgs()
                 {
                     success = response.success,
                     reason = response.reason
@@ -121,7 +117,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Ignore
         {
             if (response)
             {
-                _onRemoveIgnoredUserComplete.Invoke(this, new IgnoreEventArgs()
+                _onRemoveIgnoredUserComplete?.Invoke(this, new IgnoreEventArgs()
                 {
                     success = response
                 });
