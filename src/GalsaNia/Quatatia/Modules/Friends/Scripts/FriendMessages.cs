@@ -514,6 +514,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts {
     }
 
     private void OnMessageDeleted(FriendMessageDeletedMessage msg) {
+      lastType = MessageBoxType.None;
       ShowBox(InboxTab.value ? MessageBoxType.Inbox : MessageBoxType.Outbox);
     }
 
