@@ -57,13 +57,14 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 				_viewModels.Add(viewModel);
 			}
 
-			// Every row is reset to the empty name and unselected before friends are assigned, so
-			// rows left over from a longer list sort last.
+			// Every row is reset to the empty name, no friend and unselected before friends are
+			// assigned, so rows left over from a longer list sort last.
 			foreach (var vm in _viewModels)
 			{
 				if (vm != null && vm.gameObject != null)
 				{
 					vm.gameObject.name = EmptyMassMailViewModelName;
+					vm.MassMailFriend = null;
 					vm.State.value = false;
 				}
 			}
@@ -103,7 +104,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 			var recipients = new List<IFriend>();
 			foreach (var friend in _viewModels)
 			{
-				if (friend.State.value)	{ recipients.Add(friend.MassMailFriend); }
+				if (friend.MassMailFriend != null && friend.State.value)	{ recipients.Add(friend.MassMailFriend); }
 			}
 			// Recipients past the maximum are dropped, e.g. seven selected with a maximum of five
 			// sends to the first five in row order.
