@@ -157,6 +157,9 @@ namespace GalsaNia.Quatatia.Modules.Notifications {
                 BubbleSprite.gameObject.SetActive(true);
             }
             ResetTweens();
+            // A tween stopped by Deactivate never finishes, so its finish step runs here: it shows
+            // the dots or the texts for the size the reset left and accepts clicks again.
+            OnTweenFinished();
         }
 
         /// <summary>
