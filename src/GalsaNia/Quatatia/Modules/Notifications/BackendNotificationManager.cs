@@ -99,9 +99,9 @@ namespace GalsaNia.Quatatia.Modules.Notifications {
                 bool known = _knownIDs.Contains(not.Id);
                 if (!known) {
                     _knownIDs.Add(not.Id);
-                    // This throws if no handler has been registered, because _handlers is created
+                    // _handlers stays null until a handler has been registered, because it is created
                     // only by AddNotificationHandler.
-                    if (_handlers.Keys.Contains(not.Type)) {
+                    if (_handlers != null && _handlers.Keys.Contains(not.Type)) {
                         Logger.Log("notificationtype: "+not.Type, LogLevel.Info);
                         answer.Add(new ShowPopupMessage(this, _handlers[not.Type](not)));
                         Logger.Log ("success", LogLevel.Info);
