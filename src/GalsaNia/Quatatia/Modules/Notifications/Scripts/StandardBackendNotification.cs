@@ -142,9 +142,8 @@ namespace GalsaNia.Quatatia.Modules.Notifications.Scripts
 			if(DataDisplayGrid != null) {
 				foreach(Transform child in DataDisplayGrid.GetChildList()) {
 					// Keeps the price container, which lives in the same grid, while removing rows
-					// from the previous popup; this reads PriceDisplayContainer even if it is
-					// null.
-					if(child.gameObject != PriceDisplayContainer.gameObject) {
+					// from the previous popup; without a price container every child is removed.
+					if(PriceDisplayContainer == null || child.gameObject != PriceDisplayContainer.gameObject) {
 						GameObject.Destroy(child.gameObject);
 					}
 				}
