@@ -176,9 +176,10 @@ namespace GalsaNia.Quatatia.Modules.Notifications
 
             // Earlier data rows are destroyed on every call, except the price display, which lives
             // in the same grid.
+            if (DataDisplayGrid != null)
             foreach (var each in DataDisplayGrid.GetChildList())
             {
-                if (each.gameObject != PriceDisplayContainer.gameObject)
+                if (PriceDisplayContainer == null || each.gameObject != PriceDisplayContainer.gameObject)
                 {
                     UnityEngine.Object.Destroy(each.gameObject);
                 }
