@@ -65,6 +65,13 @@ namespace GalsaNia.Quatatia.Modules.Npcs
 					gameEntity.GetModule<NpcDataProvider>().SetData(result.npc);
 					break;
 				case "useNpc":
+					// A failed use is not passed to this target, so its entity is still queued
+					// ahead of the one this result is for; such entries are dropped.
+					while (usedNpcs.First.Value.GetModule<NpcDataProvider>().Data.id != result.npc.id)
+					{
+						usedNpcs.RemoveFirst();
+					}
+
 					if (result.success)
 					{
 						// Each reward entry needs "type" and "value"; a repeated type makes
@@ -81,8 +88,9 @@ namespace GalsaNia.Quatatia.Modules.Npcs
 						// Assumes results come back in the order Trigger queued them; an empty
 						// queue throws here.
 						usedNpcs.First.Value.GetModule<NpcDataProvider>().OnShowReward(dic);
-						usedNpcs.RemoveFirst();
 					}
+
+					usedNpcs.RemoveFirst();
 						
 					// Sent even when the use failed, so the NPC's cooldown always follows the
 					// server.
@@ -94,6 +102,10 @@ namespace GalsaNia.Quatatia.Modules.Npcs
 
 		public void ActionFailed(ExecutionBatchResult result)
 		{
+			if (result.action == "useNpc")
+			{
+				usedNpcs.RemoveFirst();
+			}
 		}
 
 		public void AdvanceSimulation(ParkState state)
