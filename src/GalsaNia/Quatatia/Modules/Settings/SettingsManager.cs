@@ -159,8 +159,9 @@ namespace GalsaNia.Quatatia.Modules.Settings
 				_bus.Publish<ShowPopupMessage>(new ShowErrorMessage(this, _loca.GetString("popup_change_friend_feature_fail"), _loca.GetString("popup_change_friend_feature_success_title")));
 			}
 
-			// The local flag is flipped once for each reply, whether it succeeded or failed.
-			Settings.FriendFeatureEnabled = !Settings.FriendFeatureEnabled;
+			// The local flag is flipped once for each successful reply.
+			if (success)
+				Settings.FriendFeatureEnabled = !Settings.FriendFeatureEnabled;
 		}
 
 		private void OnDeleteConfirmed(INotification not)
