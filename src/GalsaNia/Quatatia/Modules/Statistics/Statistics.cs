@@ -212,8 +212,10 @@ namespace GalsaNia.Quatatia.Modules.Statistics {
                 }
             }
 
-            // Marks the service initialized even if the statistics list has not arrived yet.
-            IsInitializedSelf = true;
+            // Marks the service initialized only once the statistics list has arrived.
+            if (_stats != null) {
+                IsInitializedSelf = true;
+            }
             _bus.Publish(new StatActionChangedMessage(this, message.Action));
         }
 
