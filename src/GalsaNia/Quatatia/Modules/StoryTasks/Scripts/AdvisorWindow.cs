@@ -183,9 +183,11 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts {
                 temp.SetActive(false);
             }
 
-            // Throws if there are no unlocked tasks. The last task is the default selection.
-            StoryTaskDetail.StoryTask = unlockedTasks.Last();
-            content.Last().GetComponent<StoryTaskSelectionViewModel>().Selected = true;
+            // The last task is the default selection.
+            if (unlockedTasks.Count > 0) {
+                StoryTaskDetail.StoryTask = unlockedTasks.Last();
+                content.Last().GetComponent<StoryTaskSelectionViewModel>().Selected = true;
+            }
 
             Grid.gameObject.GetComponent<UIGrid>().repositionNow = true;
             StartCoroutine(SetScrollView());
