@@ -370,9 +370,12 @@ namespace GalsaNia.Quatatia.Modules.Tasks
 
 		private void evaluateUserTask_OnComplete(EvaluateUserTaskResponse response )
 		{
-			// task may be null if the id is unknown, which the done and progress branches do not
-			// guard against.
+			// task may be null if the id is unknown; such responses are ignored.
 			IUserMiniTask task = GetUserTask(response.UserTaskId);
+			if( task == null )
+			{
+				return;
+			}
 
 			//if true remove UserTask
 			if( response.TaskDone )
