@@ -59,9 +59,9 @@ namespace GalsaNia.Quatatia.Modules.Tasks
 		
 		public float ProgressPercent
 		{
-			// Unlike ProgressText, this does not subtract the start count, e.g. start 10, current
-			// 13, target 5 gives 2.6.
-			get{ return CurrentProgress / Target;}
+			// Like ProgressText, this subtracts the start count, e.g. start 10, current
+			// 13, target 5 gives 0.6.
+			get{ return (CurrentProgress - _startCount) / Target;}
 		}
 		
 		public DoTaskAction Action
