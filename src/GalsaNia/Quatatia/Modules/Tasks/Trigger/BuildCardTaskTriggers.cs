@@ -409,9 +409,8 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Trigger
                 return false;
             }
 
-            // The base check already demands card.type == Animal, so this Baby test cannot pass
-            // together with it.
-            if (card.type == CardType.Baby && _cardType == CardType.Animal)
+            // The base check already demands card.type == Animal.
+            if (card.type == _cardType)
             {
                 var rarity = card.rarity;
 
