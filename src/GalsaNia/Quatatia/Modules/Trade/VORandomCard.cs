@@ -57,8 +57,8 @@ namespace GalsaNia.Quatatia.Modules.Trade
 
 		Cards.CardRarity? Cards.ICard.rarity
 		{
-			get { throw new NotImplementedException(); }
-			set { throw new NotImplementedException(); }
+			get { return rarity; }
+			set { rarity = value; }
 		}
 
 		/// <summary>
