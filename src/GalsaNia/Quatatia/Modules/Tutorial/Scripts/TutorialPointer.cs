@@ -30,6 +30,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
             // A delay of zero or less shows the sprite immediately.
             Sprite.enabled = delay <= 0;
 
+            _position = new Vector3(float.NaN, float.NaN, float.NaN);
             Update();
 
             if (Animation != null)
