@@ -66,13 +66,14 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
         {
             base.LateInit();
 
+            // The deinitialize and refresh subscriptions are tied to cleanup and are made in both
+            // cases; the initialized subscription is only needed when tutorials are not ready yet.
+            AddSubscribtionForCleanup(_bus.Subscribe<DeInitializeApplicationMessage>(OnDeInitializeApp));
+            AddSubscribtionForCleanup(_bus.Subscribe<RefreshTutorialProviderMessage>(OnRefresh));
+
             if (!_tutorialManager.TutorialsInitialized)
             {
-                // These two subscriptions are tied to cleanup; the refresh subscription below is
-                // not, and it is only made when tutorials were not yet initialized at LateInit.
                 AddSubscribtionForCleanup(_bus.Subscribe<TutorialsInitializedMessage>(OnTutorialsInitialized));
-                AddSubscribtionForCleanup(_bus.Subscribe<DeInitializeApplicationMessage>(OnDeInitializeApp));
-                _bus.Subscribe<RefreshTutorialProviderMessage>(OnRefresh);
             }
             else
             {
@@ -244,12 +245,13 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
             while (Bubble.width != width)
             {
                 yield return null;
-                // The +1 keeps the width moving even when the lerp step rounds down to zero.
+                // The one-pixel step toward the target keeps the width moving even when the lerp
+                // step rounds down to zero.
                 // Example: width 100 and target 600 at deltaTime 0.02 gives 100 + 500*0.1 = 150,
                 // then 151.
-                Bubble.width = (int) Mathf.Lerp(Bubble.width, width, Time.deltaTime*5) + 1;
-                // Stops within 2 pixels, because the +1 can overshoot an exact match and the loop
-                // would never end.
+                Bubble.width = (int) Mathf.Lerp(Bubble.width, width, Time.deltaTime*5) + Math.Sign(width - Bubble.width);
+                // Stops within 2 pixels, because the one-pixel step can overshoot an exact match and
+                // the loop would never end.
                 if (Math.Abs(Bubble.width - width) <= 2)
                 {
                     break;
