@@ -134,6 +134,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
 
         void getTutorialProgress_OnComplete (List<TutorialProgress> response)
         {
+            if (TutorialsInitialized) return;
             var tutorials = new List<ITutorial>();
             // The Count check makes an empty response fall through to the normal path, which ends
             // with an empty tutorial list.
