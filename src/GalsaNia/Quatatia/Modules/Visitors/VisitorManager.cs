@@ -53,6 +53,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors
         public int ElderCount { get; set; }
 
         private int _targetVisitorCount;
+        private int _peakVisitorCount;
 
         private List<GameEntity> _visitorEntities = new List<GameEntity>();
         private List<INeedProvider> _needProviders = new List<INeedProvider>();
@@ -107,10 +108,11 @@ namespace GalsaNia.Quatatia.Modules.Visitors
 
         public void AdvanceSimulation(ParkState state)
         {
-            // The peak stat is written only when the target goes above the last stored target, so
-            // a falling target leaves the recorded maximum alone.
-            if (_targetVisitorCount < state.TargetVisitorCount)
+            // The peak stat is written only when the target goes above the highest target seen so
+            // far, so a falling target leaves the recorded maximum alone.
+            if (_peakVisitorCount < state.TargetVisitorCount)
             {
+                _peakVisitorCount = state.TargetVisitorCount;
                 _statistics.SetStat(STATISTIC_VISITORS_AT_ONCE, state.TargetVisitorCount);
             }
 
@@ -219,9 +221,8 @@ namespace GalsaNia.Quatatia.Modules.Visitors
 
             if (numBubbled > requestedVisitors)
             {
-                // Clearing picks the neediest provider regardless of bubble state, so the one
-                // cleared may not be showing this need.
-                INeedProvider provider = GetMostNeedyProvider(need, false);
+                // Clearing picks the least needy provider that is showing this need.
+                INeedProvider provider = _needProviders.Where(p => p.BubbleNeed == need).OrderBy(p => p.GetNeedValue(need)).FirstOrDefault();
                 if (provider != null)
                 {
                     provider.BubbleNeed = null;
