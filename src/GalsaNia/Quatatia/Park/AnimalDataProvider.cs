@@ -454,9 +454,10 @@ namespace GalsaNia.Quatatia.Park
       {
         if (IsBaby)
         {
-          // Removes the last four characters on the assumption that a baby type ends in "baby"; a
-          // shorter name throws.
-          return template.game_object_type.Substring(0, template.game_object_type.Length - "baby".Length);
+          // Removes a trailing "_baby", or otherwise the last four characters on the assumption
+          // that a baby type ends in "baby"; a shorter name throws.
+          var type = template.game_object_type;
+          return type.Substring(0, type.Length - (type.EndsWith("_baby") ? "_baby".Length : "baby".Length));
         }
         return template.game_object_type;
       }
@@ -819,8 +820,10 @@ namespace GalsaNia.Quatatia.Park
 
     public EntityRemovalCancelResult GetCancelResult()
     {
-      // Assumes an enclosure with a breeding module is present; with no enclosure this throws.
-      if (EnclosureEntity.GetModule<EnclosureBreedingModule>().CurrentBreeding == null)
+      // Without an enclosure, a breeding module or a running breeding nothing blocks removal.
+      if (EnclosureEntity == null ||
+          EnclosureEntity.GetModule<EnclosureBreedingModule>() == null ||
+          EnclosureEntity.GetModule<EnclosureBreedingModule>().CurrentBreeding == null)
       {
         return EntityRemovalCancelResult.Empty;
       }
