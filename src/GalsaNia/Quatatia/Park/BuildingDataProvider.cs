@@ -199,9 +199,9 @@ namespace GalsaNia.Quatatia.Park
 			{
 				if (BuildingType == BuildingType.SHOP || BuildingType == BuildingType.SOUVENIR || BuildingType == BuildingType.TOILET || BuildingType == BuildingType.FOOD)
 				{
-					// Same threshold as the money pin in AdvanceSimulation: 100, or the full
-					// income*100 (without the 0.75 factor used there).
-					return data.money >= 100 || data.money >= template.income*100;
+					// Same threshold as the money pin in AdvanceSimulation: 100, or the stored
+					// money cap of 75% of income*100.
+					return data.money >= 100 || data.money >= (float) Math.Round(template.income, 3) * 100 * 0.75f;
 				}
 			}
 			return false;
@@ -215,7 +215,7 @@ namespace GalsaNia.Quatatia.Park
 			}
 			if (JobType.Cashier == jobType)
 			{
-				if (data.money >= 100 || data.money >= template.income*100)
+				if (data.money >= 100 || data.money >= (float) Math.Round(template.income, 3) * 100 * 0.75f)
 				{
 					CollectMoney();
 				}
