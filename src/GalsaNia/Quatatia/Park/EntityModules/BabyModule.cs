@@ -24,6 +24,7 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 		private IBabyData _data;
 		private ExecutionBatchManager _batchManager;
 		private IMessageBus _messageBus;
+		private bool _growUpPending;
 
 		public static int InstanceCount = 0;
 
@@ -70,10 +71,11 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 		{
 			// Local time is compared with AdultDate, so both must be in the same time base.
 			var now = DateTime.Now;
-			if (_data.AdultDate != null && _data.AdultDate < now)
+			if (!_growUpPending && _data.AdultDate != null && _data.AdultDate < now)
 			{
-				// Runs on every simulation tick after AdultDate until the entity is replaced, so a
-				// babyGrown action may be queued again while one is still pending.
+				// Runs on every simulation tick after AdultDate until the entity is replaced; only
+				// one babyGrown action is queued while a request is pending.
+				_growUpPending = true;
 				GrowUp();
 			}
 		}
@@ -134,6 +136,7 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 		public void ActionFailed(ExecutionBatchResult result)
 		{
 			// When the action fails, the server data is reapplied to the baby.
+			_growUpPending = false;
 			Owner.GetModule<IGameEntityDataProvider>().UpdateData(result.data);
 		}
 	}
