@@ -85,8 +85,8 @@ namespace GalsaNia.Quatatia.Park.Factories
 					// The constant key depends on the building type, with 1 as the default when no
 					// key applies.
 					int requiredSpotRange = (int)(text != null ? ((int)GalsaNia.Quatatia.Services.Const.Get(text)) : 1);
-					// The spot range passed here is the definition's spotrange.
-					entity.AddModule(new RangedJobProviderModule(_instanceManager, _registry, gameObjectDefinition.influence, gameObjectDefinition.spotrange, buildingDataProvider));
+					// The spot range passed here is the range computed above.
+					entity.AddModule(new RangedJobProviderModule(_instanceManager, _registry, gameObjectDefinition.influence, requiredSpotRange, buildingDataProvider));
 				}
 			}
 		}
