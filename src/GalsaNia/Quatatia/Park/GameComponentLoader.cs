@@ -1,3 +1,4 @@
+using System.Globalization;
 using GalsaNia.Core.Resources;
 using GalsaNia.Core.Game;
 
@@ -77,8 +78,8 @@ namespace GalsaNia.Quatatia.Park
 			// absent.
 			result.offsetX = int.Parse(node.GetAttribute("offsetX", string.Empty));
 			result.offsetY = int.Parse(node.GetAttribute("offsetY", string.Empty));
-			// Scale defaults to 1.0; float.Parse follows the current culture's decimal separator.
-			result.scale = float.Parse(node.GetAttribute("scale", "1.0"));
+			// Scale defaults to 1.0; float.Parse uses the invariant culture's decimal separator.
+			result.scale = float.Parse(node.GetAttribute("scale", "1.0"), CultureInfo.InvariantCulture);
 
 			return result;
 		}
