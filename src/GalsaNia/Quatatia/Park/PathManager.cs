@@ -121,8 +121,8 @@ namespace GalsaNia.Quatatia.Park
 
         /// <summary>
         /// Only one kind of change is handled per call: width first, then a change at the top. A
-        /// height change with an unchanged cell_y only rebuilds the array and street, with no
-        /// ground for the new rows.
+        /// height change with an unchanged cell_y keeps the old ids and rebuilds the street, with
+        /// no ground for the new rows.
         /// </summary>
         public void ResizePark(int cell_x, int cell_y, int cell_width, int cell_height)
         {
@@ -159,7 +159,7 @@ namespace GalsaNia.Quatatia.Park
                     CreateBorder(oldX, cell_y - BorderSize, deltaWidth + BorderSize, cell_height + BorderSize - 5, BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
                 }
             }
-            else if (deltaHeight != 0)
+            else if (deltaHeight != 0 && cell_y < _parkDatacell_y)
             {
                 if (cell_y < _parkDatacell_y)
                 {
@@ -169,6 +169,11 @@ namespace GalsaNia.Quatatia.Park
                     CreateBorder(cell_x, cell_y, cell_width, deltaHeight, BorderEdge.Left | BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
                     CreateBorder(cell_x - BorderSize, cell_y - BorderSize, cell_width + 20, deltaHeight + BorderSize, BorderEdge.Left | BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
                 }
+            }
+            else
+            {
+                MergeArrayInto(oldIds, _pathIds, 0, 0);
+                SetNewParkData(cell_x, cell_y, cell_width, cell_height);
             }
             CreateStreet();
         }
