@@ -29,11 +29,12 @@ namespace GalsaNia.Quatatia.Payment
     public class PaymentManager : InitializableService, IBalanceProvider, IPaymentManager
     {
         /// <summary>
-        /// This constructor leaves _bus, _userService and PaymentService null, so setting Balance
-        /// here or initializing would throw a NullReferenceException.
+        /// This constructor leaves _userService and PaymentService null, so initializing would
+        /// throw a NullReferenceException.
         /// </summary>
         public PaymentManager(IMessageBus bus) : base(bus)
         {
+            _bus = bus;
             Balance = new Balance();
         }
 
