@@ -88,6 +88,10 @@ namespace GalsaNia.Quatatia.Services
 			// Allows loading before initialization has run; handlers and table are set up here in
 			// that case.
 			if (IsInitialized == false) {
+				_utilService.getLocalizationPart.OnComplete -= getLocalizationPart_OnComplete;
+				_utilService.getLocalizationPart.OnError -= OnError;
+				_utilService.getLocalization.OnComplete -= getLocalization_OnComplete;
+				_utilService.getLocalization.OnError -= OnError;
 				_utilService.getLocalizationPart.OnComplete += getLocalizationPart_OnComplete;
 				_utilService.getLocalizationPart.OnError += OnError;
 				_utilService.getLocalization.OnComplete += getLocalization_OnComplete;
