@@ -67,7 +67,7 @@ namespace GalsaNia.Quatatia.User
             _userService.getLevelInfo.OnComplete += getLevelInfo_OnComplete;
             _userService.getLevelInfo.OnError += onError;
             _userService.changeUserName.OnComplete += changeUserName_OnComplete;
-            _userService.changeUserName.OnError += onError;
+            _userService.changeUserName.OnError += changeUserName_OnError;
             // No OnError handler is attached here, so a failed payment-offer request produces no
             // callback in this class.
             _userService.getPaymentOnceConfig.OnComplete += GetPaymentOnceConfig_onComplete;
@@ -199,8 +199,7 @@ namespace GalsaNia.Quatatia.User
         }
 
         /// <summary>
-        /// This handler is not attached in the constructor, so change errors go straight to onError
-        /// without resetting the flags.
+        /// Attached in the constructor; resets the flags on a change error, then passes it to onError.
         /// </summary>
         private void changeUserName_OnError(WebError error)
         {
