@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Park.EntityModules;
 using Newtonsoft.Json;
@@ -119,17 +120,17 @@ namespace GalsaNia.Quatatia.ValueObjects
                         }
                         else if (current == "current_food")
                         {
-                            // float.Parse uses the current culture, so "0.5" may fail or misread
-                            // where a comma is the decimal separator.
-                            animal.current_food = float.Parse(reader.Value.ToString());
+                            // float.Parse uses the invariant culture, so "0.5" reads the same
+                            // whatever the device's decimal separator.
+                            animal.current_food = float.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                         }
                         else if (current == "current_care")
                         {
-                            animal.current_care = float.Parse(reader.Value.ToString());
+                            animal.current_care = float.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                         }
                         else if (current == "current_fun")
                         {
-                            animal.current_fun = float.Parse(reader.Value.ToString());
+                            animal.current_fun = float.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                         }
                         else if (current == "adult_date")
                         {
@@ -184,6 +185,18 @@ namespace GalsaNia.Quatatia.ValueObjects
                         {
                             animal.enclosure_instance_id = Int32.Parse(reader.Value.ToString());
                         }
+                        else if (current == "current_food")
+                        {
+                            animal.current_food = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
+                        }
+                        else if (current == "current_care")
+                        {
+                            animal.current_care = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
+                        }
+                        else if (current == "current_fun")
+                        {
+                            animal.current_fun = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
+                        }
                         else if (current == "adult_date")
                         {
                             // An integer token here goes through DateTime.Parse of its digits,
@@ -205,8 +218,8 @@ namespace GalsaNia.Quatatia.ValueObjects
                     }
                     else if (reader.TokenType == JsonToken.Float)
                     {
-                        // An integer token is not handled here, so current_food given as 1 rather
-                        // than 1.0 is ignored.
+                        // An integer token such as current_food given as 1 rather than 1.0 is
+                        // handled in the integer branch.
                         if (current == "current_food")
                         {
                             animal.current_food = float.Parse(reader.Value.ToString());
