@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Helper;
 
@@ -42,13 +43,13 @@ namespace GalsaNia.Quatatia.ValueObjects
 						} else if (currentPropertyName == "animal_id") {
 							voInstance.animal_id = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "need_food") {
-							voInstance.need_food = float.Parse (reader.Value.ToString ());
+							voInstance.need_food = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "need_fun") {
-							voInstance.need_fun = float.Parse (reader.Value.ToString ());
+							voInstance.need_fun = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "need_care") {
-							voInstance.need_care = float.Parse (reader.Value.ToString ());
+							voInstance.need_care = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "need_xp") {
-							voInstance.need_xp = float.Parse (reader.Value.ToString ());
+							voInstance.need_xp = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "species") {
 							voInstance.species = reader.Value.ToString ();
 						} else if (currentPropertyName == "allowed_enclosure_types") {
@@ -124,9 +125,9 @@ namespace GalsaNia.Quatatia.ValueObjects
 						}
 					}
 					
-					// The need values may arrive as JSON floats; float.Parse uses the current
+					// The need values may arrive as JSON floats or integers; float.Parse uses the current
 					// culture, so a comma decimal culture can misread "1.5".
-					if (reader.TokenType == JsonToken.Float) {
+					if (reader.TokenType == JsonToken.Float || reader.TokenType == JsonToken.Integer) {
 						if (currentPropertyName == "need_food") {
 							voInstance.need_food = float.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "need_fun") {
