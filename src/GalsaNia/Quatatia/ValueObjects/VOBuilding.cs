@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Helper;
@@ -122,9 +123,9 @@ namespace GalsaNia.Quatatia.ValueObjects{
 						} else if (currentPropertyName == "building_id") {
 							voInstance.building_id = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "money") {
-							voInstance.money = float.Parse (reader.Value.ToString ());
+							voInstance.money = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "fillage") {
-							voInstance.fillage = float.Parse (reader.Value.ToString ());
+							voInstance.fillage = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "enclosure_building_instance_id") {
 							// A null id comes as a value-less token and is skipped, so the
 							// nullable field stays null.
@@ -149,6 +150,10 @@ namespace GalsaNia.Quatatia.ValueObjects{
 							voInstance.next_acc_delta_time = new DeltaTime (Convert.ToInt32 (reader.Value));
 						} else if (currentPropertyName == "building_id") {
 							voInstance.building_id = int.Parse (reader.Value.ToString ());
+						} else if (currentPropertyName == "money") {
+							voInstance.money = Convert.ToSingle (reader.Value, CultureInfo.InvariantCulture);
+						} else if (currentPropertyName == "fillage") {
+							voInstance.fillage = Convert.ToSingle (reader.Value, CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "enclosure_building_instance_id") {
 							voInstance.enclosure_building_instance_id = int.Parse (reader.Value.ToString ());
 						}
