@@ -52,7 +52,9 @@ namespace GalsaNia.Quatatia.ValueObjects
 					}
 					
 					if (reader.TokenType == JsonToken.Integer) {
-						if (currentPropertyName == "id") {
+						if (currentPropertyName == "income") {
+							voInstance.income = float.Parse (reader.Value.ToString ());
+						} else if (currentPropertyName == "id") {
 							voInstance.id = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "card_id") {
 							voInstance.card_id = int.Parse (reader.Value.ToString ());
@@ -66,7 +68,7 @@ namespace GalsaNia.Quatatia.ValueObjects
 					}
 					
 					// Income may come as a float; a whole-number income arrives as Integer and is
-					// not handled there, so it keeps its default.
+					// handled in the Integer branch above.
 					if (reader.TokenType == JsonToken.Float) {
 						if (currentPropertyName == "income") {
 							voInstance.income = float.Parse (reader.Value.ToString ());
