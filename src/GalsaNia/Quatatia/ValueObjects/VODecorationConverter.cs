@@ -59,13 +59,17 @@ namespace GalsaNia.Quatatia.ValueObjects
 							voInstance.flipped = reader.Value.ToString () == "1";
 						} else if (currentPropertyName == "decoration_id") {
 							voInstance.decoration_id = int.Parse (reader.Value.ToString ());
+						} else if (currentPropertyName == "current_water") {
+							voInstance.current_water = float.Parse (reader.Value.ToString ());
+						} else if (currentPropertyName == "current_food") {
+							voInstance.current_food = float.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "enclosure_building_instance_id") {
 							voInstance.enclosure_building_instance_id = int.Parse (reader.Value.ToString ());
 						}
 					}
 					
 					// Water and food may come as floats; a whole number arrives as Integer and is
-					// not handled there, so it keeps its default.
+					// handled above.
 					if (reader.TokenType == JsonToken.Float) {
 						if (currentPropertyName == "current_water") {
 							voInstance.current_water = float.Parse (reader.Value.ToString ());
