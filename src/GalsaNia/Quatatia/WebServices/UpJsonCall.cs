@@ -137,7 +137,7 @@ namespace GalsaNia.Quatatia.WebServices
             if (resultText.Contains("exception"))
             {
                 var result = RemoteServices.Converter.DeserializeObject<JsonRpcResponse<JToken>>(resultText);
-                if (result.result["exception"] != null)
+                if (result != null && result.result is JObject && result.result["exception"] != null)
                 {
                     if (result.result["exception"]["forceRestart"] != null &&
                         result.result["exception"]["forceRestart"].Value<bool>())
