@@ -125,7 +125,7 @@ public class GameEntityPinComponent : MonoBehaviour
     private static void OnShowPin( ShowPinMessage obj )
     {
         GameEntityPinComponent pinComponent;
-        if ( !_registeredComponents.TryGetValue( obj.PinProvider.Entity, out pinComponent ) )
+        if ( obj.PinProvider.Entity == null || !_registeredComponents.TryGetValue( obj.PinProvider.Entity, out pinComponent ) )
             return;
 
         pinComponent.OnShowPinThis( obj );
