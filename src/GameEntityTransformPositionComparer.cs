@@ -49,8 +49,7 @@ public class GameEntityTransformPositionComparer : IComparer<GameEntityComponent
             return aTransform.position.x > bTransform.position.x ? -1 : 1;
         }
 
-        // Equal positions return -1 in both directions, so the result is never 0 and the order of
-        // ties is not stable.
-        return aTransform.position.y > bTransform.position.y ? 1 : -1;
+        // Equal positions return 0, so the comparison stays consistent in both directions.
+        return aTransform.position.y.CompareTo(bTransform.position.y);
     }
 }
