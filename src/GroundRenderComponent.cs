@@ -402,7 +402,10 @@ public class GroundRenderComponent : MonoBehaviour, GalsaNia.Core.Application.IU
         {
             foreach (var cell in gameEntity.Spatial.OccupiedCells)
             {
-                GetChunkFor(cell.X, cell.Y).entities.Remove(gameEntity);
+                if (GetChunkFor(cell.X, cell.Y).entities.Remove(gameEntity))
+                {
+                    SetDirty(new[] { cell });
+                }
             }
         }
     }
@@ -717,12 +720,13 @@ public class GroundRenderComponent : MonoBehaviour, GalsaNia.Core.Application.IU
     /// </summary>
     void RefreshMaterialIds(GroundRenderChunk chunk)
     {
-        // The arrays are never cleared here, so cells no entity covers anymore keep their old id
-        // while materialCount no longer counts them.
+        // The arrays are cleared here, so cells no entity covers anymore fall back to id 0.
         if (chunk.materialIds == null)
         {
             chunk.materialIds = new int[chunkSize, chunkSize];
         }
+        Array.Clear(chunk.materialIds, 0, chunk.materialIds.Length);
+        Array.Clear(chunk.transitionGroupIds, 0, chunk.transitionGroupIds.Length);
         if (chunk.materialCount == null)
         {
             chunk.materialCount = new Dictionary<int, int>();
