@@ -17,6 +17,7 @@ public class MainMenu : ViewModelBehavior
 	private IMessageBus _eventBus;
 	private int _selectedCardViewModelIdx;
 	private IRewardManager _rewardManager;
+	private MessageSubscriptionToken[] _subscriptions;
     
 	/// <summary>
 	/// Subscriptions live on the bus rather than in OnEnable, so OnParkSwitched still runs while
@@ -27,9 +28,17 @@ public class MainMenu : ViewModelBehavior
 		var serviceLocator = ServiceLocator.Instance;
 		_rewardManager = serviceLocator.GetService<IRewardManager> ();
 		_eventBus = serviceLocator.GetService<IMessageBus>();
-		_eventBus.Subscribe<XpChanged>(OnXpChanged);
-		_eventBus.Subscribe<LevelUp> (OnLevelUp);
-		_eventBus.Subscribe<ParkSwitchedMessage> (OnParkSwitched);
+		_subscriptions = new[] {
+			_eventBus.Subscribe<XpChanged>(OnXpChanged),
+			_eventBus.Subscribe<LevelUp> (OnLevelUp),
+			_eventBus.Subscribe<ParkSwitchedMessage> (OnParkSwitched)
+		};
+	}
+
+	void OnDestroy()
+	{
+		foreach (var subscription in _subscriptions)
+			subscription.Dispose();
 	}
 
 	private void OnParkSwitched(ParkSwitchedMessage obj)
