@@ -99,8 +99,8 @@ public class MasterSpriteAnimatorComponent : MonoBehaviour, IUpdatable
     }
 
     /// <summary>
-    /// Only a newly added animator is registered, so calling this twice for one object never adds a
-    /// duplicate entry.
+    /// An animator is registered only when it is not already in the list, so calling this twice for
+    /// one object never adds a duplicate entry.
     /// </summary>
     private SpriteAnimator AddAnimator(bool flipped, GameObject newGo)
     {
@@ -108,6 +108,9 @@ public class MasterSpriteAnimatorComponent : MonoBehaviour, IUpdatable
         if (animator == null)
         {
             animator = newGo.AddComponent<SpriteAnimator>();
+        }
+        if (!animators.Contains(animator))
+        {
             animators.Add(animator);
         }
         if (flipped)
