@@ -36,12 +36,15 @@ public class RenderQueueModifier : MonoBehaviour {
 
 			if (this.renderer != null && renderQueue != -1) {
 				// A copy of the shared material is made so the queue change doesn't affect other
-				// objects using it. This runs every FixedUpdate.
-				mMat = new UnityEngine.Material(renderer.sharedMaterial);
-				mMat.renderQueue = renderQueue;
-				renderer.material = mMat;
+				// objects using it. The copy is only made when the queue differs.
+				if (renderer.sharedMaterial.renderQueue != renderQueue) {
+					mMat = new UnityEngine.Material(renderer.sharedMaterial);
+					mMat.renderQueue = renderQueue;
+					renderer.material = mMat;
+				}
 					if (AffectChildren) {
 						foreach (Transform child in transform) {
+							if (child.renderer == null || child.renderer.sharedMaterial.renderQueue == renderQueue) continue;
 							mMat = new UnityEngine.Material(child.renderer.sharedMaterial);
 							mMat.renderQueue = renderQueue;
 							child.renderer.material = mMat;
