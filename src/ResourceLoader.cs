@@ -50,6 +50,7 @@ public class ResourceLoader : MonoBehaviour
             }
             if (www.error != null)
             {
+                _loading = false;
                 throw new Exception("WWW download:" + www.error);
             }
 
