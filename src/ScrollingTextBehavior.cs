@@ -29,6 +29,7 @@ public class ScrollingTextBehavior : MoveToGameObject  {
     private float _startTime;
     private float _scrollOffset;
     private Vector2 _fixOffset;
+    private float _appliedAlpha;
 
     private static CameraComponent _camera;
     private static ILocalization _localization;
@@ -48,6 +49,7 @@ public class ScrollingTextBehavior : MoveToGameObject  {
         
         _label = gameObject.GetComponent<UILabel>();
         _label.color = _color;
+        _appliedAlpha = _color.a;
         _label.text = GetText(_state.Text);
 
         GameCam = gameCamera;
@@ -107,7 +109,13 @@ public class ScrollingTextBehavior : MoveToGameObject  {
         // unchanged. At 3 s it reaches 1, which is the full end color.
         var normalizedFadingTime = Math.Max(0, normalizedSeconds * MNonFading + CNonFading);
 
+        // A zero alpha set from outside hides the text and is kept until it is set back.
+        var hidden = _label.color.a == 0f && _appliedAlpha != 0f;
         _label.color = Color.Lerp(_color, _targetColor, (float)Math.Sin(normalizedFadingTime * 0.5 * Math.PI));
+        _appliedAlpha = _label.color.a;
+        if (hidden) {
+            _label.color = new Color(_label.color.r, _label.color.g, _label.color.b, 0f);
+        }
         // The outline alpha follows the label alpha so the effect fades together with the text.
         _label.effectColor = new Color(_label.effectColor.r, _label.effectColor.g, _label.effectColor.b, _label.color.a);
 
