@@ -130,7 +130,7 @@ public class UIFastSwiper : MonoBehaviour{
 	/// </summary>
 	private void JumpToNextPage(UnityEngine.Transform trans, bool jumpToSecondClosest = false){
 		Vector3[] corners = _scrollView.panel.worldCorners;	// Get the widget's world coordinates
-		Vector3 mc = corners[0];
+		Vector3 mc = (corners[2] + corners[0]) * 0.5f;
 		
 		// Leftover momentum is projected ahead and then cleared, so the target is picked from
 		// where the list would have drifted to.
