@@ -22,8 +22,16 @@ public class VisitorHappynessSprite : MonoBehaviour
         this._old = -1;
 
         // Depends on the ParkSimulator service being present; a null result throws here. The
-        // handler is subscribed and never removed.
+        // handler is subscribed here and removed in OnDestroy.
         this._parkSim.GetCurrentParkState().onDataReceived += OnVisitorsChanged;
+    }
+
+    public void OnDestroy()
+    {
+        if (this._parkSim != null)
+        {
+            this._parkSim.GetCurrentParkState().onDataReceived -= OnVisitorsChanged;
+        }
     }
 
     public void OnVisitorsChanged()
