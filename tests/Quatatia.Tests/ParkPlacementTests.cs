@@ -273,6 +273,38 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
+        // A quick drag: fodder released over the enclosure before any hover update of that drag still refills
+        // its feeder, though an earlier drag ended elsewhere (DragDropManager.DragDropDragMode.SetDown).
+        [Fact]
+        public void FodderReleasedOnTheEnclosureWithoutHover_RefillsTheFeeder()
+        {
+            using var game = Boot(state => Feeder(state).Extra["charges"] = 0);
+            var input = game.Service<IInputManager>();
+            var cursor = new GameObject("DragDropCursor");
+            cursor.SetActive(false);
+            var dragDrop = cursor.AddComponent<DragDropCursor>();
+            dragDrop.DragDropIcon = cursor.AddComponent<UISprite>();
+            dragDrop.UICamera = cursor.AddComponent<Camera>();
+            var cardBarObject = new GameObject("CardBar");
+            cardBarObject.SetActive(false);
+            dragDrop.CardBar = cardBarObject.AddComponent<CardBar>();
+            dragDrop.CardBar.CardScrollViewConfig = cardBarObject.AddComponent<SwipeListConfig>();
+            cursor.SetActive(true);
+            var fodder = Card(game, 303);
+            var dragDropManager = game.Service<DragDropManager>();
+
+            dragDropManager.DoDragDrop(fodder, DragDropMode.Charge);
+            input.InjectCurrentCell(Cell.GetCell(70, 70));
+            input.InjectUp(Cell.GetCell(70, 70));
+            Assert.Equal(1, fodder.Count);
+            dragDropManager.DoDragDrop(fodder, DragDropMode.Charge);
+            input.InjectUp(Cell.GetCell(60, 59));
+
+            Assert.True(game.RunUntil(() => game.OnServer(s => (int)Feeder(s).Extra["charges"]) == 10, 10), string.Join("\n", game.Errors));
+            Assert.Equal(0, fodder.Count);
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
         // Rule: a card cannot be placed on a cell that another entity occupies or a path blocks; the confirm
         // button stays disabled and confirming anyway sends nothing.
         [Fact]
