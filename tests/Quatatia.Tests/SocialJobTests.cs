@@ -240,6 +240,48 @@ namespace Quatatia.Tests
             Assert.DoesNotContain(state.Messages, m => m.Box == 1);
             Assert.Empty(game.Errors);
         }
+
+        // Deleting the opened message (the read view's delete button) closes it and reloads the inbox shown.
+        [Fact]
+        public void Messages_DeletingTheOpenedMessageReloadsTheInbox()
+        {
+            using var game = new Game().Started();
+            var boxes = new List<FriendMessagesChangedMessage>();
+            game.Bus.Subscribe<FriendMessagesChangedMessage>(boxes.Add);
+            var hidden = new GameObject("hidden");
+            hidden.SetActive(false);
+            var window = new GameObject("messages");
+            window.SetActive(false);
+            var messages = Fill(window.AddComponent<FriendMessages>(), hidden.transform);
+            messages.InboxTab.value = true;
+            window.SetActive(true);
+            Assert.True(game.RunUntil(() => boxes.Count == 1));
+            var opened = boxes[0].Messages.First();
+            messages.OnMessageClicked(Item<FriendMessageViewModel>(messages, vm => vm.FriendMessage = opened));
+            Assert.True(game.RunUntil(() => messages.ReadMessage.gameObject.activeSelf));
+
+            messages.OnDeleteMessageClicked();
+            Assert.True(game.RunUntil(() => boxes.Count > 1), "the inbox is not reloaded");
+            Assert.DoesNotContain(boxes.Last().Messages, m => m.Id == opened.Id);
+            Assert.False(messages.ReadMessage.gameObject.activeSelf);
+            Assert.Empty(game.Errors);
+        }
+
+        // The ignore list is closed before the ignored users it asked for arrive.
+        [Fact]
+        public void IgnoreList_ClosedBeforeTheReplyArrives()
+        {
+            using var game = new Game().Started();
+            var window = new GameObject("ignore list");
+            window.SetActive(false);
+            var list = Fill(window.AddComponent<FriendIgnoreListView>(), window.transform);
+            list.EntriesPerPage = 10;
+            window.SetActive(true);
+            list.Refresh();
+            window.SetActive(false);
+            game.RunUntil(() => false, 1);
+            Assert.Empty(game.Errors);
+        }
     
         /// <summary>Gives a script the widgets its scene would: a new object for each unset GameObject or component field, under the parent.</summary>
         private static T Fill<T>(T script, Transform parent, int depth = 1) where T : Component
