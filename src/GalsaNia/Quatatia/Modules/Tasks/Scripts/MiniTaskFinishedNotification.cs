@@ -180,11 +180,12 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Scripts
 				_data.AdditionalData = new List<PopupDisplayData>();
 			}
 			
+			if(DataDisplayGrid != null)
 			foreach(UnityEngine.Transform child in DataDisplayGrid.GetChildList())
 			{
 				// Old data entries are removed, but the price display lives in the same grid and
 				// is kept.
-				if(child.gameObject != PriceDisplayContainer.gameObject)
+				if(PriceDisplayContainer == null || child.gameObject != PriceDisplayContainer.gameObject)
 				{
 					UnityEngine.Object.Destroy(child.gameObject);	
 				}
