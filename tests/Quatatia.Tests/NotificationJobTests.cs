@@ -190,6 +190,34 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        // A popup of the scene without a price display shows the value rows of each data it gets (two achievements'
+        // popups one after the other, with their xp and money rows as AchievementManager gives them).
+        [Fact]
+        public void Notifications_APopupWithoutPriceDisplayShowsTheRowsOfEachPopup()
+        {
+            using var game = new Game().Started();
+            var popups = Popups(typeof(StandardNotification));
+            var standard = popups.GetComponentsInChildren<StandardNotification>(true)[0];
+            Widgets(standard.DataDisplayPrefab.AddComponent<PopupDisplayViewModel>());
+            Func<PopupDisplayViewModel[]> rows = () => standard.DataDisplayGrid.GetComponentsInChildren<PopupDisplayViewModel>(true);
+
+            foreach (var xp in new[] { "20", "30" })
+            {
+                game.Bus.Publish(new ShowPopupMessage(this, new NotificationConfig(typeof(StandardNotification), new[] { new NotificationButton("OK", null) }, new StandardNotificationData
+                {
+                    Title = "popup_achievement_granted_title",
+                    AdditionalData = new List<PopupDisplayData>
+                    {
+                        new PopupDisplayData { Value = xp, ValueType = PopupDisplayData.ValueTypes.Xp },
+                        new PopupDisplayData { Value = "100", ValueType = PopupDisplayData.ValueTypes.Money },
+                    },
+                })));
+                Assert.True(game.RunUntil(() => Shown<StandardNotification>(popups) != null && rows().Length == 2 && rows()[0].Data.Value == xp), "rows not shown: " + string.Join("\n", game.Errors));
+                Shown<StandardNotification>(popups).Close();
+            }
+            Assert.Empty(game.Errors);
+        }
+
         // ---- 31. System log ----
 
         [Fact]

@@ -16,6 +16,9 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Modules.Tasks;
+using GalsaNia.Quatatia.Modules.Tasks.Messages;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -302,6 +305,31 @@ namespace Quatatia.Tests
 
             Assert.True(game.RunUntil(() => game.OnServer(s => (int)Feeder(s).Extra["charges"]) == 10, 10), string.Join("\n", game.Errors));
             Assert.Equal(0, fodder.Count);
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // A mini task: the task to build an animal of a rarity ("buildnew:animal:uncommon:1")
+        // is met when the player places a lion, an uncommon animal.
+        [Fact]
+        public void PlacingAnAnimal_FinishesTheMiniTaskForItsRarity()
+        {
+            using var game = Boot(state =>
+            {
+                state.Park.Entities.RemoveAll(each => each.Kind == "animals");
+                state.MiniTasks.Add(new JObject { ["id"] = 3, ["task"] = "buildnew:animal:uncommon:1", ["category"] = "care", ["xp"] = 20, ["importance"] = 1, ["condition"] = "", ["name"] = "buildnew", ["image"] = "care" });
+                state.UserTasks.Add(new JObject { ["id"] = 12, ["count"] = 0, ["progress"] = 0, ["task_id"] = 3 });
+            });
+            var done = new List<MiniTaskDoneMessage>();
+            game.Bus.Subscribe<MiniTaskDoneMessage>(done.Add);
+            Assert.True(game.RunUntil(() => game.Service<IMiniTaskManager>().GetUserTasks()?.Any(each => each.Id == 12) == true), "no task");
+            new GameObject("Entities").AddComponent<GameEntityCollector>();
+            var buttons = PlacementButtons();
+            StartPlacement(game, new CardPlacementInputmode(Card(game, 101), game.Service<IFactoryManager>(), false, false, true));
+            game.Service<IInputManager>().InjectCurrentCell(Cell.GetCell(59, 59));
+            buttons.ConfirmInputMode();
+
+            Assert.True(game.RunUntil(() => done.Any(each => each.Task.Id == 12), 10), string.Join("\n", game.Errors));
+            Assert.DoesNotContain(game.OnServer(s => s.UserTasks.ToList()), each => (int)each["id"] == 12);
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
