@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
@@ -68,13 +69,13 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
                     // like it throws on Add.
                     var id = preset.GetAttribute("id", string.Empty);
                     // Absent numeric attributes default to "0"; a present but non-numeric value
-                    // makes float.Parse throw. Parsing uses the current culture.
+                    // makes float.Parse throw. Parsing uses the invariant culture.
                     _pointerPresets.Add(id, new PointerPreset() {
                         Id = id,
-                        OffsetX = float.Parse(preset.GetAttribute("offsetX", "0")),
-                        OffsetY = float.Parse(preset.GetAttribute("offsetY", "0")),
-                        Rotation = float.Parse(preset.GetAttribute("rotation", "0")),
-                        Delay = float.Parse(preset.GetAttribute("delay", "0"))
+                        OffsetX = float.Parse(preset.GetAttribute("offsetX", "0"), CultureInfo.InvariantCulture),
+                        OffsetY = float.Parse(preset.GetAttribute("offsetY", "0"), CultureInfo.InvariantCulture),
+                        Rotation = float.Parse(preset.GetAttribute("rotation", "0"), CultureInfo.InvariantCulture),
+                        Delay = float.Parse(preset.GetAttribute("delay", "0"), CultureInfo.InvariantCulture)
                     });
                 }
             }
@@ -256,19 +257,19 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
 
             if (pointerXml.HasAttribute("offsetX"))
             {
-                offsetX = float.Parse(pointerXml.GetAttribute("offsetX", string.Empty));
+                offsetX = float.Parse(pointerXml.GetAttribute("offsetX", string.Empty), CultureInfo.InvariantCulture);
             }
             if (pointerXml.HasAttribute("offsetY"))
             {
-                offsetY = float.Parse(pointerXml.GetAttribute("offsetY", string.Empty));
+                offsetY = float.Parse(pointerXml.GetAttribute("offsetY", string.Empty), CultureInfo.InvariantCulture);
             }
             if (pointerXml.HasAttribute("rotation"))
             {
-                rotation = float.Parse(pointerXml.GetAttribute("rotation", string.Empty));
+                rotation = float.Parse(pointerXml.GetAttribute("rotation", string.Empty), CultureInfo.InvariantCulture);
             }
             if (pointerXml.HasAttribute("delay"))
             {
-                delay = float.Parse(pointerXml.GetAttribute("delay", string.Empty));
+                delay = float.Parse(pointerXml.GetAttribute("delay", string.Empty), CultureInfo.InvariantCulture);
             }
 
             return new PointerConfig(offsetX, offsetY, rotation, delay);
