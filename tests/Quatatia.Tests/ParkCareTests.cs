@@ -100,6 +100,22 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        // Needs the server sends as whole numbers (80 rather than 80.0) reach the animal, so it is not shown starving.
+        [Fact]
+        public void WholeNumberNeedsReachTheAnimal()
+        {
+            using var game = Boot(s =>
+            {
+                var lion = s.Park.Entities.First(e => e.Kind == "animals");
+                lion.Extra["current_food"] = 80;
+                lion.Extra["current_care"] = 80;
+                lion.Extra["current_fun"] = 80;
+            });
+            var data = Find<AnimalDataProvider>(game).GetModule<AnimalDataProvider>().Data;
+            Assert.True(data.current_food > 50 && data.current_care > 50 && data.current_fun > 50, data.current_food + " " + data.current_care + " " + data.current_fun);
+            Assert.Empty(game.Errors);
+        }
+
         // The administration building (unique) under construction for two more hours.
         private static void AddConstruction(GameServer.GameState s)
         {

@@ -1,5 +1,7 @@
+using System.Globalization;
 using GalsaNia.Core.Application;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
@@ -24,6 +26,26 @@ namespace Quatatia.Tests
             Assert.True(game.Own.EntityManager.GetEntities().Count() >= game.Server.State.Park.Entities.Count);
             Assert.NotEmpty(game.Service<ICardManager>().GetCards());
             Assert.Empty(game.Errors);
+        }
+
+        // On a device with comma decimals the server's "1.5" still reads as 1.5.
+        [Fact]
+        public void ACommaDecimalDeviceReadsTheServersDecimalNeeds()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var game = new Game().Started();
+                Assert.True(game.RunUntil(() => game.Own.EntityManager.GetEntities().Any(e => e.HasModule<AnimalDataProvider>())), "no animal placed");
+                var lion = game.Own.EntityManager.GetEntities().Select(e => e.GetModule<AnimalDataProvider>()).First(a => a != null);
+                Assert.Equal(1.5f, lion.Template.need_food);
+                Assert.Empty(game.Errors);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
