@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Helper;
 
@@ -39,9 +40,9 @@ namespace GalsaNia.Quatatia.ValueObjects
 						} else if (currentPropertyName == "decoration_id") {
 							voInstance.decoration_id = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "current_water") {
-							voInstance.current_water = float.Parse (reader.Value.ToString ());
+							voInstance.current_water = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "current_food") {
-							voInstance.current_food = float.Parse (reader.Value.ToString ());
+							voInstance.current_food = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "enclosure_building_instance_id") {
 							// A null id has no value and is skipped, so the field stays null.
 							voInstance.enclosure_building_instance_id = int.Parse (reader.Value.ToString ());
