@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Park;
@@ -39,7 +40,7 @@ namespace GalsaNia.Quatatia.ValueObjects
 						} else if (currentPropertyName == "build_duration") {
 							voInstance.build_duration = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "income") {
-							voInstance.income = float.Parse (reader.Value.ToString ());
+							voInstance.income = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "max_income") {
 							voInstance.max_income = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "building_type") {
