@@ -100,9 +100,10 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Needs the server sends as whole numbers (80 rather than 80.0) reach the animal, so it is not shown starving.
+        // Values the server stores as whole numbers come as JSON integers (80 rather than 80.0): the lion's needs reach
+        // it, so it is not shown starving; the shop shows its collect pin and the plant keeps its water (no water pin).
         [Fact]
-        public void WholeNumberNeedsReachTheAnimal()
+        public void WholeNumberValues_AreReadByTheClient()
         {
             using var game = Boot(s =>
             {
@@ -110,9 +111,14 @@ namespace Quatatia.Tests
                 lion.Extra["current_food"] = 80;
                 lion.Extra["current_care"] = 80;
                 lion.Extra["current_fun"] = 80;
+                s.Park.Entities.First(e => e.Kind == "buildings").Extra["money"] = 150;
+                s.Park.Entities.First(e => e.Kind == "decorations").Extra["current_water"] = 90;
             });
             var data = Find<AnimalDataProvider>(game).GetModule<AnimalDataProvider>().Data;
             Assert.True(data.current_food > 50 && data.current_care > 50 && data.current_fun > 50, data.current_food + " " + data.current_care + " " + data.current_fun);
+            var shop = Find<BuildingDataProvider>(game);
+            Assert.True(game.RunUntil(() => shop.GetModule<PinModule>().VisiblePins.Contains(BuildingDataProvider.MoneyPin)), "no collect pin");
+            Assert.DoesNotContain("water", Find<DecorationDataProvider>(game).GetModule<PinModule>().VisiblePins);
             Assert.Empty(game.Errors);
         }
 
