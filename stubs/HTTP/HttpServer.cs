@@ -56,17 +56,22 @@ namespace HTTP.Server
                     handler.GET(request);
                 }
 
-                var answer = context.Response;
-                answer.StatusCode = request.response.status;
-                answer.StatusDescription = request.response.message;
-                foreach (var key in request.response.headers.Keys)
-                    foreach (var value in request.response.headers.GetAll(key))
-                        if (key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) answer.ContentType = value;
-                        else answer.Headers.Add(key, value);
-                var bytes = request.response.bytes ?? new byte[0];
-                answer.ContentLength64 = bytes.Length;
-                answer.OutputStream.Write(bytes, 0, bytes.Length);
-                answer.OutputStream.Close();
+                // The scene may stop the listener while an answer is written; the loop then ends.
+                try
+                {
+                    var answer = context.Response;
+                    answer.StatusCode = request.response.status;
+                    answer.StatusDescription = request.response.message;
+                    foreach (var key in request.response.headers.Keys)
+                        foreach (var value in request.response.headers.GetAll(key))
+                            if (key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) answer.ContentType = value;
+                            else answer.Headers.Add(key, value);
+                    var bytes = request.response.bytes ?? new byte[0];
+                    answer.ContentLength64 = bytes.Length;
+                    answer.OutputStream.Write(bytes, 0, bytes.Length);
+                    answer.OutputStream.Close();
+                }
+                catch (Exception) { break; }
             }
         }
     }
