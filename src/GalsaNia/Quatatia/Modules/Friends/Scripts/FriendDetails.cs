@@ -39,6 +39,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 		/// disabled while an update is pending.
 		/// </summary>
 		private bool _noteFieldBlocked;
+		private Core.Messages.MessageSubscriptionToken _noteChangedToken;
 
 		public IFriend Friend
 		{
@@ -60,7 +61,12 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 			_manager = _serviceLocator.GetService<IFriendsManager>();
 			_cards = _serviceLocator.GetService<ICardManager>();
 
-			_bus.Subscribe<FriendNoteChangedMessage>(OnFriendNoteChanged);
+			_noteChangedToken = _bus.Subscribe<FriendNoteChangedMessage>(OnFriendNoteChanged);
+		}
+
+		private void OnDestroy()
+		{
+			_noteChangedToken.Dispose();
 		}
 
 		private void OnFriendNoteChanged(FriendNoteChangedMessage m)
