@@ -16,6 +16,9 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Modules.Tasks;
+using GalsaNia.Quatatia.Modules.Tasks.Messages;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Quatatia.Tests
@@ -270,6 +273,63 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => game.OnServer(s => (int)Feeder(s).Extra["charges"]) == 10 && feeder.Charges == 10, 10), string.Join("\n", game.Errors));
             Assert.Equal(0, fodder.Count);
             Assert.Equal(0, ServerCount(game, 303));
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // A quick drag: fodder released over the enclosure before any hover update of that drag still refills
+        // its feeder, though an earlier drag ended elsewhere (DragDropManager.DragDropDragMode.SetDown).
+        [Fact]
+        public void FodderReleasedOnTheEnclosureWithoutHover_RefillsTheFeeder()
+        {
+            using var game = Boot(state => Feeder(state).Extra["charges"] = 0);
+            var input = game.Service<IInputManager>();
+            var cursor = new GameObject("DragDropCursor");
+            cursor.SetActive(false);
+            var dragDrop = cursor.AddComponent<DragDropCursor>();
+            dragDrop.DragDropIcon = cursor.AddComponent<UISprite>();
+            dragDrop.UICamera = cursor.AddComponent<Camera>();
+            var cardBarObject = new GameObject("CardBar");
+            cardBarObject.SetActive(false);
+            dragDrop.CardBar = cardBarObject.AddComponent<CardBar>();
+            dragDrop.CardBar.CardScrollViewConfig = cardBarObject.AddComponent<SwipeListConfig>();
+            cursor.SetActive(true);
+            var fodder = Card(game, 303);
+            var dragDropManager = game.Service<DragDropManager>();
+
+            dragDropManager.DoDragDrop(fodder, DragDropMode.Charge);
+            input.InjectCurrentCell(Cell.GetCell(70, 70));
+            input.InjectUp(Cell.GetCell(70, 70));
+            Assert.Equal(1, fodder.Count);
+            dragDropManager.DoDragDrop(fodder, DragDropMode.Charge);
+            input.InjectUp(Cell.GetCell(60, 59));
+
+            Assert.True(game.RunUntil(() => game.OnServer(s => (int)Feeder(s).Extra["charges"]) == 10, 10), string.Join("\n", game.Errors));
+            Assert.Equal(0, fodder.Count);
+            Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
+        }
+
+        // A mini task: the task to build an animal of a rarity ("buildnew:animal:uncommon:1")
+        // is met when the player places a lion, an uncommon animal.
+        [Fact]
+        public void PlacingAnAnimal_FinishesTheMiniTaskForItsRarity()
+        {
+            using var game = Boot(state =>
+            {
+                state.Park.Entities.RemoveAll(each => each.Kind == "animals");
+                state.MiniTasks.Add(new JObject { ["id"] = 3, ["task"] = "buildnew:animal:uncommon:1", ["category"] = "care", ["xp"] = 20, ["importance"] = 1, ["condition"] = "", ["name"] = "buildnew", ["image"] = "care" });
+                state.UserTasks.Add(new JObject { ["id"] = 12, ["count"] = 0, ["progress"] = 0, ["task_id"] = 3 });
+            });
+            var done = new List<MiniTaskDoneMessage>();
+            game.Bus.Subscribe<MiniTaskDoneMessage>(done.Add);
+            Assert.True(game.RunUntil(() => game.Service<IMiniTaskManager>().GetUserTasks()?.Any(each => each.Id == 12) == true), "no task");
+            new GameObject("Entities").AddComponent<GameEntityCollector>();
+            var buttons = PlacementButtons();
+            StartPlacement(game, new CardPlacementInputmode(Card(game, 101), game.Service<IFactoryManager>(), false, false, true));
+            game.Service<IInputManager>().InjectCurrentCell(Cell.GetCell(59, 59));
+            buttons.ConfirmInputMode();
+
+            Assert.True(game.RunUntil(() => done.Any(each => each.Task.Id == 12), 10), string.Join("\n", game.Errors));
+            Assert.DoesNotContain(game.OnServer(s => s.UserTasks.ToList()), each => (int)each["id"] == 12);
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 

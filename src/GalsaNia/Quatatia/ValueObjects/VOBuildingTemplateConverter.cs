@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Park;
@@ -39,7 +40,7 @@ namespace GalsaNia.Quatatia.ValueObjects
 						} else if (currentPropertyName == "build_duration") {
 							voInstance.build_duration = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "income") {
-							voInstance.income = float.Parse (reader.Value.ToString ());
+							voInstance.income = float.Parse (reader.Value.ToString (), CultureInfo.InvariantCulture);
 						} else if (currentPropertyName == "max_income") {
 							voInstance.max_income = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "building_type") {
@@ -52,7 +53,9 @@ namespace GalsaNia.Quatatia.ValueObjects
 					}
 					
 					if (reader.TokenType == JsonToken.Integer) {
-						if (currentPropertyName == "id") {
+						if (currentPropertyName == "income") {
+							voInstance.income = float.Parse (reader.Value.ToString ());
+						} else if (currentPropertyName == "id") {
 							voInstance.id = int.Parse (reader.Value.ToString ());
 						} else if (currentPropertyName == "card_id") {
 							voInstance.card_id = int.Parse (reader.Value.ToString ());
@@ -66,7 +69,7 @@ namespace GalsaNia.Quatatia.ValueObjects
 					}
 					
 					// Income may come as a float; a whole-number income arrives as Integer and is
-					// not handled there, so it keeps its default.
+					// handled in the Integer branch above.
 					if (reader.TokenType == JsonToken.Float) {
 						if (currentPropertyName == "income") {
 							voInstance.income = float.Parse (reader.Value.ToString ());
