@@ -223,7 +223,7 @@ namespace GameServer
                 o["quality"] = kv.Key;
                 return o;
             }));
-            var o2 = new JObject
+            var answer = new JObject
             {
                 ["available"] = s.OpenBooster != null, ["reveals_left"] = 0, ["cards_left"] = 0,
                 ["price"] = BoosterTryPrice(),
@@ -236,14 +236,14 @@ namespace GameServer
             {
                 int id = (int)s.OpenBooster["id"];
                 var slots = (JArray)s.OpenBooster["slots"];
-                o2["reveals_left"] = s.OpenBooster["reveals_left"];
-                o2["cards_left"] = slots.Count(x => !(bool)x["revealed"]);
+                answer["reveals_left"] = s.OpenBooster["reveals_left"];
+                answer["cards_left"] = slots.Count(x => !(bool)x["revealed"]);
                 // every card of the pack, hidden ones too: the window fills its slots from them, BoosterManager takes the pack's id from the first
-                o2["cards"] = new JArray(slots.Select(x => BoosterCard(s, (JObject)x, id)));
-                o2["names"] = new JArray(slots.Select(x => new JObject { ["id"] = x["card_id"], ["revealed"] = x["revealed"] }));
-                o2["boosterId"] = id;
+                answer["cards"] = new JArray(slots.Select(x => BoosterCard(s, (JObject)x, id)));
+                answer["names"] = new JArray(slots.Select(x => new JObject { ["id"] = x["card_id"], ["revealed"] = x["revealed"] }));
+                answer["boosterId"] = id;
             }
-            return o2;
+            return answer;
         }
 
         private static JObject Reveal(GameState s, int slotNr)

@@ -178,8 +178,8 @@ namespace GalsaNia.Quatatia.Input
 			// Collect every hosting module on game-object-layer entities to colour their arrows:
 			// green for a host with room, yellow for a valid host that is full, red only where the
 			// type is allowed and the host asks for a red arrow.
-			var foeadList = from each in EntityManager.GetEntitiesOfRendererLayer("GameObject") select each.GetModules<IHostsEntities>();
-			var allHosts = foeadList.SelectMany(each => each);
+			var hostModulesPerEntity = from each in EntityManager.GetEntitiesOfRendererLayer("GameObject") select each.GetModules<IHostsEntities>();
+			var allHosts = hostModulesPerEntity.SelectMany(each => each);
 
 			var highlightArrowsRed = new List<GameEntity>();
 			var highlightArrowsYellow = new List<GameEntity>();

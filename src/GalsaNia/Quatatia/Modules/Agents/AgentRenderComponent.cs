@@ -50,10 +50,10 @@ namespace GalsaNia.Quatatia.Modules.Agents
                 var elementEditor = o.AddComponent<VisualElementEditorComponent>();
                 elementEditor.Subject = element;
             }
-            var grendererer = o.GetComponent<SpriteRenderer>();
-            if (grendererer == null)
+            var spriteRenderer = o.GetComponent<SpriteRenderer>();
+            if (spriteRenderer == null)
             {
-                grendererer = o.AddComponent<SpriteRenderer>();
+                spriteRenderer = o.AddComponent<SpriteRenderer>();
             }
 
             // Each element gets its own SetAnimator; AdvanceAgent later binds the first one found
@@ -130,10 +130,10 @@ namespace GalsaNia.Quatatia.Modules.Agents
         }
         protected override void RecreateVisuals(GameObject gameObject, GameEntity entity)
         {
-            GameObjectDefinition repamoDef = entity.GetModules<GameObjectDefinition>().FirstOrDefault();
-            if (repamoDef != null)
+            GameObjectDefinition definition = entity.GetModules<GameObjectDefinition>().FirstOrDefault();
+            if (definition != null)
             {
-                foreach (GameObjectComponentRef c in repamoDef.Components)
+                foreach (GameObjectComponentRef c in definition.Components)
                 {
                     // Only components for the renderer's current state are created.
                     if (c.state == entity.Renderer.State)

@@ -59,10 +59,10 @@ namespace GalsaNia.Quatatia.Modules.Tasks
 		public ITask CreateFinishedTask(string task)
 		{
 			//Task string without completed
-			string[] runesTaskString = task.Split(':');
+			string[] taskString = task.Split(':');
 
 			//Ending/Result score of the task:
-			float target = ExtractTarget(runesTaskString);
+			float target = ExtractTarget(taskString);
 			
 			return new FinishedTask(target);
 		}
