@@ -37,32 +37,32 @@ namespace GalsaNia.Quatatia.Helper
         public static string FormatNumber(long value)
         {
             string formattedText = string.Empty;
-            string tmpValue = value + string.Empty;
+            string remainingDigits = value + string.Empty;
 
             // Takes three digits from the right per pass, putting the localised separator between
             // groups. Example: 1234567 gives 1,234,567.
-            while (tmpValue.Length > 3)
+            while (remainingDigits.Length > 3)
             {
                 if (formattedText != string.Empty)
                 {
                     formattedText = Loca.Get("string_format_separator_thousand") + formattedText;
                 }
 
-                formattedText = tmpValue.Substring(tmpValue.Length - 3, 3) + formattedText;
-                tmpValue = tmpValue.Substring(0, tmpValue.Length - 3);
+                formattedText = remainingDigits.Substring(remainingDigits.Length - 3, 3) + formattedText;
+                remainingDigits = remainingDigits.Substring(0, remainingDigits.Length - 3);
             }
 
             // Reached with an empty result only for values of three or fewer characters, which are
             // then returned unchanged.
-            if (tmpValue.Length != 0)
+            if (remainingDigits.Length != 0)
             {
                 if (formattedText.Length >= 3)
                 {
-                    formattedText = tmpValue + Loca.Get("string_format_separator_thousand") + formattedText;
+                    formattedText = remainingDigits + Loca.Get("string_format_separator_thousand") + formattedText;
                 }
                 else
                 {
-                    formattedText = tmpValue;
+                    formattedText = remainingDigits;
                 }
             }
 

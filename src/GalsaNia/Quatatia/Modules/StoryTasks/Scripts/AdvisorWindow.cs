@@ -177,10 +177,10 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts {
             foreach (StoryTaskInfo task in unlockedTasks) {
                 // Rows start inactive and unparented. SetScrollView attaches them to the grid a
                 // few frames later.
-                GameObject temp = Instantiate(Prefab) as GameObject;
-                content.Add(temp);
-                temp.GetComponent<StoryTaskSelectionViewModel>().SetData(task, this);
-                temp.SetActive(false);
+                GameObject row = Instantiate(Prefab) as GameObject;
+                content.Add(row);
+                row.GetComponent<StoryTaskSelectionViewModel>().SetData(task, this);
+                row.SetActive(false);
             }
 
             // The last task is the default selection.

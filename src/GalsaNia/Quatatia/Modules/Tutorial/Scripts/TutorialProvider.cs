@@ -329,9 +329,9 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                     b.isEnabled = true;
                     // Unlocked buttons are removed from the set so that ReactivateButtons and
                     // ShouldButtonBeEnabled no longer treat them as locked.
-                    List<UIButton> tmp = _disabledButtons.ToList();
-                    tmp.Remove(b);
-                    _disabledButtons = tmp.ToArray();
+                    List<UIButton> stillDisabled = _disabledButtons.ToList();
+                    stillDisabled.Remove(b);
+                    _disabledButtons = stillDisabled.ToArray();
                 }
             }
 
@@ -359,8 +359,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
         private void DisableAll()
         {
             IEnumerable<UIButton> allButtons = gameObject.GetComponentsInChildren<UIButton>(true);
-            List<UIButton> tmp = new List<UIButton>();
-            List<GameObject> tmp2 = new List<GameObject>();
+            List<UIButton> disabledButtons = new List<UIButton>();
+            List<GameObject> disabledObjects = new List<GameObject>();
             foreach (UIButton btn in allButtons)
             {
                 // "ButtonBuy" is collected even when it is already disabled, so it gets re-enabled
@@ -368,23 +368,23 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                 if (btn.isEnabled || btn.name == "ButtonBuy")
                 {
                     btn.isEnabled = false;
-                    tmp.Add(btn);
-                    tmp2.Add(btn.gameObject);
+                    disabledButtons.Add(btn);
+                    disabledObjects.Add(btn.gameObject);
                 }
             }
-            _disabledButtons = tmp;
+            _disabledButtons = disabledButtons;
 
             IEnumerable<Behaviour> otherClickables = gameObject.GetComponentsInChildren<UIDragScrollView>(true);
             otherClickables = otherClickables.Concat(gameObject.GetComponentsInChildren<BubblingAction>(true));
             otherClickables = otherClickables.Concat(gameObject.GetComponentsInChildren<UIToggle>());
             otherClickables =
                 otherClickables.Concat(gameObject.GetComponentsInChildren<GalsaNia.Quatatia.Helper.CardBarDragItem>());
-            List<Behaviour> tmp3 = new List<Behaviour>();
+            List<Behaviour> disabledBehaviours = new List<Behaviour>();
             foreach (Behaviour ms in otherClickables)
             {
                 // Behaviours on a GameObject that already had its UIButton locked are skipped, so
                 // each object is tracked only once.
-                if (ms.enabled && !tmp2.Contains(ms.gameObject))
+                if (ms.enabled && !disabledObjects.Contains(ms.gameObject))
                 {
                     if (ms is GalsaNia.Quatatia.Helper.CardBarDragItem)
                     {
@@ -394,10 +394,10 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                     {
                         ms.enabled = false;
                     }
-                    tmp3.Add(ms);
+                    disabledBehaviours.Add(ms);
                 }
             }
-            _disabledBehaviours = tmp3;
+            _disabledBehaviours = disabledBehaviours;
 
             IEnumerable<ExcludeFromTutorial> excluder = gameObject.GetComponentsInChildren<ExcludeFromTutorial>(true);
             foreach (ExcludeFromTutorial exclude in excluder)

@@ -87,24 +87,24 @@ namespace GalsaNia.Quatatia.Modules.Windows.Scripts
 
         private void SetUserName()
         {
-            var temp = new Dictionary<string, string>();
+            var tokens = new Dictionary<string, string>();
             if (!string.IsNullOrEmpty(_userNameOverride))
             {
-                temp.Add("user", _userNameOverride);
+                tokens.Add("user", _userNameOverride);
             }
             else if (_settings.Settings.UsernameValidated)
             {
-                temp.Add("user", _user.User.Username);
+                tokens.Add("user", _user.User.Username);
             }
-            temp.Add("dots", GetDotSpaces());
+            tokens.Add("dots", GetDotSpaces());
             // The username variant of the text is chosen only when a "user" entry was added, since
             // "dots" is always present.
-            var id = "game_module_load_park" + (temp.Count > 1 ? "_username" : string.Empty);
+            var id = "game_module_load_park" + (tokens.Count > 1 ? "_username" : string.Empty);
             if (!string.IsNullOrEmpty(_messageOverride))
             {
                 id = _messageOverride;
             }
-            _loca.GetStringLazyInit(Label, lab => lab.text, id, temp);
+            _loca.GetStringLazyInit(Label, lab => lab.text, id, tokens);
         }
 
         private void OnHide(HideLoadingScreenMessage obj)
