@@ -88,9 +88,8 @@ internal class AnimalPlacementModule : IPlacableModule
             // move overlaps where it stands.
             IEnumerable<GameEntity> otherEntitiesOnThatCell = _entity.EntityManager.GetNonGroundEntitiesAt(occupiedCell.Translated(dx,dy)).Where(each => !each.HasModule<EnclosureContainerModule>()).Except(Enumerable.Repeat(_entity, 1));
             var blocked = ServiceLocator.Instance.GetService<IInstanceManager>().Own.PathManager.IsBlocked(occupiedCell.Translated(dx, dy));
-            // Despite the name, true means the cell lies outside the enclosure's inner cells.
-            var containedInEnclosure = !newEnclosure.GetModule<EnclosureContainerModule>().GetInnerCells().Contains(occupiedCell.Translated(dx, dy));
-            if (otherEntitiesOnThatCell.Any() || blocked || containedInEnclosure)
+            var outsideInnerCells = !newEnclosure.GetModule<EnclosureContainerModule>().GetInnerCells().Contains(occupiedCell.Translated(dx, dy));
+            if (otherEntitiesOnThatCell.Any() || blocked || outsideInnerCells)
             {
                 return true;
             }

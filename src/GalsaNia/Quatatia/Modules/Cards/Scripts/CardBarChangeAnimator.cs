@@ -169,17 +169,16 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
         /// </summary>
         private void RemoveCard()
         {
-            var minOldX = _viewModelPositions[0].x;
+            var maxOldX = _viewModelPositions[0].x;
             foreach (var card in _viewModels.Where(card => CardArrayContains(_cardOrderBefore, card.Card) && card.gameObject.activeSelf))
             {
                 card.DragItem.IsSelected = false;
                 var index = Array.IndexOf(_cardOrderBefore, card.Card);
                 ResetDragItemPosition(card, index);
-                // Despite its name, minOldX ends as the largest old x here, so the newcomers start
-                // right of the old row.
-                if (minOldX < _viewModelPositions[index].x)
+                // Keeps the largest old x, so the newcomers start right of the old row.
+                if (maxOldX < _viewModelPositions[index].x)
                 {
-                    minOldX = _viewModelPositions[index].x;
+                    maxOldX = _viewModelPositions[index].x;
                 }
             }
 
@@ -190,7 +189,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
             {
                 var cardPosition = card.DragItem.transform;
                 card.DragItem.IsSelected = false;
-                var tweenValue = (minOldX + (_cardDistance * newIndex)) - card.transform.localPosition.x;
+                var tweenValue = (maxOldX + (_cardDistance * newIndex)) - card.transform.localPosition.x;
                 cardPosition.localPosition = new Vector3(tweenValue, CardBar.ShowAllCards ? cardPosition.localPosition.y : 0, 0);
                 newIndex++;
             }

@@ -13,15 +13,14 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
             // Rows always gets one spare, so an exact multiple of columns still fits.
             int rows = (columns > 0) ? (children.Count / columns) + 1 : 1;
             int cols = (columns > 0) ? columns : children.Count;
-            // Filled as [row, column] through ci and ri, and sized rows by columns to match.
+            // Filled as [row, column], and sized rows by columns to match.
             Bounds[,] bounds = new Bounds[rows,cols];
             
-            // Despite the names, colBounds is indexed by column ri and rowBounds by row ci.
             Bounds[] colBounds = new Bounds[cols]; 
             Bounds[] rowBounds = new Bounds[rows];
 
-            int ci = 0;
-            int ri = 0;
+            int row = 0;
+            int col = 0;
             for (int i = 0, imax = children.Count; i < imax; ++i)
             {
                 Transform t = children[i];
@@ -62,26 +61,26 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
                 // width.
                 b.min = Vector3.Scale(b.min, scale);
                 b.max = Vector3.Scale(b.max, scale);
-                bounds[ci, ri] = b;
-                colBounds[ri].Encapsulate(b);
-                rowBounds[ci].Encapsulate(b);
+                bounds[row, col] = b;
+                colBounds[col].Encapsulate(b);
+                rowBounds[row].Encapsulate(b);
 
-                if (++ri >= columns && columns > 0)
+                if (++col >= columns && columns > 0)
                 {
-                    ri = 0;
-                    ci++;
+                    col = 0;
+                    row++;
                 }
             }
 
-            ri = 0;
-            ci = 0;
+            col = 0;
+            row = 0;
 
             for (int i = 0, imax = children.Count; i < imax; ++i)
             {
                 Transform t = children[i];
-                Bounds b = bounds[ci, ri];
-                Bounds cb = colBounds[ri];
-                Bounds rb = rowBounds[ci];
+                Bounds b = bounds[row, col];
+                Bounds cb = colBounds[col];
+                Bounds rb = rowBounds[row];
                 Vector3 pos = t.localPosition;
                 
                 // The left edge of the card lands at xOffset plus the gap left inside its column.
@@ -104,10 +103,10 @@ namespace GalsaNia.Quatatia.Modules.Cards.Scripts
                 xOffset += cb.max.x - cb.min.x + padding.x * 2f;
                 t.localPosition = pos;
 
-                if (++ri >= columns && columns > 0)
+                if (++col >= columns && columns > 0)
                 {
-                    ri = 0;
-                    ci++;
+                    col = 0;
+                    row++;
                     xOffset = 0f;
                     yOffset += rb.size.y + padding.y * 2f;
                 }
