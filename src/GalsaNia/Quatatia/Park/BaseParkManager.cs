@@ -318,7 +318,7 @@ namespace GalsaNia.Quatatia.Park
 			}
 
 			GalsaNia.Core.Service.ServiceLocator.Instance.GetService<IInitializableFactoryManager>()
-				.ConditionallyAddGameObjectDefinition( type, id, def );
+				.SetGameObjectDefinition( type, id, def );
 		}
 
 		private static CellSet LoadCellSet( IGraphSerializer cellSetNode )

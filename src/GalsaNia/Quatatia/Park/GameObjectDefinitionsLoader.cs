@@ -51,7 +51,7 @@ namespace GalsaNia.Quatatia.Park
 				}
 			}
 
-			ServiceLocator.Instance.GetService<IInitializableFactoryManager>().ConditionallyAddGameObjectDefinition( type, id, def );
+			ServiceLocator.Instance.GetService<IInitializableFactoryManager>().SetGameObjectDefinition( type, id, def );
 		}
 
 		/// <summary>

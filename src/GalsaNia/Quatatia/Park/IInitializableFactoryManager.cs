@@ -13,6 +13,6 @@ namespace GalsaNia.Quatatia.Park
         /// </summary>
         void  ClearProtoypes();
         void HandlePrototypes(GetGamePrototypesResponse response);
-        void ConditionallyAddGameObjectDefinition(string type, string id, GameObjectDefinition def);
+        void SetGameObjectDefinition(string type, string id, GameObjectDefinition def);
     }
 }

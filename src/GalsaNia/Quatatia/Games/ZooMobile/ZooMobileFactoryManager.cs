@@ -193,9 +193,9 @@ namespace GalsaNia.Quatatia.Games.ZooMobile
         /// <summary>
         /// An unknown type string throws KeyNotFoundException rather than being ignored.
         /// </summary>
-        public void ConditionallyAddGameObjectDefinition(string type, string id, GameObjectDefinition def)
+        public void SetGameObjectDefinition(string type, string id, GameObjectDefinition def)
         {
-            _factoriesByGameObjectDefinitionType[type].ConditionallyAddGameObjectDefinition(id, def);
+            _factoriesByGameObjectDefinitionType[type].SetGameObjectDefinition(id, def);
         }
 
         /// <summary>

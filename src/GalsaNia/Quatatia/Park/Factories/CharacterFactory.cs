@@ -53,10 +53,9 @@ namespace GalsaNia.Quatatia.Park.Factories
 		}
 
 		/// <summary>
-		/// Despite the name, this always adds the definition and overwrites any existing one for
-		/// the id.
+		/// Adds the definition, overwriting any existing one for the id.
 		/// </summary>
-		public void ConditionallyAddGameObjectDefinition(string id, GameObjectDefinition def)
+		public void SetGameObjectDefinition(string id, GameObjectDefinition def)
 		{
 			_gameObjectDefinitions[id] = def;
 		}

@@ -44,7 +44,7 @@ namespace GalsaNia.Quatatia.Park.Factories
 			_soundManager = soundManager;
 		}
 
-		public void ConditionallyAddGameObjectDefinition(string id, GameObjectDefinition def)
+		public void SetGameObjectDefinition(string id, GameObjectDefinition def)
 		{
 			// This always overwrites. The last definition registered for an id wins.
 			_gameObjectDefinitions[id] = def;

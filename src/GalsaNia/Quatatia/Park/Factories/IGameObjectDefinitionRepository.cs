@@ -5,6 +5,6 @@ namespace GalsaNia.Quatatia.Park.Factories
     /// </summary>
     public interface IGameObjectDefinitionRepository
     {
-        void ConditionallyAddGameObjectDefinition (string id, GameObjectDefinition def);
+        void SetGameObjectDefinition (string id, GameObjectDefinition def);
     }
 }
