@@ -82,7 +82,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
         {
             get
             {
-                return (ICard) BoosterCard;
+                return BoosterCard;
             }
             set
             {

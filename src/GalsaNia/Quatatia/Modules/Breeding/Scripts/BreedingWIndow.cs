@@ -90,7 +90,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding.Scripts
         {
             base.registerServices();
             _manager = _serviceLocator.GetService<IBreedingManager>();
-            _parkManager = (IParkManager)_serviceLocator.GetService<IInstanceManager>().Own.ParkManager;
+            _parkManager = _serviceLocator.GetService<IInstanceManager>().Own.ParkManager;
             _entityManager = _serviceLocator.GetService<IInstanceManager>().Own.EntityManager;
             _paymentManager = _serviceLocator.GetService<IPaymentManager>();
             _cards = _serviceLocator.GetService<ICardManager>();

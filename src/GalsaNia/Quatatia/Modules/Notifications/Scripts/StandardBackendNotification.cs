@@ -37,7 +37,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications.Scripts
 		protected override void ProcessData(BackendNotificationData data)
 		{
 			base.ProcessData(data);
-			_backendData = (BackendNotificationData) data;
+			_backendData = data;
 			// The data's close callback runs whenever the popup closes through Close or
 			// CloseInstant.
 			_onClose = _backendData.OnClose;
