@@ -48,9 +48,6 @@ namespace GalsaNia.Quatatia.Helper
 				float halfViewSize = intViewSize * 0.5f;
 				halfViewSize = Mathf.Round(halfViewSize);
 				
-				float contentSize = contentMax.y - contentMin.y;
-				float viewSize = halfViewSize * 2;
-				
 				float contentMinY = contentMin.y;
 				float contentMaxY = contentMax.y;
 				

@@ -10,7 +10,6 @@ namespace GalsaNia.Quatatia.Helper
         public static string FormatNumber(float value)
         {
             string formattedText = string.Empty;
-            string tmpValue = ((int)value) + string.Empty;
 
             // The fraction is appended from float.ToString after dropping its leading "0", e.g.
             // 1234.5 gives "1.234" plus ".5" with a dot separator.
