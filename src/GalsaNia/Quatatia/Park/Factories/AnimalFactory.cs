@@ -24,7 +24,7 @@ namespace GalsaNia.Quatatia.Park.Factories {
             entity.AddModule(new AnimalPlacementModule(entity));
             entity.AddModule(new AnimalDataProvider(entity, template, data, this._executionBatchManager));
             entity.AddModule(new EntityModules.PinModule(_messageBus, EntityModules.PinModule.PIN_BASE_STANDARD));
-            entity.AddModule(new Simulation.GameEntityWobbleModule(EntityEffectValues.ANIMAL_WOBBLE_MAGNITUDE, 0.1f));
+            entity.AddModule(new Simulation.GameEntityWobbleModule(EntityEffectValues.ANIMAL_WOBBLE_MAGNITUDE, EntityEffectValues.ANIMAL_WOBBLE_DURATION));
 
             // Any gender other than FEMALE is drawn as male.
             entity.Renderer.State = data.Gender == AnimalGender.FEMALE ? "female" : "male";

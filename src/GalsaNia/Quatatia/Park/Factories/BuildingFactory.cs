@@ -38,7 +38,7 @@ namespace GalsaNia.Quatatia.Park.Factories
 			base.AddModules(entity, template, data, gameObjectDefinition);
 			entity.AddModule(new ConstructionModule(data, entity, _messageBus, _executionBatchManager));
 			entity.AddModule(new PinModule(_messageBus, "standardpin"));
-			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.BUILDING_WOBBLE_MAGNITUDE, 0.1f));
+			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.BUILDING_WOBBLE_MAGNITUDE, EntityEffectValues.BUILDING_WOBBLE_DURATION));
 			// Kept in a local because the same provider instance is handed to the ranged job
 			// provider below.
 			BuildingDataProvider buildingDataProvider = new BuildingDataProvider(entity, template, data, _executionBatchManager);

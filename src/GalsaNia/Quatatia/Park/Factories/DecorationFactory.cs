@@ -43,7 +43,7 @@ namespace GalsaNia.Quatatia.Park.Factories
 				Logger.Log("[Deco] data cannot be null", LogLevel.Error);
 			}
 			base.AddModules(entity, template, data, gameObjectDefinition);
-			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.DECORATION_WOBBLE_MAGNITUDE, 0.1f));
+			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.DECORATION_WOBBLE_MAGNITUDE, EntityEffectValues.DECORATION_WOBBLE_DURATION));
 			DecorationDataProvider decorationDataProvider = new DecorationDataProvider(entity, template, data, _executionBatchManager);
 			entity.AddModule(decorationDataProvider);
 			if (_instanceManager.Current.IsOwn != _instanceManager.Switching)

@@ -48,7 +48,7 @@ namespace GalsaNia.Quatatia.Park.Factories
 			EnclosureDataProvider enclosureDataProvider = new EnclosureDataProvider(entity, template, data, _executionBatchManager, this);
 			entity.AddModule(enclosureDataProvider);
 			entity.AddModule(new EnclosureContainerModule(entity, _messageBus));
-			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.ENCLOSURE_WOBBLE_MAGNITUDE, 0.1f));
+			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.ENCLOSURE_WOBBLE_MAGNITUDE, EntityEffectValues.ENCLOSURE_WOBBLE_DURATION));
 			// Kept in a local because its SpotCells serve as the job provider's cells.
 			BorderModule borderModule = new BorderModule();
 			entity.AddModule(borderModule);

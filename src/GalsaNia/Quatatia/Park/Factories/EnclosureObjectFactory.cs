@@ -35,7 +35,7 @@ namespace GalsaNia.Quatatia.Park.Factories
 		{
 			base.AddModules(entity, template, data, gameObjectDefinition);
 			entity.AddModule(new EnclosureObjectDataProvider(entity, template, data, _executionBatchManager));
-			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.ENCLOSUREOBJECT_WOBBLE_MAGNITUDE, 0.1f));
+			entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.ENCLOSUREOBJECT_WOBBLE_MAGNITUDE, EntityEffectValues.ENCLOSUREOBJECT_WOBBLE_DURATION));
 			if (_instanceManager.Current.IsOwn != _instanceManager.Switching)
 			{
 				entity.AddModule(new EnclosureObjectPlacementModule(entity));

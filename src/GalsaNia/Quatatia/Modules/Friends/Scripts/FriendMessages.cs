@@ -171,13 +171,13 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts {
         if (type == MessageBoxType.Inbox) {
           // The first page of a box is always offset 0 with MESSAGES_PER_PAGE items.
           _manager.GetType().GetMethod("GetOffsettedInboxMessages", new [] {typeof(int), typeof(int)}).Invoke(_manager, new object[] {
-            4,
+            MESSAGES_PER_PAGE,
             0
           });
           InboxTab.value = true;
         } else {
           _manager.GetType().GetMethod("GetOutboxMessages").Invoke(_manager, new object[] {
-            4,
+            MESSAGES_PER_PAGE,
             0
           });
           OutboxTab.value = true;
@@ -187,16 +187,16 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts {
 
     public void OnNextPage() {
       if (InboxTab.value) {
-        // _currentMessagesPage is the 1-based page now shown, so 4 * page is the offset of the
-        // following page. On page 2 (offset 4) this requests offset 8.
+        // _currentMessagesPage is the 1-based page now shown, so MESSAGES_PER_PAGE * page is the
+        // offset of the following page. On page 2 (offset 4) this requests offset 8.
         _manager.GetType().GetMethod("GetOffsettedInboxMessages", new [] {typeof(int), typeof(int)}).Invoke(_manager, new object[] {
-          4,
-          4 * _currentMessagesPage
+          MESSAGES_PER_PAGE,
+          MESSAGES_PER_PAGE * _currentMessagesPage
         });
       } else if (OutboxTab.value) {
         _manager.GetType().GetMethod("GetOutboxMessages").Invoke(_manager, new object[] {
-          4,
-          4 * _currentMessagesPage
+          MESSAGES_PER_PAGE,
+          MESSAGES_PER_PAGE * _currentMessagesPage
         });
       }
     }
@@ -206,13 +206,13 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts {
         // Subtracting 2 turns the 1-based current page into the offset of the page before it. On
         // page 3 (offset 8) this requests offset 4.
         _manager.GetType().GetMethod("GetOffsettedInboxMessages", new [] {typeof(int), typeof(int)}).Invoke(_manager, new object[] {
-          4,
-          4 * (_currentMessagesPage - 2)
+          MESSAGES_PER_PAGE,
+          MESSAGES_PER_PAGE * (_currentMessagesPage - 2)
         });
       } else if (OutboxTab.value) {
         _manager.GetType().GetMethod("GetOutboxMessages").Invoke(_manager, new object[] {
-          4,
-          4 * (_currentMessagesPage - 2)
+          MESSAGES_PER_PAGE,
+          MESSAGES_PER_PAGE * (_currentMessagesPage - 2)
         });
       }
     }
