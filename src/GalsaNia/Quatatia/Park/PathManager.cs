@@ -103,11 +103,12 @@ namespace GalsaNia.Quatatia.Park
             ReCreateGround(_parkDatacell_x, _parkDatacell_y, _parkDatacell_width, _parkDatacell_height);
             yield return null;
 
-            // The height is cut by 5, keeping the border away from the bottom edge; there is no
-            // Bottom edge here. The second call lays an outer ring BorderSize wider on each side.
-            CreateBorder(_parkDatacell_x, _parkDatacell_y, _parkDatacell_width, _parkDatacell_height - 5, BorderEdge.Left | BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
+            // The height is cut by EntranceBorder, keeping the border away from the bottom edge;
+            // there is no Bottom edge here. The second call lays an outer ring BorderSize wider on
+            // each side.
+            CreateBorder(_parkDatacell_x, _parkDatacell_y, _parkDatacell_width, _parkDatacell_height - EntranceBorder, BorderEdge.Left | BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
             yield return null;
-            CreateBorder(_parkDatacell_x - BorderSize, _parkDatacell_y - BorderSize, _parkDatacell_width + 20, _parkDatacell_height + BorderSize - 5, BorderEdge.Left | BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
+            CreateBorder(_parkDatacell_x - BorderSize, _parkDatacell_y - BorderSize, _parkDatacell_width + 20, _parkDatacell_height + BorderSize - EntranceBorder, BorderEdge.Left | BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
             yield return null;
         }
         
@@ -145,8 +146,8 @@ namespace GalsaNia.Quatatia.Park
                     var oldX = cell_x;
                     SetNewParkData(cell_x, cell_y, cell_width, cell_height);
                     ReCreateGround(oldX, cell_y, deltaWidth, cell_height);
-                    CreateBorder(oldX, cell_y, deltaWidth, cell_height - 5, BorderEdge.Left | BorderEdge.Top, PathManager.BorderSize);
-                    CreateBorder(oldX - BorderSize, cell_y - BorderSize, deltaWidth + BorderSize, cell_height + BorderSize - 5, BorderEdge.Left | BorderEdge.Top, PathManager.BorderSize);
+                    CreateBorder(oldX, cell_y, deltaWidth, cell_height - EntranceBorder, BorderEdge.Left | BorderEdge.Top, PathManager.BorderSize);
+                    CreateBorder(oldX - BorderSize, cell_y - BorderSize, deltaWidth + BorderSize, cell_height + BorderSize - EntranceBorder, BorderEdge.Left | BorderEdge.Top, PathManager.BorderSize);
                 }
                 else
                 {
@@ -155,8 +156,8 @@ namespace GalsaNia.Quatatia.Park
                     var oldX = _parkDatacell_x + _parkDatacell_width;
                     SetNewParkData(cell_x, cell_y, cell_width, cell_height);
                     ReCreateGround(oldX, cell_y, deltaWidth, cell_height);
-                    CreateBorder(oldX, cell_y, deltaWidth, cell_height - 5, BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
-                    CreateBorder(oldX, cell_y - BorderSize, deltaWidth + BorderSize, cell_height + BorderSize - 5, BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
+                    CreateBorder(oldX, cell_y, deltaWidth, cell_height - EntranceBorder, BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
+                    CreateBorder(oldX, cell_y - BorderSize, deltaWidth + BorderSize, cell_height + BorderSize - EntranceBorder, BorderEdge.Right | BorderEdge.Top, PathManager.BorderSize);
                 }
             }
             else if (deltaHeight != 0 && cell_y < _parkDatacell_y)

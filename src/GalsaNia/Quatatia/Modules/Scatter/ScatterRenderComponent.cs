@@ -253,7 +253,7 @@ namespace GalsaNia.Quatatia.Modules.Scatter
         {
             // left and right sides
             // include a few tiles below the playground but exclude the ones above
-            for (var y = rectangle.Y - depth - 1; y < rectangle.Height + rectangle.Y - 0 - 5; y++)
+            for (var y = rectangle.Y - depth - 1; y < rectangle.Height + rectangle.Y - 0 - EntranceBorder; y++)
             {
                 yield return Cell.GetCell(rectangle.X - (depth + 1), y);
                 yield return Cell.GetCell(rectangle.X + rectangle.Width + depth, y);
