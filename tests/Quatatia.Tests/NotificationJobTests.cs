@@ -25,7 +25,7 @@ namespace Quatatia.Tests
 {
     /// <summary>
     /// Tutorial, backend notifications and popups, system log, tips, news, rating, info popup, error
-    /// restart and the debug panel (jobs 29-35, 37, 38).
+    /// restart and the debug panel.
     /// </summary>
     public class NotificationJobTests
     {

@@ -50,7 +50,7 @@ namespace Quatatia.Tests
             s.Park.Entities.Add(new GameServer.Entity { Id = s.NextId(), Kind = "buildings", TemplateId = 9, X = 90, Y = 80, Extra = new JObject { ["completion_delta_time"] = 0, ["next_acc_delta_time"] = 0, ["money"] = 0f, ["fillage"] = 8f } });
         }
 
-        // Job 9: pin taps on an animal (feed), a plant (water), the park entrance and a shop (collect), a dustbin
+        // Pin taps on an animal (feed), a plant (water), the park entrance and a shop (collect), a dustbin
         // (empty) and litter on a path (collect); the lazy batch carries them to the server.
         [Fact]
         public void PinTapsCareForTheParkCollectItsMoneyAndItsTrash()
@@ -139,7 +139,7 @@ namespace Quatatia.Tests
             return popups;
         }
 
-        // Job 10: the construction pin accelerates the building by the bonus; "finish" pays the fee and completes it,
+        // The construction pin accelerates the building by the bonus; "finish" pays the fee and completes it,
         // which enables the administration.
         [Fact]
         public void ConstructionIsAcceleratedAndFinished()
@@ -199,7 +199,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 11: an expansion button's request (ParkExpansions.ExpandBuildingZone) for the first expansion pays its fee and
+        // An expansion button's request (ParkExpansions.ExpandBuildingZone) for the first expansion pays its fee and
         // widens the park; the next one costs more than the balance left and is refused.
         [Fact]
         public void ParkIsExpandedOnceTheBalanceCoversTheFee()
@@ -249,7 +249,7 @@ namespace Quatatia.Tests
             Game.Click(popups.Single(p => p.PopupType == typeof(SellCardNotification)), 0, popup);
         }
 
-        // Job 12: selling cards pays amount * sell price * sell_price_factor (per stack); releasing an animal gives xp.
+        // Selling cards pays amount * sell price * sell_price_factor (per stack); releasing an animal gives xp.
         [Fact]
         public void CardsAreSoldForTheSellPriceAndAnimalsReleasedForXp()
         {
@@ -281,7 +281,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 14: a baby whose adult date has passed grows up on a simulation update: the server turns it into the adult,
+        // A baby whose adult date has passed grows up on a simulation update: the server turns it into the adult,
         // the client replaces the baby by an adult entity and tells the player.
         [Fact]
         public void BabyAnimalGrowsUp()
@@ -310,7 +310,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 36: an NPC card is spawned into the park (addNpc); tapping its pin uses it (useNpc): the reward is paid
+        // An NPC card is spawned into the park (addNpc); tapping its pin uses it (useNpc): the reward is paid
         // and the cooldown starts, which greys its context button.
         [Fact]
         public void NpcIsSpawnedUsedForItsRewardAndRemoved()

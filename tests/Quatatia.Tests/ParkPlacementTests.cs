@@ -53,7 +53,7 @@ namespace Quatatia.Tests
             }
         }
 
-        // Job 4: a card from the card bar/shop is placed (CardBar/ShopWindow start CardPlacementInputmode; the
+        // A card from the card bar/shop is placed (CardBar/ShopWindow start CardPlacementInputmode; the
         // placement button confirms with SMInputModeStopByOK).
         [Fact]
         public void PlacingACard_CreatesTheEntityOnTheServerAndInThePark()
@@ -74,7 +74,7 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
-        // Job 5: a path card lays a 2x2 path block; the "…none" path card clears one (PathPlacementInputMode).
+        // A path card lays a 2x2 path block; the "…none" path card clears one (PathPlacementInputMode).
         [Fact]
         public void PlacingAndRemovingPaths_ChangesTheServerPathsAndTheGround()
         {
@@ -163,7 +163,7 @@ namespace Quatatia.Tests
             menu.Buttons[slot].Clicked();
         }
 
-        // Job 6: move, flip and remove a flower bed from its context menu (MoveEntityInputMode, CommitEntityRemoval).
+        // Move, flip and remove a flower bed from its context menu (MoveEntityInputMode, CommitEntityRemoval).
         [Fact]
         public void ContextMenu_MovesFlipsAndRemovesAnEntity()
         {
@@ -194,7 +194,7 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
-        // Job 7: "extend" in the enclosure's context menu opens the shop on the attachment card; placed, it grows the
+        // "extend" in the enclosure's context menu opens the shop on the attachment card; placed, it grows the
         // enclosure by a 4x4 block (EnclosureDataProvider.OnExpand, ShopWindow.OnPlaceClicked, EnclosureExtensionPlacementInputMode).
         [Fact]
         public void ExtendingAnEnclosure_GrowsItOnTheServerAndInThePark()
@@ -227,7 +227,7 @@ namespace Quatatia.Tests
 
         private static GameServer.Entity Feeder(GameServer.GameState state) => state.Park.Entities.First(each => each.Kind == "enclosureObjects" && each.X == 59 && each.Y == 61);
 
-        // Job 8: an animal card placed inside an enclosure joins it; a fodder card dragged onto the enclosure refills
+        // An animal card placed inside an enclosure joins it; a fodder card dragged onto the enclosure refills
         // its empty feeder (CardPlacementInputmode.SetEnclosures, DragDropManager, EnclosureContainerModule.OnDragDrop).
         [Fact]
         public void EnclosureContents_ALionIsPlacedInsideAndFodderDroppedOnItRefillsTheFeeder()

@@ -27,7 +27,7 @@ using Xunit;
 
 namespace Quatatia.Tests
 {
-    /// <summary>Jobs 22-27: mini tasks, story tasks, achievements, statistics, level up, settings.</summary>
+    /// <summary>Mini tasks, story tasks, achievements, statistics, level up, settings.</summary>
     public class ProgressJobTests
     {
         /// <summary>Boots with changes made first: to the server's seed (under its lock) and to the scene (its menus).</summary>

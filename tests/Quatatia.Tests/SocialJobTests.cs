@@ -40,7 +40,7 @@ namespace Quatatia.Tests
             return friends;
         }
 
-        // Job 19: visit a friend's park, do its jobs, return to the own park with its entities; in a second visit the
+        // Visit a friend's park, do its jobs, return to the own park with its entities; in a second visit the
         // jobs are completed for premium in the visit's HUD.
         [Fact]
         public void VisitFriendPark_HelpsAndReturnsToOwnPark()
@@ -102,7 +102,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 20: a mass mail goes out to each chosen friend and is answered as a mass mail; a mail to an unknown name is refused.
+        // A mass mail goes out to each chosen friend and is answered as a mass mail; a mail to an unknown name is refused.
         [Fact]
         public void MassMail_ReachesEachFriendAndIsAnswered()
         {
@@ -122,7 +122,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
     
-        // Job 18: invite a player by name, accept an invite, note, star log, remove a friend, change the user name.
+        // Invite a player by name, accept an invite, note, star log, remove a friend, change the user name.
         [Fact]
         public void Friends_InviteAcceptNoteRemoveAndRename()
         {
@@ -191,7 +191,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 20: inbox, outbox, write, read and delete messages; ignoring a player hides their messages.
+        // Inbox, outbox, write, read and delete messages; ignoring a player hides their messages.
         [Fact]
         public void Messages_WriteReadDeleteAndIgnore()
         {
@@ -338,7 +338,7 @@ namespace Quatatia.Tests
             return item.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>().gameObject;
         }
 
-        // Job 17 in the TradeWindow of a park with the exchange: decline a friend's offer, accept a market offer with an
+        // In the TradeWindow of a park with the exchange: decline a friend's offer, accept a market offer with an
         // own part, offer a part to a friend in a slot, cancel it.
         [Fact]
         public void Trade_AcceptInsertCancelAndDecline()
@@ -424,7 +424,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
-        // Job 17: complete a part set for premium and redeem it for its card in the parts overview; redeeming too few parts is refused.
+        // Complete a part set for premium and redeem it for its card in the parts overview; redeeming too few parts is refused.
         [Fact]
         public void CardParts_RedeemNeedsAFullSetAndCompleteBuysIt()
         {
@@ -470,7 +470,7 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
     
-        // Job 21: a friend's gift arrives as a popup and reaches the cards; of a level-up card choice the chosen card is given.
+        // A friend's gift arrives as a popup and reaches the cards; of a level-up card choice the chosen card is given.
         [Fact]
         public void Gifts_ReceivedAndLevelUpCardChosen()
         {
