@@ -11,8 +11,8 @@ using UnityEngine;
 public class ScrollingTextBehavior : MoveToGameObject  {
 
     /// <summary>
-    /// These constants are not used by name. The slope 2 and offset -1 in Update match MNonFading
-    /// and CNonFading, so the fade starts halfway through the lifetime.
+    /// Update fades with the slope MNonFading and the offset CNonFading, so the fade starts
+    /// halfway through the lifetime (NonFadingTime).
     /// </summary>
     private const float NonFadingTime = 0.5f;
     private const float MNonFading = 2f;
