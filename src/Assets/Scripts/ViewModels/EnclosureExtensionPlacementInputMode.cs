@@ -177,11 +177,8 @@ namespace Assets.Scripts.ViewModels
             ClearArrows();
 
             // Without a cell ever set there is no focus cell, and nothing to announce.
-            Cell focus = null;
             if (_expansionBounds != null)
-                focus = Cell.GetCell(_expansionBounds.X + _expansionBounds.Width, _expansionBounds.Y);
-            if (focus != null)
-                ServiceLocator.Instance.GetService<IMessageBus>().Publish(new PlacementFinishedMessage(this, focus));
+                ServiceLocator.Instance.GetService<IMessageBus>().Publish(new PlacementFinishedMessage(this, Cell.GetCell(_expansionBounds.X + _expansionBounds.Width, _expansionBounds.Y)));
         }
 
         public override void Cancel()
