@@ -102,10 +102,6 @@ namespace GalsaNia.Quatatia.Modules.Npcs
 
 		public void ActionFailed(ExecutionBatchResult result)
 		{
-			if (result.action == "useNpc")
-			{
-				usedNpcs.RemoveFirst();
-			}
 		}
 
 		public void AdvanceSimulation(ParkState state)
