@@ -199,9 +199,7 @@ namespace GalsaNia.Quatatia.Park
 			{
 				if (BuildingType == BuildingType.SHOP || BuildingType == BuildingType.SOUVENIR || BuildingType == BuildingType.TOILET || BuildingType == BuildingType.FOOD)
 				{
-					// Same threshold as the money pin in AdvanceSimulation: 100, or the stored
-					// money cap of 75% of income*100.
-					return data.money >= 100 || data.money >= (float) Math.Round(template.income, 3) * 100 * 0.75f;
+					return HasEnoughMoneyForPin();
 				}
 			}
 			return false;
@@ -215,7 +213,7 @@ namespace GalsaNia.Quatatia.Park
 			}
 			if (JobType.Cashier == jobType)
 			{
-				if (data.money >= 100 || data.money >= (float) Math.Round(template.income, 3) * 100 * 0.75f)
+				if (HasEnoughMoneyForPin())
 				{
 					CollectMoney();
 				}
@@ -377,6 +375,14 @@ namespace GalsaNia.Quatatia.Park
 			// Fill is scaled by 100 against capacity: with max_income 1, fill must exceed 0.0075
 			// in these units.
 			return data.fillage*100 > template.max_income*minimumPinPercent;
+		}
+
+		private bool HasEnoughMoneyForPin()
+		{
+			const float minimumPinPercent = 0.75f;
+			// Same threshold as the money pin in AdvanceSimulation: 100, or the stored money cap of
+			// 75% of income*100.
+			return data.money >= 100 || data.money >= (float) Math.Round(template.income, 3) * 100 * minimumPinPercent;
 		}
 		#endregion
 
