@@ -104,6 +104,21 @@ namespace Quatatia.Tests
             Assert.True(!game.Errors.Any(), string.Join("\n", game.Errors));
         }
 
+        // The drag-and-drop cursor as the HUD has it, with its card bar.
+        private static void DragDropCursorOfTheScene()
+        {
+            var cursor = new GameObject("DragDropCursor");
+            cursor.SetActive(false);
+            var dragDrop = cursor.AddComponent<DragDropCursor>();
+            dragDrop.DragDropIcon = cursor.AddComponent<UISprite>();
+            dragDrop.UICamera = cursor.AddComponent<Camera>();
+            var cardBarObject = new GameObject("CardBar");
+            cardBarObject.SetActive(false);
+            dragDrop.CardBar = cardBarObject.AddComponent<CardBar>();
+            dragDrop.CardBar.CardScrollViewConfig = cardBarObject.AddComponent<SwipeListConfig>();
+            cursor.SetActive(true);
+        }
+
         // The placement buttons as their scene has them; the input mode gets them when it starts.
         private static PlacementButtonProvider PlacementButtons()
         {
@@ -253,16 +268,7 @@ namespace Quatatia.Tests
             Assert.True(game.RunUntil(() => game.OnServer(s => s.Park.Entities.Any(e => e.Kind == "animals" && e.EnclosureId == encId && e.X == 59)), 10), string.Join("\n", game.Errors));
             Assert.Contains(lion.Entity, enclosure.GetModule<EnclosureContainerModule>().ContainedUnits);
 
-            var cursor = new GameObject("DragDropCursor");
-            cursor.SetActive(false);
-            var dragDrop = cursor.AddComponent<DragDropCursor>();
-            dragDrop.DragDropIcon = cursor.AddComponent<UISprite>();
-            dragDrop.UICamera = cursor.AddComponent<Camera>();
-            var cardBarObject = new GameObject("CardBar");
-            cardBarObject.SetActive(false);
-            dragDrop.CardBar = cardBarObject.AddComponent<CardBar>();
-            dragDrop.CardBar.CardScrollViewConfig = cardBarObject.AddComponent<SwipeListConfig>();
-            cursor.SetActive(true);
+            DragDropCursorOfTheScene();
 
             var fodder = Card(game, 303);
             game.Service<DragDropManager>().DoDragDrop(fodder, DragDropMode.Charge);
@@ -283,16 +289,7 @@ namespace Quatatia.Tests
         {
             using var game = Boot(state => Feeder(state).Extra["charges"] = 0);
             var input = game.Service<IInputManager>();
-            var cursor = new GameObject("DragDropCursor");
-            cursor.SetActive(false);
-            var dragDrop = cursor.AddComponent<DragDropCursor>();
-            dragDrop.DragDropIcon = cursor.AddComponent<UISprite>();
-            dragDrop.UICamera = cursor.AddComponent<Camera>();
-            var cardBarObject = new GameObject("CardBar");
-            cardBarObject.SetActive(false);
-            dragDrop.CardBar = cardBarObject.AddComponent<CardBar>();
-            dragDrop.CardBar.CardScrollViewConfig = cardBarObject.AddComponent<SwipeListConfig>();
-            cursor.SetActive(true);
+            DragDropCursorOfTheScene();
             var fodder = Card(game, 303);
             var dragDropManager = game.Service<DragDropManager>();
 
