@@ -133,6 +133,28 @@ namespace Quatatia.Tests
             Assert.Empty(game.Errors);
         }
 
+        [Fact]
+        public void ATabWhoseFilterSharesFlagsWithTheShownOneListsItsOwnCards()
+        {
+            using var game = Boot();
+            var shop = OpenShop();
+            Assert.True(game.RunUntil(() => shop.CardSelection.GetComponent<CardViewModel>().Card != null), string.Join("\n", game.Errors));
+            Assert.Equal("2/3", shop.ProgressBar.ProgressText.text);
+
+            // the tab of the grass animals and enclosures, its filter built from its inspector values
+            var tab = new GameObject("tab");
+            tab.SetActive(false);
+            var config = tab.AddComponent<CardConfigurationComponent>();
+            config.CardTypes = new[] { CardType.Animal, CardType.Enclosure };
+            config.AnimalsEncCategories = new[] { CardAnimalsEnclosuresCategory.Grass };
+            tab.SetActive(true);
+            shop.OnFilterCardsByConfigurationComponent(config);
+
+            // the savanna enclosure joins the three animals
+            Assert.EndsWith("/4", shop.ProgressBar.ProgressText.text);
+            Assert.Empty(game.Errors);
+        }
+
         /// <summary>The player clicks a card of the shop's list.</summary>
         private static void Select(ShopWindow shop, ICard card)
         {

@@ -75,15 +75,11 @@ namespace GalsaNia.Quatatia.Modules.Cards
 				return false;
 			}
 
-			// Equal means overlapping flags, not identical values. With category 0 or type Unknown
-			// this is always false, even against itself, and it is not transitive.
-			return ((other.CardCategory & this.CardCategory) > 0) && ((other.CardType & this.CardType) > 0);
+			// Equal means the same type and category, so a filter that differs in any flag counts
+			// as a change.
+			return (other.CardCategory == this.CardCategory) && (other.CardType == this.CardType);
 		}
 
-		/// <summary>
-		/// Overlapping filters can hash differently, so this filter is unreliable as a dictionary
-		/// key.
-		/// </summary>
 		public override int GetHashCode()
 		{
 			return this.CardCategory.GetHashCode() + this.CardType.GetHashCode();
