@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using GalsaNia.Core.DataBinding;
 using UnityEngine;
 
@@ -73,6 +74,14 @@ namespace GalsaNia.Quatatia.Modules.Employees.Scripts
                     viewModel.AddEmployee(each);
                     _viewModels.Add(viewModel);
                 }
+            }
+
+            // Rows that the new data left without an employee are removed, so no stale employee is
+            // shown or selected.
+            foreach (EmployeeViewModel each in _viewModels.Where(viewModel => !viewModel.Employees.Any()).ToList())
+            {
+                _viewModels.Remove(each);
+                NGUITools.Destroy(each.gameObject);
             }
 
             // The first group becomes the selection, so data.Employees must not be empty.
