@@ -111,12 +111,10 @@ namespace GalsaNia.Quatatia.Modules.Sound
                     return true;
                 }
 
-                // A clip that is still loading still drops its request here, even before the delay
-                // has passed.
+                // A clip that is still loading keeps its request waiting; the expired check above
+                // drops it once its delay has passed.
                 if (!_soundRepository.Contains(_playQueue.Peek().Name))
                 {
-                    Logger.Log("[Sound] Audioclip not found - \"" + _playQueue.Peek().Name + "\"", LogLevel.Error);
-                    _playQueue.Dequeue();
                     return true;
                 }
 
