@@ -172,8 +172,8 @@ public class CardViewModel : ViewModelBehavior {
 		if ( Lock != null ) {
 			Lock.Locked		= Locked;
 			Lock.MayUnlock  = MayUnlock;
-			// Reads Card.Price even when it was logged as null above, so a null price throws here.
-			Lock.MinLevel	= Card.Price.MinLevel;
+			// A missing price, logged above, shows level 0.
+			Lock.MinLevel	= Card.Price != null ? Card.Price.MinLevel : 0;
 		}
 
 		if ( Background != null ) {
