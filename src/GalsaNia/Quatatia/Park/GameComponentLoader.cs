@@ -74,10 +74,9 @@ namespace GalsaNia.Quatatia.Park
 			IGraphSerializer node = elementNode.GetChildNode("*", 0);
 			result.type = node.Name;
 			result.suffix = node.GetAttribute("suffix", string.Empty);
-			// offsetX and offsetY default to an empty string, so int.Parse throws when either is
-			// absent.
-			result.offsetX = int.Parse(node.GetAttribute("offsetX", string.Empty));
-			result.offsetY = int.Parse(node.GetAttribute("offsetY", string.Empty));
+			// Missing offsetX or offsetY default to "0", like the cell.
+			result.offsetX = int.Parse(node.GetAttribute("offsetX", "0"));
+			result.offsetY = int.Parse(node.GetAttribute("offsetY", "0"));
 			// Scale defaults to 1.0; float.Parse uses the invariant culture's decimal separator.
 			result.scale = float.Parse(node.GetAttribute("scale", "1.0"), CultureInfo.InvariantCulture);
 
