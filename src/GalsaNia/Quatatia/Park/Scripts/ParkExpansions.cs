@@ -38,6 +38,8 @@ namespace GalsaNia.Quatatia.Park.Scripts
 
         private bool _hideButtons;
 
+        private MessageSubscriptionToken[] _subscriptions;
+
         public IEnumerable<GameObject> ExpansionButtons { get { return _expansionButtons; } }
 
         void Awake()
@@ -48,10 +50,18 @@ namespace GalsaNia.Quatatia.Park.Scripts
 
             _payment = service.GetService<IPaymentManager>();
             _messageBus = service.GetService<IMessageBus>();
-            _messageBus.Subscribe<ParkMessage>(OnParkReceived);
-            _messageBus.Subscribe<ParkResizeMessage>(OnParkResized);
-            _messageBus.Subscribe<ParkSwitchedMessage>(OnParkSwitched);
+            _subscriptions = new[] {
+                _messageBus.Subscribe<ParkMessage>(OnParkReceived),
+                _messageBus.Subscribe<ParkResizeMessage>(OnParkResized),
+                _messageBus.Subscribe<ParkSwitchedMessage>(OnParkSwitched)
+            };
             _statistics = service.GetService<IStatistics>();
+        }
+
+        void OnDestroy()
+        {
+            foreach (var subscription in _subscriptions)
+                subscription.Dispose();
         }
 
         /// <summary>

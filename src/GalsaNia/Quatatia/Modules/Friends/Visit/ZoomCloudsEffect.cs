@@ -29,6 +29,8 @@ namespace GalsaNia.Quatatia.Modules.Friends.Visit
 
         private bool _isLoading;
 
+        private MessageSubscriptionToken[] _subscriptions;
+
         void Awake()
         {
             this._clouds = gameObject.GetComponentsInChildren<TweenPosition>(true);
@@ -40,12 +42,20 @@ namespace GalsaNia.Quatatia.Modules.Friends.Visit
 
             var services = ServiceLocator.Instance;
             this._bus = services.GetService<IMessageBus>();
-            this._bus.Subscribe<ParkMessage>(this.OnParkInitialized);
-            this._bus.Subscribe<ShowCloudLoadingScreenMessage>(this.OnShow);
-            this._bus.Subscribe<HideCloudLoadingScreenMessage>(this.OnHide);
+            this._subscriptions = new[] {
+                this._bus.Subscribe<ParkMessage>(this.OnParkInitialized),
+                this._bus.Subscribe<ShowCloudLoadingScreenMessage>(this.OnShow),
+                this._bus.Subscribe<HideCloudLoadingScreenMessage>(this.OnHide)
+            };
 
             this._cameraComponent = FindObjectOfType<CameraComponent>();
             StartCoroutine(this.WaitAndInit());
+        }
+
+        void OnDestroy()
+        {
+            foreach (var subscription in this._subscriptions)
+                subscription.Dispose();
         }
 
         private IEnumerator WaitAndInit()
